@@ -1,0 +1,11 @@
+using UnityEngine;
+
+/// <summary>
+/// Ordered Low to High; Low is zero and the default.
+/// </summary>
+public enum DifficultyLevel
+{
+	Low,
+	Medium,
+	High
+}

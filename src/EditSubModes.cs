@@ -1,0 +1,71 @@
+using UnityEngine;
+
+/// <summary>
+/// Members are not grouped by kind; related entries are scattered, so their order only fixes the
+/// numbers.
+/// </summary>
+public enum EditSubModes
+{
+	None,
+	Sculpt,
+	Drop,
+	Paint,
+	MarkerPlayer,
+	MarkerNPC,
+	MarkerSave, 
+	MarkerEnd,
+	Props,
+	SelectedTile,
+	SelectedProp,
+	MarkerEnemy,
+	MarkerMenuProp,
+	Traps,
+	Decals,
+	Effects,
+	MarkersHeal,
+	MarkersPortal,
+	SculptWater,
+	SculptLava,
+	AnalyticsPlaythrough,
+	Enemies,
+	PropStatic,
+	PropInteractive,
+	PropDestructible,
+	PropLoot,
+	EnemyInspector,
+	EnemyPathing,
+	PropBridge,
+	FileIO,
+	TOD,
+	PFX,
+	PublishScreenshot,
+	PropInteractiveConnection,
+	Paste,
+	PropSteps,
+	/// <summary>
+	/// Sculpt variants are spread out: SculptToxic is 36, but SculptWater is 18.
+	/// </summary>
+	SculptToxic,
+	SculptMud,
+	MarkerSignPost,
+	TriggerPlacement,
+	Spawners,
+	EventReceiverSelection,
+	TeleporterConnection,
+	LogicBlockPlacement,
+	MarkerLectern,
+	MarkerBook,
+	LogicSwitchPlacement,
+	BlockerPlacement,
+	NotificationPlacement,
+	GoToNodePlacement,
+	GoToNodeConnection,
+	MarkerInvisibleNPC,
+	SculptDarkWater,
+	SculptSwamp,
+	SculptBrownWater,
+	LogicRandomize,
+	LogicCamShake,
+	LogicAudioClip,
+	LogicVFX
+}

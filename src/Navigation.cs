@@ -1,0 +1,12 @@
+/// <summary>
+/// None is zero; directions follow, starting with Left at one.
+/// </summary>
+public enum Navigation
+{
+	None,
+	Left,
+	Right,
+	Up,
+	Down,
+
+}

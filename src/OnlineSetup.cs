@@ -1,0 +1,12 @@
+using ExitGames.Client.Photon;
+using UnityEngine;
+
+/// <summary>
+/// Ready is zero, so an unset value reads Ready, not Setup.
+/// </summary>
+public enum OnlineSetup
+{
+	Ready,
+	Setup,
+	Pinging
+}

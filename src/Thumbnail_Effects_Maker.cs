@@ -1,0 +1,5 @@
+using UnityEngine;
+
+public class Thumbnail_Effects_Maker : MonoBehaviour {
+
+}

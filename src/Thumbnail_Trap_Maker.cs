@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class Thumbnail_Trap_Maker : MonoBehaviour
+{
+
+}

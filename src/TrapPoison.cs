@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Carries no behaviour beyond TrapBase.
+/// </summary>
+public class TrapPoison : TrapBase
+{
+}

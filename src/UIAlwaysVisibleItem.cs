@@ -1,0 +1,15 @@
+using UnityEngine;
+
+using ElreNex;
+
+/// <summary>
+/// This component has no behaviour.
+/// </summary>
+public class UIAlwaysVisibleItem : MonoBehaviour
+{
+    void Start() {
+    }
+
+    void Update () {
+    }
+}
