@@ -175,7 +175,7 @@ public partial class AdventureManager : MonoBehaviour {
             yield return null;
         }
         // Check for new Daily Levels and Community Ratings ... the Begin function does both
-        if (GM.canGoOnline == InternetState.Available) {
+        if (GM.canGoOnline == GM.TRISTATE.YES) {
             // Only two places clear this flag. Begin_Complete clears it when nothing needs
             // downloading, and UpdateAdventureData_Complete clears it once the last download
             // returns.

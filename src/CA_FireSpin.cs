@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using Gamelogic.Grids;
 
 /// <summary>
 /// Fire spin: plays the ring animation, waits for the first spin signal, bursts a ring of

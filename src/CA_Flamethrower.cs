@@ -58,11 +58,11 @@ public class CA_Flamethrower : CharacterAbility
                 // a non-zero direction.
                 if (c.rpgCharacter.inputMode == InputMode.Mouse)
                 {
-                    if (c.lastMouseAttackInput == MouseAttackInput.KeyboardFireMode)
+                    if (c.lastMouseAttackInput == MouseAttackInput.Keyboard)
                     {
                         if (c.lastSpecialAttackInput == MouseAttackInput.Keyboard)
                         {
-                            if (UserManager.master.s.mouseInputType == MouseInputType.KeyboardMouse)
+                            if (UserManager.master.s.mouseInputType == MouseInputType.Default)
                             {
                                 if (c.mouseLook != Vector3.zero)
                                 {

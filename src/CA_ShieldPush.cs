@@ -34,7 +34,7 @@ public class CA_ShieldPush : CharacterAbility
 		
 		// Re-aims only for a local mouse player whose special came from the keyboard after a
 		// left-click attack.
-		if(!network && c.rpgCharacter.inputMode == InputMode.Mouse && c.lastMouseAttackInput == MouseAttackInput.LeftClick && c.lastSpecialAttackInput == MouseAttackInput.Keyboard){
+		if(!network && c.rpgCharacter.inputMode == InputMode.Mouse && c.lastMouseAttackInput == MouseAttackInput.Mouse && c.lastSpecialAttackInput == MouseAttackInput.Keyboard){
 			if(UserManager.master.s.mouseInputType == MouseInputType.Batman){
 				// In this mode, with no movement input, the character turns to face the camera's
 				// forward direction.

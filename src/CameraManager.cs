@@ -186,7 +186,7 @@ public class CameraManager : MonoBehaviour
 
         // The Fastest quality level renders with the forward path and every other level uses
         // deferred lighting. AddCamera applies the same rule to the second camera.
-        if (UserManager.master != null && UserManager.master.s.quality == QualityMode.Fastest)
+        if (UserManager.master != null && UserManager.master.s.quality == GameQuality.Low)
             theCameras[0].renderingPath = RenderingPath.Forward;
         else
             theCameras[0].renderingPath = RenderingPath.DeferredLighting;
@@ -279,7 +279,7 @@ public class CameraManager : MonoBehaviour
                 theCameras[0].farClipPlane = 45;
                 theCameras[1].farClipPlane = 45;
             }
-            if (UserManager.master.s.quality == QualityMode.Fastest) theCameras[1].renderingPath = RenderingPath.Forward;
+            if (UserManager.master.s.quality == GameQuality.Low) theCameras[1].renderingPath = RenderingPath.Forward;
             else theCameras[1].renderingPath = RenderingPath.DeferredLighting;
             SetQuality((int)UserManager.master.s.quality);
 
@@ -1112,7 +1112,7 @@ public class CameraManager : MonoBehaviour
                 {
                     vignetteTarget[i] = Mathf.Lerp(vignetteTarget[i], 0f, Time.deltaTime * 10f);
                     cameraV[i].intensity = vignetteTarget[i];
-                    if (UserManager.master.s.quality != QualityMode.Fastest) cameraV[i].blur = Mathf.Lerp(cameraV[i].blur, 0f, Time.deltaTime * 10f);
+                    if (UserManager.master.s.quality != GameQuality.Low) cameraV[i].blur = Mathf.Lerp(cameraV[i].blur, 0f, Time.deltaTime * 10f);
 
                     inventoryLight[i].intensity = Mathf.Lerp(inventoryLight[i].intensity, 0f, Time.deltaTime * 10f);
                     if (vignetteTarget[i] < 0.11f)
@@ -1171,7 +1171,7 @@ public class CameraManager : MonoBehaviour
                     vignetteTarget[i] = Mathf.Lerp(vignetteTarget[i], 7f, Time.deltaTime * 10);
 
                     cameraV[i].intensity = vignetteTarget[i];
-                    if (UserManager.master.s.quality != QualityMode.Fastest) cameraV[i].blur = Mathf.Lerp(cameraV[i].blur, 2f, Time.deltaTime * 10);
+                    if (UserManager.master.s.quality != GameQuality.Low) cameraV[i].blur = Mathf.Lerp(cameraV[i].blur, 2f, Time.deltaTime * 10);
 
                     inventoryLight[i].intensity = Mathf.Lerp(inventoryLight[i].intensity, 0.4f, Time.deltaTime * 10);
                 }
@@ -1454,7 +1454,7 @@ public class CameraManager : MonoBehaviour
     /// <param name="delay">Time delay before execution of camera shake</param>
     /// <param name="mag">Magnitude of the camera shake -- how much does it rattle</param>
     /// <param name="dur">Duration of the camera during the shake</param>
-    public void ShakeCamera(int player, float delay, float mag = 0.2f, float dur = 0.6f)
+    public void ShakeCamera(int player, float delay = 0f, float mag = 0.2f, float dur = 0.6f)
     {
         if (!UserManager.master.s.camShake)
         {

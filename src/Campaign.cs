@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using RPG;
 using Pathfinding.Serialization.JsonFx;
-using Pathfinding.Util;
 
 public class Campaign
 {

@@ -1,8 +1,5 @@
 using System.Collections;
 using UnityEngine;
-using UnityEngine.UI;
-using CodeStage.AntiCheat;
-using CodeStage.AntiCheat.ObscuredTypes;
 
 public partial class CharController : MonoBehaviour
 {

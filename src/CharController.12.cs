@@ -226,7 +226,7 @@ public partial class CharController : MonoBehaviour {
 		
 		rpgCharacter.LogStat_DamageReceived(applied_amount);
 	
-		if( rpgCharacter.inputMode == InputMode.Gamepad )
+		if( rpgCharacter.inputMode == InputMode.Controller )
 		{
 			IC.inst.VibrateController( rpgCharacter.controllerID, 0.5f, TURTLE_DAMAGE_MODIFIER, rpgCharacter._user );
 		}
@@ -414,7 +414,7 @@ public partial class CharController : MonoBehaviour {
 			if(playAudio)
 				SoundManager.inst.Play_Pain( rpgCharacter.charGender, damageAmount, _transform.position );
 	
-			if(rpgCharacter.inputMode == InputMode.Gamepad )
+			if(rpgCharacter.inputMode == InputMode.Controller )
 			{
 				IC.inst.VibrateController( rpgCharacter.controllerID, 0.5f, TURTLE_DAMAGE_MODIFIER, rpgCharacter._user );
 			}
@@ -477,7 +477,7 @@ public partial class CharController : MonoBehaviour {
 		
 		EnemyManager.inst.NumberPopup( ((int)damageAmount).ToString(), Color.red, vec, 1f, 1f );
 			
-		if(rpgCharacter.inputMode == InputMode.Gamepad )
+		if(rpgCharacter.inputMode == InputMode.Controller )
 		{
 			IC.inst.VibrateController( rpgCharacter.controllerID, 0.5f, TURTLE_DAMAGE_MODIFIER, rpgCharacter._user );
 		}
@@ -871,7 +871,7 @@ public partial class CharController : MonoBehaviour {
 				deathMessage = "YOU HAVE [ffcc00]NO [ffffff]SPARE LIVES LEFT";
 			}
 			
-			if(rpgCharacter.inputMode == InputMode.Gamepad )
+			if(rpgCharacter.inputMode == InputMode.Controller )
 			{
 				StartCoroutine( DelayGameOverMessage(string.Format("[ffffff]YOU DIED! \n{0}", deathMessage), 0) );//Gamepad
 			}

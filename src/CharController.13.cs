@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using CodeStage.AntiCheat.ObscuredTypes;
 using UnityEngine;
 
 public partial class CharController : MonoBehaviour {
@@ -405,7 +404,7 @@ public partial class CharController : MonoBehaviour {
                 lookVector = GetCameraForwardRotation();
         }
 
-        if (rpgCharacter.inputMode == InputMode.Mouse && rpgCharacter._user.s.mouseInputType == MouseInputType.Belgarion && lastMouseAttackInput == MouseAttackInput.Mouse)
+        if (rpgCharacter.inputMode == InputMode.Mouse && rpgCharacter._user.s.mouseInputType == MouseInputType.Default && lastMouseAttackInput == MouseAttackInput.Mouse)
             ProcessRotation(mouseLook, 999f);
 
 
@@ -463,7 +462,7 @@ public partial class CharController : MonoBehaviour {
         this.lastHighClimb = Time.time + 0.5f;
         this.SetDamageMultiplier (1f);
         if (combatType == CombatType.Melee) {
-            if (nextAttack == NextType.None) {
+            if (nextAttack == AttackType.None) {
                 // A dodge queued during the attack starts only now, using the angle cached at the
                 // time of input.
                 if (currentAttackAnimation == "DODGE") {

@@ -1,17 +1,14 @@
 using UnityEngine;
 using System.Collections;
-using UnityEngine.UI;
 using System.Collections.Generic;
 using System.Linq;
-using CodeStage.AntiCheat.ObscuredTypes;
 
 public partial class CharController : MonoBehaviour
 {
     public enum DamageType { Enemy, Water, Lava, Fall, Trap, Self, Dragon }
-    public enum AttackType { Light, Heavy }
+    public enum AttackType { Light, Heavy, None }
 
     public enum AttackSFXType { SwordLungeStart, SwordLungeSlash }
-    public enum TileMovementState { None, Away, Towards }
 
     private void OnDestroy()
     {
@@ -242,15 +239,15 @@ public partial class CharController : MonoBehaviour
     public void Network_PlayAnimation(int state)
     {
         // The owner already played this state locally; remote copies replay it with a
-        // gender-matched sound for rolls and high jumps.
+        // gender-matched sound for rolls and the one jump sound for high jumps.
         if (_pview.isMine) { return; }
         if (state == anim_Roll)
         {
-            SoundManager.inst.PlaySFXat((rpgCharacter.charGender == Gender.MALE ? SFX.Human_RollLight : SFX.GirlRoll), _transform.position, 0.3f);
+            SoundManager.inst.PlaySFXat((rpgCharacter.charGender == Gender.MALE ? SFX.RollMale : SFX.RollFemale), _transform.position, 0.3f);
         }
         else if (state == anim_HighJump)
         {
-            SoundManager.inst.PlaySFXat((rpgCharacter.charGender == Gender.MALE ? SFX.Human_JumpLight : SFX.GirlJump), _transform.position, 0.3f);
+            SoundManager.inst.PlaySFXat(SFX.Jump, _transform.position, 0.3f);
         }
         _animator.Play(state);
     }
@@ -467,7 +464,7 @@ public class Effect
     private bool setColors;
     public bool started;
 
-    public Effect(float dur, EffectType type, float totalDmg)
+    public Effect(float dur, EffectType type, float totalDmg = 0f)
     {
         timeLeft = dur;
         totalDamage = totalDmg;

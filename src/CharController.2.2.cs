@@ -10,7 +10,7 @@ public partial class CharController : MonoBehaviour {
 
 		if (_pview.isMine && rpgCharacter._user != null) {
 
-			if (rpgCharacter.inputMode == InputMode.Gamepad) {
+			if (rpgCharacter.inputMode == InputMode.Controller) {
 				float xRot = IC.inst.GetAxisX(rpgCharacter.controllerID, Sticks.Right);
 
 				if(!rpgCharacter._user.s.autoCameraPitch && DragonController.inst == null){
@@ -154,7 +154,7 @@ public partial class CharController : MonoBehaviour {
 		vert = 0;
 		horiz = 0;
 
-		if (rpgCharacter.inputMode == InputMode.Gamepad) {
+		if (rpgCharacter.inputMode == InputMode.Controller) {
 			vert = IC.inst.GetAxisY(rpgCharacter.controllerID, Sticks.Left);	//forward
 			horiz = IC.inst.GetAxisX(rpgCharacter.controllerID, Sticks.Left);	//right
 
@@ -264,11 +264,11 @@ public partial class CharController : MonoBehaviour {
 			Vector3 newLook = GetMovementInput (out vert, out horiz);
 
 			//override the look direction if this is an attack order, we need to face the direction of the mouse
-			if(lastMouseAttackInput == AttackInputType.LMB)
+			if(lastMouseAttackInput == MouseAttackInput.Mouse)
 			{
 				// While aiming in this mouse mode and last attacking with the left button, the
 				// character faces the cursor instead of the move direction.
-				if (aiming && UserManager.master.s.mouseInputType == MouseInputType.Shadowrun) {
+				if (aiming && UserManager.master.s.mouseInputType == MouseInputType.Default) {
 					if(mouseLook != Vector3.zero) {
 						newLook = mouseLook;
 					}
@@ -364,7 +364,7 @@ public partial class CharController : MonoBehaviour {
 
 					//rotate the character to face the mouse
 					if (mouseLook != Vector3.zero && !attacking) {
-						if(lastMouseAttackInput == AttackInputType.LMB) {
+						if(lastMouseAttackInput == MouseAttackInput.Mouse) {
 							_transform.rotation = Quaternion.Lerp (_transform.rotation, Quaternion.LookRotation (mouseLook), Time.deltaTime * playerRotSpeed);
 						}
 					}
@@ -469,7 +469,7 @@ public partial class CharController : MonoBehaviour {
 			return Navigation.Right;
 		}
 
-		if (rpgCharacter.inputMode == InputMode.Gamepad) {
+		if (rpgCharacter.inputMode == InputMode.Controller) {
 			// Only fires on release, so holding a bumper moves one spectator step.
 			if (IC.inst.GetInputUp(rpgCharacter.controllerID, GamePadInput.RB)) {
 				return Navigation.Right;
@@ -502,7 +502,7 @@ public partial class CharController : MonoBehaviour {
 			return false;
 		}
 
-		if (rpgCharacter.inputMode == InputMode.Gamepad) {
+		if (rpgCharacter.inputMode == InputMode.Controller) {
 			return IC.inst.GetRightTrigger(rpgCharacter.controllerID) > 0;
 		} else if (rpgCharacter.inputMode == InputMode.Mouse) {
 			return IC.inst.GetKey(KBAction.Sprint);
@@ -525,7 +525,7 @@ public partial class CharController : MonoBehaviour {
 			return false;
 		}
 		
-		if (rpgCharacter.inputMode == InputMode.Gamepad) {
+		if (rpgCharacter.inputMode == InputMode.Controller) {
 			return IC.inst.GetLeftTrigger(rpgCharacter.controllerID) > 0;
 		} else if (rpgCharacter.inputMode == InputMode.Mouse) {
 			// On keyboard and mouse, aim shares the Block key, and on gamepad both use the left
@@ -546,7 +546,7 @@ public partial class CharController : MonoBehaviour {
 			return false;
 		}
 		
-		if (rpgCharacter.inputMode == InputMode.Gamepad) {
+		if (rpgCharacter.inputMode == InputMode.Controller) {
 			return IC.inst.GetLeftTrigger(rpgCharacter.controllerID) > 0;
 		} else if (rpgCharacter.inputMode == InputMode.Mouse) {
 			return IC.inst.GetKey(KBAction.Block);

@@ -3,9 +3,6 @@
 using UnityEngine;
 using System;
 using System.Linq;
-using uTools;
-using Photon;
-using HedgehogTeam.EasyTouch;
 
 #endregion
 
@@ -319,7 +316,7 @@ public partial class CharController : MonoBehaviour
 						lastDamageType = DamageType.Water;
 						DamageCharacterBypassArmour((float)startHealth * 0.05f, 0);
 					}
-				} else if (currentTile != null && currentTile._Type == TileType.Floor) //We use floor so we can pit in to water.
+				} else if (currentTile != null && currentTile._Type == TileType.Level) //We use floor so we can pit in to water.
 				{
 					// Prevent falling while walking on floor tiles.
 					if (_transform.position.y < currentTile._centerTop.y && !ladderClimbing)
@@ -435,7 +432,7 @@ public partial class CharController : MonoBehaviour
 						for (int i = 0; i < nearbyHostiles.Count; i++)
 						{
 							// Assume that the player has entered combat mode if nearby enemies are not in patrol mode.
-							if (nearbyHostiles[i] != null && nearbyHostiles[i].CurrentAIState != EnemyStates.Patrolling && nearbyHostiles[i].CurrentAIState != EnemyStates.Sleeping)
+							if (nearbyHostiles[i] != null && nearbyHostiles[i].CurrentAIState != EnemyStates.Patrolling && nearbyHostiles[i].CurrentAIState != EnemyStates.Idle)
 							{
 								hostile = true;
 								break;

@@ -2,8 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using Funk;
-using UnityEngine.UI;
 
 public partial class CharController : MonoBehaviour { 
     
@@ -47,7 +45,7 @@ public partial class CharController : MonoBehaviour {
 				_rigidbody.AddForce(_transform.forward * (rollForce * forceModifier), ForceMode.Impulse);
 				
 				_animator.Play( anim_Roll, 0, 0.0f );
-				SoundManager.inst.PlaySFXat( rpgCharacter.charGender == Gender.Male ? SFX.Roll_Male : SFX.Roll_Female, _transform.position, 1.0f);
+				SoundManager.inst.PlaySFXat( rpgCharacter.charGender == Gender.MALE ? SFX.RollMale : SFX.RollFemale, _transform.position, 1.0f);
 				
 				if( NM.inst.isOnlineGame && !NM.inst.inTransition)
 					_pview.RPC("Network_PlayAnimation", PhotonTargets.Others, new object[] { anim_Roll });

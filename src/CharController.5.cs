@@ -10,7 +10,7 @@ public partial class CharController : MonoBehaviour {
 	/// </summary>
 	void ProcessInteractiveObject(){
 		lastInteract = Time.time;
-		if (nearestPickup.objectType == InteractiveObject.InteractiveObjectType.Item) {
+		if (nearestPickup.objectType == InteractiveObject.InteractiveObjectType.ItemPickup) {
 			Process_ItemPickup ();
 		} else if (nearestPickup.objectType == InteractiveObject.InteractiveObjectType.Chest) {
 			Process_ChestOpen ();

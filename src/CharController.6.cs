@@ -5,7 +5,6 @@ using System;
 
 using UnityEngine;
 
-using uTools;
 
 public partial class CharController : MonoBehaviour {
 
@@ -358,7 +357,7 @@ public partial class CharController : MonoBehaviour {
             // Here t is currentTile, so this height check always passes.
             if (t != null && Mathf.Approximately(t._centerTop.y, currentTile._centerTop.y)) {
                 // Only standard and bridge tiles can take a dropped object.
-                if (t._Type == TileType.Standard || t._Type == TileType.Bridge) {
+                if (t._Type == TileType.Level || t._Type == TileType.Bridge) {
                     bool blockProp = false;
                     if (t._blockedByProp != null) {
                         if (t._blockedByProp.type == PropType.SWITCH && t._blockedByProp.category == PropCategory.Interactive) {
@@ -548,7 +547,7 @@ public partial class CharController : MonoBehaviour {
         offset.x = Mathf.Clamp(offset.x, -0.0015f, 0.0015f);
         offset.z = Mathf.Clamp(offset.z, -0.0015f, 0.0015f);
 
-        SoundManager.inst.PlaySFXat(rpgCharacter.charGender == Gender.FEMALE ? SFX.CLIMB_2 : SFX.CLIMB_1, _transform.position);
+        SoundManager.inst.PlaySFXat(rpgCharacter.charGender == Gender.FEMALE ? SFX.ClimbFemale : SFX.ClimbMale, _transform.position);
 
         //Move it to the tile so we can deal with it.
         Vector3 nPos = _transform.position + _transform.forward * tileClimbDistance;

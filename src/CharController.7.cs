@@ -103,7 +103,7 @@ public partial class CharController : MonoBehaviour {
 			// distance from the target. For a straight step of 1 that means closer than 0.8 to the
 			// neighbouring target point.
 			if (distanceFromCurrentTile > 0.41f && Time.time > nextJump && tileMovementState == TileMovementState.Away && currentDistance < Vector3.Distance(fromTile._centerTop, jumpTargetPos) * 0.8f){
-				if (fromTile._Type == TileType.Tile || fromTile._Type == TileType.Bridge) {
+				if (fromTile._Type == TileType.Level || fromTile._Type == TileType.Bridge) {
 
 					Tile maybe = null;
 					float _dist = Vector3.Distance (_transform.position, fromTile._centerTop);
@@ -122,7 +122,7 @@ public partial class CharController : MonoBehaviour {
 							t = hits [i].collider.GetComponent<Tile> ();
 							if (t != null) {
 								//If the first wall cast hits a tile..
-								if (t._Type == TileType.Tile || t._Type == TileType.Bridge) {
+								if (t._Type == TileType.Level || t._Type == TileType.Bridge) {
 									// A tile whose top is more than half a unit above the
 									// character's feet is treated as out of reach for a guided
 									// jump.

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using ExitGames.Client.Photon;
 
 public partial class CharController : MonoBehaviour {
     private Vector3 GetThumbstickRotation(float h, float v) {
@@ -91,13 +90,13 @@ public partial class CharController : MonoBehaviour {
 
         if(rpgCharacter.inputMode == InputMode.Touch) {
             
-        } else if(rpgCharacter.inputMode == InputMode.GamePad) {
+        } else if(rpgCharacter.inputMode == InputMode.Controller) {
             return IC.inst.GetInput(rpgCharacter.controllerID, GamePadInput.A) && (!IC.inst.GetInput(rpgCharacter.controllerID, GamePadInput.LB));
         } else if(rpgCharacter.inputMode == InputMode.Mouse) {
             if(Input.GetMouseButton(0) && !UICamera.isOverUI) {
                 this.nextAttackInput = Time.time + 0.35f;
                 //only rotate toward mouse pos is working normal mouse input mode
-                if(this.rpgCharacter._user.s.mouseInputType == MouseInputType.Normal) {
+                if(this.rpgCharacter._user.s.mouseInputType == MouseInputType.Default) {
                     this._transform.rotation = Quaternion.LookRotation(mouseLook);
                 }
                 this.lastMouseAttackInput = MouseAttackInput.Mouse;
@@ -118,7 +117,7 @@ public partial class CharController : MonoBehaviour {
         if(GM.inst.state == GameState.Menu) return false;
         if(rpgCharacter.inputMode == InputMode.Touch) {
 
-        } else if(rpgCharacter.inputMode == InputMode.GamePad) {
+        } else if(rpgCharacter.inputMode == InputMode.Controller) {
             return IC.inst.GetInput(rpgCharacter.controllerID, GamePadInput.A) && (!IC.inst.GetInput(rpgCharacter.controllerID, GamePadInput.LB));
         } else if(rpgCharacter.inputMode == InputMode.Mouse) {
             if(Input.GetMouseButton(0) && !UICamera.isOverUI) {
@@ -138,7 +137,7 @@ public partial class CharController : MonoBehaviour {
         
         if(rpgCharacter.inputMode == InputMode.Touch) {
            
-        } else if(rpgCharacter.inputMode == InputMode.GamePad) {
+        } else if(rpgCharacter.inputMode == InputMode.Controller) {
             pressed = IC.inst.GetInputDown(rpgCharacter.controllerID, GamePadInput.B) && !IC.inst.GetInput(rpgCharacter.controllerID, GamePadInput.LB);
         } else if(rpgCharacter.inputMode == InputMode.Mouse) {
             if( !UICamera.isOverUI && Input.GetMouseButtonDown(1) ) {
@@ -178,7 +177,7 @@ public partial class CharController : MonoBehaviour {
             this.externalOpenMenuInput = false;
             return true;
         }
-        if(rpgCharacter.inputMode == InputMode.GamePad) {
+        if(rpgCharacter.inputMode == InputMode.Controller) {
             return IC.inst.GetInput(rpgCharacter.controllerID, GamePadInput.BACK);
         } else if(rpgCharacter.inputMode == InputMode.Mouse) {
             return IC.inst.GetKeyUp(KBAction.Inventory);
@@ -191,7 +190,7 @@ public partial class CharController : MonoBehaviour {
         bool pressed = false;
         if(rpgCharacter.inputMode == InputMode.Touch) {
 
-        } else if(rpgCharacter.inputMode == InputMode.GamePad) {
+        } else if(rpgCharacter.inputMode == InputMode.Controller) {
             // On gamepad a swap needs RB held while Y is pressed, and fires when Y is released,
             // which keeps it apart from a plain Y dodge.
             if(IC.inst.GetInput(rpgCharacter.controllerID, GamePadInput.RB) && IC.inst.GetInput(rpgCharacter.controllerID, GamePadInput.Y)) {
@@ -221,7 +220,7 @@ public partial class CharController : MonoBehaviour {
     public bool GetUseInput() {
         if(rpgCharacter.inputMode == InputMode.Touch) {
 
-        } else if(rpgCharacter.inputMode == InputMode.GamePad) {
+        } else if(rpgCharacter.inputMode == InputMode.Controller) {
             return IC.inst.GetInputUp(rpgCharacter.controllerID, GamePadInput.X);
         } else if(rpgCharacter.inputMode == InputMode.Mouse) {
             return IC.inst.GetKeyUp(KBAction.Interact);
@@ -234,7 +233,7 @@ public partial class CharController : MonoBehaviour {
         if(GM.inst.state == GameState.Menu) return false;
         if(HasEffect(EffectType.Webbed)) return false;
         if(rpgCharacter.inputMode == InputMode.Touch) {
-        } else if(rpgCharacter.inputMode == InputMode.GamePad) {
+        } else if(rpgCharacter.inputMode == InputMode.Controller) {
             if(IC.inst.GetInput(rpgCharacter.controllerID, GamePadInput.Y) 
                && !IC.inst.GetInput(rpgCharacter.controllerID, GamePadInput.LB) 
                && !IC.inst.GetInput(rpgCharacter.controllerID, GamePadInput.RB)) {
@@ -270,7 +269,7 @@ public partial class CharController : MonoBehaviour {
         if(GM.inst.state == GameState.Menu) return false;
         if(rpgCharacter.inputMode == InputMode.Touch) {
 
-        } else if(rpgCharacter.inputMode == InputMode.GamePad) {
+        } else if(rpgCharacter.inputMode == InputMode.Controller) {
             bool pressed = IC.inst.GetInputUp(rpgCharacter.controllerID, GamePadInput.START);
             if(pressed) {
                 // The click is consumed so the same START release does not also act in the pause
@@ -289,7 +288,7 @@ public partial class CharController : MonoBehaviour {
         SpecialAttackType inputType = SpecialAttackType.None;
         if(rpgCharacter.inputMode == InputMode.Touch) {
 
-        } else if(rpgCharacter.inputMode == InputMode.GamePad) {
+        } else if(rpgCharacter.inputMode == InputMode.Controller) {
             // Special attacks on gamepad need LB held, which is why the plain A and B checks above
             // exclude LB.
             if(IC.inst.GetInput(rpgCharacter.controllerID, GamePadInput.LB)) {
@@ -321,7 +320,7 @@ public partial class CharController : MonoBehaviour {
         if(GM.inst.state == GameState.Menu) return false;
         if(rpgCharacter.inputMode == InputMode.Touch) {
 
-        } else if(rpgCharacter.inputMode == InputMode.GamePad) {
+        } else if(rpgCharacter.inputMode == InputMode.Controller) {
             // Y held blocks the potion so D-pad use while holding Y is not taken as a drink.
             return this.currentDpadNavigation == Navigation.Up && !IC.inst.GetInput(rpgCharacter.controllerID, GamePadInput.Y);
         } else if(rpgCharacter.inputMode == InputMode.Mouse) {
@@ -334,7 +333,7 @@ public partial class CharController : MonoBehaviour {
         if(GM.inst.state == GameState.Menu) return false;
         if(rpgCharacter.inputMode == InputMode.Touch) {
 
-        } else if(rpgCharacter.inputMode == InputMode.GamePad) {
+        } else if(rpgCharacter.inputMode == InputMode.Controller) {
             return this.currentDpadNavigation == Navigation.Down && !IC.inst.GetInput(rpgCharacter.controllerID, GamePadInput.Y); 
         } else if(rpgCharacter.inputMode == InputMode.Mouse) {
             return IC.inst.GetKeyUp(KBAction.DrinkMana);
@@ -343,7 +342,7 @@ public partial class CharController : MonoBehaviour {
     }
 
     public bool GetSnapCameraInput() {
-        if(rpgCharacter.inputMode == InputMode.GamePad) {
+        if(rpgCharacter.inputMode == InputMode.Controller) {
             // The camera snaps only when the right stick is clicked while centred, so clicking
             // while turning does nothing.
             return IC.inst.GetInputUp(rpgCharacter.controllerID, GamePadInput.RIGHTSTICK)
@@ -543,7 +542,7 @@ public partial class CharController : MonoBehaviour {
             if(!climbing && !highClimbing && canAttack) {
                 //rotate toward mouse if mouse input and normal mouse mode
                 if(rpgCharacter.inputMode == InputMode.Mouse) {
-                    if(this.lastMouseAttackInput == MouseAttackInput.Mouse && UserManager.master.s.mouseInputType == MouseInputType.Normal) {
+                    if(this.lastMouseAttackInput == MouseAttackInput.Mouse && UserManager.master.s.mouseInputType == MouseInputType.Default) {
                         this._transform.rotation = Quaternion.LookRotation(mouseLook);
                     }
                 }
@@ -572,7 +571,7 @@ public partial class CharController : MonoBehaviour {
                 // is not a valid facing.
                 if(rpgCharacter.inputMode == InputMode.Mouse 
                     && this.lastMouseAttackInput == MouseAttackInput.Mouse 
-                    && UserManager.master.s.mouseInputType == MouseInputType.Normal 
+                    && UserManager.master.s.mouseInputType == MouseInputType.Default 
                     && this.mouseLook != Vector3.zero) {
                     this._transform.rotation = Quaternion.LookRotation(mouseLook);
                 }
@@ -751,7 +750,7 @@ public partial class CharController : MonoBehaviour {
             Debug.Log("need a shield bash effect");
         }
 
-        if(rpgCharacter.inputMode == InputMode.GamePad) {
+        if(rpgCharacter.inputMode == InputMode.Controller) {
             IC.inst.VibrateController(rpgCharacter.controllerID, 0.8f, 0.2f, rpgCharacter._user);
         }
     }

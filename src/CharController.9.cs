@@ -1,8 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using SimpleJSON;
-using CodeStage.AntiCheat.ObscuredTypes;
 
 #if UNITY_PS4 && UNITY_SHIPPING
 using Sony.NP;
@@ -694,7 +692,7 @@ public partial class CharController : MonoBehaviour {
 
         //Mouse hover handler
         RaycastHit mouseHit;
-        if (rpgCharacter.inputMode == InputMode.Mouse && UserManager.master.s.mouseInputType == MouseInputType.Mouse && lastMouseAttackInput == MouseAttackInput.Mouse)
+        if (rpgCharacter.inputMode == InputMode.Mouse && UserManager.master.s.mouseInputType == MouseInputType.Default && lastMouseAttackInput == MouseAttackInput.Mouse)
         {
             if (Physics.Raycast(CameraManager.inst.theCameras[0].ScreenPointToRay(Input.mousePosition), out mouseHit, 999f, attackMask) && mouseHit.collider.CompareTag("Enemy"))
             {

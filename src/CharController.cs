@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using CodeStage.AntiCheat.ObscuredTypes;
 
 /// <summary>

@@ -1,8 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using LootLegends.Common;
-using LootLegends.Network;		
-using LootLegends;
 
 public class CharMannequin : MonoBehaviour {
 

@@ -354,7 +354,7 @@ public class Character {
 
   #region Character Setup and Customisation
 
-  public void SetClass(Classes c, bool applyDefaultAbility) {
+  public void SetClass(Classes c, bool applyDefaultAbility = true) {
     charClass = c;
     uTools.Log(name + " is now a " + charClass.ToString(), Color.green);
     if(applyDefaultAbility) {

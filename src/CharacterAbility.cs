@@ -1,5 +1,4 @@
 using UnityEngine;
-using DarkTonic.MasterAudio;
 
 /// <summary>
 /// Base for special abilities. Subclasses override FireAbility and OnFinishedAbility, and should

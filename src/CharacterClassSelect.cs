@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System;
 using System.Linq;
-using uTools;
 
 public class CharacterClassSelect : MonoBehaviour
 {
@@ -285,7 +284,7 @@ public class CharacterClassSelect : MonoBehaviour
 
             // A user whose only character has the Empty class has never made one, so the screen
             // skips selection and opens straight into creation.
-            if (currentUser.characters.Count == 1 && currentUser.characters[0].charClass == Classes.Empty) // Create Only
+            if (currentUser.characters.Count == 1 && currentUser.characters[0].charClass == Classes.None) // Create Only
             {
                 newWidth = 690;
                 // On the first opening the roots snap into place almost instantly instead of
@@ -377,7 +376,7 @@ public class CharacterClassSelect : MonoBehaviour
                     // In game the list is vertical, so this value is used as a height of 59 px per
                     // slot, capped at 11 slots. For example, 3 characters give 4*59 = 236.
                     newWidth = Mathf.Clamp(currentUser.characters.Count + 1, 1, 11) * 59;
-                    uTools.uTools.Log("Height: " + newWidth, Color.red);
+                    uTools.Log("Height: " + newWidth, Color.red);
                     background.width = 160;
 				}
 
@@ -1012,7 +1011,7 @@ public class CharacterClassSelect : MonoBehaviour
     {
         nameInput.uiInput.value = nameInput.uiInput.value.ToUpper().Trim();
         BadWordResult badMemessage = GM.inst.CheckParagraph_New(nameInput.uiInput.value);
-        if (badMemessage == BadWordResult.Clean)
+        if (badMemessage == BadWordResult.OK)
         {
 			if (GM.inst.spawningLocalCoOpPlayer)
 			{				
@@ -1077,7 +1076,7 @@ public class CharacterClassSelect : MonoBehaviour
 			GM.theCharacter.inputMode = cachedInput;
 			GM.theCharacter.cameraID = 0;
             
-            if (GM.theCharacter.charClass == Classes.Empty)
+            if (GM.theCharacter.charClass == Classes.None)
             {
                 ResetButtons();
             }
@@ -1132,7 +1131,7 @@ public class CharacterClassSelect : MonoBehaviour
 		else
 		{			
 			// Reuses the empty placeholder character instead of adding a second one.
-			if (currentUser.characters.Count == 1 && currentUser.characters[0].charClass == Classes.Empty)
+			if (currentUser.characters.Count == 1 && currentUser.characters[0].charClass == Classes.None)
 			{
 				tempChar = currentUser.characters[0];
 			}

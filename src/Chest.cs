@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 
-using prime31;
 
 public enum ChestType
 {
@@ -224,9 +223,9 @@ public class Chest : MonoBehaviour
 						                                          "AND {0}. ONCE COLLECTED, USE [ffffff][{1}] [999999]AND " +
 						                                          "[ffffff][{2}] [999999]RESPECTIVELY TO CONSUME POTIONS.",
 						                                          Character.GetSpecialAttackConsumableString(GM.theCharacter.charClass),
-						                                          GM.theCharacter.inputMode == InputMode.GamePad ? "DPAD UP" : 
+						                                          GM.theCharacter.inputMode == InputMode.Controller ? "DPAD UP" : 
 						                                          IC.inst.GetKeyCodeString(KBAction.DrinkHealth),  
-						                                          GM.theCharacter.inputMode == InputMode.GamePad ? "DPAD DOWN" : 
+						                                          GM.theCharacter.inputMode == InputMode.Controller ? "DPAD DOWN" : 
 						                                          IC.inst.GetKeyCodeString(KBAction.DrinkMana)), 8);
 					}
 					else

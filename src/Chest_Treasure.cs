@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections.Generic;
 using System.Collections;
 
-using prime31;
 
 public class Chest_Treasure : Chest
 {

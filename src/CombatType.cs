@@ -5,4 +5,5 @@ public enum CombatType
 {
 	Melee,
 	Ranged,
+	Dumb,
 }

@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using prime31;
 
 public class Crossing : MonoBehaviour 
 {

@@ -1,5 +1,4 @@
 using UnityEngine;
-using uTools;
 
 /// <summary>
 /// Armoured melee foe whose attack choice depends only on distance to the target.

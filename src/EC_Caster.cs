@@ -1,5 +1,4 @@
 using UnityEngine;
-using uTools;	
 
 /// <summary>
 /// Caster that periodically summons castObject under every player within maxFireCastRange.

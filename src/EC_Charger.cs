@@ -1,5 +1,4 @@
 using UnityEngine;
-using uTools;
 
 /// <summary>
 /// Stops, winds up and rushes its target, damaging players and breaking Destruct objects it hits.

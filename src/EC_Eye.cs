@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using uTools;
 
 /// <summary>
 /// Eye that sweeps a fixed-length beam toward its target for beamDuration seconds.

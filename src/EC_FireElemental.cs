@@ -1,5 +1,4 @@
 using UnityEngine;
-using uTools;
 
 /// <summary>
 /// Fire elemental that shoots projectiles from fire points or rains fireballs above nearby players.

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using uTools;
 
 /// <summary>
 /// Golem that melees and periodically summons minion golems on nearby tiles.

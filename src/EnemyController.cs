@@ -2243,7 +2243,7 @@ public class EnemyController : MonoBehaviour
 						}
 						else if(height > 0.7f)
 						{
-							if(!highClimbing && !blockInput && (t._Type == TileType.Normal || t._Type == TileType.Bridge))
+							if(!highClimbing && !blockInput && (t._Type == TileType.Level || t._Type == TileType.Bridge))
 							{
 								hitObstacleTimer = 0f;
 								HighClimb(t);
@@ -3605,7 +3605,7 @@ public class EnemyController : MonoBehaviour
 		{
 			if(behaviourData != null)
 			{
-				return behaviourData.dropType == DropType.LootAndPotions || behaviourData.dropType == DropType.LootOnly;
+				return behaviourData.dropType == DropType.DropAll || behaviourData.dropType == DropType.LootOnly;
 			}else{
 				return false;
 			}
@@ -3618,7 +3618,7 @@ public class EnemyController : MonoBehaviour
 		{
 			if(behaviourData != null)
 			{
-				return behaviourData.dropType == DropType.LootAndPotions || behaviourData.dropType == DropType.PotionOnly;
+				return behaviourData.dropType == DropType.DropAll || behaviourData.dropType == DropType.PotionOnly;
 			}else{
 				return false;
 			}
@@ -3909,7 +3909,7 @@ public class EnemyController : MonoBehaviour
 						UIPlayerInfo.inst(GM.theCharacter.cameraID).AddInfo(string.Format("{0} DROPPED A KEY", enemyName).ToUpper());
 					}
 				}else{
-					if(parentMarker.tile != null && parentMarker.tile._Type == TileType.Normal)
+					if(parentMarker.tile != null && parentMarker.tile._Type == TileType.Level)
 					{
 						if(lastAttacker != null && lastAttacker.rpgCharacter.cameraID > -1)
 						{

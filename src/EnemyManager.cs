@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections.Generic;
 using System;
 using Vectrosity;
-using CielaSpike;
 
 /// <summary>
 /// Singleton that owns the enemy catalogue, placed markers, live enemies, per-player attack slots,
@@ -171,7 +170,7 @@ public class EnemyManager : MonoBehaviour {
             for (int i = 0; i < item.Value.Count; i++) {
                 // Enemies with ignoreHoldingPattern are never promoted or demoted and don't count
                 // toward the cap unless already attacking.
-                if (numHited[index] < 3 && item.Value[i] != null && item.Value[i].combatState == CombatState.None && !item.Value[i].ignoreHoldingPattern) {
+                if (numHited[index] < 3 && item.Value[i] != null && item.Value[i].combatState == CombatState.Holding && !item.Value[i].ignoreHoldingPattern) {
                     item.Value[i].combatState = CombatState.Attacking;
                     numHited[index]++;
                 } else if (numHited[index] > 3 && item.Value[i] != null && item.Value[i].combatState == CombatState.Attacking && !item.Value[i].ignoreHoldingPattern) {
@@ -186,7 +185,7 @@ public class EnemyManager : MonoBehaviour {
     public int GetNumberOfEnemiesMarkedForMutate() {
         int counter = 0;
         for (int i = 0; i < enemyMarkers.Count; i++) {
-            if (enemyMarkers[i] != null &&  enemyMarkers[i].enemyData != null && enemyMarkers[i].enemyData.mutateType == MutateType.Mutate) {
+            if (enemyMarkers[i] != null &&  enemyMarkers[i].enemyData != null && enemyMarkers[i].enemyData.mutateType == MutateType.Priority) {
                 counter++;
             }
         }
@@ -258,7 +257,7 @@ public class EnemyManager : MonoBehaviour {
             // toward 2 or 3 mutators.
             List<EnemyController> numCascaders = new List<EnemyController>();
             for (int i = 0; i < enemyList.Count; i++) {
-                if (enemyList[i] != null &&  enemyList[i].behaviourData != null && enemyList[i].behaviourData.mutateType == MutateType.Mutate) {
+                if (enemyList[i] != null &&  enemyList[i].behaviourData != null && enemyList[i].behaviourData.mutateType == MutateType.Priority) {
                     numCascaders.Add(enemyList[i]);
                 }
             }

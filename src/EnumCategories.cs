@@ -24,7 +24,8 @@ public enum TileType
 	Mud,
 	Swamp,
 	DarkWater,
-	BrownWater
+	BrownWater,
+	None
 }
 
 public enum TileSideType
@@ -226,7 +227,8 @@ public enum TriggerGateRules
 	InActive,
 	Enter,
 	Exit,
-	Stay
+	Stay,
+	OnOneOn
 }
 
 public enum RewardStage
@@ -297,7 +299,8 @@ public enum SFX
 	Land,
 	RollFemale,
 	RollMale,
-	KeyPickup
+	KeyPickup,
+	None
 }
 
 public enum RandomType

@@ -10,5 +10,6 @@ public enum EnvEffectType
 	Snow,
 	Leaves,
 	GodRays,
-	DustCloud
+	DustCloud,
+	Random
 }

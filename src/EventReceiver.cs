@@ -200,6 +200,17 @@ public class EventReceiver : MonoBehaviour
 	}
 
 	/// <summary>
+	/// Drops null references and those whose target receiver is gone, so an editor panel lists
+	/// only live connections; a null list becomes an empty one.
+	/// </summary>
+	public static void CleanupOldConnections(ref List<EventReference> events)
+	{
+		if (events == null)
+			events = new List<EventReference>();
+		events.RemoveAll(p => GetReceiverForReference(p) == null);
+	}
+
+	/// <summary>
 	/// Matches on er.tile._ID rather than er.id, so a reference with no tile set finds nothing.
 	/// </summary>
 	public static EventReceiver GetReceiverForReference(EventReference er)

@@ -181,7 +181,7 @@ public class EventReceiver_LogicBlock : EventReceiver
 			{				
 				// In All mode each arrival removes one expected input; the block fires when the
 				// list is empty.
-				if(logicBlock.logicType == LogicBlockType.All)
+				if(logicBlock.logicType == LogicBlockType.AllInput)
 				{
 					// We have received an event and we are in an ALL state, we can just remove this source from our list
 					firedBy.Remove(source);
@@ -216,7 +216,7 @@ public class EventReceiver_LogicBlock : EventReceiver
 					// Condition is to fire a base event when ALL inputs are received
 
 					// Backup the logicBlock so it can be reset
-					if(logicBlock.logicType == LogicBlockType.All)
+					if(logicBlock.logicType == LogicBlockType.AllInput)
 					{
 						firedBy = new List<GameObject>(backupFiredBy);
 						firedByEventName = new List<string>(backupFiredByEventName);
@@ -249,7 +249,7 @@ public class EventReceiver_LogicBlock : EventReceiver
 	/// </summary>
 	public void Reset()
 	{
-		if(logicBlock.logicType == LogicBlockType.All)
+		if(logicBlock.logicType == LogicBlockType.AllInput)
 		{
 			firedBy = new List<GameObject>(backupFiredBy);
 			firedByEventName = new List<string>(backupFiredByEventName);

@@ -1,8 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using uTools;
-using JsonFx.Json;
 
 /// <summary>
 /// Routes menu input per controller id: each id has its own focused container and its own back

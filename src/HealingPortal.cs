@@ -66,14 +66,14 @@ public class HealingPortal : MonoBehaviour
 		lightMiddle.intensity = 0f;
 		ringRenderers[0].material.color = ringsOff;
 		ringRenderers[1].material.color = ringsOff;
-		// The inspector value is always overwritten: 150 by default, 300 on High, 0 on Easy, where
+		// The inspector value is always overwritten: 150 by default, 300 on High, 0 on Low, where
 		// the portal never heals.
 		startHP = (availableHP = 150f);
 		if (AdventureManager.inst.difficultySettings.diff_checkPointHealAmount == DifficultyLevel.High)
 		{
 			startHP = (availableHP = 300f);
 		}
-		else if (AdventureManager.inst.difficultySettings.diff_checkPointHealAmount == DifficultyLevel.Easy)
+		else if (AdventureManager.inst.difficultySettings.diff_checkPointHealAmount == DifficultyLevel.Low)
 		{
 			startHP = (availableHP = 0f);
 		}

@@ -8,5 +8,7 @@ public enum InputMode
 {
 	Controller,
 	Mouse,
-	Touch
+	Touch,
+	Kinect,
+	Tech
 }

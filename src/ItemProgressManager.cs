@@ -874,7 +874,7 @@ public class ItemProgressManager : MonoBehaviour
             Gift g = new Gift(giftTypes[i], ItemType.Item);
             // The check here is narrower than IsItemGift, so only these three gift types get an
             // item type. Any other gift keeps ItemType.Item.
-            if (g.giftType == GiftType.Item || g.giftType == GiftType.ExtraordinaryItem || g.giftType == GiftType.LegendaryItem)
+            if (g.giftType == GiftType.RareItem || g.giftType == GiftType.ExtraordinaryItem || g.giftType == GiftType.LegendaryItem)
             {
                 g.itemType = shuffledTypes[Random.Range(0, shuffledTypes.Length)];
                 while (alreadyUsedTypes.Contains(g.itemType) || !CheckClassForGift(forCharacter.charClass, g.itemType))
@@ -891,7 +891,7 @@ public class ItemProgressManager : MonoBehaviour
 
     private bool IsItemGift(GiftType type)
     {
-        return type == GiftType.Item || type == GiftType.ExtraordinaryItem || type == GiftType.LegendaryItem;
+        return type == GiftType.RareItem || type == GiftType.ExtraordinaryItem || type == GiftType.LegendaryItem;
     }
 
     private bool CheckClassForGift(Classes c, ItemType i)

@@ -373,7 +373,7 @@ public partial class LevelManager : MonoBehaviour {
 		SetCurrentEditMode(EditModes.Test, EditSubModes.None, false);
 		
 		MusicManager.inst.SwitchThemeDragon();
-		MusicManager.inst.SwitchIntensity(0);
+		MusicManager.inst.SwitchIntensity(0, 0);
 		
         if (oldTile != null)
             oldTile.ShowSelected(false);

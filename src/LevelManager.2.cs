@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using System;
 using System.Linq;
-using SSAA;
 
 public partial class LevelManager : MonoBehaviour
 {
@@ -100,7 +99,7 @@ public partial class LevelManager : MonoBehaviour
                     GM.inst.CloseContinueButton();
                 }
             }
-            else if (GM.theCharacter.inputMode == InputMode.Xbox)
+            else if (GM.theCharacter.inputMode == InputMode.Controller)
             {
                 // This is the gamepad copy of the Space branch above, using the A button instead.
                 // Keep the two branches in step when changing either one.
@@ -369,7 +368,7 @@ public partial class LevelManager : MonoBehaviour
                 {
                     // The gamepad closes its own UI through the navigation, so pressing the button
                     // here does nothing.
-                    if (uiOpen && GM.theCharacter.inputMode == InputMode.Xbox)
+                    if (uiOpen && GM.theCharacter.inputMode == InputMode.Controller)
                     {
                         return;
                     }
@@ -490,7 +489,7 @@ public partial class LevelManager : MonoBehaviour
                     {
                         UIToolbar.current.TogglePaletteDisplay();
                         uiOpen = false;
-                        GamepadManager.inst.SetUIContainer(IC.inst.masterID);
+                        GamepadManager.inst.SetUIContainer(IC.inst.masterID, null);
                         UpdateEditorControllerDisplay(true);
                         OnSelectedNewTile();
 
@@ -502,7 +501,7 @@ public partial class LevelManager : MonoBehaviour
         
         if (uiOpen)
         {
-            if (GM.theCharacter.inputMode == InputMode.Xbox)
+            if (GM.theCharacter.inputMode == InputMode.Controller)
             {
                 GamepadManager.inst.UpdateControllerNavigation();
             }
@@ -581,7 +580,7 @@ public partial class LevelManager : MonoBehaviour
 
             // The gamepad steps one unit along the camera-aligned axes. The mouse instead jumps
             // straight to the ray hit.
-            if (GM.theCharacter.inputMode == InputMode.Xbox)
+            if (GM.theCharacter.inputMode == InputMode.Controller)
             {
                 if (tileNav == TileNavigation.Left)
                 {
@@ -799,7 +798,7 @@ public partial class LevelManager : MonoBehaviour
             }
         }
         
-        if (GM.theCharacter.inputMode == InputMode.Xbox)
+        if (GM.theCharacter.inputMode == InputMode.Controller)
         {
             if (!indicatorIcon.gameObject.activeSelf)
             {

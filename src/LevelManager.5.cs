@@ -1,14 +1,8 @@
-using Holoville.HOTween;
-using JsonFx.Json;
-using LitJson;
 using RPG;
-using RPG.Pathfinding;
-using RPGEditor;
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using uTools;
 using UnityEngine;
 
 public partial class LevelManager : MonoBehaviour
@@ -906,7 +900,7 @@ public partial class LevelManager : MonoBehaviour
 			UILogicSwitchInspector.inst.Show(false);
 
 			GamepadManager.inst.ResumeStack(IC.inst.masterID);
-			GamepadManager.inst.GetUIContainer(IC.inst.masterID).SetFocus();
+			GamepadManager.inst.GetUIContainer(IC.inst.masterID).SetFocus(true, false);
 
 		}
 		else

@@ -681,7 +681,7 @@ public partial class LevelManager : MonoBehaviour
     {
         if (GetSelectButtonUp())
         {
-            if (OldTile != null && OldTile._Type == TileType.Normal)
+            if (OldTile != null && OldTile._Type == TileType.Level)
             {
                 if (OldTile.AttachedProp != null && OldTile.AttachedProp.isPlayerSpawn)
                 {
@@ -778,7 +778,7 @@ public partial class LevelManager : MonoBehaviour
 
     void Input_MarkerSave()
     {
-        if (GetSelectButtonUp() && OldTile != null && OldTile._Type == TileType.Normal)
+        if (GetSelectButtonUp() && OldTile != null && OldTile._Type == TileType.Level)
         {
             if (OldTile.AttachedProp != null && OldTile.AttachedProp.attachedHealerMarker != null)
             {
@@ -816,7 +816,7 @@ public partial class LevelManager : MonoBehaviour
     {
         if (GetSelectButtonDown())
         {
-            if (OldTile != null && OldTile._Type == TileType.Normal)
+            if (OldTile != null && OldTile._Type == TileType.Level)
             {
                 if (MarkerPlayerExit.currentProp == null)
                 {

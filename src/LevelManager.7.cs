@@ -20,7 +20,7 @@ public partial class LevelManager : MonoBehaviour {
 				if (PropManager.inst.spawnedPropPreview != null && PropManager.inst.spawnedPropPreview.gameObject.activeSelf) {
 					// Decals may only be placed on EMPTY tiles; in every other sub-mode the tile
 					// type is not checked here.
-					if ((currentEditSubMode == EditSubModes.Decals && OldTile._Type == TileType.EMPTY) || currentEditSubMode != EditSubModes.Decals) {
+					if ((currentEditSubMode == EditSubModes.Decals && OldTile._Type == TileType.Level) || currentEditSubMode != EditSubModes.Decals) {
 						// Placing a new treasure first removes the prop attached to the existing
 						// treasure chest, so the level keeps a single treasure.
 						if (Chest_Treasure.inst != null && PropManager.inst.spawnedPropPreview.type == PropType.TREASURE) {
@@ -246,7 +246,7 @@ public partial class LevelManager : MonoBehaviour {
 						if (oldTile.AttachedProp.attachedTeleporter != UIPropControlManager.inst.editingTeleporter) {
 							if (UIPropControlManager.inst.editingTeleporter.connection != oldTile.AttachedProp.attachedTeleporter) {
 								if (UIPropControlManager.inst.editingTeleporter.teleportType == oldTile.AttachedProp.attachedTeleporter.teleportType) {
-									UIPropControlManager.inst.editingTeleporter.ConnectTo(oldTile.AttachedProp.attachedTeleporter);
+									UIPropControlManager.inst.editingTeleporter.ConnectTo(oldTile.AttachedProp.attachedTeleporter, true);
 									// Highlight and selection are cleared before cancelling, so
 									// the target tile does not stay marked once connect mode ends.
 									if (oldTile != null) {
@@ -460,7 +460,7 @@ public partial class LevelManager : MonoBehaviour {
 					cancelledDrag = false;
 					return;
 				}
-				if (oldTile != null && oldTile._Type == TileType.EMPTY) {
+				if (oldTile != null && oldTile._Type == TileType.Level) {
 					if (!_selectedtiles.Contains(oldTile)) {
 						if (CheckMaterialTileCount()) {
 							oldTile.PaintTile(currentMeshID, currentMeshBlockID);
@@ -473,7 +473,7 @@ public partial class LevelManager : MonoBehaviour {
 						// toward this paint's limit.
 						int tmpCounter = 0;
 						for (int i = 0; i < _selectedtiles.Count; i++) {
-							if (_selectedtiles[i]._Type == TileType.EMPTY) {
+							if (_selectedtiles[i]._Type == TileType.Level) {
 								++tmpCounter;
 							}
 						}
@@ -486,7 +486,7 @@ public partial class LevelManager : MonoBehaviour {
 							UIEditorErrorPanel.inst.AddError("TOO MANY TILES WITH THIS PAINT, PICK ANOTHER PAINT");
 						} else {
 							foreach (Tile tmp in _selectedtiles) {
-								if (tmp._Type == TileType.EMPTY) {
+								if (tmp._Type == TileType.Level) {
 									tmp.PaintTile(currentMeshID, currentMeshBlockID);
 								}
 							}
@@ -517,7 +517,7 @@ public partial class LevelManager : MonoBehaviour {
 		if (GetSelectButtonUp()) {
 			// NPC markers need an open, EMPTY tile with no marker. The sub-mode decides which NPC
 			// prefab is added.
-			if (oldTile != null && oldTile._marker == null && NPCManager.inst != null && oldTile._Type == TileType.EMPTY && oldTile.IsOpen) {
+			if (oldTile != null && oldTile._marker == null && NPCManager.inst != null && oldTile._Type == TileType.Level && oldTile.IsOpen) {
 				if (currentEditSubMode == EditSubModes.MarkerNPC) {
 					NPCMarker m = NPCManager.inst.AddNPC("NPC_Male_01", oldTile, true);
 					if (m != null) {
@@ -580,7 +580,7 @@ public partial class LevelManager : MonoBehaviour {
 				} else if (currentEditSubMode == EditSubModes.BlockerPlacement && oldTile._trigger.IsBlocker) {
 					UIBlockerInspector.inst.Toggle(true);
 				}
-			} else if (oldTile != null && oldTile._Type == TileType.EMPTY && oldTile.IsOpen) {
+			} else if (oldTile != null && oldTile._Type == TileType.Level && oldTile.IsOpen) {
 				if (currentEditSubMode == EditSubModes.TriggerPlacement) {
 					LevelTriggerManager.inst.AddTrigger(oldTile, true);
 				} else {

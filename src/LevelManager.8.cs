@@ -199,7 +199,7 @@ public partial class LevelManager : MonoBehaviour
     {
         if (GetSelectButtonUp())
         {
-            if (oldTile != null && OldTile._Type == TileType.Normal && oldTile.IsOpen)
+            if (oldTile != null && OldTile._Type == TileType.Level && oldTile.IsOpen)
             {
                 LogicBlock b = LogicBlock.AddLogicBlock(OldTile);
                 OnSelectedNewTile();
@@ -211,7 +211,7 @@ public partial class LevelManager : MonoBehaviour
         }
         else if (GetClearButtonUp())
         {
-            if (oldTile != null && OldTile._Type == TileType.Normal && OldTile._logicBlock != null)
+            if (oldTile != null && OldTile._Type == TileType.Level && OldTile._logicBlock != null)
             {
                 LogicBlock.RemoveLogicBlock(OldTile._logicBlock);
                 OnSelectedNewTile();
@@ -223,7 +223,7 @@ public partial class LevelManager : MonoBehaviour
     {
         if (GetSelectButtonUp())
         {
-            if (oldTile != null && OldTile._Type == TileType.Normal && oldTile.IsOpen)
+            if (oldTile != null && OldTile._Type == TileType.Level && oldTile.IsOpen)
             {
                 LogicRandom b = LogicRandom.AddLogicRandom(OldTile);
                 OnSelectedNewTile();
@@ -235,7 +235,7 @@ public partial class LevelManager : MonoBehaviour
         }
         else if (GetClearButtonUp())
         {
-            if (oldTile != null && OldTile._Type == TileType.Normal && OldTile._logicRandom != null)
+            if (oldTile != null && OldTile._Type == TileType.Level && OldTile._logicRandom != null)
             {
                 LogicRandom.RemoveLogicRandom(OldTile._logicRandom);
                 OnSelectedNewTile();
@@ -247,7 +247,7 @@ public partial class LevelManager : MonoBehaviour
     {
         if (GetSelectButtonUp())
         {
-            if (oldTile != null && OldTile._Type == TileType.Normal && oldTile.IsOpen)
+            if (oldTile != null && OldTile._Type == TileType.Level && oldTile.IsOpen)
             {
                 LogicCameraShake b = LogicCameraShake.AddCameraShake(OldTile);
                 OnSelectedNewTile();
@@ -259,7 +259,7 @@ public partial class LevelManager : MonoBehaviour
         }
         else if (GetClearButtonUp())
         {
-            if (oldTile != null && OldTile._Type == TileType.Normal && OldTile._logicCameraShake != null)
+            if (oldTile != null && OldTile._Type == TileType.Level && OldTile._logicCameraShake != null)
             {
                 LogicCameraShake.RemoveCameraShake(OldTile._logicCameraShake);
                 OnSelectedNewTile();
@@ -271,7 +271,7 @@ public partial class LevelManager : MonoBehaviour
     {
         if (GetSelectButtonUp())
         {
-            if (oldTile != null && OldTile._Type == TileType.Normal && oldTile.IsOpen)
+            if (oldTile != null && OldTile._Type == TileType.Level && oldTile.IsOpen)
             {
                 LogicVFX vfx = LogicVFX.AddLogicVFX(OldTile);
                 OnSelectedNewTile();
@@ -283,7 +283,7 @@ public partial class LevelManager : MonoBehaviour
         }
         else if (GetClearButtonUp())
         {
-            if (oldTile != null && OldTile._Type == TileType.Normal && OldTile._logicVFX != null)
+            if (oldTile != null && OldTile._Type == TileType.Level && OldTile._logicVFX != null)
             {
                 LogicVFX.RemoveVFX(OldTile._logicVFX);
                 OnSelectedNewTile();
@@ -295,7 +295,7 @@ public partial class LevelManager : MonoBehaviour
     {
         if (GetSelectButtonUp())
         {
-            if (oldTile != null && OldTile._Type == TileType.Normal && oldTile.IsOpen)
+            if (oldTile != null && OldTile._Type == TileType.Level && oldTile.IsOpen)
             {
                 LogicAudioClip c = LogicAudioClip.AddLogicAudio(oldTile);
                 OnSelectedNewTile();
@@ -307,7 +307,7 @@ public partial class LevelManager : MonoBehaviour
         }
         else if (GetClearButtonUp())
         {
-            if (oldTile != null && OldTile._Type == TileType.Normal && OldTile._logicAudioClip != null)
+            if (oldTile != null && OldTile._Type == TileType.Level && OldTile._logicAudioClip != null)
             {
                 LogicAudioClip.RemoveLogicAudio(OldTile._logicAudioClip);
                 OnSelectedNewTile();
@@ -319,7 +319,7 @@ public partial class LevelManager : MonoBehaviour
     {
         if (GetSelectButtonUp())
         {
-            if (oldTile != null && oldTile._Type == TileType.Normal && oldTile.IsOpen)
+            if (oldTile != null && oldTile._Type == TileType.Level && oldTile.IsOpen)
             {
                 LogicSwitch b = LogicSwitch.AddLogicSwitch(OldTile);
                 OnSelectedNewTile();
@@ -334,7 +334,7 @@ public partial class LevelManager : MonoBehaviour
         }
         else if (GetClearButtonUp())
         {
-            if (oldTile != null && OldTile._Type == TileType.Normal && OldTile._logicSwitch != null)
+            if (oldTile != null && OldTile._Type == TileType.Level && OldTile._logicSwitch != null)
             {
                 LogicSwitch.RemoveLogicSwitch(OldTile._logicSwitch);
                 OnSelectedNewTile();
@@ -346,7 +346,7 @@ public partial class LevelManager : MonoBehaviour
     {
         if (GetSelectButtonUp())
         {
-            if (oldTile != null && oldTile._Type == TileType.Normal && oldTile.IsOpen)
+            if (oldTile != null && oldTile._Type == TileType.Level && oldTile.IsOpen)
             {
                 NotificationNode b = NotificationNode.AddNotificationNode(oldTile);
                 OnSelectedNewTile();
@@ -373,7 +373,7 @@ public partial class LevelManager : MonoBehaviour
     {
         if (GetSelectButtonUp())
         {
-            if (oldTile != null && oldTile._Type == TileType.Normal && oldTile.IsOpen)
+            if (oldTile != null && oldTile._Type == TileType.Level && oldTile.IsOpen)
             {
                 GoToNode b = GoToNode.AddGoToNode(oldTile);
                 OnSelectedNewTile();
@@ -491,7 +491,7 @@ public partial class LevelManager : MonoBehaviour
             case EditSubModes.Paint:
                 if (oldTile != null)
                 {
-                    if (oldTile._Type == TileType.Normal)
+                    if (oldTile._Type == TileType.Level)
                     {
                         currentMeshID = oldTile._meshID;
                         lastMeshID = currentMeshID;

@@ -518,7 +518,7 @@ public partial class LevelManager : MonoBehaviour
 		{
 			return false;
 		}
-		if (GM.theCharacter.inputMode == InputMode.GamePad)
+		if (GM.theCharacter.inputMode == InputMode.Controller)
 		{
 			return IC.inst.GetInputDown(GamePadInput.START);
 		}
@@ -538,7 +538,7 @@ public partial class LevelManager : MonoBehaviour
 			justCycledHeight = false;
 			return false;
 		}
-		if (GM.theCharacter.inputMode == InputMode.GamePad)
+		if (GM.theCharacter.inputMode == InputMode.Controller)
 		{
 			return IC.inst.GetInputDown(GamePadInput.A);
 		}
@@ -552,7 +552,7 @@ public partial class LevelManager : MonoBehaviour
 
 	public bool GetCycleSculptButton()
 	{
-		if (GM.theCharacter.inputMode == InputMode.GamePad)
+		if (GM.theCharacter.inputMode == InputMode.Controller)
 		{
 			// A+RB cycles sculpt; blockRB is set so the RB release that follows isn't also taken
 			// as a right rotate.
@@ -572,7 +572,7 @@ public partial class LevelManager : MonoBehaviour
 
 	public bool GetSelectButtonUp()
 	{
-		if (GM.theCharacter.inputMode == InputMode.GamePad)
+		if (GM.theCharacter.inputMode == InputMode.Controller)
 		{
 			return IC.inst.GetInputUp(GamePadInput.A);
 		}
@@ -585,7 +585,7 @@ public partial class LevelManager : MonoBehaviour
 
 	public bool GetClearButtonDown()
 	{
-		if (GM.theCharacter.inputMode == InputMode.GamePad)
+		if (GM.theCharacter.inputMode == InputMode.Controller)
 		{
 			return IC.inst.GetInputDown(GamePadInput.X);
 		}
@@ -598,7 +598,7 @@ public partial class LevelManager : MonoBehaviour
 
 	public bool GetLeftRotateDown()
 	{
-		if (GM.theCharacter.inputMode == InputMode.GamePad)
+		if (GM.theCharacter.inputMode == InputMode.Controller)
 		{
 			return IC.inst.GetInputDown(GamePadInput.LB);
 		}
@@ -611,7 +611,7 @@ public partial class LevelManager : MonoBehaviour
 
 	public bool GetRightRotateDown()
 	{
-		if (GM.theCharacter.inputMode == InputMode.GamePad)
+		if (GM.theCharacter.inputMode == InputMode.Controller)
 		{
 			bool inputDown = IC.inst.GetInputDown(GamePadInput.RB);
 			return inputDown;
@@ -625,7 +625,7 @@ public partial class LevelManager : MonoBehaviour
 
 	public bool GetLeftRotateUp()
 	{
-		if (GM.theCharacter.inputMode == InputMode.GamePad)
+		if (GM.theCharacter.inputMode == InputMode.Controller)
 		{
 			return IC.inst.GetInputUp(GamePadInput.LB);
 		}
@@ -638,7 +638,7 @@ public partial class LevelManager : MonoBehaviour
 
 	public bool GetRightRotateUp()
 	{
-		if (GM.theCharacter.inputMode == InputMode.GamePad)
+		if (GM.theCharacter.inputMode == InputMode.Controller)
 		{
 			bool inputUp = IC.inst.GetInputUp(GamePadInput.RB);
 			// Consumes the release flagged by GetCycleSculptButton, and clears the flag so later
@@ -659,7 +659,7 @@ public partial class LevelManager : MonoBehaviour
 
 	public bool GetClearButtonUp()
 	{
-		if (GM.theCharacter.inputMode == InputMode.GamePad)
+		if (GM.theCharacter.inputMode == InputMode.Controller)
 		{
 			return IC.inst.GetInputUp(GamePadInput.X);
 		}
@@ -672,7 +672,7 @@ public partial class LevelManager : MonoBehaviour
 
 	public bool GetRemoveButtonDown()
 	{
-		if (GM.theCharacter.inputMode == InputMode.GamePad)
+		if (GM.theCharacter.inputMode == InputMode.Controller)
 		{
 			return IC.inst.GetInputDown(GamePadInput.B);
 		}
@@ -685,7 +685,7 @@ public partial class LevelManager : MonoBehaviour
 
 	public bool GetRemoveButtonUp()
 	{
-		if (GM.theCharacter.inputMode == InputMode.GamePad)
+		if (GM.theCharacter.inputMode == InputMode.Controller)
 		{
 			return IC.inst.GetInputUp(GamePadInput.B);
 		}
@@ -698,7 +698,7 @@ public partial class LevelManager : MonoBehaviour
 
 	public bool GetHighlightButton()
 	{
-		if (GM.theCharacter.inputMode == InputMode.GamePad)
+		if (GM.theCharacter.inputMode == InputMode.Controller)
 		{
 			return IC.inst.GetRightTrigger() > 0f;
 		}
@@ -712,7 +712,7 @@ public partial class LevelManager : MonoBehaviour
 
 	public bool GetDeselectButton()
 	{
-		if (GM.theCharacter.inputMode == InputMode.GamePad)
+		if (GM.theCharacter.inputMode == InputMode.Controller)
 		{
 			return IC.inst.GetLeftTrigger() > 0f;
 		}
@@ -725,7 +725,7 @@ public partial class LevelManager : MonoBehaviour
 
 	public bool GetOpenPalletteButtonDown()
 	{
-		if (GM.theCharacter.inputMode == InputMode.GamePad)
+		if (GM.theCharacter.inputMode == InputMode.Controller)
 		{
 			return IC.inst.GetInputDown(GamePadInput.Y);
 		}
@@ -738,7 +738,7 @@ public partial class LevelManager : MonoBehaviour
 
 	public bool GetEyedropperButtonDown()
 	{
-		if (GM.theCharacter.inputMode == InputMode.GamePad)
+		if (GM.theCharacter.inputMode == InputMode.Controller)
 		{
 			return false;
 		}
@@ -755,7 +755,7 @@ public partial class LevelManager : MonoBehaviour
 
 	public bool GetToggleModeButtonUp()
 	{
-		if (GM.theCharacter.inputMode == InputMode.GamePad)
+		if (GM.theCharacter.inputMode == InputMode.Controller)
 		{
 			// Only the master controller's Back button counts.
 			return IC.inst.GetInputUp(IC.inst.masterID, GamePadInput.BACK);
@@ -773,7 +773,7 @@ public partial class LevelManager : MonoBehaviour
 
 	public bool GetContextMenuButton()
 	{
-		if (GM.theCharacter.inputMode == InputMode.GamePad)
+		if (GM.theCharacter.inputMode == InputMode.Controller)
 		{
 			// Same input as GetToggleModeButtonUp on gamepad, so one Back release triggers both.
 			return IC.inst.GetInputUp(IC.inst.masterID, GamePadInput.BACK);
@@ -793,7 +793,7 @@ public partial class LevelManager : MonoBehaviour
 
 	private bool GetMoveButtonDown()
 	{
-		if (GM.theCharacter.inputMode == InputMode.GamePad)
+		if (GM.theCharacter.inputMode == InputMode.Controller)
 		{
 			// lastTriggerPoll works as a cooldown so a held trigger doesn't fire on every frame.
 			return IC.inst.GetLeftTrigger() > 0f && lastTriggerPoll < Time.time;
@@ -807,7 +807,7 @@ public partial class LevelManager : MonoBehaviour
 
 	private bool GetMoveUpButton()
 	{
-		if (GM.theCharacter.inputMode == InputMode.GamePad)
+		if (GM.theCharacter.inputMode == InputMode.Controller)
 		{
 			return IC.inst.GetRightTrigger() > 0f && lastTriggerPoll < Time.time;
 		}

@@ -1,8 +1,6 @@
 using System;
 using UnityEngine;
 using System.Collections.Generic;
-using JsonFx.Json;
-using uTools;
 
 public partial class LevelManager : MonoBehaviour
 {
@@ -83,21 +81,15 @@ public partial class LevelManager : MonoBehaviour
 	[InspectorNote("Level Stuff", "This is all of the game related stuff")]
 	public bool noteLevel;
 	public static event EnteredEditMode onEnteredEditMode;
-	public delegate bool EnteredEditMode();
 	
-	public delegate void ResetEvents();
 	public static event ResetEvents onResetEvents;
 	
-	public delegate void InitialiseEvents();
 	public static event InitialiseEvents onInitialiseEvents;
 	
-	public delegate void PostInitialiseEvents();
 	public static event PostInitialiseEvents onPostInitialiseEvents;
 	
-	public delegate void CheckEvents();
 	public static event CheckEvents onCheckEvents;
 	
-	public delegate bool GetEventsWithTarget(int targetID);
 	public static event GetEventsWithTarget getEventsWithTarget;
 
 	public GameObject staticBatchRoot;                  //Parent Object for all tiles, allows all the tiles to be statically batched, saves drawcalls
@@ -228,8 +220,6 @@ public partial class LevelManager : MonoBehaviour
     private bool waterUsesPropsForLayers = true;
 
 	Ray ray;
-	Vector3 rayHit;
-	RaycastHit[] rayHitStack;
 	public LayerMask selectionMaskCraft = -1;
 	private LayerMask selectionMaskCurrent = -1;
 	/// <summary>
@@ -237,7 +227,6 @@ public partial class LevelManager : MonoBehaviour
 	/// stack.
 	/// </summary>
 	public int stackLevel = 0;						//Used to be a stack verification but now just used for indicating distance from indicator
-	Collider rayHitCollider;
 	Collider oldCollider;
 	Tile currentTile;
 	Tile oldTile;

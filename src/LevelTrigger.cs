@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
-using Pathfinding.Serialization.JsonFx;
 using UnityEngine;
-using Vectrosity;
 
 /// <summary>
 /// Trigger volume placed on a tile; in gameplay it reacts to the locally owned player entering or
@@ -277,7 +275,7 @@ public class LevelTrigger : MonoBehaviour
                 {
                     if (GM.theCharacter.inputMode == InputMode.Mouse)
                     {
-                        UIHintManager.inst.ShowHint(string.Format("[999999]TO DODGE, PRESS [ffffff][{0}] [999999]WHILE MOVING IN A DIRECTION. TO BLOCK, HOLD [ffffff][{1}][999999]", GM.theCharacter.inputMode == InputMode.Xbox360 ? "Y" : IC.inst.GetKeyCodeString(KBAction.Dodge), GM.theCharacter.inputMode == InputMode.Xbox360 ? "LT" : IC.inst.GetKeyCodeString(KBAction.Block)), 0f);
+                        UIHintManager.inst.ShowHint(string.Format("[999999]TO DODGE, PRESS [ffffff][{0}] [999999]WHILE MOVING IN A DIRECTION. TO BLOCK, HOLD [ffffff][{1}][999999]", GM.theCharacter.inputMode == InputMode.Controller ? "Y" : IC.inst.GetKeyCodeString(KBAction.Dodge), GM.theCharacter.inputMode == InputMode.Controller ? "LT" : IC.inst.GetKeyCodeString(KBAction.Block)), 0f);
                     }
                     else
                     {

@@ -1,5 +1,4 @@
 using UnityEngine;
-using CodeStage.AntiCheat.ObscuredTypes;
 using System.Collections.Generic;
 using System;
 
@@ -195,7 +194,7 @@ public class LogicVFX : MonoBehaviour
 		}
 		// Forwards and Backwards move toward timeOfDay in that direction; any other mode restores
 		// the adventure's cached time of day.
-		if (timeOfDayMove == TimeOfDayMoveType.Forwards) {
+		if (timeOfDayMove == TimeOfDayMoveType.Forward) {
 			DayNightManager.inst.Change (timeOfDay, false, true, false);
 		} else if (timeOfDayMove == TimeOfDayMoveType.Backwards) {
 			DayNightManager.inst.Change (timeOfDay, false, false, false);

@@ -6,7 +6,6 @@ using System.Text;
 using Pathfinding.Serialization.JsonFx;
 using System.Xml.Serialization;
 using System;
-using uTools;
 
 /// <summary>
 /// Owns the world map: the list of saved tiles, the spawned tile markers and the world bounds used
@@ -405,7 +404,7 @@ public class MapManager : MonoBehaviour
 									Campaign c = CampaignManager.inst.onlineCampaigns.Find( p => p.id == me.a );
 									if ( c != null )
 										m.populateCampaignData( c );
-									else uTools.uTools.Log( "campaign not found: " + me.a, Color.red );
+									else uTools.Log( "campaign not found: " + me.a, Color.red );
 								}
 								else
 								{
@@ -425,7 +424,7 @@ public class MapManager : MonoBehaviour
 									}
 									else
 									{
-										uTools.uTools.Log( "adventure not found: " + me.a, Color.red );
+										uTools.Log( "adventure not found: " + me.a, Color.red );
 									}
 								}
 							}
@@ -441,7 +440,7 @@ public class MapManager : MonoBehaviour
 			}
 			else
 			{
-				uTools.uTools.Log( "Missing reference to map entry " + i );
+				uTools.Log( "Missing reference to map entry " + i );
 			}
 		}
 

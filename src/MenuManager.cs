@@ -448,7 +448,7 @@ public class MenuManager : MonoBehaviour
 
 		if(GM.inst.logoCounter >= 3 && menuLoaded && !CameraManager.inst.IsTweening)
 		{
-			if(NM.inst != null && NM.inst.isSetup == NetworkSetupBits.None)
+			if(NM.inst != null && NM.inst.isSetup == OnlineSetup.Ready)
 			{
 				if(AdventureManager.inst != null && (AdventureManager.inst.adventureListToGrab == null || AdventureManager.inst.adventureListToGrab.Count <= 0))
 				{
@@ -2161,7 +2161,7 @@ public class MenuManager : MonoBehaviour
 			CharacterClassSelect.inst.ShowUser(true, -1, UserManager.master);
 
 			// wait until they choose a character, then instantiate the selected one
-			while(GM.theCharacter.charClass == CharClass.None || CharacterClassSelect.inst._root.activeSelf || (!CharacterClassSelect.inst.thumbnailsReady && PhotonNetwork.offlineMode))
+			while(GM.theCharacter.charClass == Classes.None || CharacterClassSelect.inst._root.activeSelf || (!CharacterClassSelect.inst.thumbnailsReady && PhotonNetwork.offlineMode))
 			{
 				yield return null;
 			}

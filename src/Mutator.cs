@@ -1,18 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 
-public enum MutatorType
-{
-    None,
-    PowerDrain,
-    Firestarter,
-    Healer,
-    Frostbite,
-    Grab,
-    Hardy,
-    Tophat
-}
-
 /// <summary>
 /// Base for enemy buffs. Setup makes the owner glow, CanApplyTo filters the targets, and network
 /// messages carry the mutator's index in the owner's list.

@@ -2,7 +2,7 @@ using UnityEngine;
 using System.Collections.Generic;
 
 /// <summary>
-/// In combat, spawns a fire effect on each new Beam tile the owner steps onto, and mirrors it over
+/// In combat, spawns a fire effect on each new Level tile the owner steps onto, and mirrors it over
 /// the network.
 /// </summary>
 public class Mutator_Firestarter : Mutator
@@ -34,7 +34,7 @@ public class Mutator_Firestarter : Mutator
         if (IsInCombatState)
         {
             // lastSpawnedTile stops the same tile being lit twice in a row.
-            if (owner.currentTile != null && owner.currentTile != lastSpawnedTile && owner.currentTile._Type == TileTypes.Beam)
+            if (owner.currentTile != null && owner.currentTile != lastSpawnedTile && owner.currentTile._Type == TileType.Level)
             {
                 DeployEffect ( owner.currentTile._ID );
                 SendNetworkMessage ( "DeployEffect", owner.currentTile._ID );

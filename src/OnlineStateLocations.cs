@@ -9,5 +9,6 @@ public enum OnlineStateLocations
 	Worldmap,
 	Customise,
 	Graveyard,
-	Loadout
+	Loadout,
+	Adventure
 }

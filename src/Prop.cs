@@ -310,7 +310,7 @@ public class Prop : MonoBehaviour
 
         // Rotation is allowed when the faced neighbour is missing or not floor; a floor tile in
         // front rejects it.
-        if (t._neighbours[next] == null || t._neighbours[next]._Type != TileType.FLOOR)
+        if (t._neighbours[next] == null || t._neighbours[next]._Type != TileType.Level)
         {
             isAvailable = true;
         }
@@ -461,7 +461,7 @@ public class Prop : MonoBehaviour
             return false;
         }
 
-        if (type == PropType.DESTROY && category == PropCategory.Destructible && t._Type != TileType.FLOOR)
+        if (type == PropType.DESTROY && category == PropCategory.Destructible && t._Type != TileType.Level)
         {
             return false;
         }

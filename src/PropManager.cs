@@ -275,7 +275,7 @@ public class PropManager : MonoBehaviour
 					// The copy's type and name are reset from the template, so lookups by name and
 					// type still match (Instantiate adds "(Clone)" to the name).
 					prop.type = transform.type;
-					if (theTile._Type == TileShap.Flat)
+					if (theTile._Type == TileType.Level)
 					{
 						if (prop.forceGrounded)
 						{
@@ -594,7 +594,7 @@ public class PropManager : MonoBehaviour
 					this.SetCurrentProp(prop);
 					prop.SetSelected(false);
 					prop.type = resource.type;
-					if (tile._Type == TileShap.Flat)
+					if (tile._Type == TileType.Level)
 					{
 						if (prop.forceGrounded)
 						{
@@ -626,7 +626,7 @@ public class PropManager : MonoBehaviour
 		{
 			if (oldTile != null)
 			{
-				if (oldTile._Type == TileShap.Flat)
+				if (oldTile._Type == TileType.Level)
 				{
 					if (this.spawnedPropPreview.forceGrounded)
 					{

@@ -202,7 +202,7 @@ public class SoundManager : MonoBehaviour
         // rather than a world-space source.
         Vector3 pos = CameraManager.inst._transform[0].position;
 
-        if (clip == SFX.SMALLSWOOSH)
+        if (clip == SFX.SwooshSmall)
         {
             PlayProximityClipAtPos(GetRandomSmallSwoosh(), pos, 1f, p);
         }
@@ -219,7 +219,7 @@ public class SoundManager : MonoBehaviour
             return;
         }
 
-        if (clip == SFX.SMALLSWOOSH)
+        if (clip == SFX.SwooshSmall)
         {
             PlayProximityClipAtPos(GetRandomSmallSwoosh(), pos, dampen);
         }
@@ -240,7 +240,7 @@ public class SoundManager : MonoBehaviour
             return;
         }
 
-        if (clip == SFX.SMALLSWOOSH)
+        if (clip == SFX.SwooshSmall)
         {
             PlayProximityClipAtPos(GetRandomSmallSwoosh(), pos, dampen, pitch);
         }

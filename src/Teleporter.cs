@@ -9,11 +9,11 @@ using Vectrosity;
 /// </summary>
 public class Teleporter : MonoBehaviour {
     public Prop _prop;
-    public TeleportUse use=TeleportUse.Default;
+    public TeleportUse use=TeleportUse.Everyone;
     public Teleporter connection;
     public new Collider trigger;
     public TeleportType teleportType;
-    public TransitType transitType=TransitType.Default;
+    public TransitType transitType=TransitType.Bidirectional;
     public bool isEnabled;
     public bool isTeleporting;
     public ParticleSystem flashParticles;
@@ -87,14 +87,14 @@ public class Teleporter : MonoBehaviour {
 	}
     
     /// <summary>
-    /// An OnlyReceive or Bidirectional end can never send, so neither the player nor an enemy may
-    /// start a teleport from it.
+    /// An OnlyReceive end can never send, so neither the player nor an enemy may start a teleport
+    /// from it.
     /// </summary>
     public bool canBeUsedByPlayer {
         get {
             if (
-                (use==TeleportUse.Player || use==TeleportUse.Default) && 
-                (transitType==TransitType.Default || transitType==TransitType.OnlySend) &&
+                (use==TeleportUse.Player || use==TeleportUse.Everyone) && 
+                (transitType==TransitType.Bidirectional || transitType==TransitType.OnlySend) &&
                 isEnabled==true
                 )
                     return true;
@@ -106,8 +106,8 @@ public class Teleporter : MonoBehaviour {
     public bool canBeUsedByEnemy {
         get {
             if (
-                (use==TeleportUse.Enemies || use==TeleportUse.Default) && 
-                (transitType==TransitType.Default || transitType==TransitType.OnlySend) &&
+                (use==TeleportUse.Enemies || use==TeleportUse.Everyone) && 
+                (transitType==TransitType.Bidirectional || transitType==TransitType.OnlySend) &&
                 isEnabled==true
                 )
                     return true;
@@ -190,7 +190,7 @@ public class Teleporter : MonoBehaviour {
                     points[0] = triggerConnector.transform.position;
                     points[1] = connection.triggerConnector.transform.position;
                     // Yellow (255, 204, 0) marks a sending end; SetLineColors then swaps it to
-                    // brown on any end that is not Default.
+                    // brown on any end that is not Bidirectional.
                     spawnedLine = new VectorLine("TeleporterLine", points, new Color(255/255.0f, 204/255.0f, 0), null, 2.0f, LineType.Discrete);
                     SetLineColors();
                     spawnedLine.Draw3DAuto();
@@ -206,7 +206,7 @@ public class Teleporter : MonoBehaviour {
 
     public void SetLineColors() {
         if (spawnedLine != null) {
-            if (transitType == TransitType.Default)
+            if (transitType == TransitType.Bidirectional)
                 spawnedLine.SetColor(new Color(255/255.0f, 204/255.0f, 0));
             else
                 spawnedLine.SetColor(new Color(0.5f, 0.3f, 0));
@@ -254,7 +254,7 @@ public class Teleporter : MonoBehaviour {
     void SetConnections() {
         if (connection!=null) {
             if (use!=TeleportUse.Player) {
-                if (transitType==TransitType.Default || transitType==TransitType.OnlySend) {
+                if (transitType==TransitType.Bidirectional || transitType==TransitType.OnlySend) {
                     if (_prop.tile._node!=null && connection._prop.tile._node!=null) {
                         _prop.tile._node.AddConnection(connection._prop.tile._node);
                     }
@@ -436,10 +436,10 @@ public class Teleporter : MonoBehaviour {
             t.connection=this;
             t.use = use;
 
-            // The partner gets the opposite role: Default becomes Bidirectional and OnlySend and
+            // The partner gets the opposite role: Bidirectional stays Bidirectional and OnlySend and
             // OnlyReceive swap.
             if (setTransitType) {
-                if (transitType==TransitType.Default)
+                if (transitType==TransitType.Bidirectional)
                     t.transitType = TransitType.Bidirectional;
                 else if (transitType == TransitType.OnlyReceive)
                     t.transitType = TransitType.OnlySend;

@@ -56,6 +56,7 @@ public class Tile : MonoBehaviour
     }
 
     public TileGeoType _geoType;
+    public MeshType _meshType;
     public bool _noTop;
     public bool _noSides;
     public bool _isDirty;
@@ -175,7 +176,7 @@ public class Tile : MonoBehaviour
     {
         if (LevelManager.inst != null)
         {
-            if (_Type == TileType.Ground)
+            if (_Type == TileType.Level)
             {
                 Create(_transform.position, Mathf.Max(LevelManager.inst.sculptHeight, 0.5f), rebuild);
             }
@@ -234,7 +235,7 @@ public class Tile : MonoBehaviour
         _isDirty = true;
         _sides = new Side[4];
 
-        if (_Type == TileType.Ground)
+        if (_Type == TileType.Level)
         {
             PaintTile(_meshID, _meshBlockID, true);
         }
@@ -471,7 +472,7 @@ public class Tile : MonoBehaviour
             if (_meshID < 3) MeshBuilder.inst.dirtyMeshes.Add(MeshBuilder.inst.dirtSidesMeshID);
         }
 
-        if (_Type == TileType.Ground)
+        if (_Type == TileType.Level)
         {
             _meshID = Mathf.Clamp(mID, 0, ThemeManager.inst.currentTheme.meshMaterials.Count - 1);
             // The clamp reads the blocks of the current _meshMaterial before it is replaced, and
@@ -549,7 +550,7 @@ public class Tile : MonoBehaviour
         _neighbours = new Tile[8];
         _sides = new Side[4];
 
-        if (_Type == TileType.Ground)
+        if (_Type == TileType.Level)
         {
             PaintTile(LevelManager.inst.currentMeshID, LevelManager.inst.currentMeshBlockID, true);
         }
@@ -628,7 +629,7 @@ public class Tile : MonoBehaviour
         Quad q;
         switch (_geoType)
         {
-            case TileGeoType.Mesh:
+            case TileGeoType.Cube:
                 if (_sideType == TileSideType.Beveled)
                 {
                     topWidth = width - bevelWidth;
@@ -643,7 +644,7 @@ public class Tile : MonoBehaviour
 
                     if (!_block.justTop && !_noSides)
                     {
-                        if (_Type == TileType.Ground)
+                        if (_Type == TileType.Level)
                         {
                             Side fs = new Side(this);
                             _sides[0] = fs.Create(TileSideType.Beveled, TileFace.Front, _centerBottom, _centerTop.y, width, bevelWidth);
@@ -670,7 +671,7 @@ public class Tile : MonoBehaviour
 
                     if (!_block.justTop && !_noSides)
                     {
-                        if (_Type == TileType.Ground)
+                        if (_Type == TileType.Level)
                         {
                             Side fs = new Side(this);
                             // Sides that face water are bevelled even when the tile itself is not.
@@ -713,7 +714,7 @@ public class Tile : MonoBehaviour
 
         switch (_geoType)
         {
-            case TileGeoType.Mesh:
+            case TileGeoType.Cube:
                 if (!_noTop)
                 {
                     Quad q;
@@ -767,7 +768,7 @@ public class Tile : MonoBehaviour
                 if (_neighbourIDs[i] < MeshBuilder.inst._tiles.Count)
                 {
                     _neighbours[i] = MeshBuilder.inst._tiles[_neighbourIDs[i]];
-                    if (_neighbours[i]._Type == TileType.Ground && _neighbours[i]._centerTop.y - _centerTop.y >= -0.5f)
+                    if (_neighbours[i]._Type == TileType.Level && _neighbours[i]._centerTop.y - _centerTop.y >= -0.5f)
                     {
                         lowN++;
                     }
@@ -786,7 +787,7 @@ public class Tile : MonoBehaviour
     {
         // Check if any neighbours are water
 
-        if (_Type != TileType.Ground)
+        if (_Type != TileType.Level)
         {
             return;
         }
@@ -875,7 +876,7 @@ public class Tile : MonoBehaviour
 
                         // lowN counts ground neighbours whose tops are no more than 0.5 lower than
                         // this one. When all eight qualify, jumping off this tile is blocked.
-                        if (t._Type == TileType.Ground && t._centerTop.y - _centerTop.y >= -0.5f)
+                        if (t._Type == TileType.Level && t._centerTop.y - _centerTop.y >= -0.5f)
                         {
                             lowN++;
                         }
@@ -925,7 +926,7 @@ public class Tile : MonoBehaviour
                         if (nid > 7) nid -= 8;
                         _neighbours[i] = t;
                         t.SetNeighbour(nid, this);
-                        if (t._Type == TileType.Ground && t._centerTop.y - _centerTop.y >= -0.5f)
+                        if (t._Type == TileType.Level && t._centerTop.y - _centerTop.y >= -0.5f)
                         {
                             lowN++;
                         }
@@ -1259,7 +1260,7 @@ public class Tile : MonoBehaviour
     /// </summary>
     public void GrowHeight(float delta, bool rebuild=true)
     {
-        if (_Type != TileType.Ground) return;
+        if (_Type != TileType.Level) return;
 
         // special case for staircase made of steps 
         if (_props != null) {  
@@ -1338,7 +1339,7 @@ public class Tile : MonoBehaviour
     /// </summary>
     public void GrowHeightRealtime(float delta, bool rebuild = true, bool markPathDirty = true, bool fromWall = false)
     {
-        if (_Type != TileType.Ground) return;
+        if (_Type != TileType.Level) return;
 
         // special case for staircase made of steps 
         if (_props != null)
@@ -1466,7 +1467,7 @@ public class Tile : MonoBehaviour
     /// </summary>
     public void Lift(bool rebuild = true)
     {
-        if (_Type == TileType.Ground)
+        if (_Type == TileType.Level)
         {
             if (_centerTop.y + LevelManager.inst.currentSculptHeight < 5.25f)
             {
@@ -1539,7 +1540,7 @@ public class Tile : MonoBehaviour
     /// </summary>
     public void Lower(bool rebuild = true)
     {
-        if (_Type == TileType.Ground)
+        if (_Type == TileType.Level)
         {
 
             if (_centerBottom.y > 0f)

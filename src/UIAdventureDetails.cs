@@ -79,7 +79,7 @@ public class UIAdventureDetails : MonoBehaviour
 		isReady = false;
 		
 		// Gamepad hints are shown only in controller mode.
-		if(GM.theCharacter.inputMode == LocalCharacter.ControlMethod.Controller)
+		if(GM.theCharacter.inputMode == InputMode.Controller)
 		{
 			InputHelpData data = new InputHelpData();
 			data.AddGamepadEntry( GamePadInput.DPAD_UD, "NAVIGATE" );

@@ -81,7 +81,7 @@ public class UIAlertBox : MonoBehaviour
 	/// playerId 0 means the master controller; any other id makes it a per-player container, mapped
 	/// to that player's controller in splitscreen.
 	/// </summary>
-	public void Populate(string m, string cancel, string ok, Action<bool> callback, string title = "IMPORTANT!", bool setContainersOnEnd = true, int playerId = 0)
+	public void Populate(string m, string cancel = null, string ok = "OK", Action<bool> callback = null, string title = "IMPORTANT!", bool setContainersOnEnd = true, int playerId = 0)
 	{
 		this.container.mpContainer = (playerId != 0);
 		if (this.container.mpContainer)

@@ -3,7 +3,6 @@ using System.Linq;
 
 using UnityEngine;
 
-using ElreNex;
 
 /// <summary>
 /// Keeps a highlighted item scrolled into view by nudging the panel's scroll bars every frame.

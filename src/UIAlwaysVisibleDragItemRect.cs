@@ -3,7 +3,6 @@ using System.Linq;
 
 using UnityEngine;
 
-using ElreNex;
 
 /// <summary>
 /// Scrolls the highlighted widget into view by comparing its world corners with the panel's clip

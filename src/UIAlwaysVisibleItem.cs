@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using ElreNex;
 
 /// <summary>
 /// This component has no behaviour.

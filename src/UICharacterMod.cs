@@ -72,7 +72,7 @@ public class UICharacterMod : MonoBehaviour {
 
 	public void OnB() {
 		// B acts only with gamepad input and only once Time.time has passed nextOnB.
-		if (GM.theCharacter.inputMode == LocalPlayer.EInputMode.GAMEPAD && UICustomiseCharacter.inst.nextOnB < Time.time) {
+		if (GM.theCharacter.inputMode == InputMode.Controller && UICustomiseCharacter.inst.nextOnB < Time.time) {
 			key.parentContainer.SetCurrentControl(key.selectOnLeft);
 		}
 	}

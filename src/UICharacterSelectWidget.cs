@@ -97,7 +97,7 @@ public class UICharacterSelectWidget : MonoBehaviour
                 key.flashColor = CharacterClassSelect.inst.colorClassFighter[2];
                 if (icon != null)
                 {
-                    if (c.charGender == Genders.Male)
+                    if (c.charGender == Gender.MALE)
                         icon.mainTexture = CharacterClassSelect.inst.classIconFighter;
                     else
                         icon.mainTexture = CharacterClassSelect.inst.classIconFighterF;
@@ -110,7 +110,7 @@ public class UICharacterSelectWidget : MonoBehaviour
                 key.flashColor = CharacterClassSelect.inst.colorClassFiremage[2];
                 if (icon != null)
                 {
-                    if (c.charGender == Genders.Male)
+                    if (c.charGender == Gender.MALE)
                         icon.mainTexture = CharacterClassSelect.inst.classIconFiremage;
                     else
                         icon.mainTexture = CharacterClassSelect.inst.classIconFiremageF;
@@ -123,7 +123,7 @@ public class UICharacterSelectWidget : MonoBehaviour
                 key.flashColor = CharacterClassSelect.inst.colorClassIceWizzard[2];
                 if (icon != null)
                 {
-                    if (c.charGender == Genders.Male)
+                    if (c.charGender == Gender.MALE)
                         icon.mainTexture = CharacterClassSelect.inst.classIconIceWizzard;
                     else
                         icon.mainTexture = CharacterClassSelect.inst.classIconIceWizzardF;
@@ -136,7 +136,7 @@ public class UICharacterSelectWidget : MonoBehaviour
                 key.flashColor = CharacterClassSelect.inst.colorClassRogue[2];
                 if (icon != null)
                 {
-                    if (c.charGender == Genders.Male)
+                    if (c.charGender == Gender.MALE)
                         icon.mainTexture = CharacterClassSelect.inst.classIconRogue;
                     else
                         icon.mainTexture = CharacterClassSelect.inst.classIconRogueF;

@@ -98,7 +98,7 @@ public class UICommentAdventure : MonoBehaviour
 		// The text is upper-cased and trimmed before the word check, so the check and the server
 		// see the same text.
 		BadWordResult badWord = GM.inst.CheckParagraph_New(reportDescField.uiInput.value, 10, true);
-		if(badWord == BadWordResult.Success) // Check if no profanity
+		if(badWord == BadWordResult.OK) // Check if no profanity
 		{
 			Show(false);
 			

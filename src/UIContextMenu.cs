@@ -129,7 +129,7 @@ public class UIContextMenu : MonoBehaviour
                 {
                     b.Populate("SWITCH TO: STEPS", ContextType.StepsSwitch);
                 }
-                else if (LevelManager.inst.currentEditSubMode != EditSubModes.PropStatic && prop.category == PropCategory.STATIC)
+                else if (LevelManager.inst.currentEditSubMode != EditSubModes.PropStatic && prop.category == PropCategory.Static)
                 {
                     b.Populate("SWITCH TO: STATIC PROP", ContextType.StaticPropSwitch);
                 }

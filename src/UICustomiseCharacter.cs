@@ -672,7 +672,7 @@ public class UICustomiseCharacter : MonoBehaviour
 			spawnedMannequin.transform.parent = MenuManager.inst.manRoot;
 			spawnedMannequin.EquipMannequin(currentCharacter);
 
-			spawnedMannequin.UpdateHiddenItems(showArmour ? CharMannequin.HideType.Armoured : CharMannequin.HideType.UnArmoured);
+			spawnedMannequin.UpdateHiddenItems(showArmour ? CharMannequin.HideType.HideBasedOnCharacter : CharMannequin.HideType.HideAll);
 			
 			spawnedMannequin.transform.localScale = new Vector3(1.4f, 1.4f, 1.4f);
 			spawnedMannequin.gameObject.tag = "CanRotate";
@@ -765,7 +765,7 @@ public class UICustomiseCharacter : MonoBehaviour
 		// Only PASS accepts the name; any other result shows its error for 3 s and leaves the edit
 		// box open.
 		BadWordResult check = GM.inst.CheckParagraph_New(nameChangeInput.uiInput.value, 3);
-		if (check == BadWordResult.PASS)
+		if (check == BadWordResult.OK)
 		{
 			NGUITools.SetActive(rootEdit, false);
 			container.SetCurrentControl(buttonChange);
@@ -843,7 +843,7 @@ public class UICustomiseCharacter : MonoBehaviour
 		// Must run before SetSliders, which reads currentCustomItemDetails.
 		currentCharacter.LoadOrCreateCustomDetails(item);
 		spawnedMannequin.EquipMannequin(currentCharacter);
-		spawnedMannequin.UpdateHiddenItems(showArmour ? CharMannequin.HideType.Armoured : CharMannequin.HideType.UnArmoured);
+		spawnedMannequin.UpdateHiddenItems(showArmour ? CharMannequin.HideType.HideBasedOnCharacter : CharMannequin.HideType.HideAll);
 		
 		SetSliders();
 		container.SetCurrentControl(key);
@@ -1170,7 +1170,7 @@ public class UICustomiseCharacter : MonoBehaviour
 	{
 		showArmour = !showArmour;
 		armourState.text = string.Format("[999999]ARMOUR IS [FFFFFF]{0}", (showArmour ? "ON" : "OFF"));
-		spawnedMannequin.UpdateHiddenItems(showArmour ? CharMannequin.HideType.Armoured : CharMannequin.HideType.UnArmoured);
+		spawnedMannequin.UpdateHiddenItems(showArmour ? CharMannequin.HideType.HideBasedOnCharacter : CharMannequin.HideType.HideAll);
 	}
 
 	public void OnClickedClose()

@@ -69,10 +69,10 @@ public class UIEditorStats : UnityEngine.MonoBehaviour
 
     public void SetChestValue(ChestType type, int amount)
     {
-        // Every chest type adds to chestCount. Only Flask and Potions chests also add to their own
-        // sub-counts.
+        // Every chest type adds to chestCount. Only Gold (loot) and Potions chests also add to
+        // their own sub-counts.
         this.chestCount += amount;
-        if (type == ChestType.Flask)
+        if (type == ChestType.Gold)
             this.chestCountLoot += amount;
         else if (type == ChestType.Potions)
             this.chestCountPotions += amount;
@@ -252,7 +252,7 @@ public class UIEditorStats : UnityEngine.MonoBehaviour
         for (int index = 0; index < MeshBuilder.inst._tiles.Count; ++index)
         {
             Tile tile = MeshBuilder.inst._tiles[index];
-            if (tile._Type == TileType.Floor)
+            if (tile._Type == TileType.Level)
             {
                 int neighbourCount = tile.GetNeighbourCount();
                 // Only floor tiles with 0 to 3 neighbours are counted. Tiles with 4 or more fall

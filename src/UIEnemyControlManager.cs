@@ -91,7 +91,7 @@ public class UIEnemyControlManager : MonoBehaviour
 		Show(false);
 	}
 
-	public void Show(bool state)
+	public void Show(bool state = true)
 	{
 		// The panel follows the marker's look-at point while open and is detached on close.
 		positionControl.SetTarget( (state) ? EnemyMarker.current.lookAtPos : null );
@@ -585,7 +585,7 @@ public class UIEnemyControlManager : MonoBehaviour
 		data.mutateType = (MutateType)val;
 
 		//Overflow detection
-		if(data.mutateType == MutateType.Prioritise && EnemyManager.inst.GetNumberOfEnemiesMarkedForMutate() > MAX_ENEMIES_MARKED_FOR_MUTATE)
+		if(data.mutateType == MutateType.Priority && EnemyManager.inst.GetNumberOfEnemiesMarkedForMutate() > MAX_ENEMIES_MARKED_FOR_MUTATE)
 		{
 			// Recursing skips past a full type. The count includes this enemy, so the step is
 			// refused only once the total is above the cap; the value keeps moving left until a
@@ -617,7 +617,7 @@ public class UIEnemyControlManager : MonoBehaviour
 		data.mutateType = (MutateType)val;
 
 		//Overflow detection
-		if(data.mutateType == MutateType.Prioritise && EnemyManager.inst.GetNumberOfEnemiesMarkedForMutate() > MAX_ENEMIES_MARKED_FOR_MUTATE)
+		if(data.mutateType == MutateType.Priority && EnemyManager.inst.GetNumberOfEnemiesMarkedForMutate() > MAX_ENEMIES_MARKED_FOR_MUTATE)
 		{
 			// Re-entering is safe only while some value stays under the cap: with Prioritise and
 			// Suppress both over it, the recursion runs until the value comes back to the other

@@ -1,10 +1,8 @@
 using System.Collections;
 using System.Collections.Generic;
-using ExitGames.Client.Photon;
 using System;
 using UnityEngine;
 using Pathfinding.Serialization.JsonFx;
-using uTools;
 
 /// <summary>
 /// Gallery panel singleton. cachedStubs maps a search type key ("LOCAL", "NEW", "SEARCH", and so
@@ -135,7 +133,7 @@ public class UIGalleryAdventure : MonoBehaviour
 
         localButton.OnClick();
         localToggle.value = true;
-        if (GM.theCharacter.inputMode == InputMode.GamePad)
+        if (GM.theCharacter.inputMode == InputMode.Controller)
         {
             container.SetCurrentControl(localButton);
         }
@@ -167,7 +165,7 @@ public class UIGalleryAdventure : MonoBehaviour
 
         newItemsButton.OnClick();
         newItemsToggle.value = true;
-        if (GM.theCharacter.inputMode == InputMode.GamePad)
+        if (GM.theCharacter.inputMode == InputMode.Controller)
         {
             container.SetCurrentControl(newItemsButton);
         }

@@ -25,7 +25,7 @@ public class UIInventoryLine : MonoBehaviour
 
 		// In Tech input mode the line keeps its last state; otherwise an off-screen target hides
 		// the segments and shows an up or down arrow.
-		if (charPanel.owner.rpgCharacter.inputMode != ControllerInput.Tech)
+		if (charPanel.owner.rpgCharacter.inputMode != InputMode.Tech)
 		{
 			scaleFactor = (diff.y + res);
 			

@@ -131,7 +131,7 @@ public class UIItemDisplay : MonoBehaviour {
 			}
 			Position(true);
 
-			if (state && attachedItem != null && attachedItem.objectType == InteractiveObject.InteractiveObjectType.Pickup)
+			if (state && attachedItem != null && attachedItem.objectType == InteractiveObject.InteractiveObjectType.ItemPickup)
 			{
 				TweenAlpha.Begin(attributePanel.gameObject, 0.1f, 1);
 			}
@@ -351,7 +351,7 @@ public class UIItemDisplay : MonoBehaviour {
 			}
 
 			detailsSet = true;
-			if (attachedItem.objectType == InteractiveObject.InteractiveObjectType.Pickup)
+			if (attachedItem.objectType == InteractiveObject.InteractiveObjectType.ItemPickup)
 			{
 				itemLabel.text = attachedItem.linkedPickup.heldItem.itemName;
 				rarityLabel.color = ItemProgressManager.inst.GetRarityTextColor((int)attachedItem.linkedPickup.heldItem.itemRarity);
@@ -464,7 +464,7 @@ public class UIItemDisplay : MonoBehaviour {
 			}
 
 
-			if (attachedItem.objectType == InteractiveObject.InteractiveObjectType.Pickup)
+			if (attachedItem.objectType == InteractiveObject.InteractiveObjectType.ItemPickup)
 			{
 				int activeAttributes = 0;
 				Item theInfo = attachedItem.linkedPickup.heldItem;

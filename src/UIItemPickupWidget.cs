@@ -28,7 +28,7 @@ public class UIItemPickupWidget : MonoBehaviour {
 
 	public void Populate() {
 		sprite.spriteName = attachedItem.DisplaySprite;
-		if(attachedItem.objectType == ObjectType.RPGPickup) {
+		if(attachedItem.objectType == InteractiveObject.InteractiveObjectType.ItemPickup) {
 			// Pickups take their colours from item rarity; anything else uses its own sprite
 			// colour, faded to 0.33 alpha when deselected.
 			sprite.color = selectedColor = ItemProgressManager.inst.GetRarityColor((int)attachedItem.linkedPickup.heldItem.itemRarity);

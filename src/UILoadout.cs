@@ -210,7 +210,7 @@ public class UILoadout : MonoBehaviour {
 			switch (selectedCharacter.charClass) {
 				case Classes.Fighter:
 					charBackground.color = CharacterClassSelect.inst.colorClassFighter[0];
-					if (selectedCharacter.charGender == Gender.Male) {
+					if (selectedCharacter.charGender == Gender.MALE) {
 						charImage.mainTexture = CharacterClassSelect.inst.classIconFighter;
 					} else {
 						charImage.mainTexture = CharacterClassSelect.inst.classIconFighterF;
@@ -219,7 +219,7 @@ public class UILoadout : MonoBehaviour {
 
 				case Classes.FireLord:
 					charBackground.color = CharacterClassSelect.inst.colorClassFiremage[0];
-					if (selectedCharacter.charGender == Gender.Male) { 
+					if (selectedCharacter.charGender == Gender.MALE) { 
 						charImage.mainTexture = CharacterClassSelect.inst.classIconFiremage;
 					} else { 
 						charImage.mainTexture = CharacterClassSelect.inst.classIconFiremageF;
@@ -228,7 +228,7 @@ public class UILoadout : MonoBehaviour {
 
 				case Classes.IceWizard:
 					charBackground.color = CharacterClassSelect.inst.colorClassIceWizzard[0];
-					if (selectedCharacter.charGender == Gender.Male) {
+					if (selectedCharacter.charGender == Gender.MALE) {
 						charImage.mainTexture = CharacterClassSelect.inst.classIconIceWizzard;
 					} else {
 						charImage.mainTexture = CharacterClassSelect.inst.classIconIceWizzardF;
@@ -237,7 +237,7 @@ public class UILoadout : MonoBehaviour {
 
 				case Classes.Rogue:
 					charBackground.color = CharacterClassSelect.inst.colorClassRogue[0];
-					if (selectedCharacter.charGender == Gender.Male) {
+					if (selectedCharacter.charGender == Gender.MALE) {
 						charImage.mainTexture = CharacterClassSelect.inst.classIconRogue;
 					} else { 
 						charImage.mainTexture = CharacterClassSelect.inst.classIconRogueF;

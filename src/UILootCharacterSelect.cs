@@ -57,7 +57,7 @@ public class UILootCharacterSelect : MonoBehaviour
 					key.baseColor = CharacterClassSelect.inst.colorClassFighter[0];
 					key.selectedColor = CharacterClassSelect.inst.colorClassFighter[1];
 					key.flashColor = CharacterClassSelect.inst.colorClassFighter[2];				
-					if(c.charGender == Gender.Male)
+					if(c.charGender == Gender.MALE)
 						icon.mainTexture = CharacterClassSelect.inst.classIconFighter;
 					else
 						icon.mainTexture = CharacterClassSelect.inst.classIconFighterF;
@@ -66,7 +66,7 @@ public class UILootCharacterSelect : MonoBehaviour
 					key.baseColor = CharacterClassSelect.inst.colorClassFiremage[0];
 					key.selectedColor = CharacterClassSelect.inst.colorClassFiremage[1];
 					key.flashColor = CharacterClassSelect.inst.colorClassFiremage[2];
-					if(c.charGender == Gender.Male)
+					if(c.charGender == Gender.MALE)
 						icon.mainTexture = CharacterClassSelect.inst.classIconFiremage;
 					else
 						icon.mainTexture = CharacterClassSelect.inst.classIconFiremageF;
@@ -75,7 +75,7 @@ public class UILootCharacterSelect : MonoBehaviour
 					key.baseColor = CharacterClassSelect.inst.colorClassIceWizzard[0];
 					key.selectedColor = CharacterClassSelect.inst.colorClassIceWizzard[1];
 					key.flashColor = CharacterClassSelect.inst.colorClassIceWizzard[2];
-					if(c.charGender == Gender.Male)
+					if(c.charGender == Gender.MALE)
 						icon.mainTexture = CharacterClassSelect.inst.classIconIceWizzard;
 					else
 						icon.mainTexture = CharacterClassSelect.inst.classIconIceWizzardF;
@@ -84,7 +84,7 @@ public class UILootCharacterSelect : MonoBehaviour
 					key.baseColor = CharacterClassSelect.inst.colorClassRogue[0];
 					key.selectedColor = CharacterClassSelect.inst.colorClassRogue[1];
 					key.flashColor = CharacterClassSelect.inst.colorClassRogue[2];
-					if(c.charGender == Gender.Male)
+					if(c.charGender == Gender.MALE)
 						icon.mainTexture = CharacterClassSelect.inst.classIconRogue;
 					else
 						icon.mainTexture = CharacterClassSelect.inst.classIconRogueF;

@@ -598,7 +598,7 @@ public class UILootShrine : MonoBehaviour
 
 		for(int i = 0; i < availableGifts.Count; i++)
 		{
-			if(availableGifts[i].itemType == ItemType.None)
+			if(availableGifts[i].itemType == ItemType.Item)
 				Debug.Log(string.Format("Gift {0} - {1}", (i + 1), availableGifts[i].giftType));
 			else
 				Debug.Log(string.Format("Gift {0} - {1} - {2}", (i + 1), availableGifts[i].giftType, availableGifts[i].itemType));
@@ -1093,8 +1093,8 @@ public class UILootShrine : MonoBehaviour
 		classLabel.text = selectedCharacter.charClass.ToString().ToUpper();
 		lvlLabel.text = selectedCharacter.level.ToString();
 		goldLabel.text = string.Format("[ffc900]{0}", selectedCharacter.gold);
-		hpLabel.text = selectedCharacter.GetTotalHealth().ToString();
-		staminaLabel.text = ((int)selectedCharacter.GetMaxStamina()).ToString();
+		hpLabel.text = selectedCharacter.GetTotalHealth(null).ToString();
+		staminaLabel.text = ((int)selectedCharacter.GetMaxStamina(null)).ToString();
 
 		selectedCharacter.UpdateWorkingStats();
 
@@ -1121,25 +1121,25 @@ public class UILootShrine : MonoBehaviour
 			switch(selectedCharacter.charClass)
 			{
 				case Classes.Fighter:
-					if(selectedCharacter.charGender == CharGender.Male)
+					if(selectedCharacter.charGender == Gender.MALE)
 						icon.mainTexture = CharacterClassSelect.inst.classIconFighter;
 					else
 						icon.mainTexture = CharacterClassSelect.inst.classIconFighterF;
 					break;
 				case Classes.FireLord:
-					if(selectedCharacter.charGender == CharGender.Male)
+					if(selectedCharacter.charGender == Gender.MALE)
 						icon.mainTexture = CharacterClassSelect.inst.classIconFiremage;
 					else
 						icon.mainTexture = CharacterClassSelect.inst.classIconFiremageF;
 					break;
 				case Classes.IceWizard:
-					if(selectedCharacter.charGender == CharGender.Male)
+					if(selectedCharacter.charGender == Gender.MALE)
 						icon.mainTexture = CharacterClassSelect.inst.classIconIceWizzard;
 					else
 						icon.mainTexture = CharacterClassSelect.inst.classIconIceWizzardF;
 					break;
 				case Classes.Rogue:
-					if(selectedCharacter.charGender == CharGender.Male)
+					if(selectedCharacter.charGender == Gender.MALE)
 						icon.mainTexture = CharacterClassSelect.inst.classIconRogue;
 					else
 						icon.mainTexture = CharacterClassSelect.inst.classIconRogueF;
@@ -1721,7 +1721,7 @@ public class UILootShrine : MonoBehaviour
 		if(i == null)
 			return false;
 
-		return i.itemRarity > Rarity.Uncommon || i.itemType == ItemType.DragonRing || i.itemType == ItemType.TimedItem;
+		return i.itemRarity > Rarity.Common || i.itemType == ItemType.DragonRing || i.itemType == ItemType.TimedItem;
 	}
 
 	/// <summary>

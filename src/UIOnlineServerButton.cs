@@ -1,4 +1,3 @@
-using gTween;
 using UnityEngine;
 
 /// <summary>

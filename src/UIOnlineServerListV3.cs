@@ -1,4 +1,3 @@
-using gTween;
 using System;
 using System.Collections;
 using System.Collections.Generic;

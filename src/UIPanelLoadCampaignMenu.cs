@@ -115,7 +115,7 @@ public class UIPanelLoadCampaignMenu : MonoBehaviour
             }
 
             // Update Publish/Update Button Label
-            publishButtonLabel.text = CampaignManager.inst.currentCampaign.state == Campaign.State.LOCAL ? "PUBLISH CAMPAIGN" : "RE-PUBLISH CAMPAIGN";
+            publishButtonLabel.text = CampaignManager.inst.currentCampaign.state == AdventureState.UNPUBLISHED ? "PUBLISH CAMPAIGN" : "RE-PUBLISH CAMPAIGN";
 
             publishButton.gameObject.SetActive( adventuresOk && diffOk && descriptionOk );
         }
@@ -404,19 +404,19 @@ public class UIPanelLoadCampaignMenu : MonoBehaviour
             PoplateCampaignAdventureList();
 
             // diff check list box
-            if (CampaignManager.inst.currentCampaign.diff == (int)Difficulty.EASY)
+            if (CampaignManager.inst.currentCampaign.diff == (int)AdventureDifficulty.EASY)
             {
                 OnSetCampaignDiffEasy ();
             }
-            else if (CampaignManager.inst.currentCampaign.diff == (int)Difficulty.MEDIUM)
+            else if (CampaignManager.inst.currentCampaign.diff == (int)AdventureDifficulty.MEDIUM)
             {
                 OnSetCampaignDiffMedium ();
             }
-            else if (CampaignManager.inst.currentCampaign.diff == (int)Difficulty.HARD)
+            else if (CampaignManager.inst.currentCampaign.diff == (int)AdventureDifficulty.HARD)
             {
                 OnSetCampaignDiffHard ();
             }
-			else if (CampaignManager.inst.currentCampaign.diff == (int)Difficulty.EXTREME)
+			else if (CampaignManager.inst.currentCampaign.diff == (int)AdventureDifficulty.EXTREME)
 			{
 				OnSetCampaignDiffExtreme ();
 			}
@@ -442,7 +442,7 @@ public class UIPanelLoadCampaignMenu : MonoBehaviour
 
         NGUITools.SetActive( campaignDetails, false );
 
-        if( GM.theCharacter.inputMode == CharacterController.UIInputMode.Controller )
+        if( GM.theCharacter.inputMode == InputMode.Controller )
         {
             container.SetCurrentControl( rootAddCampaignKey );
         }
@@ -478,7 +478,7 @@ public class UIPanelLoadCampaignMenu : MonoBehaviour
         difficultyCheckmarks[1].SetActive( false );
         difficultyCheckmarks[2].SetActive( false );
 		difficultyCheckmarks[3].SetActive( false );
-        CampaignManager.inst.currentCampaign.diff = (int)Difficulty.EASY;
+        CampaignManager.inst.currentCampaign.diff = (int)AdventureDifficulty.EASY;
     }
 
     public void OnSetCampaignDiffMedium()
@@ -487,7 +487,7 @@ public class UIPanelLoadCampaignMenu : MonoBehaviour
         difficultyCheckmarks[1].SetActive( true );
         difficultyCheckmarks[2].SetActive( false );
 		difficultyCheckmarks[3].SetActive( false );
-        CampaignManager.inst.currentCampaign.diff = (int)Difficulty.MEDIUM;
+        CampaignManager.inst.currentCampaign.diff = (int)AdventureDifficulty.MEDIUM;
     }
 
     public void OnSetCampaignDiffHard()
@@ -496,7 +496,7 @@ public class UIPanelLoadCampaignMenu : MonoBehaviour
         difficultyCheckmarks[1].SetActive( false );
         difficultyCheckmarks[2].SetActive( true );
 		difficultyCheckmarks[3].SetActive( false );
-        CampaignManager.inst.currentCampaign.diff = (int)Difficulty.HARD;
+        CampaignManager.inst.currentCampaign.diff = (int)AdventureDifficulty.HARD;
     }
 
 	public void OnSetCampaignDiffExtreme()
@@ -505,7 +505,7 @@ public class UIPanelLoadCampaignMenu : MonoBehaviour
 		difficultyCheckmarks[1].SetActive( false );
 		difficultyCheckmarks[2].SetActive( false );
 		difficultyCheckmarks[3].SetActive( true );
-		CampaignManager.inst.currentCampaign.diff = (int)Difficulty.EXTREME;
+		CampaignManager.inst.currentCampaign.diff = (int)AdventureDifficulty.EXTREME;
 	}
 
     public void ShowAdventurePicker()

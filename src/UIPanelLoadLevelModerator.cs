@@ -70,7 +70,7 @@ public class UIPanelLoadLevelModerator : MonoBehaviour
 
         // Only claim gamepad focus when another container holds it, so re-enabling does not reset
         // an already focused container.
-        if (GamepadManager.inst.GetUIContainer() != container)
+        if (GamepadManager.inst.GetUIContainer(IC.inst.masterID) != container)
 		{
 			GamepadManager.inst.SetUIContainer(container);
 		}
@@ -350,7 +350,7 @@ public class UIPanelLoadLevelModerator : MonoBehaviour
 
         // Only gamepad input snaps the list back to its start, leaving mouse users' scroll
         // position alone.
-        if (GM.theCharacter.inputMode == InputManager.InputMode.Gamepad)
+        if (GM.theCharacter.inputMode == InputMode.Controller)
         {
             draggablePanel.ResetPosition();
         }

@@ -91,7 +91,7 @@ public class UIPropControlManager : MonoBehaviour
         Show(false);
     }
 
-    public void Show(bool state)
+    public void Show(bool state = true)
     {
         if (!state)
         {

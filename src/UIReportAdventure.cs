@@ -81,7 +81,7 @@ public class UIReportAdventure : MonoBehaviour
 		
 		// Same upper-case, trim and word check as the comment form, with the same limit of 10.
 		BadWordResult badWord = GM.inst.CheckParagraph_New(reportDescField.uiInput.value, 10, true);
-		if(badWord == BadWordResult.Success) // Check if no profanity
+		if(badWord == BadWordResult.OK) // Check if no profanity
 		{
 			Show(false);
 			

@@ -167,7 +167,7 @@ public class UISecondaryAttack : MonoBehaviour
         iconMana.transform.scaleTo(0.5f, Vector3.one);
 	}
 
-	public void Show(bool state, float magic, int level = 1)
+	public void Show(bool state, float magic = 0f, int level = 1)
 	{
 		Go.killAllTweensWithTarget(_transform);
 		if(state)

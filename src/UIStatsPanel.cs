@@ -51,7 +51,7 @@ public class UIStatsPanel : MonoBehaviour
         _root.SetActive(state);
         if (state)
         {
-            if (GM.theCharacters[cachedCID].inputMode == PlayerInputMode.GAMEPAD)
+            if (GM.theCharacters[cachedCID].inputMode == InputMode.Controller)
                 UIControllerDisplay.displays[cachedCID].UpdateDisplay(helpData, 0f, true);
 
             // The mouse blocker is shown only when player 1 opened the panel.

@@ -1,3 +1,4 @@
+// Photon PUN's own enum from the first commit, moved from src so that the Photon stand-in can use it.
 using UnityEngine;
 
 /// <summary>

@@ -1,0 +1,6 @@
+// Stand-in for A* Pathfinding Project Seeker: the path-finding component, only held by the game.
+using UnityEngine;
+
+public class Seeker : MonoBehaviour
+{
+}

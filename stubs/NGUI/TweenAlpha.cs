@@ -1,0 +1,35 @@
+// Stand-in for NGUI (TweenAlpha): tweens the alpha of the UIRect on (or under) its object.
+using UnityEngine;
+
+public class TweenAlpha : UITweener
+{
+	public float from = 1f;
+	public float to = 1f;
+	float mAlpha = 1f;
+
+	UIRect rect
+	{
+		get
+		{
+			UIRect r = GetComponent<UIRect>();
+			return r != null ? r : GetComponentInChildren<UIRect>();
+		}
+	}
+
+	public float value
+	{
+		get { UIRect r = rect; return r != null ? r.alpha : mAlpha; }
+		set { UIRect r = rect; if (r != null) r.alpha = value; else mAlpha = value; }
+	}
+
+	protected override void OnUpdate(float factor, bool isFinished) { value = Mathf.Lerp(from, to, factor); }
+
+	public static TweenAlpha Begin(GameObject go, float duration, float alpha)
+	{
+		TweenAlpha comp = Begin<TweenAlpha>(go, duration);
+		comp.from = comp.value;
+		comp.to = alpha;
+		if (duration <= 0f) { comp.Sample(1f, true); comp.enabled = false; }
+		return comp;
+	}
+}

@@ -1,0 +1,10 @@
+// Stand-in for the Unity engine (UnityEngine.RequireComponent): AddComponent adds the required component first.
+namespace UnityEngine
+{
+	[System.AttributeUsage(System.AttributeTargets.Class, AllowMultiple = true)]
+	public sealed class RequireComponent : System.Attribute
+	{
+		internal System.Type type;
+		public RequireComponent(System.Type requiredComponent) { type = requiredComponent; }
+	}
+}

@@ -1,0 +1,9 @@
+// Stand-in for Vectrosity LineType.
+namespace Vectrosity
+{
+	public enum LineType
+	{
+		Continuous,
+		Discrete
+	}
+}

@@ -1,0 +1,9 @@
+// Stand-in for XInputDotNetPure ButtonState.
+namespace XInputDotNetPure
+{
+	public enum ButtonState
+	{
+		Pressed,
+		Released
+	}
+}
