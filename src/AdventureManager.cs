@@ -1000,6 +1000,197 @@ public partial class AdventureManager : MonoBehaviour {
         StartCoroutine(LoadAdventureNow(a));
     }
 
+    /// <summary>
+    /// Loads an adventure into the level for play (an adventure to load is queued, or an online
+    /// game) or for editing. The data comes from its file when not held. The old level is cleared,
+    /// then tiles, props, markers, enemies, NPCs, triggers, logic, gates and spawners are placed in
+    /// that order, so each finds the tiles and props it refers to. isLoading is set throughout.
+    /// </summary>
+    IEnumerator LoadAdventureNow(Adventure a) {
+        isLoading = true;
+        bool play = !string.IsNullOrEmpty(GM.inst.adventureToLoad) || NM.inst.isOnlineGame;
+
+        if (a.data == null) {
+            loadingAdventureData = true;
+            FileIO.LoadBytesFromCloudIntoAdventure_User(UserManager.master, a, LoadAdventureData_Complete);
+            while (loadingAdventureData) {
+                yield return null;
+            }
+            if (a.data == null) {
+                if (play) {
+                    yield return StartCoroutine(FailLoadNow(a));
+                } else {
+                    GM.inst.ShowMessage(string.Format("ERROR: NO ADVENTURE DATA FOUND FOR {0}", a.name.ToUpper()), 0, 3);
+                }
+                isLoading = false;
+                yield break;
+            }
+        }
+
+        PropManager.inst.DestroyAllProps();
+        MarkerManager.inst.DestroyAllMarkers();
+        EnemyManager.inst.DestroyAllMarkers();
+        NPCManager.inst.DestroyAllMarkers();
+        LevelTriggerManager.inst.DestroyAllTriggers();
+        LogicBlock.DestroyAllLogicBlocks();
+        LogicSwitch.DestroyAllLogicSwitches();
+        LogicRandom.DestroyAllLogicRandoms();
+        LogicVFX.DestroyAllLogicVFX();
+        LogicCameraShake.DestroyAllCameraShakes();
+        LogicAudioClip.DestroyAllLogicAudios();
+        NotificationNode.DestroyAllNotificationNodes();
+        foreach (GoToNode g in new List<GoToNode>(GoToNode.goToNodes)) {
+            GoToNode.RemoveGoToNode(g);
+        }
+        MeshBuilder.inst.ClearLevelData(true);
+
+        currentAdventure = a;
+        ThemeManager.inst.SetCurrentTheme(a.themeid);
+        DayNightManager.inst.Begin(a.timeOfDayCached);
+        SetEffect((EnvEffectType)a.envEffect, a.envEffectAmount);
+
+        LevelManager lm = LevelManager.inst;
+        foreach (TileData td in a.data.tiledata) {
+            TileType tt = (TileType)td.t;
+            GameObject prefab = tt == TileType.Water ? lm.tileWaterPrefab : tt == TileType.Lava ? lm.tileLavaPrefab :
+                tt == TileType.Toxic ? lm.tileToxicPrefab : tt == TileType.Mud ? lm.tileMudPrefab : tt == TileType.Swamp ? lm.tileSwampPrefab :
+                tt == TileType.DarkWater ? lm.tileDarkWaterPrefab : tt == TileType.BrownWater ? lm.tileBrownWaterPrefab : lm.tilePrefab;
+            Tile t = ((GameObject)Instantiate(prefab, td.cB, Quaternion.identity)).GetComponent<Tile>();
+            if (t != null) {
+                td.GetTileFromData(ref t);
+                t.Load(false);
+            }
+        }
+        // Sorted by _ID, list positions match the tile ids that everything below stores.
+        List<Tile> tiles = MeshBuilder.inst._tiles;
+        tiles.Sort(SortTileID);
+        Tile._counter = tiles.Count;
+        MeshBuilder.inst.centerOfTiles = Vector3.zero;
+        foreach (Tile t in tiles) {
+            MeshBuilder.inst.centerOfTiles += t._centerBottom;
+            t.CullAfterLoad();
+        }
+        if (tiles.Count > 0) {
+            MeshBuilder.inst.centerOfTiles /= tiles.Count;
+        }
+        MeshBuilder.inst.centerOfTiles.y = -1.5f;
+
+        while (!MeshBuilder.inst.ready) {
+            yield return null;
+        }
+        MeshBuilder.inst.BuildMesh();
+
+        Func<int, Tile> tileAt = id => id > -1 && id < tiles.Count ? tiles[id] : null;
+
+        foreach (PropData pd in a.data.propdata) {
+            if (tileAt(pd.tID) == null) continue;
+            Prop p = PropManager.inst.AddProp(pd.a, ((PropType)pd.t).ToString(), tileAt(pd.tID), false, true);
+            if (p != null) {
+                pd.GetPropFromData(ref p);
+                if (p.blocksTile) {
+                    p.SetupTileExtents();
+                }
+                p.SetSelected(false);
+            }
+        }
+        foreach (MarkerData m in a.data.markerData) {
+            if (tileAt(m.tID) != null) MarkerManager.inst.AddMarker(m.t, tileAt(m.tID), false);
+        }
+        foreach (EnemyMarkerData em in a.data.enemyMarkerData) {
+            if (tileAt(em.tID) == null) continue;
+            EnemyMarker e = EnemyManager.inst.AddEnemyMarker(em.n, ((EnemyType)em.t).ToString(), tileAt(em.tID), em.data, false);
+            if (e != null) em.GetMarkerFromData(ref e);
+        }
+        foreach (NPCMarkerData nd in a.data.npcMarkerData) {
+            if (tileAt(nd.tID) == null) continue;
+            NPCMarker n = NPCManager.inst.AddNPC(nd.n, tileAt(nd.tID), false);
+            if (n != null) nd.GetMarkerFromData(ref n);
+        }
+        foreach (LevelTriggerData ld in a.data.levelTriggerData) {
+            if (tileAt(ld.tID) == null) continue;
+            LevelTrigger lt = ld.b == 1 ? LevelTriggerManager.inst.AddBlocker(tileAt(ld.tID), false) : LevelTriggerManager.inst.AddTrigger(tileAt(ld.tID), false);
+            if (lt != null) ld.GetLevelTriggerFromData(ref lt);
+        }
+        foreach (LogicBlockData d in a.data.logicBlocks) {
+            LogicBlock o = tileAt(d.tID) != null ? LogicBlock.AddLogicBlock(tileAt(d.tID)) : null;
+            if (o != null) d.GetLogicBlockFromData(ref o);
+        }
+        foreach (LogicSwitchData d in a.data.logicSwitches) {
+            LogicSwitch o = tileAt(d.tID) != null ? LogicSwitch.AddLogicSwitch(tileAt(d.tID)) : null;
+            if (o != null) d.GetLogicSwitchFromData(ref o);
+        }
+        foreach (LogicRandomData d in a.data.logicRandoms) {
+            LogicRandom o = tileAt(d.tID) != null ? LogicRandom.AddLogicRandom(tileAt(d.tID)) : null;
+            if (o != null) d.GetLogicRandomFromData(ref o);
+        }
+        foreach (LogicVFXData d in a.data.logicVFXs) {
+            LogicVFX o = tileAt(d.tID) != null ? LogicVFX.AddLogicVFX(tileAt(d.tID)) : null;
+            if (o != null) d.GetLogicVFXFromData(ref o);
+        }
+        foreach (LogicCameraShakeData d in a.data.cameraShakes) {
+            LogicCameraShake o = tileAt(d.tID) != null ? LogicCameraShake.AddCameraShake(tileAt(d.tID)) : null;
+            if (o != null) d.GetCameraShakeFromData(ref o);
+        }
+        foreach (LogicAudioClipData d in a.data.audioClips) {
+            LogicAudioClip o = tileAt(d.tID) != null ? LogicAudioClip.AddLogicAudio(tileAt(d.tID)) : null;
+            if (o != null) d.GetAudioClipFromData(ref o);
+        }
+        foreach (NotificationData d in a.data.notifications) {
+            NotificationNode o = tileAt(d.tID) != null ? NotificationNode.AddNotificationNode(tileAt(d.tID)) : null;
+            if (o != null) {
+                o.SetCustomName(d.n);
+                o.message = d.m;
+                o.messageDuration = d.d;
+                o.colour = d.c;
+            }
+        }
+        foreach (GoToNodeData d in a.data.goToNodes) {
+            GoToNode o = tileAt(d.tID) != null ? GoToNode.AddGoToNode(tileAt(d.tID)) : null;
+            if (o == null) continue;
+            o.nodeType = (GoToNodeType)d.t;
+            Marker target = tileAt(d.tgt) != null ? tileAt(d.tgt)._marker : null;
+            if (target != null && target._NPCMarker != null) {
+                o.AssignTarget(target._NPCMarker);
+            } else if (target != null && target._EnemyMarker != null) {
+                o.AssignTarget(target._EnemyMarker);
+            }
+        }
+        foreach (LogicGateData d in a.data.logicGateData) {
+            Prop p = tileAt(d.tID) != null ? tileAt(d.tID).AttachedProp : null;
+            LogicGate g = p != null ? p.logicGate : null;
+            if (g != null) {
+                d.RestoreGate(ref g);
+                g.SetConnections(true);
+            }
+        }
+        foreach (EnemySpawnerData d in a.data.spawnerData) {
+            Prop p = tileAt(d.tID) != null ? tileAt(d.tID).AttachedProp : null;
+            EnemySpawner es = p != null ? p.attachedEnemySpawner : null;
+            if (es == null) continue;
+            es.chosenEnemy1 = d.e1;
+            es.chosenEnemy2 = d.e2;
+            es.spawnCap = d.cap;
+            es.spawnFrequency = d.f;
+            es.allowEasy = d.easy;
+            es.allowNormal = d.normal;
+            es.allowHard = d.hard;
+            es.onKilled = d.killed;
+            for (int i = 0; i < es.onKilled.Count; i++) {
+                es.onKilled[i].OnLoaded();
+            }
+        }
+
+        if (!play) {
+            // Loaded for editing: the editor takes over the level.
+            GM.inst.state = GameState.Editor;
+            GM.inst.CloseMessage();
+            if (UIEditorStats.inst != null) {
+                UIEditorStats.inst.UpdateStats();
+            }
+        }
+        isLoading = false;
+    }
+
     public void ClearCurrentAdventure() {
         uTools.Log("Clear Adventure", Color.cyan);
         CreateAdventure();

@@ -704,6 +704,86 @@ public partial class CoroutineHandler : MonoBehaviour
 
 		return p_handler.StartCoroutine(GrabSpecificCampaign_Imp(id, callback));
 	}
+	static IEnumerator GrabSpecificCampaign_Imp(string id, Action<bool, string, string, Campaign> callback)
+	{
+		if (!IsFileNameSegment(id))
+		{
+			callback(false, id, null, null);
+			yield break;
+		}
+
+		string url = "http://game-host.example/flynn/campaign_retrieve_specific.php";
+
+		WWWForm form = new WWWForm();
+		form.AddField("userid", UserManager.master.identifier);
+		form.AddField("id", id);
+
+		float timer = 15;
+		CampaignTemp found = null;
+
+		using (WWW connection = new WWW(url, form))
+		{
+			while (timer > 0 && connection.isDone == false && GM.isQuitting == false)
+			{
+				timer -= Time.deltaTime;
+				yield return null;
+			}
+
+			if (GM.isQuitting)
+			{
+				yield break;
+			}
+
+			if (connection.isDone && connection.error == null && connection.text.Contains("ids")
+				&& !connection.text.Contains("Not Found") && !connection.text.Contains("FLYNN LIVES") && !connection.text.Contains("Could not connect"))
+			{
+				IList<CampaignTemp> temp = new Pathfinding.Serialization.JsonFx.JsonReader(connection.text, AdventureManager.inst.readerSettings).Deserialize(typeof(IList<CampaignTemp>)) as IList<CampaignTemp>;
+				if (temp != null && temp.Count > 0 && temp[0] != null && temp[0].id == id)
+				{
+					found = temp[0];
+				}
+			}
+		}
+
+		if (found == null)
+		{
+			callback(false, id, null, null);
+			yield break;
+		}
+
+		Campaign c = CampaignManager.inst.onlineCampaigns.Find(x => x.id == id);
+		if (c == null)
+		{
+			c = new Campaign();
+		}
+		c.CopyFromTemp(found);
+		c.state = AdventureState.PUBLISHED;
+
+		// Each adventure of the campaign comes down as GrabCampaignAdventure fetches one; the
+		// campaign joins the online list only when all of them arrived.
+		for (int i = 0; i < c.adventures.Count; i++)
+		{
+			UICampaignLoader.inst.downloadingMessage.text = string.Format("DOWNLOADING ADVENTURE {0} OF {1}...", i + 1, c.adventures.Count);
+			bool ok = false;
+			yield return p_handler.StartCoroutine(GrabCampaignAdventure_Imp(c.adventures[i], (success, aid) => ok = success));
+			if (GM.isQuitting)
+			{
+				yield break;
+			}
+			if (!ok)
+			{
+				callback(false, id, null, null);
+				yield break;
+			}
+		}
+
+		if (!CampaignManager.inst.onlineCampaigns.Contains(c))
+		{
+			CampaignManager.inst.onlineCampaigns.Add(c);
+		}
+		c.LoadProgress();
+		callback(true, id, c.adventures.Count > 0 ? c.adventures[0] : null, c);
+	}
 
 	public static Coroutine UpdateAdventure(Adventure a, string url, Action<Adventure, bool> callback)
 	{
@@ -861,5 +941,15 @@ public partial class CoroutineHandler : MonoBehaviour
 		}
 
 		return p_handler.StartCoroutine(UpdateAdventureList_Imp(theList, callback));
+	}
+	static IEnumerator UpdateAdventureList_Imp(List<Adventure> theList, Action<Adventure, bool> callback)
+	{
+		// One at a time: each adventure's data and map image are fetched and stored, then the
+		// callback reports it before the next starts.
+		for (int i = 0; i < theList.Count && GM.isQuitting == false; i++)
+		{
+			Adventure a = theList[i];
+			yield return p_handler.StartCoroutine(UpdateAdventure_Imp(a, string.Format("http://game-host.example/adventures/data_{0}", a.id), callback));
+		}
 	}
 }

@@ -357,7 +357,7 @@ public class FileIOPublish : MonoBehaviour
 
 		// The exit and spawn count only when the static current marker exists and still carries a
 		// Marker component.
-		bool hasExit = MarkerPlayerExit.currentMarker != null && MarkerPlayerExit.currentMarker.GetComponent<Marker>() != null;
+		bool hasExit = MarkerPlayerExit.currentExit != null && MarkerPlayerExit.currentExit.GetComponent<Marker>() != null;
 		bool markerSpawn = MarkerPlayerSpawn.currentMarker != null && MarkerPlayerSpawn.currentMarker.GetComponent<Marker>() != null;
 		bool keys = CheckKeys ();
 		bool tags = CheckTags();

@@ -448,7 +448,7 @@ public class MenuManager : MonoBehaviour
 
 		if(GM.inst.logoCounter >= 3 && menuLoaded && !CameraManager.inst.IsTweening)
 		{
-			if(NM.inst != null && NM.inst.isSetup == OnlineSetup.Ready)
+			if(NM.inst != null && NM.inst.isSetup == OnlineSetup.Setup)
 			{
 				if(AdventureManager.inst != null && (AdventureManager.inst.adventureListToGrab == null || AdventureManager.inst.adventureListToGrab.Count <= 0))
 				{

@@ -311,11 +311,16 @@ namespace UnityEngine
 				return null;
 			}
 			if (t != typeof(GameObject) && !typeof(Component).IsAssignableFrom(t)) return New(t);
-			var p = new GameObject(name) { on = false, owner = owner };
+			var p = new GameObject(name) { owner = owner };
 			if (t == typeof(GameObject)) return p;
 			if (t == typeof(Transform)) return p.transform;
-			return p.AddComponent(t);
+			Component made = p.AddComponent(t);
+			// A placeholder's own references are filled too, a level or two deep (a scroll view's scroll bar).
+			if (nest < 2) { nest++; Fill(made, p, 0); nest--; }
+			return made;
 		}
+
+		static int nest;
 
 		internal static object New(System.Type t)
 		{

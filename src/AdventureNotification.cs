@@ -1,0 +1,7 @@
+/// <summary>
+/// A server notice of a new adventure; creatorid tells whether a friend or a followed creator made it.
+/// </summary>
+public class AdventureNotification
+{
+	public string creatorid = string.Empty;
+}
