@@ -12,8 +12,8 @@ static class Program
 	// A scene is only a table: scene name -> the game's scripts on its root objects.
 	static readonly Dictionary<string, string[]> scenes = new Dictionary<string, string[]>
 	{
-		{ "__Boot", new[] { "SteamManager", "UserManager", "GM", "LoadingIcon", "NM", "IC", "PropManager", "EnemyManager", "SoundManager", "MusicManager",
-			"ThemeManager", "HintManager", "ItemProgressManager", "AdventureManager", "CoroutineHandler", "CampaignManager",
+		{ "__Boot", new[] { "SteamManager", "UserManager", "GM", "GM/UIOnlineServerListV3", "LoadingIcon isMaster=true", "NM", "IC", "PropManager", "EnemyManager", "SoundManager", "MusicManager",
+			"ThemeManager", "HintManager", "ItemProgressManager", "AdventureManager+AdventureTools", "CoroutineHandler", "CampaignManager",
 			"CustomisationManager", "AnalyticsManager", "MeshBuilder", "FeatherPath" } },
 		{ "__Setup03", new string[0] },
 		{ "_Menu", new[] { "MenuManager", "MapManager", "CameraManager", "DayNightManager", "CharacterClassSelect" } },
@@ -50,16 +50,39 @@ static class Program
 		return 0;
 	}
 
+	// An entry is "[Parent/]Script[+Script...] [field=value ...]": a root object (or a child of an
+	// object placed before it) named after its first script, holding those scripts, with the values
+	// the scene sets on them.
 	static void Place(string scene)
 	{
 		Console.WriteLine("scene " + scene);
-		string[] scripts;
-		if (!scenes.TryGetValue(scene, out scripts)) { Console.WriteLine("no such scene: " + scene); return; }
-		foreach (string name in scripts)
+		string[] entries;
+		if (!scenes.TryGetValue(scene, out entries)) { Console.WriteLine("no such scene: " + scene); return; }
+		var placed = new Dictionary<string, GameObject>();
+		foreach (string entry in entries)
 		{
-			Type t = typeof(GM).Assembly.GetType(name);
-			if (t == null) Console.WriteLine("no such script: " + name);
-			else Engine.Place(name, t);
+			string[] w = entry.Split(' ');
+			string[] path = w[0].Split('/');
+			List<Type> types = new List<Type>();
+			foreach (string name in path[path.Length - 1].Split('+'))
+			{
+				Type t = typeof(GM).Assembly.GetType(name);
+				if (t == null) Console.WriteLine("no such script: " + name);
+				else types.Add(t);
+			}
+			if (types.Count == 0) continue;
+			GameObject g = Engine.Place(types[0].Name, types.ToArray());
+			placed[g.name] = g;
+			if (path.Length > 1) g.transform.parent = placed[path[0]].transform;
+			for (int i = 1; i < w.Length; i++)
+			{
+				string[] kv = w[i].Split('=');
+				foreach (Type t in types)
+				{
+					var f = t.GetField(kv[0]);
+					if (f != null) f.SetValue(g.GetComponent(t), Convert.ChangeType(kv[1], f.FieldType, CultureInfo.InvariantCulture));
+				}
+			}
 		}
 	}
 
