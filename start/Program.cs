@@ -7,10 +7,10 @@ using System.Globalization;
 using System.IO;
 using UnityEngine;
 
-static class Program
+public static class Program
 {
 	// A scene is only a table: scene name -> the game's scripts on its root objects.
-	static readonly Dictionary<string, string[]> scenes = new Dictionary<string, string[]>
+	public static readonly Dictionary<string, string[]> scenes = new Dictionary<string, string[]>
 	{
 		{ "__Boot", new[] { "SteamManager", "UserManager", "GM", "GM/UIOnlineServerListV3", "LoadingIcon isMaster=true", "NM", "IC", "PropManager", "EnemyManager", "SoundManager", "MusicManager",
 			"ThemeManager", "HintManager", "ItemProgressManager", "AdventureManager+AdventureTools", "CoroutineHandler", "CampaignManager",
@@ -24,11 +24,9 @@ static class Program
 
 	static int Main(string[] args)
 	{
-		for (int i = 0; i + 1 < args.Length; i++) if (args[i] == "--data") Engine.dataFolder = Path.GetFullPath(args[i + 1]);
-		Directory.CreateDirectory(Engine.dataFolder);
-		Engine.sceneNames = new List<string>(scenes.Keys).ToArray();
-		Engine.sceneLoader = Place;
-		Engine.LoadScene(Engine.sceneNames[0]);
+		string data = Engine.dataFolder;
+		for (int i = 0; i + 1 < args.Length; i++) if (args[i] == "--data") data = args[i + 1];
+		Boot(data);
 		string line;
 		while (!Engine.quitRequested && (line = Console.ReadLine()) != null)
 		{
@@ -50,10 +48,20 @@ static class Program
 		return 0;
 	}
 
+	// Sets the data folder and loads scene 0 (the tests start the game this way too).
+	public static void Boot(string data)
+	{
+		Engine.dataFolder = Path.GetFullPath(data);
+		Directory.CreateDirectory(Engine.dataFolder);
+		Engine.sceneNames = new List<string>(scenes.Keys).ToArray();
+		Engine.sceneLoader = Place;
+		Engine.LoadScene(Engine.sceneNames[0]);
+	}
+
 	// An entry is "[Parent/]Script[+Script...] [field=value ...]": a root object (or a child of an
 	// object placed before it) named after its first script, holding those scripts, with the values
 	// the scene sets on them.
-	static void Place(string scene)
+	public static void Place(string scene)
 	{
 		Console.WriteLine("scene " + scene);
 		string[] entries;

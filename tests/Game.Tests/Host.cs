@@ -1,0 +1,28 @@
+using System;
+using System.IO;
+using UnityEngine;
+
+// The host's part for the tests: a fresh engine world with its own data folder, started as the
+// start starts the game (Program.Boot), and frames run until a condition holds.
+public static class Host
+{
+	public static string NewWorld()
+	{
+		Engine.Reset();
+		string data = Path.Combine(Path.GetTempPath(), "GameTests", Guid.NewGuid().ToString("N"));
+		Directory.CreateDirectory(data);
+		Engine.dataFolder = data;
+		return data;
+	}
+
+	public static void Boot()
+	{
+		Program.Boot(NewWorld());
+	}
+
+	public static bool RunUntil(Func<bool> done, int maxFrames = 2000)
+	{
+		for (int i = 0; i < maxFrames && !done(); i++) Engine.RunFrame();
+		return done();
+	}
+}
