@@ -22,6 +22,7 @@ public class AnalyticsManager : MonoBehaviour
 	void Awake()
 	{
 		inst = this;
+		DontDestroyOnLoad(this);
 	}
 
 	void Start()

@@ -25,6 +25,7 @@ public class CustomisationManager : MonoBehaviour
 	void Awake()
 	{
 		inst = this;
+		DontDestroyOnLoad(this);
 	}
 
 	public CustomisationItem GetItem(string id)

@@ -38,6 +38,7 @@ public class FeatherPath : MonoBehaviour
 	void Awake()
 	{
 		inst = this;
+		DontDestroyOnLoad(this);
 	}
 
 	/// <summary>

@@ -48,6 +48,7 @@ public class MeshBuilder : MonoBehaviour
 	void Awake()
 	{
 		inst = this;
+		DontDestroyOnLoad(this);
 		if (_tilesRoot == null)
 		{
 			_tilesRoot = new GameObject("Tiles").transform;

@@ -36,6 +36,8 @@ public class TileData
 
 	public TileData(Tile from)
 	{
+		// The ids are taken now, after the save has renumbered the tiles.
+		from.SetNeighbourIDs();
 		id = from._ID;
 		t = (int)from._Type;
 		cB = from._centerBottom;

@@ -73,8 +73,11 @@ public class User
 	{
 		object result = null;
 		FileIO.LoadBytesFromCloud_Validate_User(this, key, token, text => {
-			if (text != null)
-				result = new JsonReader(text, UserManager.inst.readerSettings).Deserialize(type);
+			if (text == null)
+				return;
+			// A file cut short can still hold the token; it counts as damaged too.
+			try { result = new JsonReader(text, UserManager.inst.readerSettings).Deserialize(type); }
+			catch (Exception e) { Debug.LogError(string.Format("DAMAGED {0}_{1}: {2}", identifier, key, e.Message)); }
 		});
 		return result;
 	}
@@ -112,6 +115,8 @@ public class User
 		Settings loaded = (Settings)Load("Settings.bytes", "playername", typeof(Settings));
 		if (loaded != null)
 			s = loaded;
+		if (s.globalStats == null)
+			s.globalStats = new PlayerStats();
 
 		List<Character> chars = (List<Character>)Load("Characters.bytes", "charClass", typeof(List<Character>));
 		if (chars != null)

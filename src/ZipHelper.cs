@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.IO.Compression;
 using System.Text;
@@ -31,9 +32,13 @@ public static class ZipHelper
 		try
 		{
 			using (GZipStream gz = new GZipStream(new MemoryStream(data), CompressionMode.Decompress))
-			using (StreamReader sr = new StreamReader(gz, Encoding.UTF8))
+			using (MemoryStream raw = new MemoryStream())
 			{
-				return sr.ReadToEnd();
+				gz.CopyTo(raw);
+				// A cut-off file inflates to a part of the text; the gzip trailer's length tells it apart.
+				if (data.Length < 18 || BitConverter.ToUInt32(data, data.Length - 4) != (uint)raw.Length)
+					return string.Empty;
+				return Encoding.UTF8.GetString(raw.ToArray());
 			}
 		}
 		catch (InvalidDataException)

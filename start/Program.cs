@@ -12,11 +12,12 @@ public static class Program
 	// A scene is only a table: scene name -> the game's scripts on its root objects.
 	public static readonly Dictionary<string, string[]> scenes = new Dictionary<string, string[]>
 	{
-		{ "__Boot", new[] { "SteamManager", "UserManager", "GM", "GM/UIOnlineServerListV3", "LoadingIcon isMaster=true", "NM", "IC", "PropManager", "EnemyManager", "SoundManager", "MusicManager",
-			"ThemeManager", "HintManager", "ItemProgressManager", "AdventureManager+AdventureTools", "CoroutineHandler", "CampaignManager",
+		{ "__Boot", new[] { "SteamManager", "UserManager", "GM", "GM/UIOnlineServerListV3", "UIOnlineServerListV3/UIOnlineServerButton+UIControllerKeys", "GM/GamepadManager", "LoadingIcon isMaster=true", "NM+PhotonView", "IC", "PropManager", "EnemyManager", "SoundManager", "MusicManager musicTracks=3",
+			"ThemeManager themes=1 themes.meshMaterials=3 themes.meshMaterials.blocks=1", "HintManager", "ItemProgressManager", "AdventureManager+AdventureTools", "CoroutineHandler", "CampaignManager",
 			"CustomisationManager", "AnalyticsManager", "MeshBuilder", "FeatherPath" } },
 		{ "__Setup03", new string[0] },
-		{ "_Menu", new[] { "MenuManager", "MapManager", "CameraManager", "DayNightManager", "CharacterClassSelect" } },
+		{ "_Menu", new[] { "MenuManager tilePrefab=@Tile playerHut=@/Door,CharacterMenu,BackPack,Loadout", "MapManager", "CameraManager _transform=1 cameraRotate=1 cameraPitch=1 cameraPosition=1 cameraPivot=1 cameraPivotXdelta=1 actualCamera=1 theCameras=1 cameraAA=1 cameraV=1 ao=1 inventoryLight=1 maskCameras=1 rotationDelta=1 positionDelta=1 positionDeltaMenu=1 lastFocusTime=1",
+			"DayNightManager", "CharacterClassSelect charButtons=4", "UIAdvancedSearch searchOrder=6", "UISettingsDisplay", "UICharacterPanelMenu id=0", "UICharacterPanelMenu id=1" } },
 		{ "_Adventure", new[] { "LevelManager", "UIManager", "LevelTriggerManager", "MarkerManager", "NPCManager", "PoolManager", "FileIOManager", "FileIOPublish" } },
 		{ "_DragonLair", new[] { "DragonController" } },
 		{ "_EndFrame", new string[0] },
@@ -74,7 +75,7 @@ public static class Program
 			List<Type> types = new List<Type>();
 			foreach (string name in path[path.Length - 1].Split('+'))
 			{
-				Type t = typeof(GM).Assembly.GetType(name);
+				Type t = typeof(GM).Assembly.GetType(name) ?? typeof(Engine).Assembly.GetType(name);
 				if (t == null) Console.WriteLine("no such script: " + name);
 				else types.Add(t);
 			}
@@ -85,13 +86,70 @@ public static class Program
 			for (int i = 1; i < w.Length; i++)
 			{
 				string[] kv = w[i].Split('=');
-				foreach (Type t in types)
-				{
-					var f = t.GetField(kv[0]);
-					if (f != null) f.SetValue(g.GetComponent(t), Convert.ChangeType(kv[1], f.FieldType, CultureInfo.InvariantCulture));
-				}
+				foreach (Type t in types) Set(g.GetComponent(t), kv[0], kv[1], g);
 			}
 		}
+	}
+
+	// A scene value: "field=value", "field=N" (a list or array of N blank entries), "field=@Script" (a
+	// prefab holding that script); "field.sub=value" sets sub on each entry of field.
+	static void Set(object o, string path, string value, GameObject g)
+	{
+		string[] p = path.Split(new[] { '.' }, 2);
+		var f = o.GetType().GetField(p[0]);
+		if (f == null) return;
+		if (p.Length > 1)
+		{
+			object v = f.GetValue(o);
+			if (v is System.Collections.IList) foreach (object e in (System.Collections.IList)v) Set(e, p[1], value, g);
+			else if (v != null) Set(v, p[1], value, g);
+			return;
+		}
+		bool many = f.FieldType.IsArray || typeof(System.Collections.IList).IsAssignableFrom(f.FieldType);
+		f.SetValue(o, value.StartsWith("@") ? Prefab(f.FieldType, f.Name, value.Substring(1)) : value.StartsWith(":") ? Part(f.FieldType, f.Name, value.Substring(1), g) : many ? Many(f.FieldType, int.Parse(value), g)
+			: Convert.ChangeType(value, f.FieldType, CultureInfo.InvariantCulture));
+	}
+
+	// A prefab field given as "@[Script][/Part,Part...]": the asset holding that game script (or none) and the
+	// named blank parts the code looks up in it, its fields filled as a scene's are.
+	static object Prefab(Type type, string name, string spec)
+	{
+		string[] w = spec.Split('/');
+		Type script = w[0] == "" ? typeof(GameObject) : typeof(GM).Assembly.GetType(w[0]);
+		UnityEngine.Object a = Resources.Load(name, script);
+		GameObject go = a as GameObject ?? ((Component)a).gameObject;
+		if (a is Component) Engine.FillSerializedFields((Component)a);
+		if (w.Length > 1) foreach (string part in w[1].Split(',')) ((GameObject)Resources.Load(name + "/" + part, typeof(GameObject))).transform.parent = go.transform;
+		return type == typeof(GameObject) ? go : type == typeof(Transform) ? go.transform : a;
+	}
+
+	// A part of the scene object given as ":Script[,Script...]" (engine or game scripts): a child named after the field holding them.
+	static object Part(Type type, string name, string spec, GameObject g)
+	{
+		var child = new GameObject(name);
+		child.transform.parent = g.transform;
+		foreach (string s in spec.Split(',')) child.AddComponent(typeof(GM).Assembly.GetType(s) ?? typeof(Engine).Assembly.GetType("UnityEngine." + s) ?? typeof(Engine).Assembly.GetType(s));
+		return type == typeof(GameObject) ? child : type == typeof(Transform) ? child.transform : (object)child.GetComponent(type);
+	}
+
+	// A list or array field given as a count: that many blank entries, objects as children of the scene object.
+	static object Many(Type type, int n, GameObject g)
+	{
+		Type e = type.IsArray ? type.GetElementType() : type.GetGenericArguments()[0];
+		var list = type.IsArray ? (System.Collections.IList)Array.CreateInstance(e, n) : (System.Collections.IList)Activator.CreateInstance(type);
+		for (int i = 0; i < n; i++)
+		{
+			object v = e.IsValueType ? Activator.CreateInstance(e) : null;
+			if (typeof(UnityEngine.Object).IsAssignableFrom(e))
+			{
+				var child = new GameObject(e.Name + i);
+				child.transform.parent = g.transform;
+				v = e == typeof(GameObject) ? child : e == typeof(Transform) ? child.transform : (object)child.AddComponent(e);
+			}
+			else if (!e.IsValueType) v = Activator.CreateInstance(e);
+			if (type.IsArray) list[i] = v; else list.Add(v);
+		}
+		return list;
 	}
 
 	static void Send(string[] w)

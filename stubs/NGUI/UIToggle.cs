@@ -1,4 +1,4 @@
-// Stand-in for NGUI (UIToggle): an on/off state that fires onChange, with radio groups; draws nothing.
+// Stand-in for NGUI (UIToggle): an on/off state that fires onChange, flipped by a click, with radio groups; draws nothing.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -36,6 +36,9 @@ public class UIToggle : MonoBehaviour
 		try { EventDelegate.Execute(onChange); }
 		finally { current = before; }
 	}
+
+	// A click (the OnClick message, as NGUI delivers it) flips the toggle.
+	void OnClick() { if (enabled) value = !value; }
 
 	void OnEnable() { list.Add(this); }
 

@@ -3,6 +3,7 @@ using System;
 
 namespace UnityEngine
 {
+	[System.Serializable]
 	public class AnimationCurve
 	{
 		Keyframe[] k = new Keyframe[0];

@@ -311,6 +311,7 @@ namespace UnityEngine
 				return null;
 			}
 			if (t != typeof(GameObject) && !typeof(Component).IsAssignableFrom(t)) return New(t);
+			if (t != typeof(Transform) && typeof(Component).IsAssignableFrom(t) && owner.GetComponent(t) != null) return owner.GetComponent(t);
 			var p = new GameObject(name) { owner = owner };
 			if (t == typeof(GameObject)) return p;
 			if (t == typeof(Transform)) return p.transform;

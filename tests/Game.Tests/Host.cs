@@ -9,6 +9,13 @@ public static class Host
 	public static string NewWorld()
 	{
 		Engine.Reset();
+		// The game's statics outlive the engine's reset: put back what a new process starts with.
+		PhotonNetwork.offlineMode = false;
+		PhotonNetwork.networkingPeer.State = PeerState.PeerCreated;
+		UserManager.users.Clear();
+		UserManager.master = UserManager.slave = null;
+		GM.theCharacters.Clear();
+		GM.isQuitting = false;
 		string data = Path.Combine(Path.GetTempPath(), "GameTests", Guid.NewGuid().ToString("N"));
 		Directory.CreateDirectory(data);
 		Engine.dataFolder = data;

@@ -1,0 +1,255 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text;
+using UnityEngine;
+using Xunit;
+
+// GM's word checks, the user's files (FileIO, ZipHelper), MeshBuilder, and loading a saved adventure.
+public class ManagerTests
+{
+	// The game at its menu, as the start leaves it.
+	static void BootToMenu()
+	{
+		Host.Boot();
+		Assert.True(Host.RunUntil(() => Application.loadedLevelName == "_Menu"));
+	}
+
+	static string Data(string name) { return Path.Combine(Engine.dataFolder, name); }
+	static string Cloud(string name) { return Path.Combine(Engine.dataFolder, "SteamCloud", name); }
+
+	// The host's part: each class's first unlock (inspector data of the boot scene).
+	static void GiveUnlocks()
+	{
+		foreach (Classes c in System.Enum.GetValues(typeof(Classes)))
+			ItemProgressManager.inst.unlockSequences.Add(new AbilityUnlockSequence { targetClass = c, upgrades = { new AbilityUnlockSequence.Upgrade() } });
+	}
+
+	[Fact]
+	public void Word_checks_sort_names_by_rule()
+	{
+		BootToMenu();
+		GM gm = GM.inst;
+		Assert.Equal(BadWordResult.OK, gm.CheckParagraph_New("SIR GALAHAD"));
+		Assert.Equal(BadWordResult.EMPTY, gm.CheckParagraph_New("   "));
+		Assert.Equal(BadWordResult.SHORT, gm.CheckParagraph_New("AL"));
+		Assert.Equal(BadWordResult.NONASCII, gm.CheckParagraph_New("BJÖRN"));
+		Assert.Equal(BadWordResult.PUNCTUATION, gm.CheckParagraph_New("O'BRIEN"));
+		Assert.Equal(BadWordResult.RESERVED, gm.CheckParagraph_New("TEST HERO"));
+		Assert.Equal(BadWordResult.BAD, gm.CheckParagraph_New("bigshithead"));
+		// A paragraph may use a reserved word; a banned one is still refused.
+		Assert.True(gm.CheckParagraph("A TEST OF COURAGE", 10));
+		Assert.False(gm.CheckParagraph("A TEST OF SHIT", 10));
+		Assert.True(gm.CheckName("ARIA") && gm.CheckCharName("ARIA"));
+		Assert.False(gm.CheckName("USER") || gm.CheckCharName("TWAT"));
+	}
+
+	[Fact]
+	public void Naming_a_character_refuses_a_bad_name_and_saves_a_good_one()
+	{
+		BootToMenu();
+		GiveUnlocks();
+		// The menu's error popup and control hints bar.
+		UIInputErrorMessage error = Engine.Place<UIInputErrorMessage>("InputError");
+		Engine.Place<UIControllerDisplay>("ControllerDisplay");
+		CharacterClassSelect select = Object.FindObjectOfType<CharacterClassSelect>();
+		select.currentUser = UserManager.master;
+		select.nameInput = Engine.Place<UIInputData>("NameInput");
+		select.selectedClass = Classes.Rogue;
+		string file = Data(UserManager.master.identifier + "_Characters.bytes");
+
+		GM.theCharacter.name = string.Empty;
+		select.nameInput.uiInput.value = "wanker";
+		select.Begin();
+		Engine.RunFrame();
+		Assert.NotEqual("WANKER", GM.theCharacter.name);
+		Assert.False(File.Exists(file));
+		Assert.Contains("BANNED", error.message.text);
+
+		select.nameInput.uiInput.value = " aria ";
+		select.Begin();
+		Assert.Equal("ARIA", GM.theCharacter.name);
+		Assert.Equal(Classes.Rogue, GM.theCharacter.charClass);
+		Assert.True(File.Exists(file));
+	}
+
+	[Fact]
+	public void User_saves_and_loads_back_with_a_character()
+	{
+		BootToMenu();
+		GiveUnlocks();
+		User u = new User("tester");
+		u.s.playername = "ARIA";
+		Character c = u.CreateCharacter();
+		c.name = "BRAN";
+		c.SetClass(Classes.Cleric);
+		u.SaveSettings();
+		u.Save_Characters();
+		Assert.True(File.Exists(Data("tester_Settings.bytes")) && File.Exists(Data("tester_Characters.bytes")));
+		Assert.True(File.Exists(Cloud("tester_Characters.bytes")));
+
+		User back = new User("tester");
+		back.LoadSettings();
+		Assert.Equal("ARIA", back.s.playername);
+		Assert.Single(back.characters);
+		Assert.Equal("BRAN", back.characters[0].name);
+		Assert.Equal(Classes.Cleric, back.characters[0].charClass);
+		Assert.Same(back, back.characters[0]._user);
+	}
+
+	[Fact]
+	public void Damaged_files_are_refused_and_text_keeps_its_letters()
+	{
+		BootToMenu();
+		string text = "Drachenhöhle — 龍の洞窟 🐉";
+		Assert.Equal(text, ZipHelper.UncompressString(ZipHelper.CompressString(text)));
+		Assert.Equal(string.Empty, ZipHelper.UncompressString(Encoding.UTF8.GetBytes("not zipped")));
+
+		User u = new User("damaged");
+		u.s.playername = "ARIA";
+		u.SaveSettings();
+		// A damaged cloud copy: the local copy is read instead.
+		File.WriteAllText(Cloud("damaged_Settings.bytes"), "junk");
+		User back = new User("damaged");
+		back.LoadSettings();
+		Assert.Equal("ARIA", back.s.playername);
+		// Both copies damaged, or valid data without the token: the settings stay new.
+		File.WriteAllBytes(Data("damaged_Settings.bytes"), ZipHelper.CompressString("{\"other\":1}"));
+		back = new User("damaged");
+		back.LoadSettings();
+		Assert.NotEqual("ARIA", back.s.playername);
+		Assert.True(back.settingsLoaded);
+		// A file cut short (a save interrupted) may still hold the token: the settings stay new.
+		u.SaveSettings();
+		byte[] half = File.ReadAllBytes(Data("damaged_Settings.bytes"));
+		half = half.Take(half.Length / 2).ToArray();
+		File.WriteAllBytes(Data("damaged_Settings.bytes"), half);
+		File.WriteAllBytes(Cloud("damaged_Settings.bytes"), half);
+		back = new User("damaged");
+		back.LoadSettings();
+		Assert.NotEqual("ARIA", back.s.playername);
+	}
+
+	// The host's part: a theme asset with three ground materials, put on the theme manager.
+	static void GiveTheme()
+	{
+		Theme th = new GameObject("Theme").AddComponent<Theme>();
+		for (int i = 0; i < 3; i++)
+			th.meshMaterials.Add(new MeshMaterial { id = i, name = "Ground" + i, blocks = new List<Block> { new Block() } });
+		th.defaultDirt = th.meshMaterials[0];
+		ThemeManager.inst.themes = new List<Theme> { th };
+		ThemeManager.inst.SetCurrentTheme(0);
+	}
+
+	// The host's part: a tile prefab (the tile, its collider, its navpoint child).
+	static GameObject TilePrefab()
+	{
+		Tile t = (Tile)Resources.Load("Test/Tile", typeof(Tile));
+		if (t._navpoint != null) return t.gameObject;
+		t.gameObject.AddComponent<BoxCollider>();
+		t.gameObject.tag = "Tile";
+		t._mask = t.gameObject.AddComponent<Renderer>();
+		t._navpoint = new GameObject("Navpoint").transform;
+		t._navpoint.parent = t.transform;
+		t._meshMaterial = new MeshMaterial { blocks = new List<Block> { new Block() } };
+		return t.gameObject;
+	}
+
+	// A ground tile loaded at (x, 0, z), one unit thick, as a level load places it.
+	static Tile PlaceTile(float x, float z)
+	{
+		Tile t = ((GameObject)Object.Instantiate(TilePrefab(), new Vector3(x, 0f, z), Quaternion.identity)).GetComponent<Tile>();
+		t._Type = TileType.Level;
+		t._ID = Tile._counter++;
+		t._centerBottom = new Vector3(x, 0f, z);
+		t._centerTop = new Vector3(x, 1f, z);
+		t.Load(false);
+		return t;
+	}
+
+	static Mesh MeshOf(int id) { return MeshBuilder.inst.transform.Find("Mesh_" + id).GetComponent<MeshFilter>().mesh; }
+
+	[Fact]
+	public void MeshBuilder_builds_added_tiles_and_drops_a_removed_one()
+	{
+		BootToMenu();
+		GiveTheme();
+		// The boot scene's mesh builder serves the menu and the levels after it.
+		MeshBuilder mb = MeshBuilder.inst;
+		Assert.True(mb);
+		mb.ClearLevelData(true);
+		Tile[] tiles = { PlaceTile(0, 0), PlaceTile(1, 0), PlaceTile(2, 0) };
+		Assert.Same(mb._tilesRoot, tiles[0].transform.parent);
+		mb.BuildMesh();
+		Assert.Equal(3, mb._tiles.Count);
+		Assert.Equal(3, mb.tileCount[0]);
+		Mesh tops = MeshOf(0), sides = MeshOf(mb.dirtSidesMeshID);
+		Assert.Equal(3 * 4, tops.vertices.Length);
+		Assert.Equal(3 * 6, tops.triangles.Length);
+		int sideTriangles = sides.triangles.Length;
+		Assert.True(sideTriangles > 0);
+
+		mb.RemoveTile(tiles[1], true, true);
+		Assert.Equal(2, mb._tiles.Count);
+		Assert.Equal(2 * 4, MeshOf(0).vertices.Length);
+		Assert.Equal(2 * 6, MeshOf(0).triangles.Length);
+		Assert.True(MeshOf(mb.dirtSidesMeshID).triangles.Length < sideTriangles);
+		Engine.RunFrame();
+		Assert.False(tiles[1]);
+	}
+
+	[Fact]
+	public void LoadAdventureNow_loads_a_saved_adventure_into_the_level()
+	{
+		BootToMenu();
+		GiveTheme();
+		// The level's managers, and a prop template as the prop catalogue holds it.
+		LevelManager lm = Engine.Place<LevelManager>("LevelManager");
+		lm.tilePrefab = TilePrefab();
+		Engine.Place<MarkerManager>("MarkerManager");
+		Engine.Place<NPCManager>("NPCManager");
+		Engine.Place<LevelTriggerManager>("LevelTriggerManager");
+		Prop barrel = (Prop)Resources.Load("Props/Barrel01", typeof(Prop));
+		barrel.type = PropType.BARREL;
+		if (barrel.tileBlockArea == null) barrel.tileBlockArea = barrel.gameObject.AddComponent<Renderer>();
+		PropManager.inst._allPropObjects["BARREL"] = new List<Prop> { barrel };
+
+		// An adventure made in the editor and saved by the game.
+		AdventureManager am = AdventureManager.inst;
+		Adventure a = new Adventure { id = "cave01", name = "CAVE", data = new AdventureData() };
+		am.currentAdventure = a;
+		MeshBuilder.inst.ClearLevelData(true);
+		Tile[] tiles = { PlaceTile(0, 0), PlaceTile(1, 0), PlaceTile(2, 0) };
+		foreach (Tile t in tiles) t.FindNeighbours(false);
+		Assert.NotNull(PropManager.inst.AddProp("Barrel01", "BARREL", tiles[1], false));
+		Assert.NotNull(MarkerManager.inst.AddMarker("PlayerSpawn", tiles[2], false));
+		am.Save_Adventure();
+		Assert.True(File.Exists(Data("cave01.bytes")));
+
+		// Loaded back from its file into the level.
+		a.data = null;
+		am.LoadAdventure(a);
+		Assert.True(Host.RunUntil(() => !am.isLoading, 200));
+		Assert.Equal(3, MeshBuilder.inst._tiles.Count);
+		Assert.DoesNotContain(tiles[0], MeshBuilder.inst._tiles);
+		List<Tile> level = MeshBuilder.inst._tiles;
+		Assert.Equal(new Vector3(2f, 1f, 0f), level[2]._centerTop);
+		// The row keeps its links: the middle tile lies right of the first and left of the last.
+		Assert.Same(level[1], level[0]._neighbours[2]);
+		Assert.Same(level[1], level[2]._neighbours[6]);
+		Assert.Null(level[0]._neighbours[6]);
+		Prop p = PropManager.inst._props.Single(x => x);
+		Assert.Equal("Barrel01", p.name);
+		Assert.Same(MeshBuilder.inst._tiles[1], p.tile);
+		Marker m = MarkerManager.inst._markers.Single(x => x);
+		Assert.Equal("PlayerSpawn", m.type);
+		Assert.Same(m, MeshBuilder.inst._tiles[2]._marker);
+		Assert.Equal(GameState.Editor, GM.inst.state);
+
+		// An adventure whose file is gone: the editor says so and keeps its level.
+		am.LoadAdventure(new Adventure { id = "gone01", name = "gone" });
+		Assert.True(Host.RunUntil(() => !am.isLoading, 200));
+		Assert.Contains("NO ADVENTURE DATA FOUND FOR GONE", GM.inst.messageLabel.text);
+		Assert.Equal(3, MeshBuilder.inst._tiles.Count);
+	}
+}

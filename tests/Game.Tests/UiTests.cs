@@ -1,0 +1,150 @@
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+// The game's UI panels through the calls the game makes on them.
+public class UiTests
+{
+	static T[] Many<T>(int n) where T : Component
+	{
+		T[] a = new T[n];
+		for (int i = 0; i < n; i++) a[i] = Engine.Place<T>(typeof(T).Name + i);
+		return a;
+	}
+
+	// The real start, up to the world-map menu (game statics from an earlier test don't count).
+	internal static void BootToMenu()
+	{
+		Host.Boot();
+		Assert.True(Host.RunUntil(() => Application.loadedLevelName == "_Menu"));
+		Engine.RunFrames(2);
+	}
+
+	// The adventure scene's level manager, with the renderers its editor visuals hold.
+	internal static LevelManager Level()
+	{
+		GameObject g = new GameObject("LevelManager");
+		g.SetActive(false);
+		LevelManager lm = g.AddComponent<LevelManager>();
+		Engine.FillSerializedFields(lm);
+		foreach (Component c in new Component[] { lm.indicator, lm._groundMesh, lm.marquee })
+			c.gameObject.AddComponent<SkinnedMeshRenderer>();
+		g.SetActive(true);
+		return lm;
+	}
+
+	// The player prefab: body, collider and controller, for a local hero in the given input mode.
+	internal static CharController Hero(InputMode mode)
+	{
+		GameObject g = new GameObject("Player");
+		g.SetActive(false);
+		g.AddComponent<Rigidbody>();
+		g.AddComponent<CapsuleCollider>();
+		CharController c = g.AddComponent<CharController>();
+		// The markers the prefab holds as objects of their own (the hero hides them).
+		c.pickupPlaceTransform = new GameObject("PickupPlace").transform;
+		c.rangedTargetTransform = new GameObject("RangedTarget").transform;
+		Engine.FillSerializedFields(c);
+		c._renderer = g.AddComponent<SkinnedMeshRenderer>();
+		c.rpgCharacter = new Character { inputMode = mode, controllerID = 0, controller = c };
+		g.SetActive(true);
+		c.isReady = true;
+		return c;
+	}
+
+	// Job: pause and resume play. Escape pauses through the hero's own input (time stops, the
+	// menu opens); Resume on the menu closes it and time runs again.
+	[Fact]
+	public void Pause_menu_opens_from_the_hero_and_resume_closes_it()
+	{
+		BootToMenu();
+		Level();
+		UIPauseMenu menu = Engine.Place<UIPauseMenu>("PauseMenu");
+		CharController hero = Hero(InputMode.Mouse);
+		GM.inst.state = GameState.Game;
+		Engine.RunFrames(2);
+
+		Input.SetKey(KeyCode.Escape, true); Engine.RunFrame();
+		Input.SetKey(KeyCode.Escape, false); Engine.RunFrames(5);
+		Assert.True(hero.isPaused && menu.root.activeSelf);
+		Assert.Equal(0f, Time.timeScale);
+
+		menu.OnClickedResume();
+		Engine.RunFrames(5);
+		Assert.False(hero.isPaused || menu.root.activeSelf);
+		Assert.Equal(1f, Time.timeScale);
+	}
+
+	// Job: configure a blocker in the editor. A blocker placed on the selected tile fills the
+	// inspector; the inspector's toggle and name box write back to the blocker.
+	[Fact]
+	public void Blocker_inspector_fills_from_the_placed_blocker_and_writes_back()
+	{
+		BootToMenu();
+		if (GM.theCharacter == null) UserManager.master.characters.Add(new Character());
+		Engine.Place<UIControllerDisplay>("ControllerDisplay");
+		LevelManager lm = Level();
+		LevelTriggerManager triggers = Engine.Place<LevelTriggerManager>("LevelTriggerManager");
+		GameObject prefab = new GameObject("Blocker");
+		triggers.blockerPrefab = prefab.AddComponent<LevelBlocker>();
+		Engine.FillSerializedFields(triggers.blockerPrefab);
+		UIInputData nameInput = Engine.Place<UIInputData>("NameInput");
+		nameInput.uiType = InputValueType.SpecialCharName;
+		Engine.Place<UIControlPosition>("PositionControl");
+		UIBlockerInspector ui = Engine.Place<UIBlockerInspector>("BlockerInspector");
+		Tile tile = Engine.Place<Tile>("Tile");
+		tile._Type = TileType.Level;
+		LevelBlocker blocker = triggers.AddBlocker(tile);
+		blocker.customName = "GATE";
+		// The tile under the editor's cursor.
+		typeof(LevelManager).GetField("oldTile", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(lm, tile);
+		lm.currentEditSubMode = EditSubModes.BlockerPlacement;
+
+		lm.OnSelectedNewTile();
+		Assert.True(ui.root.activeSelf);
+		Assert.Same(blocker, ui.cachedBlocker);
+		Assert.Equal("GATE", nameInput.uiInput.value);
+		Assert.Contains("BLOCKED", ui.startStateLabel.text);
+
+		ui.OnToggledStartsBlocked();
+		nameInput.uiInput.value = "north gate";
+		nameInput.OnInputChanged();
+		ui.OnSubmitName();
+		Assert.False(blocker.startsBlocked);
+		Assert.Contains("OPEN", ui.startStateLabel.text);
+		Assert.Equal("NORTH GATE", blocker.customName);
+	}
+
+	// Job: play a campaign. The world-map tile lists the campaign: known adventures by name, the
+	// missing one as downloading, those past the best one reached locked.
+	[Fact]
+	public void CampaignLoader_lists_a_campaigns_adventures()
+	{
+		BootToMenu();
+		AdventureManager.inst.adventuresCampaign.Add(new Adventure { id = "a1", name = "First Cave" });
+		AdventureManager.inst.adventuresCampaign.Add(new Adventure { id = "a2", name = "Second Cave" });
+		Campaign c = new Campaign { name = "Tour", adventures = new List<string> { "a1", "a2", "a3" } };
+		CampaignManager.inst.onlineCampaigns.Add(c);
+		CampaignManager.inst.progress.Add(new CampaignProgress { id = c.id, adventureIndex = 0, adventureBest = 0 });
+
+		GameObject g = new GameObject("CampaignLoader");
+		UICampaignLoader ui = g.AddComponent<UICampaignLoader>();
+		ui.adventureRows = new GameObject[4];
+		for (int i = 0; i < 4; i++) ui.adventureRows[i] = new GameObject("row" + i);
+		ui.adventureNames = Many<UILabel>(4);
+		ui.adventureKeys = Many<UIControllerKeys>(4);
+		Engine.FillSerializedFields(ui);
+
+		ui.Populate(c, true);
+		Engine.RunFrames(5);
+
+		Assert.True(ui.open && ui.root.activeSelf);
+		Assert.Equal("TOUR", ui.campaignName.text);
+		Assert.Equal(new[] { true, true, true, false }, System.Array.ConvertAll(ui.adventureRows, r => r.activeSelf));
+		Assert.Contains("FIRST CAVE", ui.adventureNames[0].text);
+		Assert.Contains("SECOND CAVE", ui.adventureNames[1].text);
+		Assert.Contains("DOWNLOADING", ui.adventureNames[2].text);
+		Assert.Equal(new[] { false, true, true }, new[] { ui.adventureKeys[0].disabled, ui.adventureKeys[1].disabled, ui.adventureKeys[2].disabled });
+		Assert.Same(c, CampaignManager.inst.currentCampaign);
+	}
+}
