@@ -1044,6 +1044,14 @@ public partial class AdventureManager : MonoBehaviour {
         }
         MeshBuilder.inst.ClearLevelData(true);
 
+        // A new adventure is a copy of the empty template with an id and level data of its own, so
+        // saving it writes neither over the template nor under its id "default".
+        if (a == empty) {
+            a = new Adventure();
+            a.CopyFrom(empty);
+            a.id = Pathfinding.Util.Guid.NewGuid().ToString();
+            a.data = LoadAdventureDataFromResources("AdventureData/DefaultLevelData");
+        }
         currentAdventure = a;
         ThemeManager.inst.SetCurrentTheme(a.themeid);
         DayNightManager.inst.Begin(a.timeOfDayCached);

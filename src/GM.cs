@@ -220,6 +220,8 @@ public class GM : MonoBehaviour
 		}
 		FadeToBlack(true);
 		yield return new WaitForSeconds(delay);
+		// Each scene change keeps the users' files up to date (the characters save with their own changes).
+		UserManager.inst.SaveAllUserData(false);
 		Application.LoadLevel(level);
 	}
 
@@ -403,6 +405,8 @@ public class GM : MonoBehaviour
 	{
 		waitForInput = false;
 		NGUITools.SetActive(loadingDragonRoot, false);
+		// Continuing past the lair's loading screen starts the fight, which spends the ticket.
+		DragonController.inst.BeginDragonEncounter();
 	}
 
 	public void OpenContinueButton()

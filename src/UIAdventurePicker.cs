@@ -11,6 +11,7 @@ public class UIAdventurePicker : MonoBehaviour
 
 	public UILabel[] rows;
 	public UIContainer container;
+	List<Adventure> choices = new List<Adventure>();
 
 	void Awake()
 	{
@@ -28,7 +29,7 @@ public class UIAdventurePicker : MonoBehaviour
 			return;
 
 		Campaign c = CampaignManager.inst.currentCampaign;
-		List<Adventure> choices = AdventureManager.inst.adventuresLocal.FindAll(p => !c.adventures.Contains(p.id) && (string.IsNullOrEmpty(p.campaignID) || p.campaignID == c.id));
+		choices = AdventureManager.inst.adventuresLocal.FindAll(p => !c.adventures.Contains(p.id) && (string.IsNullOrEmpty(p.campaignID) || p.campaignID == c.id));
 		for (int i = 0; i < rows.Length; i++)
 		{
 			NGUITools.SetActive(rows[i].cachedGameObject, i < choices.Count);
@@ -36,5 +37,21 @@ public class UIAdventurePicker : MonoBehaviour
 				rows[i].text = choices[i].name.ToUpper();
 		}
 		GamepadManager.inst.SetUIContainer(container, true);
+	}
+
+	/// <summary>
+	/// A picked row's adventure joins the current campaign (at most five) and belongs to it from
+	/// then on; the picker closes and the campaign's list is shown again.
+	/// </summary>
+	public void OnPick(int row)
+	{
+		Campaign c = CampaignManager.inst.currentCampaign;
+		if (c == null || row < 0 || row >= choices.Count || c.adventures.Count >= 5)
+			return;
+		c.adventures.Add(choices[row].id);
+		choices[row].campaignID = c.id;
+		AdventureManager.inst.Save_InternalAdventures(AdventureType.Local);
+		UIPanelLoadCampaignMenu.inst.CloseAAdventurePicker();
+		UIPanelLoadCampaignMenu.inst.PoplateCampaignAdventureList();
 	}
 }

@@ -30,4 +30,11 @@ public class UIButtonLoadLevelModerator : MonoBehaviour
 		_transform.localPosition = new Vector3(0, -40 * index, 0);
 		NGUITools.SetActive(gameObject, true);
 	}
+
+	// A click on the row opens its adventure in the editor, fetched with the moderation grab.
+	public void OnClick()
+	{
+		if (item != null)
+			AdventureManager.inst.adventureTools.RetrieveSingleAdventureMods(item.id);
+	}
 }

@@ -111,6 +111,8 @@ public class UICampaignLoader : MonoBehaviour
 	public void Close()
 	{
 		open = false;
+		// The continue press closes the campaign's loading screen in place of the adventure's.
+		GM.inst.waitForInput = false;
 		NGUITools.SetActive(root, false);
 	}
 
@@ -131,6 +133,8 @@ public class UICampaignLoader : MonoBehaviour
 
 	void SetLoading()
 	{
+		// As the adventure's loading screen, the level waits for the continue press.
+		GM.inst.waitForInput = true;
 		NGUITools.SetActive(playButton, false);
 		NGUITools.SetActive(closeButton, false);
 		ShowMessage("LOADING ADVENTURE...");

@@ -99,6 +99,9 @@ public class User
 
 	public void Save_Dragon()
 	{
+		// A fight under way leaves its wounds on the master's dragon for the next one.
+		if (this == UserManager.master && DragonController.inst != null && !DragonController.inst.dead)
+			dragon.health = (uint)DragonController.inst.Health;
 		Save("Dragon.bytes", dragon);
 	}
 

@@ -12,14 +12,25 @@ public static class Program
 	// A scene is only a table: scene name -> the game's scripts on its root objects.
 	public static readonly Dictionary<string, string[]> scenes = new Dictionary<string, string[]>
 	{
-		{ "__Boot", new[] { "SteamManager", "UserManager", "GM", "GM/UIOnlineServerListV3", "UIOnlineServerListV3/UIOnlineServerButton+UIControllerKeys", "GM/GamepadManager", "LoadingIcon isMaster=true", "NM+PhotonView", "IC", "PropManager", "EnemyManager", "SoundManager", "MusicManager musicTracks=3",
+		{ "__Boot", new[] { "SteamManager", "UserManager", "GM controllerSwitcher=-:UIControllerSwitch", "GM/UIOnlineServerListV3", "UIOnlineServerListV3/UIOnlineServerButton+UIControllerKeys", "GM/GamepadManager", "GM/UIControllerInfo", "LoadingIcon isMaster=true", "NM+PhotonView", "IC", "PropManager", "EnemyManager", "SoundManager menuSfxClips=7", "MusicManager musicTracks=3",
 			"ThemeManager themes=1 themes.meshMaterials=3 themes.meshMaterials.blocks=1", "HintManager", "ItemProgressManager", "AdventureManager+AdventureTools", "CoroutineHandler", "CampaignManager",
 			"CustomisationManager", "AnalyticsManager", "MeshBuilder", "FeatherPath" } },
 		{ "__Setup03", new string[0] },
 		{ "_Menu", new[] { "MenuManager tilePrefab=@Tile playerHut=@/Door,CharacterMenu,BackPack,Loadout", "MapManager", "CameraManager _transform=1 cameraRotate=1 cameraPitch=1 cameraPosition=1 cameraPivot=1 cameraPivotXdelta=1 actualCamera=1 theCameras=1 cameraAA=1 cameraV=1 ao=1 inventoryLight=1 maskCameras=1 rotationDelta=1 positionDelta=1 positionDeltaMenu=1 lastFocusTime=1",
-			"DayNightManager", "CharacterClassSelect charButtons=4", "UIAdvancedSearch searchOrder=6", "UISettingsDisplay", "UICharacterPanelMenu id=0", "UICharacterPanelMenu id=1" } },
-		{ "_Adventure", new[] { "LevelManager", "UIManager", "LevelTriggerManager", "MarkerManager", "NPCManager", "PoolManager", "FileIOManager", "FileIOPublish" } },
-		{ "_DragonLair", new[] { "DragonController" } },
+			"DayNightManager", "CharacterClassSelect charButtons=4 classStats=4 keys=4 _container=:UIContainer", "UIControllerDisplay id=0", "UIAdvancedSearch searchOrder=6", "UISettingsDisplay", "UICharacterPanelMenu id=0", "UICharacterPanelMenu id=1" } },
+		{ "_Adventure", new[] { "LevelManager marquee=:Renderer indicator=:Rigidbody,Renderer _groundMesh=:MeshFilter,Renderer", "UIManager editorStatusPanel=:UITogglePanel", "LevelTriggerManager", "MarkerManager", "NPCManager", "PoolManager", "FileIOManager",
+			"FileIOPublish+UIContainer difficultyColors=5 diffButtons=4 adventureNameField=:UIInputData playerNameField=:UIInputData adventureDescField=:UIInputData",
+			"CameraManager _transform=1 targetTransform=1 cameraRotate=2 cameraPitch=2 cameraPosition=2 cameraPivot=2 cameraPivotXdelta=2 actualCamera=2 theCameras=2 theCameras.tag=MainCamera cameraAA=2 cameraV=2 ao=2 inventoryLight=2 maskCameras=2 rotationDelta=2 positionDelta=2 positionDeltaMenu=2 zoomPositionDelta=2 zoomRotationDelta=2 lastFocusTime=2",
+			"DayNightManager", "UIEditorStats", "UIControllerDisplay id=0", "UIPanelPlayerStatsDetails magicOverlays=4", "UICharacterPanel", "UIItemDisplay widgetInfo=2", "UIItemPickupPanel", "UIPlayerInfo", "UICharacterDamageBorder", "UISecondaryAttack",
+			"UIHintManager", "UIKeyManager _keys=5 keyColorsOff=5", "UIDropInMessage", "UIPlayerArrow id=0", "UIPlayerArrow id=1", "UIAlertBox container=:UIContainer buttonCancel=:UIControllerKeys buttonConfirm=:UIControllerKeys buttonCancelLabel=:UILabel^buttonCancel buttonOKLabel=:UILabel^buttonConfirm", "UIGameOverPanel container=:UIContainer characterStats=4 characterStatsTotal=:UIGameOverCharacterStat ugcInfo=2 table=:UITableCentre closeButtonKey=:UIControllerKeys rateGood=:UIControllerKeys rateBad=:UIControllerKeys rateNeutral=:UIControllerKeys rateReport=:UIControllerKeys rateComment=:UIControllerKeys buttonFavourites=:UIControllerKeys buttonFavouriteAdventure=:UIControllerKeys buttonTags=:UIControllerKeys",
+			"UITagManager _containter=:UIContainer tags=3 selectedTags=3", "UICommentAdventure container=:UIContainer reportDescField=:UIInputData reportItems=4 downRouteKeys=2",
+			"UIReportAdventure container=:UIContainer reportDescField=:UIInputData reportItems=4 reportDefinitions=4",
+			"UICheckpoint root=2 rootT=2 healthBars=2 healthAmount=2 healthRoot=2 healthMessage=2" } },
+		{ "_DragonLair", new[] { "DragonController+UnityEngine.Animator roarClips=3", "LevelManager marquee=:Renderer indicator=:Rigidbody,Renderer _groundMesh=:MeshFilter,Renderer", "UIManager editorStatusPanel=:UITogglePanel", "LevelTriggerManager", "MarkerManager", "NPCManager", "PoolManager",
+			"CameraManager _transform=1 targetTransform=1 cameraRotate=2 cameraPitch=2 cameraPosition=2 cameraPivot=2 cameraPivotXdelta=2 actualCamera=2 theCameras=2 theCameras.tag=MainCamera cameraAA=2 cameraV=2 ao=2 inventoryLight=2 maskCameras=2 rotationDelta=2 positionDelta=2 positionDeltaMenu=2 zoomPositionDelta=2 zoomRotationDelta=2 lastFocusTime=2",
+			"DayNightManager", "UIControllerDisplay id=0", "UIPanelPlayerStatsDetails magicOverlays=4", "UICharacterPanel", "UIItemDisplay widgetInfo=2", "UIItemPickupPanel", "UIPlayerInfo", "UICharacterDamageBorder", "UISecondaryAttack",
+			"UIHintManager", "UIKeyManager _keys=5 keyColorsOff=5", "UIDropInMessage", "UIPlayerArrow id=0", "UIAlertBox container=:UIContainer buttonCancel=:UIControllerKeys buttonConfirm=:UIControllerKeys buttonCancelLabel=:UILabel^buttonCancel buttonOKLabel=:UILabel^buttonConfirm",
+			"UIDragonDisplay", "UIDragonGameOver", "UIDragonComplete" } },
 		{ "_EndFrame", new string[0] },
 	};
 
@@ -97,6 +108,8 @@ public static class Program
 	{
 		string[] p = path.Split(new[] { '.' }, 2);
 		var f = o.GetType().GetField(p[0]);
+		var prop = f == null && p.Length == 1 ? o.GetType().GetProperty(p[0]) : null;
+		if (prop != null) prop.SetValue(o, Convert.ChangeType(value, prop.PropertyType, CultureInfo.InvariantCulture));
 		if (f == null) return;
 		if (p.Length > 1)
 		{
@@ -105,8 +118,10 @@ public static class Program
 			else if (v != null) Set(v, p[1], value, g);
 			return;
 		}
+		// "field=-:Script": a part that starts inactive (a panel the game switches on later).
+		if (value.StartsWith("-:")) { object v = Part(f.FieldType, f.Name, value.Substring(2), g, o); f.SetValue(o, v); (v as GameObject ?? ((Component)v).gameObject).SetActive(false); return; }
 		bool many = f.FieldType.IsArray || typeof(System.Collections.IList).IsAssignableFrom(f.FieldType);
-		f.SetValue(o, value.StartsWith("@") ? Prefab(f.FieldType, f.Name, value.Substring(1)) : value.StartsWith(":") ? Part(f.FieldType, f.Name, value.Substring(1), g) : many ? Many(f.FieldType, int.Parse(value), g)
+		f.SetValue(o, value.StartsWith("@") ? Prefab(f.FieldType, f.Name, value.Substring(1)) : value.StartsWith(":") ? Part(f.FieldType, f.Name, value.Substring(1), g, o) : many ? Many(f.FieldType, int.Parse(value), g)
 			: Convert.ChangeType(value, f.FieldType, CultureInfo.InvariantCulture));
 	}
 
@@ -123,16 +138,19 @@ public static class Program
 		return type == typeof(GameObject) ? go : type == typeof(Transform) ? go.transform : a;
 	}
 
-	// A part of the scene object given as ":Script[,Script...]" (engine or game scripts): a child named after the field holding them.
-	static object Part(Type type, string name, string spec, GameObject g)
+	// A part of the scene object given as ":Script[,Script...][^field]" (engine or game scripts): a child named after the field
+	// holding them, under the scene object or under the part another field holds.
+	static object Part(Type type, string name, string spec, GameObject g, object o)
 	{
 		var child = new GameObject(name);
-		child.transform.parent = g.transform;
-		foreach (string s in spec.Split(',')) child.AddComponent(typeof(GM).Assembly.GetType(s) ?? typeof(Engine).Assembly.GetType("UnityEngine." + s) ?? typeof(Engine).Assembly.GetType(s));
+		string[] w = spec.Split('^');
+		object under = w.Length > 1 ? o.GetType().GetField(w[1]).GetValue(o) : null;
+		child.transform.parent = under is Component ? ((Component)under).transform : under is GameObject ? ((GameObject)under).transform : g.transform;
+		foreach (string s in w[0].Split(',')) Engine.FillSerializedFields(child.AddComponent(typeof(GM).Assembly.GetType(s) ?? typeof(Engine).Assembly.GetType("UnityEngine." + s) ?? typeof(Engine).Assembly.GetType(s)));
 		return type == typeof(GameObject) ? child : type == typeof(Transform) ? child.transform : (object)child.GetComponent(type);
 	}
 
-	// A list or array field given as a count: that many blank entries, objects as children of the scene object.
+	// A list or array field given as a count: that many blank entries, objects as children of the scene object, assets (clips) blank.
 	static object Many(Type type, int n, GameObject g)
 	{
 		Type e = type.IsArray ? type.GetElementType() : type.GetGenericArguments()[0];
@@ -140,11 +158,12 @@ public static class Program
 		for (int i = 0; i < n; i++)
 		{
 			object v = e.IsValueType ? Activator.CreateInstance(e) : null;
-			if (typeof(UnityEngine.Object).IsAssignableFrom(e))
+			if (typeof(Component).IsAssignableFrom(e) || e == typeof(GameObject))
 			{
 				var child = new GameObject(e.Name + i);
 				child.transform.parent = g.transform;
 				v = e == typeof(GameObject) ? child : e == typeof(Transform) ? child.transform : (object)child.AddComponent(e);
+				if (v is MonoBehaviour) Engine.FillSerializedFields((Component)v);
 			}
 			else if (!e.IsValueType) v = Activator.CreateInstance(e);
 			if (type.IsArray) list[i] = v; else list.Add(v);

@@ -30,6 +30,7 @@ public class ComponentTests
 		lm.indicator = new GameObject("indicator", typeof(Rigidbody), typeof(Renderer)).transform;
 		lm._groundMesh = new GameObject("ground", typeof(Renderer)).AddComponent<MeshFilter>();
 		lm.spawnEffect = Prefab("SpawnEffect").transform;
+		lm.menuMain = Engine.Place<UITogglePanel>("EditorMenu");
 		Engine.FillSerializedFields(lm);
 		g.SetActive(true);
 		foreach (FieldInfo f in typeof(ItemProgressManager).GetFields())
@@ -171,6 +172,11 @@ public class ComponentTests
 		Prop exit = MarkerPrefab("PlayerExit", typeof(MarkerPlayerExit), typeof(InteractiveObject));
 		exit.GetComponent<InteractiveObject>().objectType = InteractiveObject.InteractiveObjectType.LevelExit;
 		exit.gameObject.AddComponent<BoxCollider>().isTrigger = true;
+		// Ending the run opens the editor menu (its container, from which the run was started, still on the
+		// master's stack) and closes the editor's inspectors.
+		foreach (Type ui in new[] { typeof(UIControlPosition), typeof(UIEnemySpawnManager), typeof(UITriggerInspector), typeof(UIBlockerInspector), typeof(UILogicBlockInspector), typeof(UILogicSwitchInspector) })
+			Engine.Place(ui.Name, ui);
+		GamepadManager.inst.containerStack[IC.inst.masterID].Push(lm.menuMain.gameObject.AddComponent<UIContainer>());
 		PlaceMarker(lm, EditSubModes.MarkerPlayer, NewTile(new Vector3(0f, 1f, 0f)));
 		Prop placed = PlaceMarker(lm, EditSubModes.MarkerEnd, NewTile(new Vector3(3f, 1f, 0f)));
 		Assert.Same(placed.GetComponent<MarkerPlayerExit>(), MarkerPlayerExit.currentExit);
@@ -182,6 +188,7 @@ public class ComponentTests
 
 		Assert.Equal(EditModes.None, lm.currentEditMode);
 		Assert.True(lm.canFinishAdventure);
+		Assert.True(lm.menuMain.isOpen);
 	}
 
 	// A test run with the master player spawned (no spawn marker: the level's fallback point).

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.IO;
-using Pathfinding.Serialization.JsonFx;
 using UnityEngine;
 using Xunit;
 

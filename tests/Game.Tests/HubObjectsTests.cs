@@ -13,20 +13,42 @@ public class HubObjectsTests
 		Host.Boot();
 		Assert.True(Host.RunUntil(() => MenuManager.inst != null && MenuManager.inst.menuLoaded));
 		foreach (Type t in new[] { typeof(UIAchievementPanel), typeof(UIGraveyard), typeof(UICustomiseCharacter), typeof(UILootShrine), typeof(UILoadout),
-			typeof(UIEditorErrorPanel), typeof(UIAlertBox), typeof(GamepadManager), typeof(UISettingsDisplay), typeof(UIAdvancedSearch), typeof(UIDropInMessage), typeof(UIHintManager) })
+			typeof(UIEditorErrorPanel), typeof(UIAlertBox), typeof(GamepadManager), typeof(UISettingsDisplay), typeof(UIAdvancedSearch), typeof(UIDropInMessage), typeof(UIHintManager), typeof(UICheckpoint), typeof(UIProgressIndicator) })
 			Part(t);
 		foreach (Type t in new[] { typeof(UICharacterPanel), typeof(UICharacterPanelMenu), typeof(UIItemPickupPanel), typeof(UIControllerDisplay), typeof(UIItemDisplay), typeof(UIPlayerInfo) })
 			for (int id = 0; id < 2; id++) Part(t, id);
 		Fill(CameraManager.inst);
 		Fill(UIOnlineServerListV3.inst);
 		UILootShrine.inst.inventoryIcons = (UILootShrineInventoryIcon[])Pair(typeof(UILootShrineInventoryIcon), UILootShrine.inst.gameObject, 1, 36);
+		UILootShrine.inst.rewardStageText = UILootShrine.inst.noBagRewardStageText = new[] { "NONE", "BRONZE", "SILVER", "GOLD", "PLATINUM" };
 		SoundManager.inst.menuSfxClips = new AudioClip[Enum.GetValues(typeof(MenuSFX)).Length];
 		UIAchievementPanel.inst.widgetPrefab = Engine.Place<UIAchievementWidget>("Widget");
 		UIAlertBox.inst.buttonCancelLabel.transform.parent = UIAlertBox.inst.buttonCancel.transform;
 		UIAlertBox.inst.buttonOKLabel.transform.parent = UIAlertBox.inst.buttonConfirm.transform;
 		UIAchievementPanel.inst._root.SetActive(false);
 		UIGraveyard.inst._root.SetActive(false);
+		// A real hero: a fighter in her default looks (the boot scene's built-in items and class unlocks),
+		// holding the sword and shield her body equips at spawn.
+		foreach (Classes k in Enum.GetValues(typeof(Classes)))
+			ItemProgressManager.inst.unlockSequences.Add(new AbilityUnlockSequence { targetClass = k, upgrades = { new AbilityUnlockSequence.Upgrade() } });
+		ItemProgressManager ipm = ItemProgressManager.inst;
+		ipm.itemRarityColors = ipm.itemRarityTextColors = ipm.itemRarityDisabledColors = ipm.itemRarityGlowColors = new Color[5];
+		CharacterClassSelect cs = CharacterClassSelect.inst;
+		cs.thumbnailCamera.AddComponent<Camera>();
+		cs.colorEmpty = cs.colorClassFighter = cs.colorClassFiremage = cs.colorClassIceWizzard = cs.colorClassRogue = new Color[3];
+		Engine.FillSerializedFields(CharMannequin.GetPrefab(Classes.Fighter, Gender.FEMALE));
+		CustomisationManager.inst.defaultShaders = new Shader[Enum.GetValues(typeof(CustomShader)).Length];
 		Character c = UserManager.master.characters[0];
+		c.name = "BRAVE BO";
+		c.SetGender(Gender.FEMALE);
+		c.SetClass(Classes.Fighter);
+		c.GetDefaultVisualItems();
+		CustomisationItemType[] looks = { CustomisationItemType.BodySkin, CustomisationItemType.Head, CustomisationItemType.Hair };
+		string[] ids = { c._skinid, c._headid, c._hairid };
+		for (int i = 0; i < 3; i++)
+			CustomisationManager.inst.items.Add(new CustomisationItem { id = ids[i], type = looks[i], forclass = Classes.Fighter, forgender = Gender.FEMALE, isDefault = true });
+		c.GetEquippedItem(EquipmentSlot.RightHand);
+		c.GetEquippedItem(EquipmentSlot.LeftHand);
 		c.level = level;
 		c.isLocal = true;
 		GM.theCharacters.Clear();
@@ -51,13 +73,13 @@ public class HubObjectsTests
 		return c;
 	}
 
-	// A scene object's fields as the scene holds them: references blank parts (never a manager), arrays and lists of six parts.
+	// A scene object's fields as the scene holds them: references blank UI parts (never a manager), arrays and lists of six parts.
 	internal static void Fill(Component c, int depth = 0)
 	{
 		Engine.FillSerializedFields(c);
 		foreach (FieldInfo f in c.GetType().GetFields())
 		{
-			if (depth < 2 && f.GetValue(c) == null && typeof(MonoBehaviour).IsAssignableFrom(f.FieldType) && !f.FieldType.IsAbstract && !f.IsStatic && f.FieldType.GetField("inst") == null)
+			if (depth < 2 && f.GetValue(c) == null && typeof(MonoBehaviour).IsAssignableFrom(f.FieldType) && !f.FieldType.IsAbstract && !f.IsStatic && f.FieldType.Name.StartsWith("UI") && f.FieldType.GetField("inst") == null)
 			{
 				GameObject part = new GameObject(f.Name);
 				part.transform.parent = c.transform;

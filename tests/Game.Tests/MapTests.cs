@@ -39,13 +39,15 @@ public class MapTests
 		return cc;
 	}
 
-	// A map tile prefab: a marker with its collider and parts.
+	// A map tile prefab: a marker with its collider and parts (its map cube drawn by a renderer).
 	static Transform Tile(string name)
 	{
 		GameObject g = new GameObject(name);
 		g.SetActive(false);
 		g.AddComponent<BoxCollider>();
-		HubObjectsTests.Fill(g.AddComponent<MapMarker>());
+		MapMarker m = g.AddComponent<MapMarker>();
+		HubObjectsTests.Fill(m);
+		m.mapCube.AddComponent<Renderer>();
 		return g.transform;
 	}
 
@@ -140,10 +142,14 @@ public class MapTests
 		Adventure easy = Stock("e1e1e1e1e1e1e1e1-e1e1e1e1e1e1e1e1", "EASY");
 		easy.actualDiff = 1;
 		AdventureManager.inst.adventuresShipping.Add(easy);
-		UserManager.master.s.advSearchOrder = 2;
+		// A player past the first online grab, which turns order 0 into 5 once (AdventureTools.RetrieveOnlineAdventures).
+		UserManager.master.s.firstSearchChange = false;
+		// The panel's order toggles are one radio group: picking one switches the last choice off, which must not overwrite it.
 		UIAdvancedSearch search = UIAdvancedSearch.inst;
-		foreach (UIToggle t in search.searchOrder) t.onChange.Add(new EventDelegate(search.OnToggle_Setorder));
+		foreach (UIToggle t in search.searchOrder) { t.group = 1; t.onChange.Add(new EventDelegate(search.OnToggle_Setorder)); }
 		search.Toggle(true);
+		search.searchOrder[2].value = true;
+		Assert.Equal(2, UserManager.master.s.advSearchOrder);
 		search.searchOrder[0].value = true;
 		Assert.Equal(0, UserManager.master.s.advSearchOrder);
 

@@ -1,0 +1,522 @@
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+// The adventure editor's placing jobs: props, enemies, markers, logic, environment and test play,
+// through the handlers the editor's input and panels call.
+public class EditorPlacementTests
+{
+	const BindingFlags Any = BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic;
+
+	// ComponentTests' scene helpers (the editor scene, prefabs, tiles), reused as they are.
+	static object CT(string name, params object[] args) { return typeof(ComponentTests).GetMethod(name, Any).Invoke(null, args); }
+	// The editor scene with the panels its handlers reach without a null check.
+	static LevelManager Editor()
+	{
+		LevelManager lm = (LevelManager)CT("Editor");
+		GM.theCharacter.inputMode = InputMode.Mouse;
+		foreach (Type ui in new[] { typeof(UIControllerDisplay), typeof(UIEditorErrorPanel), typeof(UIControlPosition), typeof(UIInputData), typeof(UIColorSwatchController), typeof(UIEventActionPicker), typeof(UITriggerInspector),
+			typeof(UIEnemySpawnManager), typeof(UIBlockerInspector), typeof(UILogicBlockInspector), typeof(UILogicSwitchInspector) })
+			Engine.Place(ui.Name, ui);
+		UIEditorNameDisplay names = Prefab("EditorNameDisplay", typeof(UIEditorNameDisplay)).GetComponent<UIEditorNameDisplay>();
+		Engine.FillSerializedFields(names);
+		UIManager.inst.editorNameDisplayPrefab = names;
+		return lm;
+	}
+	static GameObject Prefab(string name, params Type[] scripts) { return (GameObject)CT("Prefab", name, scripts); }
+	static int tiles;
+	static Tile NewTile(float x, float z)
+	{
+		Tile t = (Tile)CT("NewTile", new Vector3(x, 1f, z));
+		t._navpoint = new GameObject("NavPoint").transform;
+		t._navpoint.parent = t.transform;
+		t._navpoint.position = t._centerTop;
+		t._ID = ++tiles;
+		return t;
+	}
+
+	// Calls one of the level manager's own input handlers with the cursor on a tile and the select button just released.
+	static void Click(LevelManager lm, string handler, Tile tile)
+	{
+		typeof(LevelManager).GetField("oldTile", Any).SetValue(lm, tile);
+		Input.SetMouseButton(0, true);
+		Input.SetMouseButton(0, false);
+		typeof(LevelManager).GetMethod(handler, Any).Invoke(lm, null);
+	}
+
+	// A prefab's blank parts as the scene loader gives them, but no link to the scene's own scripts
+	// (a prefab holds none).
+	static void FillPrefab(Component c)
+	{
+		var empty = new List<FieldInfo>();
+		foreach (FieldInfo f in c.GetType().GetFields())
+			if (f.GetValue(c) == null && f.FieldType.Assembly == typeof(Prop).Assembly && typeof(Component).IsAssignableFrom(f.FieldType)) empty.Add(f);
+		Engine.FillSerializedFields(c);
+		foreach (FieldInfo f in empty) f.SetValue(c, null);
+	}
+
+	// A prop template filed in the palette under its type.
+	static Prop PropPrefab(string name, PropType type, params Type[] scripts)
+	{
+		var all = new List<Type> { typeof(Prop) };
+		all.AddRange(scripts);
+		Prop p = Prefab(name, all.ToArray()).GetComponent<Prop>();
+		p.type = type;
+		p.tileBlockArea = p.gameObject.AddComponent<Renderer>();
+		FillPrefab(p);
+		p.colorLookup = -1;
+		string cat = type.ToString();
+		if (!PropManager.inst._allPropObjects.ContainsKey(cat)) PropManager.inst._allPropObjects[cat] = new List<Prop>();
+		PropManager.inst._allPropObjects[cat].Add(p);
+		return p;
+	}
+
+	static Prop TeleporterPrefab(TeleportType kind)
+	{
+		Prop p = PropPrefab("Teleporter" + kind, PropType.TELEPORTER, typeof(Teleporter), typeof(BoxCollider));
+		p.category = PropCategory.Interactive;
+		Teleporter t = p.attachedTeleporter = p.GetComponent<Teleporter>();
+		t._prop = p;
+		t.teleportType = kind;
+		t.trigger = p.GetComponent<BoxCollider>();
+		t.visualOn = Prefab("On");
+		t.visualOff = Prefab("Off");
+		t.visualOn.transform.parent = t.visualOff.transform.parent = p.transform;
+		FillPrefab(t);
+		t.teleportToLocation = null;
+		return p;
+	}
+
+	// The props palette with a template picked: the editor previews it on the hovered tile and the
+	// select button puts it down (Input_Props).
+	static Prop PlaceFromPalette(LevelManager lm, Prop template, EditSubModes mode, Tile tile)
+	{
+		Toolbar<UIToolbarProps>(ToolbarType.Prop).cachedProp = template;
+		lm.currentEditMode = EditModes.Props;
+		lm.currentEditSubMode = mode;
+		lm.uiOpen = false;
+		typeof(LevelManager).GetField("oldTile", Any).SetValue(lm, tile);
+		PropManager.inst.UpdatePreviewProp();
+		Click(lm, "Input_Props", tile);
+		return tile.AttachedProp;
+	}
+
+	// The editor scene's palette of a kind.
+	static UIToolbar Toolbar<T>(ToolbarType type) where T : UIToolbar
+	{
+		if (!UIToolbar.toolbars.ContainsKey((int)type) || !UIToolbar.toolbars[(int)type])
+		{
+			GameObject g = new GameObject(typeof(T).Name);
+			g.SetActive(false);
+			g.AddComponent<T>().type = type;
+			Engine.FillSerializedFields(g.GetComponent<T>());
+			g.SetActive(true);
+		}
+		return UIToolbar.toolbars[(int)type];
+	}
+
+	static UIPropControlManager PropPanel()
+	{
+		return Engine.Place<UIPropControlManager>("PropControl");
+	}
+
+	// Job 23: two teleporters placed, the first linked to the second from its panel; in play the
+	// pair is live and sends what steps in to the other end.
+	[Fact]
+	public void Teleporters_placed_and_linked_in_the_editor_send_to_each_other_in_play()
+	{
+		LevelManager lm = Editor();
+		UIPropControlManager panel = PropPanel();
+		Prop template = TeleporterPrefab(TeleportType.Instant);
+		Tile ta = NewTile(0f, 0f), tb = NewTile(6f, 0f);
+		Teleporter b = PlaceFromPalette(lm, template, EditSubModes.PropInteractive, tb).attachedTeleporter;
+		Teleporter a = PlaceFromPalette(lm, template, EditSubModes.PropInteractive, ta).attachedTeleporter;
+		Assert.Same(a._prop, Prop.currentProp);
+
+		panel.OnSelectTeleporterConnection();
+		Assert.Equal(EditSubModes.TeleporterConnection, lm.currentEditSubMode);
+		Click(lm, "Input_TeleporterConnection", tb);
+		Assert.Same(b, a.connection);
+		Assert.Same(a, b.connection);
+		Assert.Same(a._prop, Prop.currentProp);
+
+		GM.inst.state = GameState.Test;
+		PropManager.inst.NotifyPropsGameModeStart();
+		Assert.True(a.isEnabled && b.isEnabled);
+		GameObject crate = new GameObject("Crate", typeof(Rigidbody));
+		a.Teleport(crate.GetComponent<Rigidbody>());
+		Engine.RunFrames(60);
+		Assert.Equal(tb._centerTop, crate.transform.position);
+	}
+
+	// The enemies palette with a rat picked, in the enemy placing mode, and the enemy panel.
+	static UIEnemyControlManager EnemyPalette(LevelManager lm)
+	{
+		UIEnemyControlManager panel = Engine.Place("EnemyControl", typeof(UIEnemyControlManager), typeof(UIContainer)).GetComponent<UIEnemyControlManager>();
+		EnemyMarker template = Prefab("Card_Rat", typeof(EnemyMarker)).GetComponent<EnemyMarker>();
+		CT("Rig", template);
+		EnemyManager.inst._allEnemies["MELEE"] = new List<EnemyMarker> { template };
+		UIEnemySample.selectedItemName = "Card_Rat";
+		UIEnemySample.selectedItemCategory = "MELEE";
+		Toolbar<UIToolbarEnemies>(ToolbarType.Enemy).cachedEnemySample = new GameObject("Sample").AddComponent<UIEnemySample>();
+		lm.currentEditMode = EditModes.Enemies;
+		lm.currentEditSubMode = EditSubModes.Enemies;
+		return panel;
+	}
+
+	// Job 24: an enemy put down from the palette, then set up from its panel: behaviour, patrol
+	// points, difficulty, key drop and mutator, all held in the marker's data that the level saves.
+	[Fact]
+	public void An_enemy_placed_in_the_editor_takes_its_behaviour_path_difficulty_drop_and_mutator()
+	{
+		LevelManager lm = Editor();
+		UIEnemyControlManager panel = EnemyPalette(lm);
+		Tile home = NewTile(0f, 0f), p1 = NewTile(3f, 0f), p2 = NewTile(3f, 3f);
+
+		Click(lm, "Input_Enemies", home);
+		EnemyMarker m = EnemyMarker.current;
+		Assert.Same(m, home._marker);
+		Click(lm, "Input_Enemies", home);
+		panel.Show();
+		panel.OnCycleBehaviourRight();
+		panel.OnCycleBehaviourRight();
+		panel.EnterPathingMode();
+		Assert.Equal(EditSubModes.EnemyPathing, lm.currentEditSubMode);
+		Click(lm, "Input_EnemyPathing", p1);
+		Click(lm, "Input_EnemyPathing", p2);
+		panel.OnCycleDiffRight();
+		panel.OnCycleKeyRight();
+		panel.OnClickedMutateButton();
+
+		EnemyBehaviourData d = m.enemyData;
+		Assert.Equal(BehaviourType.Patrol, d.behaviourType);
+		Assert.Equal(new[] { p1._centerTop, p2._centerTop }, d.pathPositions.GetRange(0, d.pathLength).ToArray());
+		Assert.Equal(1, d.difficulty);
+		Assert.Equal(1, d.dropsKey);
+		Assert.True(d.mutate);
+		Assert.Contains(m, EnemyManager.inst.enemyMarkers);
+	}
+
+	// Job 25: a sign post and a checkpoint put down from the marker modes; clicking the sign opens
+	// its inspector, whose edit and submit write the sign's text (upper case, as the game shows it).
+	[Fact]
+	public void A_sign_placed_in_the_editor_takes_its_text_and_a_checkpoint_counts()
+	{
+		LevelManager lm = Editor();
+		NPCMarker sign = Prefab("NPC_Sign_Post", typeof(NPCMarker)).GetComponent<NPCMarker>();
+		CT("Rig", sign);
+		sign.npcType = -1;
+		GameObject npcs = new GameObject("NPCManager");
+		npcs.SetActive(false);
+		npcs.AddComponent<NPCManager>()._cachedMarkers.Add(sign);
+		npcs.SetActive(true);
+		UISignPostInspector inspector = Engine.Place("SignPostInspector", typeof(UISignPostInspector), typeof(UIContainer)).GetComponent<UISignPostInspector>();
+		Prop portal = PropPrefab("HealingPortal", PropType.HIDDEN, typeof(MarkerHealerSpawn));
+		portal.category = PropCategory.Hidden;
+		portal.attachedHealerMarker = portal.GetComponent<MarkerHealerSpawn>();
+		Tile at = NewTile(2f, 2f), cp = NewTile(5f, 2f);
+
+		lm.currentEditSubMode = EditSubModes.MarkerSignPost;
+		Click(lm, "Input_MarkerNPCStatic", at);
+		NPCMarker placed = (NPCMarker)at._marker;
+		Assert.Contains(placed, NPCManager.inst.markers);
+		Click(lm, "Input_MarkerNPCStatic", at);
+		Assert.True(inspector.root.activeSelf);
+		inspector.OnClickedEdit();
+		inspector.textInput.uiInput.value = "mind the gap\n";
+		inspector.OnClickedSubmit();
+		Assert.Equal("MIND THE GAP", placed.displayText[0]);
+
+		lm.currentEditMode = EditModes.Props;
+		lm.currentEditSubMode = EditSubModes.MarkerSave;
+		typeof(LevelManager).GetField("oldTile", Any).SetValue(lm, cp);
+		PropManager.inst.UpdatePreviewProp();
+		Click(lm, "Input_MarkerSave", cp);
+		Assert.NotNull(cp.AttachedProp.attachedHealerMarker);
+		Assert.Equal(1, PropManager.inst.CheckpointCount());
+	}
+
+	// The event picker's own parts: the receiver buttons and the action toggles it fills.
+	static UIEventActionPicker Picker()
+	{
+		UIEventActionPicker picker = UIEventActionPicker.inst;
+		picker.availableButtonPrefab = Prefab("AvailableButton", typeof(UIEventActionButton)).GetComponent<UIEventActionButton>();
+		picker.attachedButtonPrefab = Prefab("AttachedButton", typeof(UIEventActionButton)).GetComponent<UIEventActionButton>();
+		Engine.FillSerializedFields(picker.availableButtonPrefab);
+		Engine.FillSerializedFields(picker.attachedButtonPrefab);
+		for (int i = 0; i < 4; i++)
+		{
+			UIEventActionToggle toggle = Engine.Place<UIEventActionToggle>("ActionToggle" + i);
+			toggle._gameObject = toggle.gameObject;
+			picker.actionToggles.Add(toggle);
+		}
+		return picker;
+	}
+
+	// A gate prop: a receiver of OPEN and CLOSE events.
+	static Prop GatePrefab()
+	{
+		Prop p = PropPrefab("Gate01", PropType.GATE, typeof(Gate), typeof(EventReceiver_Gate));
+		p.category = PropCategory.Interactive;
+		p._gate = p.GetComponent<Gate>();
+		p._gate.gate = p.transform;
+		EventReceiver_Gate r = p.GetComponent<EventReceiver_Gate>();
+		r._prop = p;
+		r._gate = p._gate;
+		r.receiverType = ReceiverType.Gate;
+		return p;
+	}
+
+	// Job 26: a trigger put down and wired from the event picker to a gate's OPEN; in a test run
+	// the player stepping on the trigger opens the gate.
+	[Fact]
+	public void A_trigger_wired_to_a_gate_opens_it_when_the_player_steps_on_it_in_test_play()
+	{
+		LevelManager lm = Editor();
+		UIEventActionPicker picker = Picker();
+		LevelTrigger prefab = Prefab("Trigger", typeof(BoxCollider), typeof(LevelTrigger)).GetComponent<LevelTrigger>();
+		CT("Rig", prefab);
+		prefab._collider = prefab.GetComponent<BoxCollider>();
+		LevelTriggerManager.inst.triggerPrefab = prefab;
+		Tile at = NewTile(0f, 0f), gt = NewTile(4f, 0f);
+		Gate gate = PlaceFromPalette(lm, GatePrefab(), EditSubModes.PropInteractive, gt)._gate;
+
+		lm.currentEditSubMode = EditSubModes.TriggerPlacement;
+		Click(lm, "Input_TriggerPlacement", at);
+		LevelTrigger trigger = at._trigger;
+		Assert.Contains(trigger, LevelTriggerManager.inst.triggers);
+		picker.Toggle(true, trigger.onTriggerEnter, null, trigger.transform, "ON ENTER");
+		picker.OnClickedFind();
+		Assert.Equal(EditSubModes.EventReceiverSelection, lm.currentEditSubMode);
+		Click(lm, "Input_EventReceiverSelection", gt);
+		picker.OnClickedAdd();
+		Assert.Equal("OPEN", trigger.onTriggerEnter[0].action);
+		Assert.Same(gt, trigger.onTriggerEnter[0].tile);
+
+		lm.currentEditMode = EditModes.Test;
+		GM.inst.state = GameState.Test;
+		LevelTriggerManager.inst.NotifyTriggersGameModeStart();
+		CharController player = (CharController)CT("SpawnPlayer", lm);
+		player.gameObject.tag = "Player";
+		Assert.False(gate.open);
+		trigger.SendMessage("OnTriggerEnter", player.GetComponent<Collider>());
+		Assert.True(gate.open);
+	}
+
+	// Job 27: the environment panel's controls: the time-of-day and day-cycle sliders, a weather
+	// button and the music theme cycler write the adventure's settings and drive the clock, the
+	// camera's weather and the music.
+	[Fact]
+	public void The_environment_panel_sets_time_of_day_day_cycle_weather_and_music()
+	{
+		Editor();
+		Adventure a = AdventureManager.inst.currentAdventure;
+		MusicManager.inst.musicThemes.AddRange(new[] { new MusicTheme(), new MusicTheme() });
+		UIMusicManager music = Engine.Place<UIMusicManager>("MusicPanel");
+		UIButtonFX rain = Engine.Place<UIButtonFX>("RainButton");
+		rain.effectID = EnvEffectType.Rain;
+		rain.effectAmount.value = 0.5f;
+		Engine.RunFrames(60);
+
+		UIManager.inst.timeOfDaySlider.value = 0.75f;
+		UIManager.inst.OnSetTimeOfDayFromSlider();
+		UIManager.inst.timeMoveSlider.value = 0.5f;
+		UIManager.inst.OnSetTimeMoveSider();
+		rain.SendMessage("OnClick");
+		music.OnCycleDiffRight();
+		music.OnCycleDiffRight();
+
+		Assert.Equal(18f, a.timeOfDayCached);
+		Assert.Equal(18f, DayNightManager.inst.targetHour);
+		Assert.Equal(0.5f, a.timeCyclesFloatCached);
+		Assert.Equal("1 HR / 60.0sec", UIManager.inst.timeMoveLabel.text);
+		Assert.Equal((int)EnvEffectType.Rain, a.envEffect);
+		Assert.True(CameraManager.inst.fx_Rain[0].isPlaying);
+		Assert.Equal(475f, CameraManager.inst.fx_Rain[0].emissionRate);
+		Assert.Equal(1, a.musicid);
+		Assert.Equal(1, MusicManager.inst.currentTheme);
+		music.OnCycleDiffRight();
+		Assert.Equal(-1, a.musicid);
+		Assert.Equal("RANDOM THEME", music.musicTheme.text);
+	}
+
+	// Job 28: test play from the editor's mode switch and back. The run spawns the player and puts
+	// the level's pieces in play (a linked teleporter live, an unlinked one off); switching back to
+	// a placing mode returns to the editor with the pieces in their editing state.
+	[Fact]
+	public void Test_play_starts_from_the_editor_and_returns_to_editing()
+	{
+		LevelManager lm = Editor();
+		PropPanel();
+		CharController prefab = (CharController)typeof(ComponentTests).GetMethod("ResourcePrefab", Any).MakeGenericMethod(typeof(CharController)).Invoke(null, new object[] { GM.theCharacter.prefabName });
+		prefab._renderer = prefab.gameObject.AddComponent<Renderer>();
+		prefab.fireSwordActive = false;
+		CT("Rig", prefab);
+		Prop template = TeleporterPrefab(TeleportType.Instant);
+		Teleporter lone = PlaceFromPalette(lm, template, EditSubModes.PropInteractive, NewTile(8f, 0f)).attachedTeleporter;
+		Teleporter b = PlaceFromPalette(lm, template, EditSubModes.PropInteractive, NewTile(4f, 0f)).attachedTeleporter;
+		Tile at = NewTile(0f, 0f);
+		Teleporter a = PlaceFromPalette(lm, template, EditSubModes.PropInteractive, at).attachedTeleporter;
+		a.ConnectTo(b, true);
+		PropManager.inst.UpdatePreviewProp();
+		Click(lm, "Input_Props", at);
+		Assert.True(UIPropControlManager.inst.root.activeSelf);
+
+		lm.SetCurrentEditMode(EditModes.Test, EditSubModes.None);
+		Assert.True(Host.RunUntil(() => GM.theCharacter.controller != null && GM.theCharacter.controller.isReady, 300));
+		Assert.Equal(GameState.Test, GM.inst.state);
+		Assert.True(a.isEnabled && b.isEnabled);
+		Assert.False(lone.isEnabled);
+
+		lm.SetCurrentEditMode(EditModes.Props, EditSubModes.PropInteractive);
+		Engine.RunFrames(5);
+		Assert.Equal(GameState.Editor, GM.inst.state);
+		Assert.Equal(EditModes.Props, lm.currentEditMode);
+		Assert.True(lone.isEnabled);
+		Assert.False(GM.theCharacter.controller);
+	}
+
+	// Teleporter rules: only teleporters of one kind pair up (another kind is refused with the
+	// editor's error); linking a third one to a paired one breaks the old pair; a one-way sender
+	// makes its partner a receiver that is off in play; one left without a partner is off and sends nothing.
+	[Fact]
+	public void Teleporters_pair_only_with_their_kind_one_pair_at_a_time_and_an_unpaired_one_sends_nothing()
+	{
+		LevelManager lm = Editor();
+		UIPropControlManager panel = PropPanel();
+		Tile lt = NewTile(9f, 0f), bt = NewTile(6f, 0f), ct = NewTile(3f, 0f), at = NewTile(0f, 0f);
+		Teleporter slow = PlaceFromPalette(lm, TeleporterPrefab(TeleportType.Lerp), EditSubModes.PropInteractive, lt).attachedTeleporter;
+		Prop instant = TeleporterPrefab(TeleportType.Instant);
+		Teleporter b = PlaceFromPalette(lm, instant, EditSubModes.PropInteractive, bt).attachedTeleporter;
+		Teleporter c = PlaceFromPalette(lm, instant, EditSubModes.PropInteractive, ct).attachedTeleporter;
+		Teleporter a = PlaceFromPalette(lm, instant, EditSubModes.PropInteractive, at).attachedTeleporter;
+
+		panel.OnSelectTeleporterConnection();
+		Click(lm, "Input_TeleporterConnection", lt);
+		Assert.Null(a.connection);
+		Assert.Contains("CANNOT CONNECT", UIEditorErrorPanel.inst.errorLabel.text);
+		Click(lm, "Input_TeleporterConnection", bt);
+		Assert.Same(b, a.connection);
+		Assert.Same(a, b.connection);
+
+		c._prop.SetSelected(true);
+		c.transitType = TransitType.OnlySend;
+		panel.OnSelectTeleporterConnection();
+		Click(lm, "Input_TeleporterConnection", at);
+		Assert.Same(a, c.connection);
+		Assert.Same(c, a.connection);
+		Assert.Null(b.connection);
+		Assert.Equal(TransitType.OnlyReceive, a.transitType);
+
+		GM.inst.state = GameState.Test;
+		PropManager.inst.NotifyPropsGameModeStart();
+		Assert.True(c.isEnabled);
+		Assert.False(a.isEnabled || a.trigger.enabled);
+		Assert.False(b.isEnabled || b.trigger.enabled);
+		GameObject crate = new GameObject("Crate", typeof(Rigidbody));
+		b.Teleport(crate.GetComponent<Rigidbody>());
+		Engine.RunFrames(60);
+		Assert.Equal(Vector3.zero, crate.transform.position);
+	}
+
+	// Trigger rules: a trigger set to fire once fires its events on the first entry only; one that
+	// repeats fires them on every new entry (after leaving), but not twice for a player already inside.
+	[Fact]
+	public void A_fire_once_trigger_fires_on_the_first_entry_only_and_a_repeating_one_on_each_entry()
+	{
+		LevelManager lm = Editor();
+		LevelTrigger prefab = Prefab("Trigger", typeof(BoxCollider), typeof(LevelTrigger)).GetComponent<LevelTrigger>();
+		CT("Rig", prefab);
+		LevelTriggerManager.inst.triggerPrefab = prefab;
+		Tile gt = NewTile(4f, 0f);
+		Gate gate = PlaceFromPalette(lm, GatePrefab(), EditSubModes.PropInteractive, gt)._gate;
+		LevelTrigger once = LevelTriggerManager.inst.AddTrigger(NewTile(0f, 0f));
+		LevelTrigger again = LevelTriggerManager.inst.AddTrigger(NewTile(0f, 4f));
+		once.firesOnce = true;
+		foreach (LevelTrigger t in new[] { once, again })
+			t.onTriggerEnter.Add(new EventReference { id = gt._ID, tile = gt, action = "OPEN" });
+		lm.currentEditMode = EditModes.Test;
+		GM.inst.state = GameState.Test;
+		LevelTriggerManager.inst.NotifyTriggersGameModeStart();
+		CharController player = (CharController)CT("SpawnPlayer", lm);
+		player.gameObject.tag = "Player";
+		Collider body = player.GetComponent<Collider>();
+		Func<LevelTrigger, bool> enter = t => { gate.open = false; t.OnTriggerEnter(body); return gate.open; };
+
+		Assert.True(enter(once));
+		once.OnTriggerExit(body);
+		Assert.False(enter(once));
+		Assert.True(enter(again));
+		Assert.False(enter(again));
+		again.OnTriggerExit(body);
+		Assert.True(enter(again));
+	}
+
+	// Random rule: a no-repeat random block fires each of its wired options once before any of
+	// them again (five fires open all five gates).
+	[Fact]
+	public void A_no_repeat_random_block_fires_every_option_once_before_repeating()
+	{
+		LevelManager lm = Editor();
+		LogicRandom prefab = Prefab("LogicRandom", typeof(LogicRandom), typeof(EventReceiver_LogicRandom)).GetComponent<LogicRandom>();
+		prefab.receiver = prefab.GetComponent<EventReceiver_LogicRandom>();
+		prefab.receiver.random = prefab;
+		lm._logicRandom = prefab;
+		GameObject ui = new GameObject("LogicRandomInspector");
+		ui.SetActive(false);
+		UILogicRandomInspector inspector = ui.AddComponent<UILogicRandomInspector>();
+		inspector.eventLabels = Array.ConvertAll(new int[5], i => new GameObject("Label").AddComponent<UILabel>());
+		inspector.checkBoxes = Array.ConvertAll(new int[5], i => new GameObject("Check").AddComponent<UISprite>());
+		Engine.FillSerializedFields(inspector);
+		ui.SetActive(true);
+		Tile rt = NewTile(0f, 0f);
+		lm.currentEditSubMode = EditSubModes.LogicRandomize;
+		Click(lm, "Input_LogicRandomPlacement", rt);
+		LogicRandom random = rt._logicRandom;
+		random.randomType = RandomType.NoRepeats;
+		Prop template = GatePrefab();
+		var gates = new List<Gate>();
+		foreach (List<EventReference> option in new[] { random.onFiredOptionOne, random.onFiredOptionTwo, random.onFiredOptionThree, random.onFiredOptionFour, random.onFiredOptionFive })
+		{
+			Tile gt = NewTile(2f * (gates.Count + 1), 3f);
+			gates.Add(PlaceFromPalette(lm, template, EditSubModes.PropInteractive, gt)._gate);
+			option.Add(new EventReference { id = gt._ID, tile = gt, action = "OPEN" });
+		}
+		GM.inst.state = GameState.Test;
+		LogicRandom.NotifyBlocksGameModeStart();
+
+		for (int i = 0; i < 5; i++) random.receiver.FireEvent("FIRE", null, -1);
+		Assert.True(gates.TrueForAll(g => g.open));
+	}
+
+	// Enemy rules: no enemy on water, none past the level's building points (the editor says so),
+	// and at most five enemies marked for the priority mutator: the sixth skips on to suppress.
+	[Fact]
+	public void Enemies_are_refused_on_water_and_past_the_points_and_priority_mutation_is_capped_at_five()
+	{
+		LevelManager lm = Editor();
+		UIEnemyControlManager panel = EnemyPalette(lm);
+		Tile water = NewTile(0f, 0f);
+		water._Type = TileType.Water;
+		Click(lm, "Input_Enemies", water);
+		Assert.Null(water._marker);
+		lm.currentLevelPoints = LevelManager.MAXLEVELPOINTS - 10;
+		Tile full = NewTile(0f, 3f);
+		Click(lm, "Input_Enemies", full);
+		Assert.Null(full._marker);
+		Assert.Contains("INSUFFICIENT BUILDING POINTS", UIEditorErrorPanel.inst.errorLabel.text);
+		lm.currentLevelPoints = 0;
+
+		var marked = new List<MutateType>();
+		for (int i = 0; i < 6; i++)
+		{
+			Click(lm, "Input_Enemies", NewTile(3f * i, 6f));
+			panel.Show();
+			panel.OnCycledMutateRight();
+			marked.Add(EnemyMarker.current.enemyData.mutateType);
+		}
+		Assert.Equal(new[] { MutateType.Priority, MutateType.Priority, MutateType.Priority, MutateType.Priority, MutateType.Priority, MutateType.Suppress }, marked);
+	}
+}

@@ -1,0 +1,407 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+// The adventure editor's jobs (entering, sculpting, saving, the thumbnail, publishing, campaigns,
+// analytics) through the editor's own handlers, in the adventure scene the start loads.
+public class EditorTests
+{
+	static FileIOPublish publish;
+	const BindingFlags Any = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance;
+
+	// From the menu into the adventure scene the start places, with the parts the scene holds beyond
+	// the start's table (the level manager's renderers, the camera rig, the dashboard and editor UI).
+	static LevelManager EnterEditor()
+	{
+		UiTests.BootToMenu();
+		IC.inst.masterID = 0;
+		GM.theCharacter.inputMode = InputMode.Mouse;
+		GM.inst.LoadLevel("_Adventure", 0);
+		Assert.True(Host.RunUntil(() => Application.loadedLevelName == "_Adventure", 300));
+		// Placed, not yet started.
+		Object.DestroyImmediate(Object.FindObjectOfType<LevelManager>().gameObject);
+		publish = Object.FindObjectOfType<FileIOPublish>();
+		publish.gameObject.SetActive(false);
+		GameObject cam = new GameObject("CameraManager");
+		cam.SetActive(false);
+		CameraManager cm = cam.AddComponent<CameraManager>();
+		HubObjectsTests.Fill(cm);
+		// The per-camera values (the menu scene's table gives them as "field=1").
+		foreach (FieldInfo f in typeof(CameraManager).GetFields())
+		{
+			System.Type e = f.FieldType.IsArray ? f.FieldType.GetElementType() : f.FieldType.IsGenericType ? f.FieldType.GetGenericArguments()[0] : null;
+			if (e == null || !e.IsValueType || !(f.GetValue(cm) is System.Collections.IList l) || l.Count > 0) continue;
+			if (f.FieldType.IsArray) f.SetValue(cm, System.Array.CreateInstance(e, 2));
+			else { l.Add(System.Activator.CreateInstance(e)); l.Add(System.Activator.CreateInstance(e)); }
+		}
+		cam.SetActive(true);
+		foreach (System.Type t in new[] { typeof(UIEditorStats), typeof(UIAlertBox), typeof(UIEditorErrorPanel), typeof(UIACKError), typeof(GamepadManager), typeof(UICreatorDashboard) })
+			HubObjectsTests.Part(t);
+		for (int id = 0; id < 2; id++) HubObjectsTests.Part(typeof(UIControllerDisplay), id);
+		UIAlertBox.inst.buttonCancelLabel.transform.parent = UIAlertBox.inst.buttonCancel.transform;
+		UIAlertBox.inst.buttonOKLabel.transform.parent = UIAlertBox.inst.buttonConfirm.transform;
+		UIDashboardCampaign row = UICreatorDashboard.inst._campaigns[0];
+		for (int i = 0; i < row.adventures.Length; i++) row.adventures[i] = (UIDashboardCampaignAdventure)HubObjectsTests.Part(typeof(UIDashboardCampaignAdventure));
+		// The adventure's theme: two ground paints.
+		Theme theme = Engine.Place<Theme>("Theme");
+		for (int i = 0; i < 2; i++) theme.meshMaterials.Add(new MeshMaterial { id = i, blocks = { new Block() } });
+		theme.defaultDirt = theme.meshMaterials[0];
+		ThemeManager.inst.themes.Add(theme);
+		ThemeManager.inst.SetCurrentTheme(ThemeManager.inst.themes.Count - 1);
+		LevelManager lm = UiTests.Level();
+		lm.menuMain = (UITogglePanel)HubObjectsTests.Part(typeof(UITogglePanel));
+		UIManager.inst.editorStatusPanel = (UITogglePanel)HubObjectsTests.Part(typeof(UITogglePanel));
+		lm.tilePrefab = TilePrefab("Tile", TileType.Level);
+		lm.tileWaterPrefab = TilePrefab("TileWater", TileType.Water);
+		lm.tileLavaPrefab = TilePrefab("TileLava", TileType.Lava);
+		Engine.RunFrames(5);
+		return lm;
+	}
+
+	// The host's part: a tile prefab of a kind (the tile, its collider, its navpoint child).
+	static GameObject TilePrefab(string name, TileType type)
+	{
+		Tile t = (Tile)Resources.Load("Editor/" + name, typeof(Tile));
+		GameObject g = t.gameObject;
+		if (t._navpoint != null) return g;
+		g.AddComponent<BoxCollider>();
+		g.tag = "Tile";
+		t._Type = type;
+		t._mask = g.AddComponent<Renderer>();
+		t._meshMaterial = new MeshMaterial { blocks = { new Block() } };
+		t._block = t._meshMaterial.blocks[0];
+		t._navpoint = new GameObject("Navpoint").transform;
+		t._navpoint.parent = g.transform;
+		return g;
+	}
+
+	// A click of the select button released over this collider at this point, handed to an input handler.
+	static void Click(LevelManager lm, string handler, Collider over, Vector3 at)
+	{
+		Input.SetMouseButton(0, true); Engine.RunFrame();
+		Input.SetMouseButton(0, false);
+		lm.rayHitCollider = over;
+		lm.indicator.position = at;
+		MethodInfo m = typeof(LevelManager).GetMethod(handler, Any);
+		m.Invoke(lm, m.GetParameters().Length == 0 ? null : new object[] { at });
+		Engine.RunFrame();
+	}
+
+	static Collider Ground()
+	{
+		GameObject g = new GameObject("Ground", typeof(BoxCollider));
+		g.tag = "Ground";
+		return g.GetComponent<Collider>();
+	}
+
+	// Job 21: from the menu the editor opens on the creator dashboard with a new empty adventure;
+	// Quit, answered YES, goes back to the menu.
+	[Fact]
+	public void The_editor_opens_on_the_dashboard_and_quits_to_the_menu()
+	{
+		EnterEditor();
+		Assert.Equal(GameState.Editor, GM.inst.state);
+		Assert.True(UICreatorDashboard.inst._root.activeSelf);
+		Adventure a = AdventureManager.inst.currentAdventure;
+		Assert.True(a != AdventureManager.inst.empty && a.id.Length > 0 && a.id != "default");
+		Assert.Empty(MeshBuilder.inst._tiles);
+
+		FileIOManager io = Object.FindObjectOfType<FileIOManager>();
+		io.ExitToMenu();
+		UIAlertBox.inst.ReturnChoice(true);
+		Assert.True(Host.RunUntil(() => Application.loadedLevelName == "_Menu", 300));
+	}
+
+	// Job 22: a click on the ground raises a ground tile, in water mode a water tile, in lava mode
+	// lava; a paint at its cap places no more.
+	[Fact]
+	public void Sculpting_places_ground_water_and_lava_up_to_the_paint_cap()
+	{
+		LevelManager lm = EnterEditor();
+		Collider ground = Ground();
+		EditSubModes[] modes = { EditSubModes.Sculpt, EditSubModes.SculptWater, EditSubModes.SculptLava };
+		for (int i = 0; i < modes.Length; i++)
+		{
+			lm.currentEditSubMode = modes[i];
+			Click(lm, "Input_Sculpt", ground, new Vector3(2 * i, 0f, 3f));
+		}
+		Assert.Equal(new[] { TileType.Level, TileType.Water, TileType.Lava }, MeshBuilder.inst._tiles.ConvertAll(t => t._Type).ToArray());
+		Assert.Equal(new Vector3(2f, 0f, 3f), MeshBuilder.inst._tiles[1]._centerBottom);
+		Assert.Equal(3, lm.currentLevelPoints);
+
+		lm.currentEditSubMode = EditSubModes.Sculpt;
+		MeshBuilder.inst.tileCount[lm.currentMeshID] = LevelManager.MAX_TILE_COUNT;
+		Click(lm, "Input_Sculpt", ground, new Vector3(8f, 0f, 3f));
+		Assert.Equal(3, MeshBuilder.inst._tiles.Count);
+		Assert.Contains("TOO MANY TILES", UIEditorErrorPanel.inst.errorLabel.text);
+	}
+
+	// Job 22, heights and copy/paste: a click on a ground tile raises it; a copied pair pastes
+	// elsewhere with its heights; a paste that would pass the paint's cap places nothing.
+	[Fact]
+	public void Tiles_are_raised_copied_and_pasted_within_the_paint_cap()
+	{
+		LevelManager lm = EnterEditor();
+		Collider ground = Ground();
+		lm.currentEditSubMode = EditSubModes.Sculpt;
+		for (int i = 0; i < 2; i++) Click(lm, "Input_Sculpt", ground, new Vector3(i, 0f, 0f));
+		List<Tile> tiles = new List<Tile>(MeshBuilder.inst._tiles);
+		float before = tiles[1]._centerTop.y;
+		typeof(LevelManager).GetField("oldTile", Any).SetValue(lm, tiles[1]);
+		Click(lm, "Input_Sculpt", tiles[1].GetComponent<Collider>(), tiles[1]._centerTop);
+		Assert.Equal(before + lm.currentSculptHeight, tiles[1]._centerTop.y, 3);
+
+		// The paste preview's box, which follows the cursor.
+		lm.pasteRenderer = lm.pastePreview.gameObject.AddComponent<Renderer>();
+		LevelTools.CopyTiles(tiles[0]._centerBottom, tiles);
+		lm.currentEditSubMode = EditSubModes.Paste;
+		Click(lm, "Input_Paste", ground, new Vector3(5f, 0f, 3f));
+		Assert.Equal(4, MeshBuilder.inst._tiles.Count);
+		Tile copy = MeshBuilder.inst._tiles.Find(t => t._centerBottom == new Vector3(6f, 0f, 3f));
+		Assert.Equal(tiles[1]._centerTop.y, copy._centerTop.y, 3);
+		Assert.Equal(EditSubModes.Sculpt, lm.currentEditSubMode);
+
+		MeshBuilder.inst.tileCount[lm.currentMeshID] = LevelManager.MAX_TILE_COUNT - 2;
+		lm.currentEditSubMode = EditSubModes.Paste;
+		Click(lm, "Input_Paste", ground, new Vector3(-5f, 0f, -3f));
+		Assert.Equal(4, MeshBuilder.inst._tiles.Count);
+		Assert.Contains("TOO MANY TILE", UIEditorErrorPanel.inst.errorLabel.text);
+	}
+
+	// Job 29: Save names and writes the adventure with its error flags (no spawn, no exit); Clear
+	// empties the level, Load Previous brings the save back, Ctrl+S quick-saves it again, Delete
+	// drops it from the local list.
+	[Fact]
+	public void An_adventure_is_saved_cleared_loaded_quick_saved_and_deleted()
+	{
+		LevelManager lm = EnterEditor();
+		Collider ground = Ground();
+		for (int i = 0; i < 2; i++) Click(lm, "Input_Sculpt", ground, new Vector3(i, 0f, 0f));
+		FileIOManager io = Object.FindObjectOfType<FileIOManager>();
+		io.saveInputField = (UIInputData)HubObjectsTests.Part(typeof(UIInputData));
+		io.saveInputField.uiType = InputValueType.AdventureName;
+		io.saveInputField.uiInput.value = "deep cave";
+		io.saveInputField.OnInputChanged();
+		io.SaveAdventure();
+		AdventureManager am = AdventureManager.inst;
+		Adventure a = am.currentAdventure;
+		Assert.Equal("DEEP CAVE", a.name);
+		Assert.True(File.Exists(Path.Combine(Engine.dataFolder, a.id + ".bytes")));
+		Assert.True(am.errorSpawn && am.errorExit && a.hasErrors);
+		Assert.Contains("NO PLAYER SPAWN MARKER", UIACKError.inst.message.text);
+		Assert.Contains(a, am.adventuresLocal);
+
+		io.ClearAdventure();
+		Assert.True(Host.RunUntil(() => !am.isLoading, 200));
+		Assert.Empty(MeshBuilder.inst._tiles);
+		io.LoadPrevious();
+		Assert.True(Host.RunUntil(() => !am.isLoading, 200));
+		Assert.Equal(2, MeshBuilder.inst._tiles.Count);
+		Assert.Equal("DEEP CAVE", am.currentAdventure.name);
+
+		int version = am.currentAdventure.internalVersion;
+		Input.SetKey(KeyCode.LeftControl, true); Input.SetKey(KeyCode.S, true); Engine.RunFrame();
+		Input.SetKey(KeyCode.S, false); Input.SetKey(KeyCode.LeftControl, false); Engine.RunFrame();
+		Assert.Equal(version + 1, am.currentAdventure.internalVersion);
+
+		am.DeleteAdventure(a.id, AdventureType.Local);
+		Assert.DoesNotContain(am.adventuresLocal, x => x.id == a.id);
+	}
+
+	// Job 30: the thumbnail camera opens from the editor, Space takes the shot, and the adventure's
+	// thumbnail is written as a 500x500 PNG.
+	[Fact]
+	public void The_thumbnail_is_written_as_a_PNG()
+	{
+		EnterEditor();
+		FileIOManager io = Object.FindObjectOfType<FileIOManager>();
+		GameObject shot = new GameObject("ScreenshotSystem");
+		shot.SetActive(false);
+		// The thumbnail camera: the maker and the effect its camera renders through.
+		ScreenshotMaker maker = shot.AddComponent<ScreenshotMaker>();
+		maker.effect = shot.AddComponent<ScreenshotEffect>();
+		HubObjectsTests.Fill(maker);
+		io.screenShotSystem = shot;
+		io.TakeScreenshot();
+		Engine.RunFrames(3);
+		Input.SetKey(KeyCode.Space, true); Engine.RunFrame();
+		Input.SetKey(KeyCode.Space, false);
+		string file = Path.Combine(Engine.dataFolder, "z_" + AdventureManager.inst.currentAdventure.id + ".bytes");
+		Assert.True(Host.RunUntil(() => File.Exists(file), 60));
+		byte[] png = File.ReadAllBytes(file);
+		Assert.Equal(new byte[] { 137, 80, 78, 71 }, png[0..4]);
+		Assert.Equal(500, (png[16] << 24) | (png[17] << 16) | (png[18] << 8) | png[19]);
+		Assert.Same(AdventureManager.inst.currentAdventure.thumbnail, ScreenshotMaker.inst.previewPublish.mainTexture);
+	}
+
+	// A marker prop (spawn or exit) from the catalogue, placed on a tile as the marker tools place it.
+	static void PlaceMarker<T>(string name, Tile on) where T : Marker
+	{
+		Prop p = (Prop)Resources.Load("Props/" + name, typeof(Prop));
+		if (p.GetComponent<T>() == null) { p.gameObject.AddComponent<T>(); p.tileBlockArea = p.gameObject.AddComponent<Renderer>(); }
+		p.type = PropType.HIDDEN;
+		PropManager.inst._allPropObjects["HIDDEN"] = new List<Prop> { p };
+		Assert.NotNull(PropManager.inst.AddProp(name, "HIDDEN", on, false));
+	}
+
+	// The creator saves, opens the publish panel, types the names and picks a standalone adventure.
+	static void OpenPublish()
+	{
+		AdventureManager.inst.Save_Adventure();
+		publish.gameObject.SetActive(false);
+		publish.gameObject.SetActive(true);
+		Engine.RunFrames(3);
+		Type(publish.adventureNameField, InputValueType.AdventureName, "DEEP CAVE");
+		Type(publish.playerNameField, InputValueType.AdventureAuthor, "ARIA");
+		Type(publish.adventureDescField, InputValueType.AdventureDescription, "A DARK CAVE WITH A WAY OUT");
+		publish.OnSetAdventureAsStandalone();
+	}
+
+	// A text box of the panel's own (the scene loader hands every such field the one box it finds).
+	static UIInputData Box(string name)
+	{
+		GameObject g = new GameObject(name);
+		g.SetActive(false);
+		UIInputData box = g.AddComponent<UIInputData>();
+		Engine.FillSerializedFields(box);
+		g.SetActive(true);
+		return box;
+	}
+
+	static void Type(UIInputData field, InputValueType type, string text)
+	{
+		field.uiType = type;
+		field.uiInput.value = text;
+		field.OnInputChanged();
+	}
+
+	// Job 31: the publish panel refuses an adventure without spawn and exit; once it has them, is
+	// saved, typed, tagged and test-played, it offers Publish, and the upload reaches the server
+	// stand-in, which answers as with no internet.
+	[Fact]
+	public void Publishing_refuses_an_unready_adventure_and_uploads_a_ready_one()
+	{
+		LevelManager lm = EnterEditor();
+		Collider ground = Ground();
+		for (int i = 0; i < 3; i++) Click(lm, "Input_Sculpt", ground, new Vector3(i, 0f, 0f));
+		publish.publishButton = new GameObject("PublishButton").AddComponent<UIControllerKeys>();
+		publish.publishTestButton = new GameObject("PublishTestButton").AddComponent<UIControllerKeys>();
+		publish.adventureNameField = Box("AdventureName");
+		publish.playerNameField = Box("PlayerName");
+		publish.adventureDescField = Box("AdventureDescription");
+		HubObjectsTests.Fill(publish);
+		publish.difficultyColors = new Color[5];
+		Adventure a = AdventureManager.inst.currentAdventure;
+		a.rating = new AdventureRatings { id = a.id, tags = new List<string> { "DUNGEON", "PUZZLE", "SHORT" } };
+		OpenPublish();
+		Assert.False(publish.publishButton.gameObject.activeSelf || publish.publishTestButton.gameObject.activeSelf);
+		Assert.Equal("icon_Cross", publish.stateSpawnMarker.spriteName);
+		Assert.Equal("icon_Cross", publish.stateCompletionMarker.spriteName);
+
+		PlaceMarker<MarkerPlayerSpawn>("PlayerSpawn", MeshBuilder.inst._tiles[0]);
+		PlaceMarker<MarkerPlayerExit>("PlayerExit", MeshBuilder.inst._tiles[2]);
+		OpenPublish();
+		Assert.True(publish.publishTestButton.gameObject.activeSelf);
+		Assert.False(publish.publishButton.gameObject.activeSelf);
+
+		lm.canFinishAdventure = lm.minEnemyKills = true;
+		publish.ValidateSettingsNow();
+		Assert.True(publish.publishButton.gameObject.activeSelf);
+		Object.FindObjectOfType<FileIOManager>().PublishLevel();
+		Assert.True(Host.RunUntil(() => GM.inst.messageLabel.text.Contains("::"), 100));
+		Assert.Contains("FAILED", GM.inst.messageLabel.text);
+		Assert.DoesNotContain(a, AdventureManager.inst.adventuresShipping);
+	}
+
+	// Job 32: a new campaign is named, given two local adventures through the picker, described,
+	// set to easy and saved; Publish, answered YES, uploads it and the server stand-in answers as
+	// with no internet, so it stays unpublished.
+	[Fact]
+	public void A_campaign_is_authored_saved_and_published()
+	{
+		EnterEditor();
+		AdventureManager am = AdventureManager.inst;
+		foreach (string n in new[] { "FIRST CAVE", "SECOND CAVE" }) am.adventuresLocal.Add(new Adventure { id = n.Replace(' ', '-'), name = n });
+		UIPanelLoadCampaignMenu menu = (UIPanelLoadCampaignMenu)HubObjectsTests.Part(typeof(UIPanelLoadCampaignMenu));
+		for (int i = 0; i < menu.campaignAdventureList.Length; i++) { menu.campaignAdventureList[i] = new GameObject("Slot" + i).AddComponent<UIButtonCampaignAdventure>(); Engine.FillSerializedFields(menu.campaignAdventureList[i]); }
+		menu.adventurePicker = (UIAdventurePicker)HubObjectsTests.Part(typeof(UIAdventurePicker));
+		menu.publishButton = new GameObject("PublishCampaign").AddComponent<UIControllerKeys>();
+		menu.campaignAddName = Box("CampaignName");
+		menu.campaignDetailsName = Box("DetailsName");
+		menu.campaignDetailsAuthor = Box("DetailsAuthor");
+		menu.campaignDetailsDescription = Box("DetailsDescription");
+		menu.Open();
+		Type(menu.campaignAddName, InputValueType.CampaignName, "tour");
+		menu.AddNewCampaign();
+		Campaign c = CampaignManager.inst.localCampaigns.Find(x => x.name == "TOUR");
+		Assert.NotNull(c);
+
+		CampaignManager.inst.currentCampaign = c;
+		menu.LoadCampaignDetails();
+		for (int i = 0; i < 2; i++) { menu.ShowAdventurePicker(); menu.adventurePicker.OnPick(0); }
+		Assert.Equal(new[] { "FIRST-CAVE", "SECOND-CAVE" }, c.adventures.ToArray());
+		Assert.Equal(c.id, am.adventuresLocal.Find(x => x.id == "SECOND-CAVE").campaignID);
+		Type(menu.campaignDetailsName, InputValueType.CampaignName, "TOUR");
+		Type(menu.campaignDetailsAuthor, InputValueType.AdventureAuthor, "ARIA");
+		Type(menu.campaignDetailsDescription, InputValueType.CampaignDescription, "TWO CAVES ONE AFTER THE OTHER");
+		menu.OnSetCampaignDiffEasy();
+		menu.CloseCampaignDetails();
+		string saved = null;
+		FileIO.LoadBytesFromCloud_Validate_User(UserManager.master, "LC", "adventures", t => saved = t);
+		Assert.Contains("TWO CAVES ONE AFTER THE OTHER", saved);
+		Assert.Contains("SECOND-CAVE", saved);
+		Engine.RunFrame();
+		Assert.True(menu.publishButton.gameObject.activeSelf);
+
+		menu.PublishCampaign();
+		UIAlertBox.inst.ReturnChoice(true);
+		Assert.True(Host.RunUntil(() => GM.inst.messageLabel.text.Contains("::"), 100));
+		Assert.Contains("PUBLISHING TOUR :: FAILED", GM.inst.messageLabel.text);
+		Assert.Equal(AdventureState.UNPUBLISHED, c.state);
+	}
+
+	// Job 33: a test play records where the hero went (spawn, steps, a checkpoint on a step's tile
+	// taking that step's place); leaving the test saves it to the analytics file and its heat map;
+	// the editor's playthrough view marks each event on its tile and steps through them.
+	[Fact]
+	public void A_playthrough_is_recorded_saved_and_shown_on_the_level()
+	{
+		LevelManager lm = EnterEditor();
+		Collider ground = Ground();
+		for (int i = 0; i < 3; i++) Click(lm, "Input_Sculpt", ground, new Vector3(i, 0f, 0f));
+		AnalyticsPopup popup = (AnalyticsPopup)Resources.Load("Editor/AnalyticsPopup", typeof(AnalyticsPopup));
+		Engine.FillSerializedFields(popup);
+		popup._transform = popup.transform;
+		AnalyticsManager am = AnalyticsManager.inst;
+		// The boot scene's path colours, one a player.
+		am.analyticsPathMaterials = new Material[4];
+		for (int i = 0; i < 4; i++) am.analyticsPathMaterials[i] = (Material)Resources.Load("Editor/Path" + i, typeof(Material));
+		am.popupPrefab = popup;
+		List<Tile> tiles = MeshBuilder.inst._tiles;
+
+		am.playthrough = new RPG.Playthrough();
+		am.AddKey(0, RPG.Key.Spawn, tiles[0]);
+		am.AddKey(0, RPG.Key.Location, tiles[1]);
+		am.AddKey(0, RPG.Key.Location, tiles[1]);
+		am.AddKey(0, RPG.Key.Checkpoint, tiles[1]);
+		am.AddKey(0, RPG.Key.Location, tiles[2]);
+		am.playthrough.Save();
+		Assert.Equal(new[] { 0, 1, 2 }, am.playthrough.bits.ConvertAll(b => b.tid).ToArray());
+		Assert.Contains(tiles[1]._ID, AnalyticsManager.analytics.heatMapData[RPG.Key.Checkpoint]);
+		RPG.Analytics back = new RPG.Analytics();
+		back.Load();
+		Assert.Equal(new[] { (int)RPG.Key.Spawn, (int)RPG.Key.Checkpoint, (int)RPG.Key.Location },
+			back.GetNewestPlaythrough(AdventureManager.inst.currentAdventure.id).bits.ConvertAll(b => b.k).ToArray());
+
+		am.playthrough = null;
+		lm.SetCurrentEditMode(EditModes.Analytics, EditSubModes.AnalyticsPlaythrough);
+		Assert.True(am.showingLatestAnalyticsInLevel);
+		AnalyticsPopup[] shown = Object.FindObjectsOfType<AnalyticsPopup>();
+		Assert.Equal(3, shown.Length);
+		Assert.Contains(shown, p => p.transform.position == tiles[2]._centerTop + new Vector3(0f, 0.25f, 0f));
+		am.AdjustPlaythrough(TileNavigation.Right);
+		Assert.Same(AnalyticsPopup.current, am.playthrough.bits[1].popup);
+	}
+}

@@ -1,0 +1,355 @@
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+// The player's jobs 11-13: inventory, loot and levelling; the special-attack loadout; the loot shrine.
+// Each starts as the start does (Play.Menu), spawns the hub's hero or starts an adventure as the game does
+// (Play.Start), builds the UI prefabs the scenes hold, and calls the handlers the UI calls.
+public class InventoryTests
+{
+	// A UI prefab as its scene holds it: its own parts made for it (n of each array, a level or two
+	// deep; singletons and the game's other scripts are the scene's), the rest what the loader gives.
+	static T Ui<T>(int n) where T : Component
+	{
+		GameObject g = new GameObject(typeof(T).Name);
+		g.SetActive(false);
+		T c = (T)Parts(g.AddComponent<T>(), n, 0);
+		g.SetActive(true);
+		return c;
+	}
+
+	static Component Parts(Component c, int n, int depth)
+	{
+		foreach (FieldInfo f in c.GetType().GetFields())
+		{
+			Type t = f.FieldType.IsArray ? f.FieldType.GetElementType() : f.FieldType;
+			bool part = t == typeof(string) || t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t) && !t.IsAbstract && (t.Assembly != typeof(Item).Assembly || t.Name.StartsWith("UI")) && t.GetField("inst") == null && t.GetField("inst", BindingFlags.Static | BindingFlags.NonPublic) == null;
+			if (f.IsStatic || !part || depth > 1) continue;
+			if (f.FieldType.IsArray && (f.GetValue(c) == null || ((Array)f.GetValue(c)).Length == 0))
+			{
+				Array a = Array.CreateInstance(t, n);
+				for (int i = 0; i < n; i++) a.SetValue(Part(t, f.Name + i, n, depth + 1), i);
+				f.SetValue(c, a);
+			}
+			else if (!f.FieldType.IsArray && t != typeof(string) && f.GetValue(c) == null)
+				f.SetValue(c, Part(t, f.Name, n, depth + 1));
+		}
+		Engine.FillSerializedFields(c);
+		return c;
+	}
+
+	static object Part(Type t, string name, int n, int depth)
+	{
+		if (t == typeof(string)) return "";
+		GameObject g = new GameObject(name);
+		if (t == typeof(GameObject)) return g;
+		if (t == typeof(Transform)) return g.transform;
+		g.SetActive(false);
+		Component c = Parts(g.AddComponent(t), n, depth);
+		g.SetActive(true);
+		return c;
+	}
+
+	// After Play.Menu: the hub's hero, spawned as the character select spawns it.
+	static CharController MenuHero()
+	{
+		Character c = GM.theCharacter;
+		NM.inst.InstantiateCharacter(c.prefabName, Vector3.zero, Quaternion.identity, IC.inst.masterID, c.charID);
+		Assert.True(Host.RunUntil(() => c.controller != null, 100));
+		return c.controller;
+	}
+
+	// The boot scene's inspector data for the shrine: the first tier (bronze) costs 5000 gold and
+	// gives three of a stat point, health and dragon tickets.
+	static void ShrineData()
+	{
+		ItemProgressManager.inst.shrineGoldThresholds = new AnimationCurve(new Keyframe(0f, 1000f), new Keyframe(50f, 1000f));
+		var stage = new RewardStageDistributionSet { stage = RewardStage.Bronze };
+		foreach (GiftType g in new[] { GiftType.StatPoint, GiftType.HealthIncrease, GiftType.ThreeDragonTickets }) { stage.gifts.Add(g); stage.chances.Add(100f); }
+		ItemProgressManager.inst.rewardStages = new List<RewardStageDistributionSet> { stage };
+	}
+
+	static Item Loot(string name, int value, EquipmentSlot slot = EquipmentSlot.RightHand)
+	{
+		return new Item { itemName = name, itemValue = value, equipmentSlot = slot, itemRarity = Rarity.Common, minimumLevel = 99 };
+	}
+
+	// Job 13: the loot shrine. Gold is donated to the character's bar, one bag item goes to the
+	// stash and another is donated; praying pays the bronze tier for three gifts; the stat point is
+	// taken and applied; closing saves the characters and the stash.
+	[Fact]
+	public void Shrine_donates_gold_and_an_item_stashes_one_prays_and_applies_a_stat_point_saved_on_close()
+	{
+		Play.Menu();
+		CharController hero = MenuHero();
+		Character c = hero.rpgCharacter;
+		ShrineData();
+		UILootShrine shrine = Ui<UILootShrine>(5);
+		Item keep = Loot("OLD SWORD", 40), give = Loot("BENT SWORD", 80);
+		c.backpack.items.AddRange(new[] { keep, give });
+		c.gold = 4920;
+		Engine.RunFrames(2);
+
+		hero.OpenLootShrine();
+		Engine.RunFrames(30);
+		shrine.OnClickedDonate();
+		Assert.Equal(0u, c.gold);
+		shrine.OnPrimaryInput(Array.Find(shrine.inventoryIcons, i => i.cachedItem == keep));
+		shrine.OnSecondaryInput(Array.Find(shrine.inventoryIcons, i => i.cachedItem == give));
+		Engine.RunFrames(60);
+		Assert.Equal(new[] { keep }, UserManager.master.stash.stash.items);
+		Assert.Empty(c.backpack.items);
+		Assert.Equal(5000u, c.shrine.goldProgress);
+
+		shrine.OnClickedPray();
+		Assert.Equal(0u, c.shrine.goldProgress);
+		Assert.Equal(1u, c.shrine.rewardStage);
+		shrine.OnClickedGift(new Gift(GiftType.StatPoint, ItemType.Item));
+		shrine.OnClickedApply1();
+		Assert.Equal(1, c.pointsToSpend);
+
+		shrine.Toggle(false, 0);
+		Engine.RunFrames(30);
+		User saved = new User(UserManager.master.identifier);
+		saved.LoadSettings();
+		Assert.Equal("OLD SWORD", saved.stash.stash.items[0].itemName);
+		Assert.Equal(1, saved.characters[UserManager.master.characters.IndexOf(c)].pointsToSpend);
+	}
+
+	// The boot scene's inspector data: the Fighter's unlocks, Shield Push at level 1 and Beserk (the
+	// turtle stance) at 15, each with its ability prefab.
+	static void FighterUnlocks()
+	{
+		var fighter = new AbilityUnlockSequence { targetClass = Classes.Fighter };
+		foreach (Type t in new[] { typeof(CA_ShieldPush), typeof(CA_Turtle) })
+		{
+			CharacterAbility ab = (CharacterAbility)Play.Prefab(t.Name, t).GetComponent(t);
+			ab._transform = ab.transform;
+			Play.Parts(ab);
+			ab.abilityType = ab is CA_Turtle ? AbilityType.Beserk : AbilityType.ShieldPush;
+			fighter.upgrades.Add(new AbilityUnlockSequence.Upgrade { unlockedAbility = ab.abilityType, requiredLevel = ab is CA_Turtle ? 15 : 1, abilityPrefab = ab });
+		}
+		ItemProgressManager.inst.unlockSequences.Insert(0, fighter);
+	}
+
+	static UILoadout Loadout()
+	{
+		UILoadout ui = Ui<UILoadout>(4);
+		// The menu scene's inspector data: each class's colours.
+		CharacterClassSelect cs = CharacterClassSelect.inst;
+		cs.colorClassFighter = cs.colorClassFiremage = cs.colorClassIceWizzard = cs.colorClassRogue = new Color[2];
+		for (int i = 0; i < 4; i++) ui._slots[i].slotID = i;
+		return ui;
+	}
+
+	// Job 12: the loadout. A level-15 fighter opens it, picks slot 1 and puts Beserk there in place of
+	// Shield Push; closing saves it. The hero of the next adventure carries it, and the first special
+	// attack fires it: the turtle stance is on and its mana is spent.
+	[Fact]
+	public void Loadout_puts_an_ability_in_a_slot_saved_and_firing_it_in_play_turtles_the_hero()
+	{
+		Play.Menu();
+		CharController menuHero = MenuHero();
+		Character c = menuHero.rpgCharacter;
+		c.level = 15;
+		c.currentLoadout = new List<AbilityType> { AbilityType.ShieldPush, AbilityType.None, AbilityType.None, AbilityType.None };
+		FighterUnlocks();
+		UILoadout ui = Loadout();
+		Engine.RunFrames(2);
+
+		menuHero.OpenLoadout();
+		Engine.RunFrames(40);
+		ui._slots[0].OnClick();
+		ui._attacks[1].OnClick();
+		ui.OnB();
+		Engine.RunFrames(40);
+		Assert.False(ui.root.activeSelf || menuHero.inMenu);
+		Assert.Equal(AbilityType.Beserk, c.currentLoadout[0]);
+		User saved = new User(UserManager.master.identifier);
+		saved.LoadSettings();
+		Assert.Equal(AbilityType.Beserk, saved.characters[UserManager.master.characters.IndexOf(c)].currentLoadout[0]);
+
+		CharController hero = Play.Start(Play.Save(Play.Level(3)));
+		Parts(UISecondaryAttack.inst[0], 4, 0);
+		hero.magicCharge = 100f;
+		bool fired;
+		hero.ProcessSpecialAttack(SpecialAttackType.First, out fired);
+		Engine.RunFrames(2);
+		Assert.True(fired && hero.turtling && hero.HasEffect(EffectType.Turtle));
+		Assert.Equal(100f - hero.characterAbilities[0].manaCost, hero.magicCharge);
+	}
+
+	// The game's item looks: one for each item type, good for every rarity.
+	static void ItemLooks()
+	{
+		foreach (ItemType t in Enum.GetValues(typeof(ItemType)))
+			if (!Item.loadedItemVisuals.ContainsKey("Look" + t))
+			{
+				ItemVisual v = Play.Prefab("Look" + t, typeof(ItemVisual)).GetComponent<ItemVisual>();
+				v.itemType = t;
+				v.validRarities.AddRange((Rarity[])Enum.GetValues(typeof(Rarity)));
+				Item.loadedItemVisuals[v.name] = v;
+				Item.itemStrings.Add(v.name);
+			}
+	}
+
+	static T Placed<T>(Vector3 at) where T : Component
+	{
+		GameObject g = new GameObject(typeof(T).Name);
+		g.SetActive(false);
+		T c = g.AddComponent<T>();
+		Play.Parts(c);
+		g.transform.position = at;
+		g.SetActive(true);
+		return c;
+	}
+
+	static void Press(KeyCode k) { Input.SetKey(k, true); Engine.RunFrame(); Input.SetKey(k, false); Engine.RunFrames(2); }
+
+	// Job 11: loot, inventory and levelling in an adventure. A gold chest opens and drops loot; the
+	// hero steps up to it and presses INTERACT: it goes to the backpack; dropping it puts it back in
+	// the world. Enough XP raises the level and gives a stat point; the stats panel's click opens the
+	// character panel, where the point is spent on strength.
+	[Fact]
+	public void Chest_loot_is_picked_up_into_the_backpack_and_dropped_a_level_up_point_is_spent()
+	{
+		Play.Menu();
+		ItemLooks();
+		CharController hero = Play.Start(Play.Save(Play.Level(4)));
+		Character c = hero.rpgCharacter;
+		Chest chest = Placed<Chest>(new Vector3(1f, 1f, 0f));
+		chest.chestType = ChestType.Gold;
+		// The chest prop stands on the second tile.
+		chest.attachedProp = chest.gameObject.AddComponent<Prop>();
+		chest.attachedProp.tile = Array.Find(UnityEngine.Object.FindObjectsOfType<Tile>(), t => t._ID == 1);
+		LevelManager.inst.lootPoints = 5000f;
+
+		chest.OnPickup();
+		Engine.RunFrames(120);
+		ItemPickup loot = UnityEngine.Object.FindObjectOfType<ItemPickup>();
+		Assert.NotNull(loot);
+		hero.RegisterNearbyItemPickup(loot.interactiveObject);
+		Press(KeyCode.F);
+		// The hero holds a sword already, so the chest's sword goes to the backpack.
+		Item sword = loot.heldItem;
+		Assert.Contains(sword, c.backpack.items);
+
+		hero.DropItem(sword);
+		Engine.RunFrames(2);
+		Assert.DoesNotContain(sword, c.backpack.items);
+		Assert.Contains(UnityEngine.Object.FindObjectsOfType<ItemPickup>(), p => p.heldItem == sword && sword.dropped);
+
+		UIPanelPlayerStatsDetails stats = UIPanelPlayerStatsDetails.statsPanels[0];
+		UICharacterPanel panel = UICharacterPanel.characterPanels[0];
+		Ui<UILevelupInfo>(1);
+		int level = c.level, strength = c.stats.Get(StatType.Strength);
+		c.AwardXP(c.RequiredExperience(level + 1) - c.experience);
+		Assert.Equal(level + 1, c.level);
+		Assert.Equal(1, c.pointsToSpend);
+		stats.OnClick();
+		Engine.RunFrames(3);
+		Assert.True(panel.isVisible && hero.inMenu);
+		c.SpendExperiencePoint(StatType.Strength);
+		Assert.Equal(strength + 1, c.stats.Get(StatType.Strength));
+		Assert.Equal(0, c.pointsToSpend);
+	}
+
+	// A full backpack refuses loot whose slot is taken (it stays in the world), but loot for an empty
+	// slot that the hero can wear is put on at once, full backpack or not. The hero steps from the
+	// sword to the gloves (the triggers' exit and enter).
+	[Fact]
+	public void A_full_backpack_refuses_a_sword_but_gloves_for_an_empty_slot_are_worn()
+	{
+		Play.Menu();
+		ItemLooks();
+		CharController hero = Play.Start(Play.Save(Play.Level(4)));
+		Character c = hero.rpgCharacter;
+		while (c.backpack.items.Count < c.backpack.capacity) c.backpack.items.Add(Loot("JUNK", 1));
+		ItemPickup sword = Item.GetNewItem(ItemType.Sword, c.level, 0, Rarity.Common).CreateWorldItemPickup(new Vector3(1f, 1f, 0f));
+		Item wearable = Item.GetNewItem(ItemType.Gloves, c.level, 0, Rarity.Junk);
+		wearable.requiredStat = 0;
+		ItemPickup gloves = wearable.CreateWorldItemPickup(new Vector3(2f, 1f, 0f));
+		Assert.Null(c.GetEquippedItem(EquipmentSlot.Gloves));
+
+		hero.RegisterNearbyItemPickup(sword.interactiveObject);
+		Press(KeyCode.F);
+		Assert.DoesNotContain(sword.heldItem, c.backpack.items);
+		Assert.True(sword.gameObject.activeInHierarchy && sword.interactiveObject._collider.enabled);
+
+		hero.DeregisterNearbyItemPickup(sword.interactiveObject);
+		hero.RegisterNearbyItemPickup(gloves.interactiveObject);
+		Press(KeyCode.F);
+		Assert.Same(gloves.heldItem, c.GetEquippedItem(EquipmentSlot.Gloves));
+		Assert.Equal(c.backpack.capacity, c.backpack.items.Count);
+	}
+
+	// Slots and attacks above the character's level stay locked: the loadout shows slot 2 locked to
+	// level 5 and Beserk to level 15, and in play a level-1 hero's second special attack does not fire
+	// even with an ability in that slot (a loadout saved earlier).
+	[Fact]
+	public void Loadout_slots_above_the_level_are_locked_and_do_not_fire_in_play()
+	{
+		Play.Menu();
+		CharController menuHero = MenuHero();
+		Character c = menuHero.rpgCharacter;
+		c.level = 1;
+		c.currentLoadout = new List<AbilityType> { AbilityType.ShieldPush, AbilityType.Beserk, AbilityType.None, AbilityType.None };
+		FighterUnlocks();
+		UILoadout ui = Loadout();
+		Engine.RunFrames(2);
+
+		menuHero.OpenLoadout();
+		Engine.RunFrames(40);
+		Assert.Equal(AbilityType.None, ui._slots[1].type);
+		Assert.True(ui._slots[1].key.disabled && ui._slots[1].unlockRoot.activeSelf);
+		Assert.Equal("LEVEL 5", ui._slots[1].unlockLabel.text);
+		Assert.Equal("LEVEL 15", ui._attacks[1].unlockLabel.text);
+		ui.OnB();
+		Engine.RunFrames(40);
+
+		CharController hero = Play.Start(Play.Save(Play.Level(3)));
+		Assert.NotNull(hero.characterAbilities[1]);
+		hero.magicCharge = 100f;
+		bool fired;
+		hero.ProcessSpecialAttack(SpecialAttackType.Second, out fired);
+		Engine.RunFrames(2);
+		Assert.False(fired || hero.turtling);
+		Assert.Equal(100f, hero.magicCharge);
+	}
+
+	// The shrine's limits: a full stash takes nothing from the bag; praying before the first tier
+	// pays nothing and gives no gifts; a bag-slot gift stops at 30 slots.
+	[Fact]
+	public void Shrine_refuses_a_full_stash_a_prayer_below_bronze_and_a_bag_slot_past_30()
+	{
+		Play.Menu();
+		CharController hero = MenuHero();
+		Character c = hero.rpgCharacter;
+		ShrineData();
+		UILootShrine shrine = Ui<UILootShrine>(5);
+		Item keep = Loot("OLD SWORD", 40);
+		c.backpack.items.Add(keep);
+		c.backpack.capacity = 30;
+		c.shrine.goldProgress = 4999;
+		while (UserManager.master.stash.stash.items.Count < 28) UserManager.master.stash.stash.items.Add(Loot("STASHED", 1));
+		Engine.RunFrames(2);
+		hero.OpenLootShrine();
+		Engine.RunFrames(30);
+
+		shrine.OnPrimaryInput(Array.Find(shrine.inventoryIcons, i => i.cachedItem == keep));
+		Engine.RunFrames(60);
+		Assert.Contains(keep, c.backpack.items);
+		Assert.Equal(28, UserManager.master.stash.stash.items.Count);
+
+		shrine.OnClickedPray();
+		Assert.Equal(4999u, c.shrine.goldProgress);
+		Assert.Equal(0u, c.shrine.rewardStage);
+		Assert.False(shrine.giftRoot.activeSelf);
+
+		shrine.OnClickedGift(new Gift(GiftType.BagSlot, ItemType.Item));
+		shrine.OnClickedApply1();
+		Assert.Equal(30, c.backpack.capacity);
+	}
+}
