@@ -15,6 +15,9 @@ public class ComponentTests
 		Host.RunUntil(() => Application.loadedLevelName == "_Menu", 400);
 		Engine.LoadScene("_Adventure");
 		UnityEngine.Object.DestroyImmediate(LevelManager.inst.gameObject);
+		// A creator dashboard left by an earlier test's world is no part of this scene (with it, the level
+		// manager's Start would open a new adventure over the level the test builds).
+		if (!UICreatorDashboard.inst) UICreatorDashboard.inst = null;
 		GM.inst.state = GameState.Editor;
 		GM.theCharacter.charClass = Classes.Fighter;
 		GM.theCharacter.currentLoadout = new List<AbilityType>();

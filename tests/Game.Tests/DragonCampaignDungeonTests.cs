@@ -163,4 +163,39 @@ public class DragonCampaignDungeonTests
 			Assert.Equal(d.tiledata.FindAll(t => t.h < 2f).Count, reached.Count);
 		}
 	}
+
+	// A campaign's saved progress comes back on the next start: the loader opens the adventures up to the
+	// best one reached, locks those past it, and Play resumes at the saved one.
+	[Fact]
+	public void Campaign_progress_comes_back_on_the_next_start_and_locks_what_lies_ahead()
+	{
+		UiTests.BootToMenu();
+		string data = Engine.dataFolder;
+		List<string> ids = new List<string> { "k1", "k2", "k3" };
+		CampaignManager.inst.onlineCampaigns.Add(new Campaign { id = "camp2", name = "THREE HALLS", creator = "someone", adventures = ids });
+		CampaignManager.inst.progress.Add(new CampaignProgress { id = "camp2", adventureIndex = 1, adventureBest = 1 });
+		CampaignManager.inst.SaveCampaigns_Online();
+		CampaignManager.inst.SaveCampaigns_Progress();
+
+		Host.NewWorld();
+		Program.Boot(data);
+		Assert.True(Host.RunUntil(() => Application.loadedLevelName == "_Menu" && CampaignManager.ready, 600));
+		Campaign c = Assert.Single(CampaignManager.inst.onlineCampaigns);
+		foreach (string id in ids) AdventureManager.inst.adventuresCampaign.Add(new Adventure { id = id, name = id });
+		UICampaignLoader loader = Engine.Place<UICampaignLoader>("CampaignLoader");
+		loader.adventureRows = new GameObject[3];
+		loader.adventureNames = new UILabel[3];
+		loader.adventureKeys = new UIControllerKeys[3];
+		for (int i = 0; i < 3; i++)
+		{
+			loader.adventureRows[i] = new GameObject("Row" + i);
+			loader.adventureNames[i] = loader.adventureRows[i].AddComponent<UILabel>();
+			loader.adventureKeys[i] = loader.adventureRows[i].AddComponent<UIControllerKeys>();
+		}
+		loader.Populate(c, false);
+		Assert.Equal(new[] { false, false, true }, Array.ConvertAll(loader.adventureKeys, k => k.disabled));
+		loader.OnClickedPlay();
+		Assert.Equal("k2", GM.inst.adventureToLoad);
+		Assert.True(GM.inst.adventureIsCampaign);
+	}
 }

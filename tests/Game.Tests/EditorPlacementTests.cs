@@ -15,8 +15,12 @@ public class EditorPlacementTests
 	// The editor scene with the panels its handlers reach without a null check.
 	static LevelManager Editor()
 	{
+		// A dashboard left by an earlier test's world is not part of this one (a fresh start has none).
+		if (!UICreatorDashboard.inst) UICreatorDashboard.inst = null;
 		LevelManager lm = (LevelManager)CT("Editor");
 		GM.theCharacter.inputMode = InputMode.Mouse;
+		// The level manager starts (its own Start) before the editing begins.
+		Engine.RunFrames(2);
 		foreach (Type ui in new[] { typeof(UIControllerDisplay), typeof(UIEditorErrorPanel), typeof(UIControlPosition), typeof(UIInputData), typeof(UIColorSwatchController), typeof(UIEventActionPicker), typeof(UITriggerInspector),
 			typeof(UIEnemySpawnManager), typeof(UIBlockerInspector), typeof(UILogicBlockInspector), typeof(UILogicSwitchInspector) })
 			Engine.Place(ui.Name, ui);
