@@ -8,7 +8,7 @@ namespace UnityEngine
 		public static void LogError(object message) { Write("Error: ", message); }
 		public static void LogException(System.Exception exception)
 		{
-			string at = exception.StackTrace == null ? "" : " " + (System.Environment.GetEnvironmentVariable("FULLTRACE") != null ? exception.StackTrace : exception.StackTrace.Split((char)10)[0].Trim());
+			string at = exception.StackTrace == null ? "" : " " + exception.StackTrace.Split('\n')[0].Trim();
 			Write("Exception: ", exception.GetType().Name + ": " + exception.Message + at);
 		}
 		public static void Break() { }
