@@ -13,7 +13,7 @@ public class EditorTests
 
 	// From the menu into the adventure scene the start places, with the parts the scene holds beyond
 	// the start's table (the level manager's renderers, the camera rig, the dashboard and editor UI).
-	static LevelManager EnterEditor()
+	internal static LevelManager EnterEditor()
 	{
 		UiTests.BootToMenu();
 		IC.inst.masterID = 0;
