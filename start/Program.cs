@@ -6,58 +6,40 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using UnityEngine;
+using XInputDotNetPure;
 
-public static class Program
+public static partial class Program
 {
-	// A scene is only a table: scene name -> the game's scripts on its root objects.
-	public static readonly Dictionary<string, string[]> scenes = new Dictionary<string, string[]>
-	{
-		{ "__Boot", new[] { "SteamManager", "UserManager", "GM controllerSwitcher=-:UIControllerSwitch", "GM/UIOnlineServerListV3", "UIOnlineServerListV3/UIOnlineServerButton+UIControllerKeys", "GM/GamepadManager", "GM/UIControllerInfo", "LoadingIcon isMaster=true", "NM+PhotonView", "IC", "PropManager", "EnemyManager", "SoundManager menuSfxClips=7", "MusicManager musicTracks=3",
-			"ThemeManager themes=1 themes.meshMaterials=3 themes.meshMaterials.blocks=1", "HintManager", "ItemProgressManager", "AdventureManager+AdventureTools", "CoroutineHandler", "CampaignManager",
-			"CustomisationManager", "AnalyticsManager", "MeshBuilder", "FeatherPath" } },
-		{ "__Setup03", new string[0] },
-		{ "_Menu", new[] { "MenuManager tilePrefab=@Tile playerHut=@/Door,CharacterMenu,BackPack,Loadout", "MapManager", "CameraManager _transform=1 cameraRotate=1 cameraPitch=1 cameraPosition=1 cameraPivot=1 cameraPivotXdelta=1 actualCamera=1 theCameras=1 cameraAA=1 cameraV=1 ao=1 inventoryLight=1 maskCameras=1 rotationDelta=1 positionDelta=1 positionDeltaMenu=1 lastFocusTime=1",
-			"DayNightManager", "CharacterClassSelect charButtons=4 classStats=4 keys=4 _container=:UIContainer", "UIControllerDisplay id=0", "UIAdvancedSearch searchOrder=6", "UISettingsDisplay", "UICharacterPanelMenu id=0", "UICharacterPanelMenu id=1" } },
-		{ "_Adventure", new[] { "LevelManager marquee=:Renderer indicator=:Rigidbody,Renderer _groundMesh=:MeshFilter,Renderer", "UIManager editorStatusPanel=:UITogglePanel", "LevelTriggerManager", "MarkerManager", "NPCManager", "PoolManager", "FileIOManager",
-			"FileIOPublish+UIContainer difficultyColors=5 diffButtons=4 adventureNameField=:UIInputData playerNameField=:UIInputData adventureDescField=:UIInputData",
-			"CameraManager _transform=1 targetTransform=1 cameraRotate=2 cameraPitch=2 cameraPosition=2 cameraPivot=2 cameraPivotXdelta=2 actualCamera=2 theCameras=2 theCameras.tag=MainCamera cameraAA=2 cameraV=2 ao=2 inventoryLight=2 maskCameras=2 rotationDelta=2 positionDelta=2 positionDeltaMenu=2 zoomPositionDelta=2 zoomRotationDelta=2 lastFocusTime=2",
-			"DayNightManager", "UIEditorStats", "UIControllerDisplay id=0", "UIPanelPlayerStatsDetails magicOverlays=4", "UICharacterPanel", "UIItemDisplay widgetInfo=2", "UIItemPickupPanel", "UIPlayerInfo", "UICharacterDamageBorder", "UISecondaryAttack",
-			"UIHintManager", "UIKeyManager _keys=5 keyColorsOff=5", "UIDropInMessage", "UIPlayerArrow id=0", "UIPlayerArrow id=1", "UIAlertBox container=:UIContainer buttonCancel=:UIControllerKeys buttonConfirm=:UIControllerKeys buttonCancelLabel=:UILabel^buttonCancel buttonOKLabel=:UILabel^buttonConfirm", "UIGameOverPanel container=:UIContainer characterStats=4 characterStatsTotal=:UIGameOverCharacterStat ugcInfo=2 table=:UITableCentre closeButtonKey=:UIControllerKeys rateGood=:UIControllerKeys rateBad=:UIControllerKeys rateNeutral=:UIControllerKeys rateReport=:UIControllerKeys rateComment=:UIControllerKeys buttonFavourites=:UIControllerKeys buttonFavouriteAdventure=:UIControllerKeys buttonTags=:UIControllerKeys",
-			"UITagManager _containter=:UIContainer tags=3 selectedTags=3", "UICommentAdventure container=:UIContainer reportDescField=:UIInputData reportItems=4 downRouteKeys=2",
-			"UIReportAdventure container=:UIContainer reportDescField=:UIInputData reportItems=4 reportDefinitions=4",
-			"UICheckpoint root=2 rootT=2 healthBars=2 healthAmount=2 healthRoot=2 healthMessage=2" } },
-		{ "_DragonLair", new[] { "DragonController+UnityEngine.Animator roarClips=3", "LevelManager marquee=:Renderer indicator=:Rigidbody,Renderer _groundMesh=:MeshFilter,Renderer", "UIManager editorStatusPanel=:UITogglePanel", "LevelTriggerManager", "MarkerManager", "NPCManager", "PoolManager",
-			"CameraManager _transform=1 targetTransform=1 cameraRotate=2 cameraPitch=2 cameraPosition=2 cameraPivot=2 cameraPivotXdelta=2 actualCamera=2 theCameras=2 theCameras.tag=MainCamera cameraAA=2 cameraV=2 ao=2 inventoryLight=2 maskCameras=2 rotationDelta=2 positionDelta=2 positionDeltaMenu=2 zoomPositionDelta=2 zoomRotationDelta=2 lastFocusTime=2",
-			"DayNightManager", "UIControllerDisplay id=0", "UIPanelPlayerStatsDetails magicOverlays=4", "UICharacterPanel", "UIItemDisplay widgetInfo=2", "UIItemPickupPanel", "UIPlayerInfo", "UICharacterDamageBorder", "UISecondaryAttack",
-			"UIHintManager", "UIKeyManager _keys=5 keyColorsOff=5", "UIDropInMessage", "UIPlayerArrow id=0", "UIAlertBox container=:UIContainer buttonCancel=:UIControllerKeys buttonConfirm=:UIControllerKeys buttonCancelLabel=:UILabel^buttonCancel buttonOKLabel=:UILabel^buttonConfirm",
-			"UIDragonDisplay", "UIDragonGameOver", "UIDragonComplete" } },
-		{ "_EndFrame", new string[0] },
-	};
-
 	static int Main(string[] args)
 	{
 		string data = Engine.dataFolder;
 		for (int i = 0; i + 1 < args.Length; i++) if (args[i] == "--data") data = args[i + 1];
 		Boot(data);
 		string line;
-		while (!Engine.quitRequested && (line = Console.ReadLine()) != null)
-		{
-			string[] w = line.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
-			if (w.Length == 0) continue;
-			switch (w[0])
-			{
-				case "frames": Engine.RunFrames(int.Parse(w[1])); break;
-				case "key": Input.SetKey(Key(w[1]), true); Engine.RunFrame(); Input.SetKey(Key(w[1]), false); break;
-				case "hold": Input.SetKey(Key(w[1]), true); break;
-				case "release": Input.SetKey(Key(w[1]), false); break;
-				case "mouse": Input.SetMousePosition(new Vector3(Float(w[1]), Float(w[2]), 0f)); break;
-				case "send": Send(w); break;
-				case "quit": Application.Quit(); break;
-				default: Console.WriteLine("unknown host event: " + line); break;
-			}
-		}
+		while (!Engine.quitRequested && (line = Console.ReadLine()) != null) Handle(line);
 		if (!Engine.quitRequested) Application.Quit();
 		return 0;
+	}
+
+	// One host event (the tests pass theirs here too).
+	public static void Handle(string line)
+	{
+		string[] w = line.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+		if (w.Length == 0 || w[0].StartsWith("#")) return;
+		switch (w[0])
+		{
+			case "frames": Engine.RunFrames(int.Parse(w[1])); break;
+			case "key": Input.SetKey(Key(w[1]), true); Engine.RunFrame(); Input.SetKey(Key(w[1]), false); break;
+			case "hold": Input.SetKey(Key(w[1]), true); break;
+			case "release": Input.SetKey(Key(w[1]), false); break;
+			case "mouse": Input.SetMousePosition(new Vector3(Float(w[1]), Float(w[2]), 0f)); break;
+			case "point": Input.SetMousePosition(Camera.main.WorldToScreenPoint(new Vector3(Float(w[1]), Float(w[2]), Float(w[3])))); break;
+			case "pad": Pad(int.Parse(w[1]), w.Length > 2 ? w[2] : ""); break;
+			case "send": Send(w); break;
+			case "screen": Screen(); break;
+			case "quit": Application.Quit(); break;
+			default: Console.WriteLine("unknown host event: " + line); break;
+		}
 	}
 
 	// Sets the data folder and loads scene 0 (the tests start the game this way too).
@@ -67,6 +49,7 @@ public static class Program
 		Directory.CreateDirectory(Engine.dataFolder);
 		Engine.sceneNames = new List<string>(scenes.Keys).ToArray();
 		Engine.sceneLoader = Place;
+		Engine.prefabFiller = FillPrefab;
 		Engine.LoadScene(Engine.sceneNames[0]);
 	}
 
@@ -142,10 +125,9 @@ public static class Program
 	// holding them, under the scene object or under the part another field holds.
 	static object Part(Type type, string name, string spec, GameObject g, object o)
 	{
-		var child = new GameObject(name);
 		string[] w = spec.Split('^');
 		object under = w.Length > 1 ? o.GetType().GetField(w[1]).GetValue(o) : null;
-		child.transform.parent = under is Component ? ((Component)under).transform : under is GameObject ? ((GameObject)under).transform : g.transform;
+		var child = Engine.NewChild(name, under is Component ? ((Component)under).gameObject : under as GameObject ?? g);
 		foreach (string s in w[0].Split(',')) Engine.FillSerializedFields(child.AddComponent(typeof(GM).Assembly.GetType(s) ?? typeof(Engine).Assembly.GetType("UnityEngine." + s) ?? typeof(Engine).Assembly.GetType(s)));
 		return type == typeof(GameObject) ? child : type == typeof(Transform) ? child.transform : (object)child.GetComponent(type);
 	}
@@ -160,8 +142,7 @@ public static class Program
 			object v = e.IsValueType ? Activator.CreateInstance(e) : null;
 			if (typeof(Component).IsAssignableFrom(e) || e == typeof(GameObject))
 			{
-				var child = new GameObject(e.Name + i);
-				child.transform.parent = g.transform;
+				var child = Engine.NewChild(e.Name + i, g);
 				v = e == typeof(GameObject) ? child : e == typeof(Transform) ? child.transform : (object)child.AddComponent(e);
 				if (v is MonoBehaviour) Engine.FillSerializedFields((Component)v);
 			}
@@ -169,6 +150,49 @@ public static class Program
 			if (type.IsArray) list[i] = v; else list.Add(v);
 		}
 		return list;
+	}
+
+	// A prefab that the game loads by name: the prefab table's entry, its scripts added and its values set as a scene's.
+	static bool FillPrefab(string path, GameObject g)
+	{
+		string entry;
+		if (!prefabs.TryGetValue(path, out entry)) return false;
+		string[] w = entry.Split(' ');
+		List<Type> types = new List<Type>();
+		foreach (string name in w[0].Split('+')) types.Add(Script(name));
+		foreach (Type t in types) if (g.GetComponent(t) == null) g.AddComponent(t);
+		for (int i = 1; i < w.Length; i++)
+		{
+			string[] kv = w[i].Split('=');
+			if (kv[0] == "tag") g.tag = kv[1];
+			else foreach (Type t in types) Set(g.GetComponent(t), kv[0], kv[1], g);
+		}
+		foreach (Type t in types) Engine.FillSerializedFields(g.GetComponent(t));
+		return true;
+	}
+
+	static Type Script(string name)
+	{
+		return typeof(GM).Assembly.GetType(name) ?? typeof(Engine).Assembly.GetType("UnityEngine." + name) ?? typeof(Engine).Assembly.GetType(name) ?? typeof(PhotonView).Assembly.GetType(name);
+	}
+
+	// What the screen shows, as far as a user reads it: each active label's text, under its object's name.
+	static void Screen()
+	{
+		foreach (UILabel l in UnityEngine.Object.FindObjectsOfType<UILabel>())
+			if (l.enabled && l.text != "") Console.WriteLine("screen " + l.name + ": " + l.text.Replace("\n", " | "));
+	}
+
+	// A pad plugged in (pad N), or its button pressed for one frame (pad N Button: Start, Back, A, B, X, Y, LeftShoulder, RightShoulder).
+	static void Pad(int pad, string button)
+	{
+		ButtonState r = ButtonState.Released;
+		Func<string, ButtonState> b = n => n == button ? ButtonState.Pressed : r;
+		GamePad.SetState((PlayerIndex)pad, new GamePadState(true, new GamePadButtons(b("Start"), b("Back"), b("LeftStick"), b("RightStick"), b("LeftShoulder"), b("RightShoulder"), b("A"), b("B"), b("X"), b("Y")),
+			new GamePadDPad(b("Up"), b("Down"), b("Left"), b("Right")), new GamePadThumbSticks(), new GamePadTriggers()));
+		if (button == "") return;
+		Engine.RunFrame();
+		Pad(pad, "");
 	}
 
 	static void Send(string[] w)

@@ -7,6 +7,8 @@ namespace UnityEngine
 		public bool isTrigger;
 		public PhysicMaterial material;
 
+		public Rigidbody attachedRigidbody { get { return GetComponentInParent<Rigidbody>(); } }
+
 		// The shape in the object's own space: box centre and half size.
 		internal virtual Vector3 LocalCenter { get { return Vector3.zero; } }
 		internal virtual Vector3 LocalExtents { get { return Vector3.zero; } }

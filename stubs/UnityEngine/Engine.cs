@@ -10,6 +10,8 @@ namespace UnityEngine
 	{
 		public static float fixedStep = 0.02f;
 		public static System.Action<string> sceneLoader;
+		// The host's prefabs: fills the blank asset that Resources.Load makes for a path; false if the host holds none.
+		public static System.Func<string, GameObject, bool> prefabFiller;
 		public static string[] sceneNames = new string[0];
 		public static string dataFolder = System.Environment.GetEnvironmentVariable("GAME_DATA_DIR") ?? Path.Combine(Path.GetTempPath(), "GameData");
 		public static string resourcesFolder = Path.Combine(System.AppContext.BaseDirectory, "Resources");
@@ -49,7 +51,7 @@ namespace UnityEngine
 				m.started = true;
 				Call(m, "Start", null);
 			}
-			if (Time.timeScale > 0f) Each("FixedUpdate");
+			if (Time.timeScale > 0f) { Each("FixedUpdate"); Physics.Contacts(); }
 			Each("Update");
 			Tick(false);
 			for (int i = 0; i < invokes.Count; i++)
@@ -263,6 +265,14 @@ namespace UnityEngine
 				|| (g.owner && Keep(g.owner.transform.root.go));
 		}
 
+		// A part under an object: a prefab's own part if the object is an asset, else a scene object.
+		public static GameObject NewChild(string name, GameObject under)
+		{
+			GameObject g = under.inScene ? new GameObject(name) : GameObject.NewAsset(name);
+			g.transform.parent = under.transform;
+			return g;
+		}
+
 		public static T Place<T>(string objectName) where T : Component { return Place(objectName, typeof(T)).GetComponent<T>(); }
 
 		// A scene root object with these scripts; during a scene load Awake waits until all are placed and filled.
@@ -347,6 +357,7 @@ namespace UnityEngine
 			invokes.Clear();
 			destroys.Clear();
 			placed.Clear();
+			Physics.Reset();
 			pendingLoad = null;
 			sceneName = "";
 			busy = placing = quitRequested = false;

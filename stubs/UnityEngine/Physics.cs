@@ -143,6 +143,48 @@ namespace UnityEngine
 			return hits;
 		}
 
+		// Contacts: a collider on a rigidbody and another collider begin or stop meeting (their world boxes overlap).
+		// OnTriggerEnter/OnTriggerExit when either is a trigger, else OnCollisionEnter, each side told of the other
+		// (on the collider's object and on its rigidbody's object, as Unity sends them); a pair that stops with a
+		// collider gone or switched off is dropped without a message.
+		static HashSet<(Collider, Collider)> touching = new HashSet<(Collider, Collider)>();
+
+		internal static void Contacts()
+		{
+			var all = new List<Collider>();
+			foreach (Collider c in Object.Live<Collider>()) if (c.enabled) all.Add(c);
+			var now = new HashSet<(Collider, Collider)>();
+			foreach (Collider a in all)
+			{
+				Rigidbody ra = a.attachedRigidbody;
+				if (ra == null) continue;
+				Bounds ba = a.bounds;
+				foreach (Collider b in all)
+				{
+					Rigidbody rb = b.attachedRigidbody;
+					if (b == a || rb == ra || now.Contains((b, a)) || ignored.Contains((a, b)) || !ba.Intersects(b.bounds)) continue;
+					now.Add((a, b));
+					if (touching.Remove((a, b)) || touching.Remove((b, a))) continue;
+					if (a.isTrigger || b.isTrigger) { Tell(a, "OnTriggerEnter", b); Tell(b, "OnTriggerEnter", a); }
+					else if (!ra.isKinematic || (rb != null && !rb.isKinematic)) { Tell(a, "OnCollisionEnter", new Collision { collider = b }); Tell(b, "OnCollisionEnter", new Collision { collider = a }); }
+				}
+			}
+			foreach (var (a, b) in touching)
+				if (a && b && a.enabled && b.enabled && a.gameObject.activeInHierarchy && b.gameObject.activeInHierarchy && (a.isTrigger || b.isTrigger))
+				{ Tell(a, "OnTriggerExit", b); Tell(b, "OnTriggerExit", a); }
+			touching = now;
+		}
+
+		internal static void Reset() { touching.Clear(); ignored.Clear(); }
+
+		static void Tell(Collider c, string message, object other)
+		{
+			if (!c || !c.gameObject.activeInHierarchy) return;
+			c.gameObject.SendMessage(message, other, SendMessageOptions.DontRequireReceiver);
+			Rigidbody r = c.attachedRigidbody;
+			if (r != null && r.gameObject != c.gameObject) r.gameObject.SendMessage(message, other, SendMessageOptions.DontRequireReceiver);
+		}
+
 		static float At(Vector3 v, int i) { return i == 0 ? v.x : i == 1 ? v.y : v.z; }
 	}
 }

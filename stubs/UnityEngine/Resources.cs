@@ -23,10 +23,10 @@ namespace UnityEngine
 				string file = FindTextFile(path);
 				o = file == null ? null : new TextAsset(File.ReadAllBytes(file));
 			}
-			else if (systemTypeInstance == typeof(GameObject)) o = GameObject.NewAsset(Path.GetFileName(path));
+			else if (systemTypeInstance == typeof(GameObject)) o = Prefab(path);
 			else if (typeof(Component).IsAssignableFrom(systemTypeInstance))
 			{
-				GameObject go = GameObject.NewAsset(Path.GetFileName(path));
+				GameObject go = Prefab(path);
 				o = go.GetComponent(systemTypeInstance) ?? go.AddComponent(systemTypeInstance);
 			}
 			else if (systemTypeInstance == typeof(Texture2D)) o = new Texture2D(2, 2);
@@ -35,6 +35,13 @@ namespace UnityEngine
 			o.name = Path.GetFileName(path);
 			cache[key] = o;
 			return o;
+		}
+
+		static GameObject Prefab(string path)
+		{
+			GameObject go = GameObject.NewAsset(Path.GetFileName(path));
+			if (Engine.prefabFiller != null) Engine.prefabFiller(path, go);
+			return go;
 		}
 
 		public static void UnloadAsset(Object assetToUnload)
