@@ -184,7 +184,7 @@ public class CameraManager : MonoBehaviour
         t.parent = this._transform[0];
         t.localPosition = Vector3.zero;
 
-        // The Fastest quality level renders with the forward path and every other level uses
+        // The Low quality level renders with the forward path and every other level uses
         // deferred lighting. AddCamera applies the same rule to the second camera.
         if (UserManager.master != null && UserManager.master.s.quality == GameQuality.Low)
             theCameras[0].renderingPath = RenderingPath.Forward;

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using RPG;
 using Pathfinding.Serialization.JsonFx;
+using Pathfinding.Util;
 
 public class Campaign
 {

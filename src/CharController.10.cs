@@ -1,5 +1,7 @@
 using System.Collections;
 using UnityEngine;
+using CodeStage.AntiCheat;
+using CodeStage.AntiCheat.ObscuredTypes;
 
 public partial class CharController : MonoBehaviour
 {

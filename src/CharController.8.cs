@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
+using ExitGames.Client.Photon;
 
 public partial class CharController : MonoBehaviour {
     private Vector3 GetThumbstickRotation(float h, float v) {

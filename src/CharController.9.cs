@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
+using CodeStage.AntiCheat.ObscuredTypes;
 
 #if UNITY_PS4 && UNITY_SHIPPING
 using Sony.NP;

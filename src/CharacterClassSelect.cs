@@ -282,7 +282,7 @@ public class CharacterClassSelect : MonoBehaviour
                 }
             }
 
-            // A user whose only character has the Empty class has never made one, so the screen
+            // A user whose only character has the None class has never made one, so the screen
             // skips selection and opens straight into creation.
             if (currentUser.characters.Count == 1 && currentUser.characters[0].charClass == Classes.None) // Create Only
             {

@@ -253,7 +253,7 @@ public class EnemyManager : MonoBehaviour {
         // Only one client hands out mutators: offline, in lobby, or the master client.
         if (PhotonNetwork.offlineMode || (NM.inst.isOnline && PhotonNetwork.insideLobby) || PhotonNetwork.isMasterClient) {
             #region Cascade
-            // Enemies flagged Mutate are served first with a roll biased up by 20, so they tend
+            // Enemies flagged Priority are served first with a roll biased up by 20, so they tend
             // toward 2 or 3 mutators.
             List<EnemyController> numCascaders = new List<EnemyController>();
             for (int i = 0; i < enemyList.Count; i++) {

@@ -179,7 +179,7 @@ public class EventReceiver_LogicBlock : EventReceiver
 			// Logic Block is to ignore the source of the events, we aren't listening to who fires off the event. We are just waiting for any events that happen to fire. 
 			if(logicBlock.logicType == LogicBlockType.AnyInput || (firedBy.Contains(source) && firedByEventName.Contains(eventName)))
 			{				
-				// In All mode each arrival removes one expected input; the block fires when the
+				// In AllInput mode each arrival removes one expected input; the block fires when the
 				// list is empty.
 				if(logicBlock.logicType == LogicBlockType.AllInput)
 				{
@@ -245,7 +245,7 @@ public class EventReceiver_LogicBlock : EventReceiver
 	}
 
 	/// <summary>
-	/// Only All mode tracks progress, so AnyInput has nothing to restore.
+	/// Only AllInput mode tracks progress, so AnyInput has nothing to restore.
 	/// </summary>
 	public void Reset()
 	{

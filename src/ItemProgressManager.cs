@@ -872,7 +872,7 @@ public class ItemProgressManager : MonoBehaviour
         for (int i = 0; i < giftTypes.Count; i++)
         {
             Gift g = new Gift(giftTypes[i], ItemType.Item);
-            // The check here is narrower than IsItemGift, so only these three gift types get an
+            // The check here is the same as IsItemGift, so only these three gift types get an
             // item type. Any other gift keeps ItemType.Item.
             if (g.giftType == GiftType.RareItem || g.giftType == GiftType.ExtraordinaryItem || g.giftType == GiftType.LegendaryItem)
             {

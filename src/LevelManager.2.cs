@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using System;
 using System.Linq;
+using SSAA;
 
 public partial class LevelManager : MonoBehaviour
 {

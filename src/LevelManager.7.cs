@@ -18,7 +18,7 @@ public partial class LevelManager : MonoBehaviour {
 		if (GetSelectButtonUp()) {
 			if (OldTile != null) {
 				if (PropManager.inst.spawnedPropPreview != null && PropManager.inst.spawnedPropPreview.gameObject.activeSelf) {
-					// Decals may only be placed on EMPTY tiles; in every other sub-mode the tile
+					// Decals may only be placed on Level tiles; in every other sub-mode the tile
 					// type is not checked here.
 					if ((currentEditSubMode == EditSubModes.Decals && OldTile._Type == TileType.Level) || currentEditSubMode != EditSubModes.Decals) {
 						// Placing a new treasure first removes the prop attached to the existing
@@ -469,7 +469,7 @@ public partial class LevelManager : MonoBehaviour {
 							UIEditorErrorPanel.inst.AddError("TOO MANY TILES WITH THIS PAINT, PICK ANOTHER PAINT");
 						}
 					} else {
-						// Only EMPTY tiles in the selection get painted, so only those count
+						// Only Level tiles in the selection get painted, so only those count
 						// toward this paint's limit.
 						int tmpCounter = 0;
 						for (int i = 0; i < _selectedtiles.Count; i++) {
@@ -515,7 +515,7 @@ public partial class LevelManager : MonoBehaviour {
 
 	private void Input_MarkerNPCStatic() {
 		if (GetSelectButtonUp()) {
-			// NPC markers need an open, EMPTY tile with no marker. The sub-mode decides which NPC
+			// NPC markers need an open, Level tile with no marker. The sub-mode decides which NPC
 			// prefab is added.
 			if (oldTile != null && oldTile._marker == null && NPCManager.inst != null && oldTile._Type == TileType.Level && oldTile.IsOpen) {
 				if (currentEditSubMode == EditSubModes.MarkerNPC) {

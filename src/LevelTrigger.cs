@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
+using Pathfinding.Serialization.JsonFx;
 using UnityEngine;
+using Vectrosity;
 
 /// <summary>
 /// Trigger volume placed on a tile; in gameplay it reacts to the locally owned player entering or

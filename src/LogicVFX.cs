@@ -1,4 +1,5 @@
 using UnityEngine;
+using CodeStage.AntiCheat.ObscuredTypes;
 using System.Collections.Generic;
 using System;
 
@@ -192,7 +193,7 @@ public class LogicVFX : MonoBehaviour
 			AdventureManager.inst.currentAdventure.cachedEffectIntensity [i] = effectIntensity;
 			CameraManager.inst.SetEvnEffects (true,i);
 		}
-		// Forwards and Backwards move toward timeOfDay in that direction; any other mode restores
+		// Forward and Backwards move toward timeOfDay in that direction; any other mode restores
 		// the adventure's cached time of day.
 		if (timeOfDayMove == TimeOfDayMoveType.Forward) {
 			DayNightManager.inst.Change (timeOfDay, false, true, false);

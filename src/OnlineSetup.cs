@@ -1,3 +1,4 @@
+using ExitGames.Client.Photon;
 using UnityEngine;
 
 public enum OnlineSetup

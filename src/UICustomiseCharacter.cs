@@ -762,7 +762,7 @@ public class UICustomiseCharacter : MonoBehaviour
 		// The name is uppercased and trimmed before the filter, so that is the text stored.
 		nameChangeInput.uiInput.value = nameChangeInput.uiInput.value.ToUpper().Trim();
 
-		// Only PASS accepts the name; any other result shows its error for 3 s and leaves the edit
+		// Only OK accepts the name; any other result shows its error for 3 s and leaves the edit
 		// box open.
 		BadWordResult check = GM.inst.CheckParagraph_New(nameChangeInput.uiInput.value, 3);
 		if (check == BadWordResult.OK)

@@ -619,7 +619,7 @@ public class UIEnemyControlManager : MonoBehaviour
 		//Overflow detection
 		if(data.mutateType == MutateType.Priority && EnemyManager.inst.GetNumberOfEnemiesMarkedForMutate() > MAX_ENEMIES_MARKED_FOR_MUTATE)
 		{
-			// Re-entering is safe only while some value stays under the cap: with Prioritise and
+			// Re-entering is safe only while some value stays under the cap: with Priority and
 			// Suppress both over it, the recursion runs until the value comes back to the other
 			// type and stops there.
 			OnCycledMutateRight();

@@ -1,5 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
+using ExitGames.Client.Photon;
 using System;
 using UnityEngine;
 using Pathfinding.Serialization.JsonFx;
