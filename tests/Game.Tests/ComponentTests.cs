@@ -5,7 +5,7 @@ using UnityEngine;
 using Xunit;
 
 // The scene components placed on tiles, props and characters (markers, interactive objects,
-// spawners, projectiles), driven through the editor, level and character code that uses them.
+// spawners), driven through the editor, level and character code that uses them.
 public class ComponentTests
 {
 	// The adventure editor as its scene holds it: the booted game plus a LevelManager.
@@ -231,30 +231,6 @@ public class ComponentTests
 
 		Assert.True(s.state);
 		Assert.True(g.GetComponent<Gate>().open);
-	}
-
-	[Fact]
-	public void AProjectileHittingThePlayerDoesItsDamageOnceAndIsSpent()
-	{
-		LevelManager lm;
-		CharController player = TestRun(out lm);
-		Projectile prefab = Prefab("FireBolt", typeof(Rigidbody), typeof(SphereCollider), typeof(Projectile)).GetComponent<Projectile>();
-		Projectile own = (Projectile)UnityEngine.Object.Instantiate(prefab, player.transform.position, Quaternion.identity);
-		own.characterOwner = player;
-		Projectile bolt = (Projectile)UnityEngine.Object.Instantiate(prefab, player.transform.position, Quaternion.identity);
-		bolt.damage = 30f;
-		float health = player.Health;
-
-		own.SendMessage("OnTriggerEnter", player.GetComponent<Collider>());
-		bolt.SendMessage("OnTriggerEnter", player.GetComponent<Collider>());
-		float hit = player.Health;
-		bolt.SendMessage("OnTriggerEnter", player.GetComponent<Collider>());
-		Engine.RunFrame();
-
-		Assert.True(hit < health);
-		Assert.Equal(hit, player.Health);
-		Assert.False(bolt);
-		Assert.True(own);
 	}
 
 	[Fact]

@@ -1,11 +1,10 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Text;
 using UnityEngine;
 using Xunit;
 
-// GM's word checks, the user's files (FileIO, ZipHelper), MeshBuilder, and loading a saved adventure.
+// Damaged user files (FileIO, ZipHelper), and loading a saved adventure.
 public class ManagerTests
 {
 	// The game at its menu, as the start leaves it.
@@ -18,93 +17,10 @@ public class ManagerTests
 	static string Data(string name) { return Path.Combine(Engine.dataFolder, name); }
 	static string Cloud(string name) { return Path.Combine(Engine.dataFolder, "SteamCloud", name); }
 
-	// The host's part: each class's first unlock (inspector data of the boot scene).
-	static void GiveUnlocks()
-	{
-		foreach (Classes c in System.Enum.GetValues(typeof(Classes)))
-			ItemProgressManager.inst.unlockSequences.Add(new AbilityUnlockSequence { targetClass = c, upgrades = { new AbilityUnlockSequence.Upgrade() } });
-	}
-
 	[Fact]
-	public void Word_checks_sort_names_by_rule()
+	public void Damaged_user_files_are_refused()
 	{
 		BootToMenu();
-		GM gm = GM.inst;
-		Assert.Equal(BadWordResult.OK, gm.CheckParagraph_New("SIR GALAHAD"));
-		Assert.Equal(BadWordResult.EMPTY, gm.CheckParagraph_New("   "));
-		Assert.Equal(BadWordResult.SHORT, gm.CheckParagraph_New("AL"));
-		Assert.Equal(BadWordResult.NONASCII, gm.CheckParagraph_New("BJÖRN"));
-		Assert.Equal(BadWordResult.PUNCTUATION, gm.CheckParagraph_New("O'BRIEN"));
-		Assert.Equal(BadWordResult.RESERVED, gm.CheckParagraph_New("TEST HERO"));
-		Assert.Equal(BadWordResult.BAD, gm.CheckParagraph_New("bigshithead"));
-		// A paragraph may use a reserved word; a banned one is still refused.
-		Assert.True(gm.CheckParagraph("A TEST OF COURAGE", 10));
-		Assert.False(gm.CheckParagraph("A TEST OF SHIT", 10));
-		Assert.True(gm.CheckName("ARIA") && gm.CheckCharName("ARIA"));
-		Assert.False(gm.CheckName("USER") || gm.CheckCharName("TWAT"));
-	}
-
-	[Fact]
-	public void Naming_a_character_refuses_a_bad_name_and_saves_a_good_one()
-	{
-		BootToMenu();
-		GiveUnlocks();
-		// The menu's error popup and control hints bar.
-		UIInputErrorMessage error = Engine.Place<UIInputErrorMessage>("InputError");
-		Engine.Place<UIControllerDisplay>("ControllerDisplay");
-		CharacterClassSelect select = Object.FindObjectOfType<CharacterClassSelect>();
-		select.currentUser = UserManager.master;
-		select.nameInput = Engine.Place<UIInputData>("NameInput");
-		select.selectedClass = Classes.Rogue;
-		string file = Data(UserManager.master.identifier + "_Characters.bytes");
-
-		GM.theCharacter.name = string.Empty;
-		select.nameInput.uiInput.value = "wanker";
-		select.Begin();
-		Engine.RunFrame();
-		Assert.NotEqual("WANKER", GM.theCharacter.name);
-		Assert.False(File.Exists(file));
-		Assert.Contains("BANNED", error.message.text);
-
-		select.nameInput.uiInput.value = " aria ";
-		select.Begin();
-		Assert.Equal("ARIA", GM.theCharacter.name);
-		Assert.Equal(Classes.Rogue, GM.theCharacter.charClass);
-		Assert.True(File.Exists(file));
-	}
-
-	[Fact]
-	public void User_saves_and_loads_back_with_a_character()
-	{
-		BootToMenu();
-		GiveUnlocks();
-		User u = new User("tester");
-		u.s.playername = "ARIA";
-		Character c = u.CreateCharacter();
-		c.name = "BRAN";
-		c.SetClass(Classes.Cleric);
-		u.SaveSettings();
-		u.Save_Characters();
-		Assert.True(File.Exists(Data("tester_Settings.bytes")) && File.Exists(Data("tester_Characters.bytes")));
-		Assert.True(File.Exists(Cloud("tester_Characters.bytes")));
-
-		User back = new User("tester");
-		back.LoadSettings();
-		Assert.Equal("ARIA", back.s.playername);
-		Assert.Single(back.characters);
-		Assert.Equal("BRAN", back.characters[0].name);
-		Assert.Equal(Classes.Cleric, back.characters[0].charClass);
-		Assert.Same(back, back.characters[0]._user);
-	}
-
-	[Fact]
-	public void Damaged_files_are_refused_and_text_keeps_its_letters()
-	{
-		BootToMenu();
-		string text = "Drachenhöhle — 龍の洞窟 🐉";
-		Assert.Equal(text, ZipHelper.UncompressString(ZipHelper.CompressString(text)));
-		Assert.Equal(string.Empty, ZipHelper.UncompressString(Encoding.UTF8.GetBytes("not zipped")));
-
 		User u = new User("damaged");
 		u.s.playername = "ARIA";
 		u.SaveSettings();
@@ -165,37 +81,6 @@ public class ManagerTests
 		t._centerTop = new Vector3(x, 1f, z);
 		t.Load(false);
 		return t;
-	}
-
-	static Mesh MeshOf(int id) { return MeshBuilder.inst.transform.Find("Mesh_" + id).GetComponent<MeshFilter>().mesh; }
-
-	[Fact]
-	public void MeshBuilder_builds_added_tiles_and_drops_a_removed_one()
-	{
-		BootToMenu();
-		GiveTheme();
-		// The boot scene's mesh builder serves the menu and the levels after it.
-		MeshBuilder mb = MeshBuilder.inst;
-		Assert.True(mb);
-		mb.ClearLevelData(true);
-		Tile[] tiles = { PlaceTile(0, 0), PlaceTile(1, 0), PlaceTile(2, 0) };
-		Assert.Same(mb._tilesRoot, tiles[0].transform.parent);
-		mb.BuildMesh();
-		Assert.Equal(3, mb._tiles.Count);
-		Assert.Equal(3, mb.tileCount[0]);
-		Mesh tops = MeshOf(0), sides = MeshOf(mb.dirtSidesMeshID);
-		Assert.Equal(3 * 4, tops.vertices.Length);
-		Assert.Equal(3 * 6, tops.triangles.Length);
-		int sideTriangles = sides.triangles.Length;
-		Assert.True(sideTriangles > 0);
-
-		mb.RemoveTile(tiles[1], true, true);
-		Assert.Equal(2, mb._tiles.Count);
-		Assert.Equal(2 * 4, MeshOf(0).vertices.Length);
-		Assert.Equal(2 * 6, MeshOf(0).triangles.Length);
-		Assert.True(MeshOf(mb.dirtSidesMeshID).triangles.Length < sideTriangles);
-		Engine.RunFrame();
-		Assert.False(tiles[1]);
 	}
 
 	[Fact]

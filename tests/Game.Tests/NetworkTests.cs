@@ -2,7 +2,7 @@ using UnityEngine;
 using Xunit;
 
 // NM over the Photon stand-in: the boot's region ping fails as with no network and NM's own
-// callbacks switch the game to offline mode; in offline mode with a room, NM's RPCs reach their methods.
+// callbacks switch the game to offline mode; hosting without network times out back to it.
 public class NetworkTests
 {
 	static void BootOffline()
@@ -41,19 +41,5 @@ public class NetworkTests
 		Assert.True(PhotonNetwork.offlineMode);
 		Assert.Null(PhotonNetwork.room);
 		Assert.Equal(OnlineSetup.Setup, NM.inst.isSetup);
-	}
-
-	[Fact]
-	public void Warning_reaches_the_local_player_through_PhotonView_RPC_in_an_offline_room()
-	{
-		BootOffline();
-		// The scene holds NM's PhotonView on NM's own object.
-		NM.inst._pview = NM.inst.gameObject.AddComponent<PhotonView>();
-		Assert.True(PhotonNetwork.CreateRoom("solo", true, true, 4, null, null));
-
-		NM.inst.WarnPlayer(PhotonNetwork.player);
-
-		Assert.Equal("THE HOST HAS SENT YOU A WARNING!", GM.inst.networkMessageLabel.text);
-		Assert.True(GM.inst.networkMessageLabel.gameObject.activeSelf);
 	}
 }

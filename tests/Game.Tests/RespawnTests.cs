@@ -29,8 +29,10 @@ public class RespawnTests
 		// Walked back to the spawn, the hero takes heavy blows (each at most half his health) until he dies;
 		// once the death message is shown, SPACE respawns him.
 		hero.transform.position = new Vector3(0f, 1f, 0f);
+		UIPlayerDisplay display = System.Array.Find(Object.FindObjectsOfType<UIPlayerDisplay>(), u => u.attachedCharacter == hero);
 		for (int blow = 0; blow < 5 && !hero.isDead; blow++) hero.DamageCharacter(100000f);
 		Assert.True(hero.isDead);
+		Assert.Equal(hero.Health / hero.startHealth, display.healthSlider.value, 3);
 		Engine.RunFrames(150);
 		Play.Press(KeyCode.Space);
 		Assert.True(Host.RunUntil(() => !hero.isDead && hero.isReady, 100));

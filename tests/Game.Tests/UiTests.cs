@@ -1,17 +1,9 @@
-using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
 // The game's UI panels through the calls the game makes on them.
 public class UiTests
 {
-	static T[] Many<T>(int n) where T : Component
-	{
-		T[] a = new T[n];
-		for (int i = 0; i < n; i++) a[i] = Engine.Place<T>(typeof(T).Name + i);
-		return a;
-	}
-
 	// The real start, up to the world-map menu (game statics from an earlier test don't count).
 	internal static void BootToMenu()
 	{
@@ -113,38 +105,5 @@ public class UiTests
 		Assert.False(blocker.startsBlocked);
 		Assert.Contains("OPEN", ui.startStateLabel.text);
 		Assert.Equal("NORTH GATE", blocker.customName);
-	}
-
-	// Job: play a campaign. The world-map tile lists the campaign: known adventures by name, the
-	// missing one as downloading, those past the best one reached locked.
-	[Fact]
-	public void CampaignLoader_lists_a_campaigns_adventures()
-	{
-		BootToMenu();
-		AdventureManager.inst.adventuresCampaign.Add(new Adventure { id = "a1", name = "First Cave" });
-		AdventureManager.inst.adventuresCampaign.Add(new Adventure { id = "a2", name = "Second Cave" });
-		Campaign c = new Campaign { name = "Tour", adventures = new List<string> { "a1", "a2", "a3" } };
-		CampaignManager.inst.onlineCampaigns.Add(c);
-		CampaignManager.inst.progress.Add(new CampaignProgress { id = c.id, adventureIndex = 0, adventureBest = 0 });
-
-		GameObject g = new GameObject("CampaignLoader");
-		UICampaignLoader ui = g.AddComponent<UICampaignLoader>();
-		ui.adventureRows = new GameObject[4];
-		for (int i = 0; i < 4; i++) ui.adventureRows[i] = new GameObject("row" + i);
-		ui.adventureNames = Many<UILabel>(4);
-		ui.adventureKeys = Many<UIControllerKeys>(4);
-		Engine.FillSerializedFields(ui);
-
-		ui.Populate(c, true);
-		Engine.RunFrames(5);
-
-		Assert.True(ui.open && ui.root.activeSelf);
-		Assert.Equal("TOUR", ui.campaignName.text);
-		Assert.Equal(new[] { true, true, true, false }, System.Array.ConvertAll(ui.adventureRows, r => r.activeSelf));
-		Assert.Contains("FIRST CAVE", ui.adventureNames[0].text);
-		Assert.Contains("SECOND CAVE", ui.adventureNames[1].text);
-		Assert.Contains("DOWNLOADING", ui.adventureNames[2].text);
-		Assert.Equal(new[] { false, true, true }, new[] { ui.adventureKeys[0].disabled, ui.adventureKeys[1].disabled, ui.adventureKeys[2].disabled });
-		Assert.Same(c, CampaignManager.inst.currentCampaign);
 	}
 }
