@@ -36,6 +36,7 @@ public static partial class Program
 			case "point": Input.SetMousePosition(Camera.main.WorldToScreenPoint(new Vector3(Float(w[1]), Float(w[2]), Float(w[3])))); break;
 			case "pad": Pad(int.Parse(w[1]), w.Length > 2 ? w[2] : ""); break;
 			case "send": Send(w); break;
+			case "type": Type(w); break;
 			case "screen": Screen(); break;
 			case "quit": Application.Quit(); break;
 			default: Console.WriteLine("unknown host event: " + line); break;
@@ -90,22 +91,50 @@ public static partial class Program
 	static void Set(object o, string path, string value, GameObject g)
 	{
 		string[] p = path.Split(new[] { '.' }, 2);
+		int index;
+		// "list.N.sub=value": entry N of a list.
+		if (o is System.Collections.IList && int.TryParse(p[0], out index)) { Set(((System.Collections.IList)o)[index], p[1], value, g); return; }
 		var f = o.GetType().GetField(p[0]);
 		var prop = f == null && p.Length == 1 ? o.GetType().GetProperty(p[0]) : null;
-		if (prop != null) prop.SetValue(o, Convert.ChangeType(value, prop.PropertyType, CultureInfo.InvariantCulture));
+		if (prop != null) prop.SetValue(o, Value(prop.PropertyType, value));
 		if (f == null) return;
 		if (p.Length > 1)
 		{
 			object v = f.GetValue(o);
-			if (v is System.Collections.IList) foreach (object e in (System.Collections.IList)v) Set(e, p[1], value, g);
+			if (v is System.Collections.IList && char.IsDigit(p[1][0])) Set(v, p[1], value, g);
+			else if (v is System.Collections.IList) foreach (object e in (System.Collections.IList)v) Set(e, p[1], value, g);
 			else if (v != null) Set(v, p[1], value, g);
 			return;
 		}
 		// "field=-:Script": a part that starts inactive (a panel the game switches on later).
 		if (value.StartsWith("-:")) { object v = Part(f.FieldType, f.Name, value.Substring(2), g, o); f.SetValue(o, v); (v as GameObject ?? ((Component)v).gameObject).SetActive(false); return; }
 		bool many = f.FieldType.IsArray || typeof(System.Collections.IList).IsAssignableFrom(f.FieldType);
-		f.SetValue(o, value.StartsWith("@") ? Prefab(f.FieldType, f.Name, value.Substring(1)) : value.StartsWith(":") ? Part(f.FieldType, f.Name, value.Substring(1), g, o) : many ? Many(f.FieldType, int.Parse(value), g)
-			: Convert.ChangeType(value, f.FieldType, CultureInfo.InvariantCulture));
+		int n = 0;
+		if (many && !int.TryParse(value, out n)) { f.SetValue(o, Values(f.FieldType, value, g)); return; }
+		f.SetValue(o, value.StartsWith("@") ? Prefab(f.FieldType, f.Name, value.Substring(1)) : value.StartsWith(":") ? Part(f.FieldType, f.Name, value.Substring(1), g, o) : many ? Many(f.FieldType, n, g)
+			: Value(f.FieldType, value));
+	}
+
+	// A list or array given as its entries "a,b,...": plain values, or "@Prefab" entries of the prefab table.
+	static object Values(Type type, string value, GameObject g)
+	{
+		Type e = type.IsArray ? type.GetElementType() : type.GetGenericArguments()[0];
+		string[] w = value.Split(',');
+		var list = type.IsArray ? (System.Collections.IList)Array.CreateInstance(e, w.Length) : (System.Collections.IList)Activator.CreateInstance(type);
+		for (int i = 0; i < w.Length; i++)
+		{
+			object v = w[i].StartsWith("@") ? Prefab(e, w[i].Substring(1), w[i].Substring(1)) : Value(e, w[i]);
+			if (type.IsArray) list[i] = v; else list.Add(v);
+		}
+		return list;
+	}
+
+	// A plain value: a number, text, an enum member, or a curve "time:value,time:value...".
+	static object Value(Type type, string value)
+	{
+		if (type.IsEnum) return Enum.Parse(type, value);
+		if (type == typeof(AnimationCurve)) return new AnimationCurve(Array.ConvertAll(value.Split(','), k => new Keyframe(Float(k.Split(':')[0]), Float(k.Split(':')[1]))));
+		return Convert.ChangeType(value, type, CultureInfo.InvariantCulture);
 	}
 
 	// A prefab field given as "@[Script][/Part,Part...]": the asset holding that game script (or none) and the
@@ -113,12 +142,13 @@ public static partial class Program
 	static object Prefab(Type type, string name, string spec)
 	{
 		string[] w = spec.Split('/');
+		if (prefabs.ContainsKey(w[0])) { name = w[0]; w[0] = ""; }
 		Type script = w[0] == "" ? typeof(GameObject) : typeof(GM).Assembly.GetType(w[0]);
 		UnityEngine.Object a = Resources.Load(name, script);
 		GameObject go = a as GameObject ?? ((Component)a).gameObject;
 		if (a is Component) Engine.FillSerializedFields((Component)a);
 		if (w.Length > 1) foreach (string part in w[1].Split(',')) ((GameObject)Resources.Load(name + "/" + part, typeof(GameObject))).transform.parent = go.transform;
-		return type == typeof(GameObject) ? go : type == typeof(Transform) ? go.transform : a;
+		return type == typeof(GameObject) ? go : type == typeof(Transform) ? go.transform : a is Component ? a : go.GetComponent(type);
 	}
 
 	// A part of the scene object given as ":Script[,Script...][^field]" (engine or game scripts): a child named after the field
@@ -193,6 +223,15 @@ public static partial class Program
 		if (button == "") return;
 		Engine.RunFrame();
 		Pad(pad, "");
+	}
+
+	// Text typed into the input field of an object (the field's own or its input data's), as the keyboard fills it.
+	static void Type(string[] w)
+	{
+		GameObject g = GameObject.Find(w[1]);
+		UIInput input = g == null ? null : g.GetComponentInChildren<UIInput>() ?? (g.GetComponent<UIInputData>() != null ? g.GetComponent<UIInputData>().uiInput : null);
+		if (input == null) { Console.WriteLine("no input field: " + w[1]); return; }
+		input.value = string.Join(" ", w, 2, w.Length - 2);
 	}
 
 	static void Send(string[] w)

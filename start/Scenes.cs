@@ -13,6 +13,7 @@ public static partial class Program
 			"GM/UIOnlineServerListV3",
 			"UIOnlineServerListV3/UIOnlineServerButton+UIControllerKeys",
 			"GM/GamepadManager",
+			"GM/UIInputErrorMessage",
 			"GM/UIControllerInfo",
 			"LoadingIcon isMaster=true",
 			"NM+PhotonView",
@@ -23,7 +24,7 @@ public static partial class Program
 			"MusicManager musicTracks=3",
 			"ThemeManager themes=1 themes.meshMaterials=3 themes.meshMaterials.blocks=1",
 			"HintManager",
-			"ItemProgressManager",
+			"ItemProgressManager _cachedItems=@SwordSteelShort,@ShieldWoodRound,@SwordFireLord,@Axe,@Club,@Crossbow,@Bow,@Helmet,@Chest,@Shoulders,@Boots,@Gloves,@Hammer,@Spear,@Greatsword,@FireStaff,@FrostStaff,@Daggers,@ShortSwords,@Hatchet,@DragonRing,@Shuriken,@Crystal,@Wand,@Tome unlockSequences=5 unlockSequences.upgrades=1 unlockSequences.1.targetClass=Fighter unlockSequences.1.upgrades.0.unlockedAbility=ShieldPush unlockSequences.2.targetClass=FireLord unlockSequences.3.targetClass=IceWizard unlockSequences.4.targetClass=Rogue",
 			"AdventureManager+AdventureTools",
 			"CoroutineHandler",
 			"CampaignManager",
@@ -34,16 +35,17 @@ public static partial class Program
 		} },
 		{ "__Setup03", new string[0] },
 		{ "_Menu", new[] {
-			"MenuManager tilePrefab=@Tile playerHut=@/Door,CharacterMenu,BackPack,Loadout",
+			"MenuManager startSoundsFighter=2 startSoundsRogue=2 tilePrefab=@Tile playerHut=@/Door,CharacterMenu,BackPack,Loadout",
 			"MapManager",
-			"CameraManager _transform=1 cameraRotate=1 cameraPitch=1 cameraPosition=1 cameraPivot=1 cameraPivotXdelta=1 actualCamera=1 theCameras=1 cameraAA=1 cameraV=1 ao=1 inventoryLight=1 maskCameras=1 rotationDelta=1 positionDelta=1 positionDeltaMenu=1 lastFocusTime=1",
+			"CameraManager _transform=1 targetTransform=1 playerTargets=1 cameraRotate=1 cameraPitch=1 cameraPosition=1 cameraPivot=1 cameraPivotXdelta=1 actualCamera=1 theCameras=1 theCameras.tag=MainCamera cameraAA=1 cameraV=1 ao=1 inventoryLight=1 maskCameras=1 rotationDelta=1 positionDelta=1 positionDeltaMenu=1 lastFocusTime=1",
 			"DayNightManager",
-			"CharacterClassSelect charButtons=4 classStats=4 keys=4 _container=:UIContainer",
+			"CharacterClassSelect charButtons=4 classStats=4 keys=4 profilePics=4 genderSelectedCheckmarks=2 nameInput=:UIInputData nameInput.uiType=CharacterName _container=:UIContainer",
 			"UIControllerDisplay id=0",
 			"UIAdvancedSearch searchOrder=6",
 			"UISettingsDisplay",
 			"UICharacterPanelMenu id=0",
 			"UICharacterPanelMenu id=1",
+			"UIHintManager",
 		} },
 		{ "_Adventure", new[] {
 			"LevelManager marquee=:Renderer indicator=:Rigidbody,Renderer _groundMesh=:MeshFilter,Renderer",
@@ -54,7 +56,7 @@ public static partial class Program
 			"PoolManager",
 			"FileIOManager",
 			"FileIOPublish+UIContainer difficultyColors=5 diffButtons=4 adventureNameField=:UIInputData playerNameField=:UIInputData adventureDescField=:UIInputData",
-			"CameraManager _transform=1 targetTransform=1 cameraRotate=2 cameraPitch=2 cameraPosition=2 cameraPivot=2 cameraPivotXdelta=2 actualCamera=2 theCameras=2 theCameras.tag=MainCamera cameraAA=2 cameraV=2 ao=2 inventoryLight=2 maskCameras=2 rotationDelta=2 positionDelta=2 positionDeltaMenu=2 zoomPositionDelta=2 zoomRotationDelta=2 lastFocusTime=2",
+			"CameraManager _transform=1 targetTransform=1 playerTargets=2 cameraRotate=2 cameraPitch=2 cameraPosition=2 cameraPivot=2 cameraPivotXdelta=2 actualCamera=2 theCameras=2 theCameras.tag=MainCamera cameraAA=2 cameraV=2 ao=2 inventoryLight=2 maskCameras=2 rotationDelta=2 positionDelta=2 positionDeltaMenu=2 zoomPositionDelta=2 zoomRotationDelta=2 lastFocusTime=2",
 			"DayNightManager",
 			"UIEditorStats",
 			"UIControllerDisplay id=0",
@@ -85,7 +87,7 @@ public static partial class Program
 			"MarkerManager",
 			"NPCManager",
 			"PoolManager",
-			"CameraManager _transform=1 targetTransform=1 cameraRotate=2 cameraPitch=2 cameraPosition=2 cameraPivot=2 cameraPivotXdelta=2 actualCamera=2 theCameras=2 theCameras.tag=MainCamera cameraAA=2 cameraV=2 ao=2 inventoryLight=2 maskCameras=2 rotationDelta=2 positionDelta=2 positionDeltaMenu=2 zoomPositionDelta=2 zoomRotationDelta=2 lastFocusTime=2",
+			"CameraManager _transform=1 targetTransform=1 playerTargets=2 cameraRotate=2 cameraPitch=2 cameraPosition=2 cameraPivot=2 cameraPivotXdelta=2 actualCamera=2 theCameras=2 theCameras.tag=MainCamera cameraAA=2 cameraV=2 ao=2 inventoryLight=2 maskCameras=2 rotationDelta=2 positionDelta=2 positionDeltaMenu=2 zoomPositionDelta=2 zoomRotationDelta=2 lastFocusTime=2",
 			"DayNightManager",
 			"UIControllerDisplay id=0",
 			"UIPanelPlayerStatsDetails magicOverlays=4",
@@ -111,5 +113,19 @@ public static partial class Program
 	// entry "Script[+Script...] [field=value ...]" as a scene's (tag=T sets the object's tag), art and audio blank.
 	public static readonly Dictionary<string, string> prefabs = new Dictionary<string, string>
 	{
+		{ "Player_Fighter", Hero }, { "Player_Fighter_Female", Hero }, { "Player_FireLord", Hero }, { "Player_FireLord_Female", Hero },
+		{ "Player_IceWizard", Hero }, { "Player_IceWizard_Female", Hero }, { "Player_Rogue", Hero }, { "Player_Rogue_Female", Hero },
+		{ "SwordSteelShort", "ItemVisual itemType=Sword" + Look }, { "ShieldWoodRound", "ItemVisual itemType=Shield" + Look }, { "SwordFireLord", "ItemVisual itemType=Sword" }, { "Axe", "ItemVisual itemType=Axe" + Look }, { "Club", "ItemVisual itemType=Club" + Look },
+		{ "Crossbow", "ItemVisual itemType=Crossbow" + Look }, { "Bow", "ItemVisual itemType=Bow" + Look }, { "Helmet", "ItemVisual itemType=Helmet" + Look }, { "Chest", "ItemVisual itemType=Chest" + Look },
+		{ "Shoulders", "ItemVisual itemType=Shoulders" + Look }, { "Boots", "ItemVisual itemType=Boots" + Look }, { "Gloves", "ItemVisual itemType=Gloves" + Look }, { "Hammer", "ItemVisual itemType=Hammer" + Look },
+		{ "Spear", "ItemVisual itemType=Spear" + Look }, { "Greatsword", "ItemVisual itemType=Greatsword" + Look }, { "FireStaff", "ItemVisual itemType=FireStaff" + Look }, { "FrostStaff", "ItemVisual itemType=FrostStaff" + Look },
+		{ "Daggers", "ItemVisual itemType=Daggers" + Look }, { "ShortSwords", "ItemVisual itemType=ShortSwords" + Look }, { "Hatchet", "ItemVisual itemType=Hatchet" + Look }, { "DragonRing", "ItemVisual itemType=DragonRing" + Look },
+		{ "Shuriken", "ItemVisual itemType=Shuriken" + Look }, { "Crystal", "ItemVisual itemType=Crystal" + Look }, { "Wand", "ItemVisual itemType=Wand" + Look }, { "Tome", "ItemVisual itemType=Tome" + Look },
 	};
+
+	// An item's look, one for each item type, good for every rarity (the game picks a look by type and rarity).
+	const string Look = " validRarities=Junk,Common,Rare,Extraordinary,Legendary";
+
+	// A hero's body: the networked character, its collider and body, its own parts (hands, splash) blank.
+	const string Hero = "Rigidbody+CapsuleCollider+PhotonView+CharController tag=Player fireSwordActive=false _splash=:WaterSplash";
 }

@@ -8,7 +8,8 @@ namespace UnityEngine
 		public static void LogError(object message) { Write("Error: ", message); }
 		public static void LogException(System.Exception exception)
 		{
-			string at = exception.StackTrace == null ? "" : " " + exception.StackTrace.Split('\n')[0].Trim();
+			// Where it happened: the first frame outside the runtime's own code.
+			string at = exception.StackTrace == null ? "" : " " + System.Array.Find(exception.StackTrace.Split('\n'), l => !l.Trim().StartsWith("at System.")) ?.Trim();
 			Write("Exception: ", exception.GetType().Name + ": " + exception.Message + at);
 		}
 		public static void Break() { }

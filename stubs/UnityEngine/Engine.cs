@@ -322,7 +322,8 @@ namespace UnityEngine
 			}
 			if (t != typeof(GameObject) && !typeof(Component).IsAssignableFrom(t)) return New(t);
 			if (t != typeof(Transform) && typeof(Component).IsAssignableFrom(t) && owner.GetComponent(t) != null) return owner.GetComponent(t);
-			var p = new GameObject(name) { owner = owner };
+			// A prefab's placeholders are its own parts (Instantiate copies them with it); a scene object's stand apart.
+			GameObject p = owner.inScene ? new GameObject(name) { owner = owner } : NewChild(name, owner);
 			if (t == typeof(GameObject)) return p;
 			if (t == typeof(Transform)) return p.transform;
 			Component made = p.AddComponent(t);

@@ -27,6 +27,21 @@ public static class Host
 		Program.Boot(NewWorld());
 	}
 
+	// A job's host-event file under start/jobs, run from the start as the README runs it (one event a line, to its
+	// quit or its end), over a new data folder or the one an earlier job left; gives the data folder.
+	public static string Run(string job, string data = null)
+	{
+		if (data == null) Boot(); else { NewWorld(); Program.Boot(data); }
+		string dir = AppContext.BaseDirectory;
+		while (!Directory.Exists(Path.Combine(dir, "start", "jobs"))) dir = Path.GetDirectoryName(dir);
+		foreach (string line in File.ReadAllLines(Path.Combine(dir, "start", "jobs", job)))
+		{
+			if (Engine.quitRequested) break;
+			Program.Handle(line);
+		}
+		return Engine.dataFolder;
+	}
+
 	public static bool RunUntil(Func<bool> done, int maxFrames = 2000)
 	{
 		for (int i = 0; i < maxFrames && !done(); i++) Engine.RunFrame();
