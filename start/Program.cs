@@ -129,10 +129,11 @@ public static partial class Program
 		return list;
 	}
 
-	// A plain value: a number, text, an enum member, or a curve "time:value,time:value...".
+	// A plain value: a number, text, an enum member, a vector "x;y;z", or a curve "time:value,time:value...".
 	static object Value(Type type, string value)
 	{
 		if (type.IsEnum) return Enum.Parse(type, value);
+		if (type == typeof(Vector3)) { string[] v = value.Split(';'); return new Vector3(Float(v[0]), Float(v[1]), Float(v[2])); }
 		if (type == typeof(AnimationCurve)) return new AnimationCurve(Array.ConvertAll(value.Split(','), k => new Keyframe(Float(k.Split(':')[0]), Float(k.Split(':')[1]))));
 		return Convert.ChangeType(value, type, CultureInfo.InvariantCulture);
 	}
@@ -206,11 +207,14 @@ public static partial class Program
 		return typeof(GM).Assembly.GetType(name) ?? typeof(Engine).Assembly.GetType("UnityEngine." + name) ?? typeof(Engine).Assembly.GetType(name) ?? typeof(PhotonView).Assembly.GetType(name);
 	}
 
-	// What the screen shows, as far as a user reads it: each active label's text, under its object's name.
+	// What the screen shows, as far as a user reads it: each active label's text under its object's name, and where the
+	// players and the things one can walk into (triggers) stand.
 	static void Screen()
 	{
 		foreach (UILabel l in UnityEngine.Object.FindObjectsOfType<UILabel>())
 			if (l.enabled && l.text != "") Console.WriteLine("screen " + l.name + ": " + l.text.Replace("\n", " | "));
+		foreach (Collider c in UnityEngine.Object.FindObjectsOfType<Collider>())
+			if (c.enabled && (c.isTrigger || c.CompareTag("Player"))) Console.WriteLine("screen " + c.name + " at " + c.transform.position);
 	}
 
 	// A pad plugged in (pad N), or its button pressed for one frame (pad N Button: Start, Back, A, B, X, Y, LeftShoulder, RightShoulder).

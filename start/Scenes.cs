@@ -35,7 +35,7 @@ public static partial class Program
 		} },
 		{ "__Setup03", new string[0] },
 		{ "_Menu", new[] {
-			"MenuManager startSoundsFighter=2 startSoundsRogue=2 tilePrefab=@Tile playerHut=@/Door,CharacterMenu,BackPack,Loadout",
+			"MenuManager startSoundsFighter=2 startSoundsRogue=2 tilePrefab=@Tile playerHut=@/Door,CharacterMenu,BackPack,Loadout signAdventure=@SignAdventure signCustomise=@SignCustomise signCreate=@SignCreate signOnline=@SignOnline signDragon=@SignDragon signSparring=@SignSparring signShrine=@SignShrine dragonTelerporter=@DragonTeleporter lootShrine=@LootShrine",
 			"MapManager",
 			"CameraManager _transform=1 targetTransform=1 playerTargets=1 cameraRotate=1 cameraPitch=1 cameraPosition=1 cameraPivot=1 cameraPivotXdelta=1 actualCamera=1 theCameras=1 theCameras.tag=MainCamera cameraAA=1 cameraV=1 ao=1 inventoryLight=1 maskCameras=1 rotationDelta=1 positionDelta=1 positionDeltaMenu=1 lastFocusTime=1",
 			"DayNightManager",
@@ -113,6 +113,9 @@ public static partial class Program
 	// entry "Script[+Script...] [field=value ...]" as a scene's (tag=T sets the object's tag), art and audio blank.
 	public static readonly Dictionary<string, string> prefabs = new Dictionary<string, string>
 	{
+		{ "SignAdventure", Use + "MenuAdventure" }, { "SignCustomise", Use + "MenuCustomise" }, { "SignCreate", Use + "MenuEditor" }, { "SignOnline", Use + "MenuOnline" },
+		{ "SignDragon", "Animation" }, { "SignSparring", "Animation" }, { "SignShrine", "Animation" }, { "DragonTeleporter", Use + "MenuDragon" }, { "LootShrine", Use + "LootShrinePillar" },
+		{ "playerHut/CharacterMenu", Use + "MenuSwitchCharacter" }, { "playerHut/BackPack", Use + "InventoryBag" }, { "playerHut/Loadout", Use + "LoadoutBook" },
 		{ "Player_Fighter", Hero }, { "Player_Fighter_Female", Hero }, { "Player_FireLord", Hero }, { "Player_FireLord_Female", Hero },
 		{ "Player_IceWizard", Hero }, { "Player_IceWizard_Female", Hero }, { "Player_Rogue", Hero }, { "Player_Rogue_Female", Hero },
 		{ "SwordSteelShort", "ItemVisual itemType=Sword" + Look }, { "ShieldWoodRound", "ItemVisual itemType=Shield" + Look }, { "SwordFireLord", "ItemVisual itemType=Sword" }, { "Axe", "ItemVisual itemType=Axe" + Look }, { "Club", "ItemVisual itemType=Club" + Look },
@@ -122,6 +125,9 @@ public static partial class Program
 		{ "Daggers", "ItemVisual itemType=Daggers" + Look }, { "ShortSwords", "ItemVisual itemType=ShortSwords" + Look }, { "Hatchet", "ItemVisual itemType=Hatchet" + Look }, { "DragonRing", "ItemVisual itemType=DragonRing" + Look },
 		{ "Shuriken", "ItemVisual itemType=Shuriken" + Look }, { "Crystal", "ItemVisual itemType=Crystal" + Look }, { "Wand", "ItemVisual itemType=Wand" + Look }, { "Tome", "ItemVisual itemType=Tome" + Look },
 	};
+
+	// A hub object: what the hero uses (F) while he stands in its reach.
+	const string Use = "Animation+BoxCollider+InteractiveObject isTrigger=true size=3;3;3 checkNoPlayerInMenu=true objectType=";
 
 	// An item's look, one for each item type, good for every rarity (the game picks a look by type and rarity).
 	const string Look = " validRarities=Junk,Common,Rare,Extraordinary,Legendary";
