@@ -106,6 +106,8 @@ public static partial class Program
 			else if (v != null) Set(v, p[1], value, g);
 			return;
 		}
+		// "list=>Script.Method": an inspector callback (NGUI's onClick, onChange...) to Method of that script on the object holding the list.
+		if (value.StartsWith(">")) { string[] m = value.Substring(1).Split('.'); f.SetValue(o, new List<EventDelegate> { new EventDelegate((MonoBehaviour)((Component)o).GetComponent(Script(m[0])), m[1]) }); return; }
 		// "field=-:Script": a part that starts inactive (a panel the game switches on later).
 		if (value.StartsWith("-:")) { object v = Part(f.FieldType, f.Name, value.Substring(2), g, o); f.SetValue(o, v); (v as GameObject ?? ((Component)v).gameObject).SetActive(false); return; }
 		bool many = f.FieldType.IsArray || typeof(System.Collections.IList).IsAssignableFrom(f.FieldType);

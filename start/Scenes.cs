@@ -10,7 +10,7 @@ public static partial class Program
 			"SteamManager",
 			"UserManager",
 			"GM controllerSwitcher=-:UIControllerSwitch",
-			"GM/UIOnlineServerListV3",
+			"GM/UIOnlineServerListV3 container=:UIContainer find_Back_Key=:UIControllerKeys listFilter=3 listFilterKeys=3 localConnectButton=:UIControllerKeys ipAddress=:UIInput,UIInputData ipAddress.uiType=IPAddress ipAddress.uiInput.onChange=>UIInputData.OnInputChanged",
 			"UIOnlineServerListV3/UIOnlineServerButton+UIControllerKeys",
 			"GM/GamepadManager",
 			"GM/UIInputErrorMessage",
@@ -46,6 +46,9 @@ public static partial class Program
 			"UICharacterPanelMenu id=0",
 			"UICharacterPanelMenu id=1",
 			"UIHintManager",
+			"UIItemDisplay widgetInfo=2",
+			"UIItemPickupPanel",
+			"UICheckpoint root=2 rootT=2 healthBars=2 healthAmount=2 healthRoot=2 healthMessage=2",
 		} },
 		{ "_Adventure", new[] {
 			"LevelManager marquee=:Renderer indicator=:Rigidbody,Renderer _groundMesh=:MeshFilter,Renderer",

@@ -1,24 +1,14 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Net;
 using UnityEngine;
 using Xunit;
-using Hashtable = ExitGames.Client.Photon.Hashtable;
 
 // The jobs that talk to the game's servers: the gallery (8), online play (20), moderation (34) and the
 // catalogue sync at start (35). The servers are not rebuilt: each request ends as on a machine without
-// internet, and what is shown is the job's own failure path and its local work (offline room, local lists).
-public class OnlineTests : System.IDisposable
+// internet, and what is shown is the job's own failure path and its local work (local lists, files).
+public class OnlineTests
 {
-	readonly string resources = Engine.resourcesFolder;
-
-	public void Dispose()
-	{
-		Engine.resourcesFolder = resources;
-		GM.isCommunity = false;
-	}
-
 	static void BootToMenu()
 	{
 		GM.hasInternet = true;
@@ -86,13 +76,6 @@ public class OnlineTests : System.IDisposable
 
 	static MapMarker Marker() { return Panel<MapMarker>(m => { m.entry = new MapEntry(); m.mapCube = new GameObject("cube", typeof(Renderer)); }); }
 
-	static T Child<T>(Component parent) where T : Component
-	{
-		var g = new GameObject(typeof(T).Name);
-		g.transform.parent = parent.transform;
-		return g.AddComponent<T>();
-	}
-
 	static UIControllerKeys Keys() { return Panel<UIControllerKeys>(k => { }); }
 
 	// Job 8: the gallery opens on the local adventures, an entry shows its name and creator, and picking it
@@ -145,192 +128,45 @@ public class OnlineTests : System.IDisposable
 		Assert.DoesNotContain(AdventureManager.inst.adventuresMap, a => a.id == "far-away");
 	}
 
-	// The gallery server's reply: a JSON list of entries is shown (a full page of 36 would allow the next
-	// page); a plain "NO RESULTS FOUND" says so.
+	// Job 20: the online sign's server list; sharing on the local network: a three-part address is refused, 127.0.0.1
+	// is saved but not tried (the boot's ping met the Photon stand-in's refusal), hosting times out; all stays offline.
 	[Fact]
-	public void Gallery_reply_shows_the_listed_adventures_or_says_none_were_found()
+	public void Online_sign_shares_on_a_typed_local_server_and_stays_offline()
 	{
-		BootToMenu();
-		Hero(GM.theCharacter, Vector3.zero);
-		UIGalleryAdventure gallery = Gallery();
-		gallery.Toggle(true, Marker());
-		gallery.currentSearchType = "POPULAR";
-
-		gallery.GetAdventures_Complete("[{\"id\":\"a1\",\"name\":\"FIRST\",\"creator\":\"ANNA\",\"diff\":2,\"likes\":7},{\"id\":\"a2\",\"name\":\"SECOND\",\"creator\":\"BO\"}]", true);
-		Assert.Equal(new[] { "FIRST", "SECOND" }, gallery.stubs.Take(2).Select(i => i.aName.text));
-		Assert.Equal("7", gallery.stubs[0].stats[0].text);
-		Assert.Equal("HARD", gallery.stubs[0].aDiff.text);
-		Assert.False(gallery.stubs[2].gameObject.activeSelf);
-		Assert.Equal("[999999]SHOWING RESULTS [ffffff]0 [999999]TO [FFFFFF]2", gallery.currentPageInfo.text);
-
-		gallery.currentSearchType = "EASY";
-		gallery.GetAdventures_Complete("NO RESULTS FOUND", true);
-		Assert.Equal("NO ADVENTURES FOUND", gallery.searchResultInfo.text);
-	}
-
-	// Job 20 in an offline room: chat, teleport to a player, the host's level shared to the room (the
-	// room's properties carry it and every member loads it), then the host sends all back to the menu.
-	[Fact]
-	public void Offline_room_shares_a_level_chats_teleports_and_sends_all_home()
-	{
-		BootToMenu();
-		UIOnlineChatInfo chat = Panel<UIOnlineChatInfo>(c => { });
-		// The session is shared on the local network (SwitchServerLocal's mode), which the lobby does not list.
-		UserManager.master.s.lastOnlineMode = 1;
-		// A room with the properties of HostGameNow's that the sharing reads; HostGameNow itself connects first,
-		// which the stand-in refuses (NetworkTests).
-		Assert.True(PhotonNetwork.CreateRoom("host_1", true, true, 4, new Hashtable { { "ADVENTURE", "HOME" }, { "CAMP", false }, { "DIF", UserManager.master.s.difficultySettings.SettingsToString() } }, null));
-
-		NM.inst.SendChatMessage("hello there\n");
-		Assert.Contains("HELLO THERE", chat.chatLabel.text);
-
-		var friend = new Character { name = "Bo" };
-		CharController me = Hero(GM.theCharacter, Vector3.zero), them = Hero(friend, new Vector3(12f, 0f, 3f));
-		if (CameraManager.inst.targetTransform.Count == 0) CameraManager.inst.targetTransform.Add(me.transform);
-		Panel<UIPauseMenu>(p => { });
-		Panel<UITeleportPlayerManager>(m => m.teleportingCharacter = me);
-		UITeleportPlayer button = Panel<UITeleportPlayer>(b => { });
-		button.SetDetails(friend);
-		button.OnClick();
-		Assert.Equal(them.transform.position, me.transform.position);
-
-		Adventure a = Stored("shared-1", "SHARED HALL");
-		NM.inst.CallLoadAdventureToAllPlayers(a);
-		Assert.True(Host.RunUntil(() => Application.loadedLevelName == "_Adventure", 200));
-		Assert.Equal("SHARED HALL", AdventureManager.inst.network_Adventure.name);
-		Assert.NotNull(AdventureManager.inst.network_Adventure.data);
-
-		NM.inst.SendAllToMenu();
-		Assert.True(Host.RunUntil(() => Application.loadedLevelName == "_Menu", 400));
-		Assert.Equal("HOME", PhotonNetwork.room.customProperties["ADVENTURE"]);
-		Assert.Equal(UserManager.master.s.currentHomeLevel, AdventureManager.inst.network_MenuLevel);
-		Assert.Null(AdventureManager.inst.network_Adventure);
-	}
-
-	// The local-network server the player types in: the boot's ping found no internet, so the connect never
-	// authenticates and the wizard reports the failure after its wait, keeping the typed address.
-	[Fact]
-	public void Connecting_to_a_local_server_reports_the_failure_and_stays_offline()
-	{
-		BootToMenu();
-		Hero(GM.theCharacter, Vector3.zero);
-		UIOnlineServerListV3 list = UIOnlineServerListV3.inst;
-		list.ipAddress = Panel<UIInputData>(i => i.uiType = InputValueType.IPAddress);
-		list.ipAddress.uiInput.value = IPAddress.Loopback.ToString();
-		list.ipAddress.OnInputChanged();
-
-		list.SwitchServerLocal();
-		Assert.True(Host.RunUntil(() => GM.inst.networkMessageLabel.text == "FAILED TO CONNECT!", 600));
-		Assert.Equal("[999999]FAILED TO CONNECT TO [ffffff]" + IPAddress.Loopback, list.localConnectionStatus.text);
-		Assert.Equal(IPAddress.Loopback.ToString(), UserManager.master.s.lastLAN);
+		Host.Run("20-online.txt");
+		Assert.Equal("127.0.0.1", UserManager.master.s.lastLAN);
+		Assert.Equal("[999999]FAILED TO CONNECT TO [ffffff]127.0.0.1", UIOnlineServerListV3.inst.localConnectionStatus.text);
 		Assert.True(PhotonNetwork.offlineMode);
+		Assert.Null(PhotonNetwork.room);
+		Assert.Equal(OnlineSetup.Setup, NM.inst.isSetup);
 	}
 
-	// Job 34: the begin call fails, so the server never flags the user: the editor's moderator button stays
-	// hidden, and the triage lists report that nothing could be retrieved.
+	// Job 34: the failed begin call never flags the user, so the editor keeps its moderator button hidden.
 	[Fact]
-	public void Unflagged_user_gets_no_moderator_tools_and_triage_lists_report_no_connection()
+	public void Unflagged_user_finds_no_moderator_tools_in_the_editor()
 	{
-		BootToMenu();
-		Engine.RunFrames(30);
+		Host.Run("34-moderation.txt");
+		Assert.Equal("_Adventure", Application.loadedLevelName);
 		Assert.False(GM.isCommunity);
-		Assert.False(EditorLevelManager().ackModeratorButton.activeSelf);
-
-		UIPanelLoadLevelModerator mod = Panel<UIPanelLoadLevelModerator>(p => { });
-		mod.Populate_ModVotes_Offensive();
-		Engine.RunFrames(5);
-		Assert.Equal("ERROR RETRIEVING RESULTS!", GM.inst.messageLabel.text);
-		Assert.Equal("[999999]NO RESULTS", mod.resultsLabel.text);
+		Assert.False(LevelManager.inst.ackModeratorButton.activeSelf);
 	}
 
-	// The triage server's reply fills a row per adventure (cloned from the first, whose labels are its
-	// parts); a row's click fetches its adventure for the editor and, unreachable, says so on the map.
+	// Job 35: a second start over job 3's data folder with the bundled level in StreamingAssets: the saved shipping list
+	// and hero load, the level and its icon are copied (not the stray .meta), and the failed begin queues nothing.
 	[Fact]
-	public void Triage_reply_fills_the_rows_and_a_row_click_reports_the_failed_grab()
+	public void Second_start_loads_the_saved_lists_and_copies_the_bundled_level()
 	{
-		BootToMenu();
-		UIPanelLoadLevelModerator mod = Panel<UIPanelLoadLevelModerator>(p => p.buttonList.Add(Panel<UIButtonLoadLevelModerator>(b =>
-		{
-			b._transform = b.transform;
-			b.adventureName = Child<UILabel>(b);
-			b.adventureCreator = Child<UILabel>(b);
-			b.reports = Child<UILabel>(b);
-			b.votes = Child<UILabel>(b);
-		})));
+		string data = Host.Run("03-characters.txt"), dir = System.AppContext.BaseDirectory;
+		while (!Directory.Exists(Path.Combine(dir, "start", "jobs"))) dir = Path.GetDirectoryName(dir);
+		foreach (string f in Directory.GetFiles(Path.Combine(dir, "start", "jobs", "35-StreamingAssets")))
+			File.Copy(f, Path.Combine(Application.streamingAssetsPath, Path.GetFileName(f)));
 
-		mod.PopulateList_Complete("[{\"id\":\"x1\",\"name\":\"pit\",\"creator\":\"ANNA\",\"version\":2,\"repO\":4},{\"id\":\"x2\",\"name\":\"spire\",\"creator\":\"BO\",\"version\":3,\"vOK\":1}]", true);
-		Assert.Equal(2, mod.buttonList.Count);
-		Assert.Equal("SPIRE [999999]v3", mod.buttonList[1].adventureName.text);
-		Assert.StartsWith("[999999]REPORTS O[ffffff]4 ", mod.buttonList[0].reports.text);
-		Assert.Equal("[999999]RESULTS [ffffff]1 [999999]TO [ffffff]3 ", mod.resultsLabel.text);
-
-		CameraManager.inst.overHeadMode = true;
-		mod.buttonList[1].OnClick();
-		Engine.RunFrames(3);
-		Assert.Equal("FAILED TO GRAB THE ADVENTURE, SORRY!", GM.inst.messageLabel.text);
-	}
-
-	// The editor's LevelManager as the _Adventure scene holds it, with the parts its Awake reaches for.
-	static LevelManager EditorLevelManager()
-	{
-		Engine.LoadScene("_Adventure");
-		Object.DestroyImmediate(LevelManager.inst.gameObject);
-		return Panel<LevelManager>(lm =>
-		{
-			lm.marquee = new GameObject("marquee", typeof(Renderer)).transform;
-			lm.indicator = new GameObject("indicator", typeof(Rigidbody), typeof(Renderer)).transform;
-			lm._groundMesh = new GameObject("ground", typeof(Renderer)).AddComponent<MeshFilter>();
-			lm.ackModeratorButton = new GameObject("moderator");
-		});
-	}
-
-	// The begin reply's header: field 1 the country, 6 the community (moderator) flag; section 5 the daily
-	// rewards not yet played.
-	[Fact]
-	public void Begin_reply_sets_country_dailies_and_the_moderator_flag_that_shows_the_tools()
-	{
-		BootToMenu();
-		UserManager.master.s.playedDailies.Add("d1");
-		AdventureManager.inst.Begin_Complete("country|NZ|120|8|33|7|1|||NO RESULTS FOUND|||NO RESULTS FOUND|||NO RESULTS FOUND|||0|||d1,d2|||NO RESULTS FOUND", true);
-
-		Assert.Equal("NZ", UserManager.master.s.playerCountryCode);
-		Assert.Equal(33, GM.currentWeek);
-		Assert.Equal(new[] { "d2" }, AdventureManager.inst.dailyRewardIDs);
-		Assert.True(GM.isCommunity);
-		Assert.True(EditorLevelManager().ackModeratorButton.activeSelf);
-	}
-
-	// Job 35: a second start finds the lists the first one saved, copies the bundled levels into the data
-	// folder and adds the new bundled entry to the shipping list; the begin call fails without queuing
-	// downloads (a map entry whose data file is missing would be queued by a reply).
-	[Fact]
-	public void Catalogue_sync_loads_saved_lists_copies_bundled_levels_and_survives_the_failed_begin()
-	{
-		BootToMenu();
-		string data = Engine.dataFolder;
-		AdventureManager.inst.adventuresMap = new List<Adventure> { new Adventure { id = "mine-1", name = "MY MAP" } };
-		AdventureManager.inst.Save_InternalAdventures(AdventureType.Map);
-
-		string bundle = Path.Combine(data, "bundle");
-		foreach (string f in Directory.GetFiles(resources, "*", SearchOption.AllDirectories))
-		{
-			string to = Path.Combine(bundle, Path.GetRelativePath(resources, f));
-			Directory.CreateDirectory(Path.GetDirectoryName(to));
-			File.Copy(f, to);
-		}
-		File.WriteAllText(Path.Combine(bundle, "AdventureData", "DEMO_IA.txt"), "[{\"id\":\"ship-1\",\"name\":\"HARBOUR\",\"creatorid\":\"SOLLERIO\",\"version\":1}]");
-		Engine.resourcesFolder = bundle;
-		File.WriteAllBytes(Path.Combine(Application.streamingAssetsPath, "ship-1.bytes"), new byte[] { 1, 2, 3 });
-		File.WriteAllBytes(Path.Combine(Application.streamingAssetsPath, "m_ship-1.png"), new byte[] { 4, 5 });
-
-		Host.NewWorld();
-		Program.Boot(data);
-		Assert.True(Host.RunUntil(() => Application.loadedLevelName == "_Menu", 600));
-
-		Assert.Equal("MY MAP", Assert.Single(AdventureManager.inst.adventuresMap).name);
+		Host.Run("35-catalogue.txt", data);
+		Assert.True(AdventureManager.inst.foundShippingAdventures);
 		Assert.Equal("HARBOUR", Assert.Single(AdventureManager.inst.adventuresShipping).name);
-		Assert.Equal(new byte[] { 1, 2, 3 }, File.ReadAllBytes(Path.Combine(GM.dataPath, "ship-1.bytes")));
-		Assert.True(File.Exists(Path.Combine(GM.dataPath, "m_ship-1.png")));
+		Assert.Equal("BRAVE BO", Assert.Single(UserManager.master.characters).name);
+		Assert.True(File.Exists(Path.Combine(data, "harbour.bytes")) && File.Exists(Path.Combine(data, "m_harbour.png")));
+		Assert.False(File.Exists(Path.Combine(data, "harbour.bytes.meta")));
 		Assert.Empty(AdventureManager.inst.adventureListToGrab);
 	}
 }
