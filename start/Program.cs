@@ -133,6 +133,7 @@ public static partial class Program
 	static object Value(Type type, string value)
 	{
 		if (type.IsEnum) return Enum.Parse(type, value);
+		if (type == typeof(LayerMask)) return (LayerMask)int.Parse(value);
 		if (type == typeof(Vector3)) { string[] v = value.Split(';'); return new Vector3(Float(v[0]), Float(v[1]), Float(v[2])); }
 		if (type == typeof(AnimationCurve)) return new AnimationCurve(Array.ConvertAll(value.Split(','), k => new Keyframe(Float(k.Split(':')[0]), Float(k.Split(':')[1]))));
 		return Convert.ChangeType(value, type, CultureInfo.InvariantCulture);
@@ -153,11 +154,11 @@ public static partial class Program
 	}
 
 	// A part of the scene object given as ":Script[,Script...][^field]" (engine or game scripts): a child named after the field
-	// holding them, under the scene object or under the part another field holds.
+	// holding them, under the scene object, under the part another field holds, or ("^" alone) under the list entry being set.
 	static object Part(Type type, string name, string spec, GameObject g, object o)
 	{
 		string[] w = spec.Split('^');
-		object under = w.Length > 1 ? o.GetType().GetField(w[1]).GetValue(o) : null;
+		object under = w.Length > 1 ? (w[1] == "" ? o : o.GetType().GetField(w[1]).GetValue(o)) : null;
 		var child = Engine.NewChild(name, under is Component ? ((Component)under).gameObject : under as GameObject ?? g);
 		foreach (string s in w[0].Split(',')) Engine.FillSerializedFields(child.AddComponent(typeof(GM).Assembly.GetType(s) ?? typeof(Engine).Assembly.GetType("UnityEngine." + s) ?? typeof(Engine).Assembly.GetType(s)));
 		return type == typeof(GameObject) ? child : type == typeof(Transform) ? child.transform : (object)child.GetComponent(type);
@@ -242,8 +243,12 @@ public static partial class Program
 	{
 		GameObject g = GameObject.Find(w[1]);
 		if (g == null) { Console.WriteLine("no such object: " + w[1]); return; }
-		if (w.Length > 3) g.SendMessage(w[2], string.Join(" ", w, 3, w.Length - 3));
-		else g.SendMessage(w[2]);
+		if (w.Length == 3) { g.SendMessage(w[2]); return; }
+		// The argument the click carries, as its handler takes it (text, a number, true or false).
+		string a = string.Join(" ", w, 3, w.Length - 3);
+		foreach (MonoBehaviour m in g.GetComponentsInChildren<MonoBehaviour>())
+			foreach (var mi in m.GetType().GetMethods()) if (mi.Name == w[2] && mi.GetParameters().Length == 1) { g.SendMessage(w[2], Convert.ChangeType(a, mi.GetParameters()[0].ParameterType, CultureInfo.InvariantCulture)); return; }
+		g.SendMessage(w[2], a);
 	}
 
 	static KeyCode Key(string name) { return (KeyCode)Enum.Parse(typeof(KeyCode), name, true); }

@@ -20,7 +20,7 @@ public static partial class Program
 			"IC",
 			"PropManager",
 			"EnemyManager",
-			"SoundManager menuSfxClips=7",
+			"SoundManager menuSfxClips=7 sfxClips=16",
 			"MusicManager musicTracks=3",
 			"ThemeManager themes=1 themes.meshMaterials=3 themes.meshMaterials.blocks=1",
 			"HintManager",
@@ -39,13 +39,17 @@ public static partial class Program
 			"MapManager",
 			"CameraManager _transform=1 targetTransform=1 playerTargets=1 cameraRotate=1 cameraPitch=1 cameraPosition=1 cameraPivot=1 cameraPivotXdelta=1 actualCamera=1 theCameras=1 theCameras.tag=MainCamera cameraAA=1 cameraV=1 ao=1 inventoryLight=1 maskCameras=1 rotationDelta=1 positionDelta=1 positionDeltaMenu=1 lastFocusTime=1",
 			"DayNightManager",
-			"CharacterClassSelect charButtons=4 classStats=4 keys=4 profilePics=4 genderSelectedCheckmarks=2 nameInput=:UIInputData nameInput.uiType=CharacterName _container=:UIContainer",
+			"CharacterClassSelect charButtons=4 classStats=4 keys=4 profilePics=4 genderSelectedCheckmarks=2 nameInput=:UIInputData nameInput.uiType=CharacterName _container=:UIContainer characterWidgets=6 characterWidgets.key=:UIControllerKeys^ characterWidgets.1.id=1 characterWidgets.2.id=2 characterWidgets.3.id=3 characterWidgets.4.id=4 characterWidgets.5.id=5 colorEmpty=3 colorClassFighter=3 colorClassFiremage=3 colorClassIceWizzard=3 colorClassRogue=3 thumbnailCamera=:Camera",
 			"UIControllerDisplay id=0",
 			"UIAdvancedSearch searchOrder=6",
-			"UISettingsDisplay",
+			"UISettingsDisplay_Desktop roots=6 keys=6 mouseInputGuides=2",
 			"UICharacterPanelMenu id=0",
 			"UICharacterPanelMenu id=1",
 			"UIHintManager",
+			"UICheckpoint root=2 rootT=2 healthBars=2 healthAmount=2 healthRoot=2 healthMessage=2",
+			"UILootShrine root=-:UIPanel",
+			"UICustomiseCharacter",
+			"UIAlertBox container=:UIContainer buttonCancel=:UIControllerKeys buttonConfirm=:UIControllerKeys buttonCancelLabel=:UILabel^buttonCancel buttonOKLabel=:UILabel^buttonConfirm",
 		} },
 		{ "_Adventure", new[] {
 			"LevelManager marquee=:Renderer indicator=:Rigidbody,Renderer _groundMesh=:MeshFilter,Renderer",
@@ -113,11 +117,14 @@ public static partial class Program
 	// entry "Script[+Script...] [field=value ...]" as a scene's (tag=T sets the object's tag), art and audio blank.
 	public static readonly Dictionary<string, string> prefabs = new Dictionary<string, string>
 	{
+		{ "Tile", "BoxCollider+Tile tag=Tile center=0;0.5;0" },
 		{ "SignAdventure", Use + "MenuAdventure" }, { "SignCustomise", Use + "MenuCustomise" }, { "SignCreate", Use + "MenuEditor" }, { "SignOnline", Use + "MenuOnline" },
 		{ "SignDragon", "Animation" }, { "SignSparring", "Animation" }, { "SignShrine", "Animation" }, { "DragonTeleporter", Use + "MenuDragon" }, { "LootShrine", Use + "LootShrinePillar" },
 		{ "playerHut/CharacterMenu", Use + "MenuSwitchCharacter" }, { "playerHut/BackPack", Use + "InventoryBag" }, { "playerHut/Loadout", Use + "LoadoutBook" },
 		{ "Player_Fighter", Hero }, { "Player_Fighter_Female", Hero }, { "Player_FireLord", Hero }, { "Player_FireLord_Female", Hero },
 		{ "Player_IceWizard", Hero }, { "Player_IceWizard_Female", Hero }, { "Player_Rogue", Hero }, { "Player_Rogue_Female", Hero },
+		{ "Mannequins/Mannequin_Fighter_MALE", "CharMannequin" }, { "Mannequins/Mannequin_Fighter_FEMALE", "CharMannequin" }, { "Mannequins/Mannequin_FireLord_MALE", "CharMannequin" }, { "Mannequins/Mannequin_FireLord_FEMALE", "CharMannequin" },
+		{ "Mannequins/Mannequin_IceWizard_MALE", "CharMannequin" }, { "Mannequins/Mannequin_IceWizard_FEMALE", "CharMannequin" }, { "Mannequins/Mannequin_Rogue_MALE", "CharMannequin" }, { "Mannequins/Mannequin_Rogue_FEMALE", "CharMannequin" },
 		{ "SwordSteelShort", "ItemVisual itemType=Sword" + Look }, { "ShieldWoodRound", "ItemVisual itemType=Shield" + Look }, { "SwordFireLord", "ItemVisual itemType=Sword" }, { "Axe", "ItemVisual itemType=Axe" + Look }, { "Club", "ItemVisual itemType=Club" + Look },
 		{ "Crossbow", "ItemVisual itemType=Crossbow" + Look }, { "Bow", "ItemVisual itemType=Bow" + Look }, { "Helmet", "ItemVisual itemType=Helmet" + Look }, { "Chest", "ItemVisual itemType=Chest" + Look },
 		{ "Shoulders", "ItemVisual itemType=Shoulders" + Look }, { "Boots", "ItemVisual itemType=Boots" + Look }, { "Gloves", "ItemVisual itemType=Gloves" + Look }, { "Hammer", "ItemVisual itemType=Hammer" + Look },
@@ -133,5 +140,5 @@ public static partial class Program
 	const string Look = " validRarities=Junk,Common,Rare,Extraordinary,Legendary";
 
 	// A hero's body: the networked character, its collider and body, its own parts (hands, splash) blank.
-	const string Hero = "Rigidbody+CapsuleCollider+PhotonView+CharController tag=Player fireSwordActive=false _splash=:WaterSplash";
+	const string Hero = "Rigidbody+CapsuleCollider+PhotonView+CharController tag=Player fireSwordActive=false _splash=:WaterSplash isGroundedMask=-1";
 }

@@ -317,7 +317,7 @@ namespace UnityEngine
 			if (!typeof(Object).IsAssignableFrom(t) || t.IsAbstract || t == typeof(Object)) return null;
 			if (t.Assembly != typeof(Object).Assembly)
 			{
-				foreach (GameObject g in objects) if (!g.dead) foreach (Component c in g.components) if (c.GetType() == t) return c;
+				foreach (GameObject g in objects) if (!g.dead) foreach (Component c in g.components) if (t.IsInstanceOfType(c)) return c;
 				return null;
 			}
 			if (t != typeof(GameObject) && !typeof(Component).IsAssignableFrom(t)) return New(t);
@@ -366,6 +366,7 @@ namespace UnityEngine
 			Time.timeScale = 1f;
 			Time.frameCount = 0;
 			Input.Reset();
+			Resources.Reset();
 		}
 	}
 }

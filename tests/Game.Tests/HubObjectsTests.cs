@@ -63,7 +63,7 @@ public class HubObjectsTests
 	internal static Component Part(Type t, int id = -1)
 	{
 		Component found = id < 0 ? UnityEngine.Object.FindObjectOfType(t) as Component : null;
-		if (found != null && found.GetType() == t) { Fill(found); return found; }
+		if (found != null && t.IsInstanceOfType(found)) { Fill(found); return found; }
 		GameObject g = new GameObject(t.Name + (id < 0 ? "" : id.ToString()));
 		g.SetActive(false);
 		Component c = g.AddComponent(t);
