@@ -37,6 +37,7 @@ public static partial class Program
 			case "pad": Pad(int.Parse(w[1]), w.Length > 2 ? w[2] : ""); break;
 			case "send": Send(w); break;
 			case "type": Type(w); break;
+			case "slide": Slide(w); break;
 			case "screen": Screen(); break;
 			case "quit": Application.Quit(); break;
 			default: Console.WriteLine("unknown host event: " + line); break;
@@ -115,7 +116,7 @@ public static partial class Program
 			: Value(f.FieldType, value));
 	}
 
-	// A list or array given as its entries "a,b,...": plain values, or "@Prefab" entries of the prefab table.
+	// A list or array given as its entries "a,b,...": plain values, "@Prefab" entries of the prefab table, or callbacks "Script.Method".
 	static object Values(Type type, string value, GameObject g)
 	{
 		Type e = type.IsArray ? type.GetElementType() : type.GetGenericArguments()[0];
@@ -123,10 +124,19 @@ public static partial class Program
 		var list = type.IsArray ? (System.Collections.IList)Array.CreateInstance(e, w.Length) : (System.Collections.IList)Activator.CreateInstance(type);
 		for (int i = 0; i < w.Length; i++)
 		{
-			object v = w[i].StartsWith("@") ? Prefab(e, w[i].Substring(1), w[i].Substring(1)) : Value(e, w[i]);
+			object v = w[i].StartsWith("@") ? Prefab(e, w[i].Substring(1), w[i].Substring(1)) : e == typeof(EventDelegate) ? Delegate(w[i], g.transform) : Value(e, w[i]);
 			if (type.IsArray) list[i] = v; else list.Add(v);
 		}
 		return list;
+	}
+
+	// An inspector callback "Script.Method": that method of the script on the scene object or one of its parts.
+	static EventDelegate Delegate(string value, Transform t)
+	{
+		string[] w = value.Split('.');
+		var target = (MonoBehaviour)t.GetComponent(Script(w[0]));
+		foreach (Transform child in t) if (target == null) target = Delegate(value, child).target;
+		return new EventDelegate(target, w[1]);
 	}
 
 	// A plain value: a number, text, an enum member, a vector "x;y;z", or a curve "time:value,time:value...".
@@ -237,6 +247,15 @@ public static partial class Program
 		UIInput input = g == null ? null : g.GetComponentInChildren<UIInput>() ?? (g.GetComponent<UIInputData>() != null ? g.GetComponent<UIInputData>().uiInput : null);
 		if (input == null) { Console.WriteLine("no input field: " + w[1]); return; }
 		input.value = string.Join(" ", w, 2, w.Length - 2);
+	}
+
+	// A slider dragged to a value (0 to 1), as the mouse drags it.
+	static void Slide(string[] w)
+	{
+		GameObject g = GameObject.Find(w[1]);
+		UIProgressBar bar = g == null ? null : g.GetComponent<UIProgressBar>();
+		if (bar == null) { Console.WriteLine("no slider: " + w[1]); return; }
+		bar.value = Float(w[2]);
 	}
 
 	static void Send(string[] w)

@@ -1,4 +1,4 @@
-// Stand-in for NGUI (UIProgressBar): a 0..1 value (optionally stepped) that fires onChange; draws nothing.
+// Stand-in for NGUI (UIProgressBar): a 0..1 value (optionally stepped) that fires onChange while active; draws nothing.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -18,7 +18,7 @@ public class UIProgressBar : MonoBehaviour
 		{
 			float before = this.value;
 			mValue = Mathf.Clamp01(value);
-			if (before == this.value) return;
+			if (before == this.value || !isActiveAndEnabled) return;
 			UIProgressBar old = current;
 			current = this;
 			try { EventDelegate.Execute(onChange); }

@@ -45,5 +45,16 @@ public class HubJobsTests : IDisposable
 		Assert.Equal(Classes.None, GM.theCharacter.charClass);
 		Assert.Empty(Saved().characters);
 	}
-}
 
+	[Fact]
+	public void Dressing_a_character_at_the_wardrobe_saves_her_looks_and_name_on_close()
+	{
+		Host.Run("04-customise.txt", Host.Run("03-characters.txt"));
+		Character saved = Assert.Single(Saved().characters);
+		Assert.Equal("LADY BO", saved.name);
+		Assert.Equal("fighter-female-head-2", saved._headid);
+		Assert.Equal("fighter-female-hair-2", saved._hairid);
+		Assert.Equal(0.8f, saved.skinToneR, 3);
+		Assert.True(UICustomiseCharacter.inst.showArmour);
+	}
+}
