@@ -10,7 +10,7 @@ public static partial class Program
 			"SteamManager",
 			"UserManager",
 			"GM controllerSwitcher=-:UIControllerSwitch",
-			"GM/UIOnlineServerListV3 container=:UIContainer find_Back_Key=:UIControllerKeys listFilter=3 listFilterKeys=3 localConnectButton=:UIControllerKeys ipAddress=:UIInput,UIInputData ipAddress.uiType=IPAddress ipAddress.uiInput.onChange=>UIInputData.OnInputChanged",
+			"GM/UIOnlineServerListV3 container=:UIContainer find_Back_Key=:UIControllerKeys listFilter=3 listFilterKeys=3 localConnectButton=:UIControllerKeys ipAddress=:UIInput,UIInputData ipAddress.uiType=IPAddress ipAddress.uiInput.onChange=UIInputData.OnInputChanged",
 			"UIOnlineServerListV3/UIOnlineServerButton+UIControllerKeys",
 			"GM/GamepadManager",
 			"GM/UIInputErrorMessage",
@@ -20,7 +20,7 @@ public static partial class Program
 			"IC",
 			"PropManager",
 			"EnemyManager",
-			"SoundManager menuSfxClips=7",
+			"SoundManager menuSfxClips=7 sfxClips=16",
 			"MusicManager musicTracks=3",
 			"ThemeManager themes=1 themes.meshMaterials=3 themes.meshMaterials.blocks=1",
 			"HintManager",
@@ -28,7 +28,7 @@ public static partial class Program
 			"AdventureManager+AdventureTools",
 			"CoroutineHandler",
 			"CampaignManager",
-			"CustomisationManager",
+			"CustomisationManager defaultShaders=3 items=5 items.forclass=Fighter items.forgender=FEMALE items.isDefault=true items.0.id=e8198dda8727be30-2d380e5c9c0c03cf items.0.type=BodySkin items.0.canAdjustTone=true items.1.id=6d02103980e4cf1d-ca330242d7992776 items.1.type=Head items.2.id=8cf5f82c862542c3-4e01e6cb97790b66 items.2.type=Hair items.3.id=fighter-female-head-2 items.3.type=Head items.4.id=fighter-female-hair-2 items.4.type=Hair",
 			"AnalyticsManager",
 			"MeshBuilder",
 			"FeatherPath",
@@ -39,16 +39,19 @@ public static partial class Program
 			"MapManager",
 			"CameraManager _transform=1 targetTransform=1 playerTargets=1 cameraRotate=1 cameraPitch=1 cameraPosition=1 cameraPivot=1 cameraPivotXdelta=1 actualCamera=1 theCameras=1 theCameras.tag=MainCamera cameraAA=1 cameraV=1 ao=1 inventoryLight=1 maskCameras=1 rotationDelta=1 positionDelta=1 positionDeltaMenu=1 lastFocusTime=1",
 			"DayNightManager",
-			"CharacterClassSelect charButtons=4 classStats=4 keys=4 profilePics=4 genderSelectedCheckmarks=2 nameInput=:UIInputData nameInput.uiType=CharacterName _container=:UIContainer",
+			"CharacterClassSelect charButtons=4 classStats=4 keys=4 profilePics=4 genderSelectedCheckmarks=2 nameInput=:UIInputData nameInput.uiType=CharacterName _container=:UIContainer characterWidgets=6 characterWidgets.key=:UIControllerKeys^ characterWidgets.1.id=1 characterWidgets.2.id=2 characterWidgets.3.id=3 characterWidgets.4.id=4 characterWidgets.5.id=5 colorEmpty=3 colorClassFighter=3 colorClassFiremage=3 colorClassIceWizzard=3 colorClassRogue=3 thumbnailCamera=:Camera",
 			"UIControllerDisplay id=0",
 			"UIAdvancedSearch searchOrder=6",
-			"UISettingsDisplay",
+			"UISettingsDisplay_Desktop roots=6 keys=6 mouseInputGuides=2",
 			"UICharacterPanelMenu id=0",
 			"UICharacterPanelMenu id=1",
 			"UIHintManager",
-			"UIItemDisplay widgetInfo=2",
 			"UIItemPickupPanel",
 			"UICheckpoint root=2 rootT=2 healthBars=2 healthAmount=2 healthRoot=2 healthMessage=2",
+			"UIItemDisplay widgetInfo=2 helpInfo=2 dragonMessageTop=2",
+			"UILootShrine root=-:UIPanel",
+			"UICustomiseCharacter mods=3 paletteMods=2 charSelectionButtons=2 charSelectionIcons=2 triggerButtons=3 workshopButons=2 nameChangeInput=:UIInputData nameChangeInput.uiType=CharacterName root=-:UIPanel colorRoot=:UIWidget^root colorPicker=:UIColorPicker^colorRoot colorPicker.sliderR=:UISlider^ colorPicker.sliderR.onChange=UIColorPicker.OnAdjustedR colorPicker.onColorChange=UICustomiseCharacter.OnChangedColor",
+			"UIAlertBox container=:UIContainer buttonCancel=:UIControllerKeys buttonConfirm=:UIControllerKeys buttonCancelLabel=:UILabel^buttonCancel buttonOKLabel=:UILabel^buttonConfirm",
 		} },
 		{ "_Adventure", new[] {
 			"LevelManager marquee=:Renderer indicator=:Rigidbody,Renderer _groundMesh=:MeshFilter,Renderer",
@@ -116,11 +119,14 @@ public static partial class Program
 	// entry "Script[+Script...] [field=value ...]" as a scene's (tag=T sets the object's tag), art and audio blank.
 	public static readonly Dictionary<string, string> prefabs = new Dictionary<string, string>
 	{
+		{ "Tile", "BoxCollider+Tile tag=Tile center=0;0.5;0" },
 		{ "SignAdventure", Use + "MenuAdventure" }, { "SignCustomise", Use + "MenuCustomise" }, { "SignCreate", Use + "MenuEditor" }, { "SignOnline", Use + "MenuOnline" },
 		{ "SignDragon", "Animation" }, { "SignSparring", "Animation" }, { "SignShrine", "Animation" }, { "DragonTeleporter", Use + "MenuDragon" }, { "LootShrine", Use + "LootShrinePillar" },
 		{ "playerHut/CharacterMenu", Use + "MenuSwitchCharacter" }, { "playerHut/BackPack", Use + "InventoryBag" }, { "playerHut/Loadout", Use + "LoadoutBook" },
 		{ "Player_Fighter", Hero }, { "Player_Fighter_Female", Hero }, { "Player_FireLord", Hero }, { "Player_FireLord_Female", Hero },
 		{ "Player_IceWizard", Hero }, { "Player_IceWizard_Female", Hero }, { "Player_Rogue", Hero }, { "Player_Rogue_Female", Hero },
+		{ "Mannequins/Mannequin_Fighter_MALE", "CharMannequin" }, { "Mannequins/Mannequin_Fighter_FEMALE", "CharMannequin" }, { "Mannequins/Mannequin_FireLord_MALE", "CharMannequin" }, { "Mannequins/Mannequin_FireLord_FEMALE", "CharMannequin" },
+		{ "Mannequins/Mannequin_IceWizard_MALE", "CharMannequin" }, { "Mannequins/Mannequin_IceWizard_FEMALE", "CharMannequin" }, { "Mannequins/Mannequin_Rogue_MALE", "CharMannequin" }, { "Mannequins/Mannequin_Rogue_FEMALE", "CharMannequin" },
 		{ "SwordSteelShort", "ItemVisual itemType=Sword" + Look }, { "ShieldWoodRound", "ItemVisual itemType=Shield" + Look }, { "SwordFireLord", "ItemVisual itemType=Sword" }, { "Axe", "ItemVisual itemType=Axe" + Look }, { "Club", "ItemVisual itemType=Club" + Look },
 		{ "Crossbow", "ItemVisual itemType=Crossbow" + Look }, { "Bow", "ItemVisual itemType=Bow" + Look }, { "Helmet", "ItemVisual itemType=Helmet" + Look }, { "Chest", "ItemVisual itemType=Chest" + Look },
 		{ "Shoulders", "ItemVisual itemType=Shoulders" + Look }, { "Boots", "ItemVisual itemType=Boots" + Look }, { "Gloves", "ItemVisual itemType=Gloves" + Look }, { "Hammer", "ItemVisual itemType=Hammer" + Look },
@@ -136,5 +142,5 @@ public static partial class Program
 	const string Look = " validRarities=Junk,Common,Rare,Extraordinary,Legendary";
 
 	// A hero's body: the networked character, its collider and body, its own parts (hands, splash) blank.
-	const string Hero = "Rigidbody+CapsuleCollider+PhotonView+CharController tag=Player fireSwordActive=false _splash=:WaterSplash";
+	const string Hero = "Rigidbody+CapsuleCollider+PhotonView+CharController tag=Player fireSwordActive=false _splash=:WaterSplash isGroundedMask=-1";
 }
