@@ -111,12 +111,13 @@ public static partial class Program
 		if (value.StartsWith("-:")) { object v = Part(f.FieldType, f.Name, value.Substring(2), g, o); f.SetValue(o, v); (v as GameObject ?? ((Component)v).gameObject).SetActive(false); return; }
 		bool many = f.FieldType.IsArray || typeof(System.Collections.IList).IsAssignableFrom(f.FieldType);
 		int n = 0;
-		if (many && !int.TryParse(value, out n)) { f.SetValue(o, Values(f.FieldType, value, g)); return; }
+		if (many && !int.TryParse(value, out n)) { f.SetValue(o, Values(f.FieldType, value, o is Component ? ((Component)o).gameObject : g)); return; }
 		f.SetValue(o, value.StartsWith("@") ? Prefab(f.FieldType, f.Name, value.Substring(1)) : value.StartsWith(":") ? Part(f.FieldType, f.Name, value.Substring(1), g, o) : many ? Many(f.FieldType, n, g)
 			: Value(f.FieldType, value));
 	}
 
-	// A list or array given as its entries "a,b,...": plain values, "@Prefab" entries of the prefab table, or callbacks "Script.Method".
+	// A list or array given as its entries "a,b,...": plain values, "@Prefab" entries of the prefab table, or callbacks "Script.Method"
+	// (g: the object holding the list).
 	static object Values(Type type, string value, GameObject g)
 	{
 		Type e = type.IsArray ? type.GetElementType() : type.GetGenericArguments()[0];
@@ -130,13 +131,20 @@ public static partial class Program
 		return list;
 	}
 
-	// An inspector callback "Script.Method": that method of the script on the scene object or one of its parts.
+	// An inspector callback "Script.Method": that method of the nearest such script, on the list's object, its parts, or up its parents.
 	static EventDelegate Delegate(string value, Transform t)
 	{
 		string[] w = value.Split('.');
-		var target = (MonoBehaviour)t.GetComponent(Script(w[0]));
-		foreach (Transform child in t) if (target == null) target = Delegate(value, child).target;
+		MonoBehaviour target = null;
+		for (; target == null && t != null; t = t.parent) target = Nearest(t, Script(w[0]));
 		return new EventDelegate(target, w[1]);
+	}
+
+	static MonoBehaviour Nearest(Transform t, Type type)
+	{
+		var m = (MonoBehaviour)t.GetComponent(type);
+		foreach (Transform child in t) if (m == null) m = Nearest(child, type);
+		return m;
 	}
 
 	// A plain value: a number, text, an enum member, a vector "x;y;z", or a curve "time:value,time:value...".
@@ -260,14 +268,17 @@ public static partial class Program
 
 	static void Send(string[] w)
 	{
+		// The object's name may hold spaces (a list row "file 0"): the words before the method name.
+		int i = 2;
 		GameObject g = GameObject.Find(w[1]);
+		for (; g == null && i + 1 < w.Length; i++) g = GameObject.Find(string.Join(" ", w, 1, i));
 		if (g == null) { Console.WriteLine("no such object: " + w[1]); return; }
-		if (w.Length == 3) { g.SendMessage(w[2]); return; }
+		if (w.Length == i + 1) { g.SendMessage(w[i]); return; }
 		// The argument the click carries, as its handler takes it (text, a number, true or false).
-		string a = string.Join(" ", w, 3, w.Length - 3);
+		string a = string.Join(" ", w, i + 1, w.Length - i - 1);
 		foreach (MonoBehaviour m in g.GetComponentsInChildren<MonoBehaviour>())
-			foreach (var mi in m.GetType().GetMethods()) if (mi.Name == w[2] && mi.GetParameters().Length == 1) { g.SendMessage(w[2], Convert.ChangeType(a, mi.GetParameters()[0].ParameterType, CultureInfo.InvariantCulture)); return; }
-		g.SendMessage(w[2], a);
+			foreach (var mi in m.GetType().GetMethods()) if (mi.Name == w[i] && mi.GetParameters().Length == 1) { g.SendMessage(w[i], Convert.ChangeType(a, mi.GetParameters()[0].ParameterType, CultureInfo.InvariantCulture)); return; }
+		g.SendMessage(w[i], a);
 	}
 
 	static KeyCode Key(string name) { return (KeyCode)Enum.Parse(typeof(KeyCode), name, true); }

@@ -51,6 +51,9 @@ public static partial class Program
 			"UILootShrine root=-:UIPanel",
 			"UICustomiseCharacter mods=3 paletteMods=2 charSelectionButtons=2 charSelectionIcons=2 triggerButtons=3 workshopButons=2 nameChangeInput=:UIInputData nameChangeInput.uiType=CharacterName root=-:UIPanel colorRoot=:UIWidget^root colorPicker=:UIColorPicker^colorRoot colorPicker.sliderR=:UISlider^ colorPicker.sliderR.onChange=UIColorPicker.OnAdjustedR colorPicker.onColorChange=UICustomiseCharacter.OnChangedColor",
 			"UIAlertBox container=:UIContainer buttonCancel=:UIControllerKeys buttonConfirm=:UIControllerKeys buttonCancelLabel=:UILabel^buttonCancel buttonOKLabel=:UILabel^buttonConfirm",
+			"UIWorkshopManager itemsList=1 wsAddName=:UIInput,UIInputData wsAddName.uiType=WorkshopItemName wsAddName.uiInput.onChange=UIInputData.OnInputChanged",
+			"UIAddCustomItem root=-:UIPanel workshopRoot=:UIWidget^root container=:UIContainer^root fileImportPanel=:UIFileImportPanel^container fileImportPanel.fileItems=1 fileImportPanel.fileItems.key=:UIControllerKeys^ theCollider=:BoxCollider meshTransform=3 meshFilter=3 meshRenderer=3 classBodyMeshesMale=4 classBodyMeshesFemale=4 itemType=3 itemTypeCheckmarks=3 itemClass=4 itemClassCheckmarks=4 itemGender=2 itemGenderCheckmarks=2 itemShader=3 itemShaderCheckmarks=3 rgbKeys=2 meshKeys=2 alphaKeys=2 adjustmentKeys=2 rotateTransforms=2 itemName=:UIInput,UIInputData itemName.uiType=WorkshopItemName itemName.uiInput.onChange=UIInputData.OnInputChanged itemDesciption=:UIInput,UIInputData itemDesciption.uiType=WorkshopDescription itemDesciption.uiInput.onChange=UIInputData.OnInputChanged itemColorPicker=:UIColorPicker submitButton=:UIControllerKeys submitButton.onClick=UIAddCustomItem.PublishItem",
+			"UIProgressIndicator",
 		} },
 		{ "_Adventure", new[] {
 			"LevelManager marquee=:Renderer indicator=:Rigidbody,Renderer _groundMesh=:MeshFilter,Renderer",

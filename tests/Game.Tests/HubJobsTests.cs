@@ -1,4 +1,6 @@
 using System;
+using System.IO;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 using XInputDotNetPure;
@@ -56,5 +58,46 @@ public class HubJobsTests : IDisposable
 		Assert.Equal("fighter-female-hair-2", saved._hairid);
 		Assert.Equal(0.8f, saved.skinToneR, 3);
 		Assert.True(UICustomiseCharacter.inst.showArmour);
+	}
+
+	// The upload folder UIFileImportPanel lists: <data>/Data/../FightTheDragon_Workshop/Upload, with these files of start/jobs/upload.
+	static string Upload(string data, params string[] files)
+	{
+		string upload = Directory.CreateDirectory(Path.Combine(data, "FightTheDragon_Workshop", "Upload")).FullName;
+		string dir = AppContext.BaseDirectory;
+		while (!Directory.Exists(Path.Combine(dir, "start", "jobs"))) dir = Path.GetDirectoryName(dir);
+		foreach (string f in files) File.Copy(Path.Combine(dir, "start", "jobs", "upload", f), Path.Combine(upload, f));
+		return upload;
+	}
+
+	[Fact]
+	public void A_head_authored_from_the_upload_folder_is_saved_and_publishing_reports_the_workshop_unreachable()
+	{
+		string data = Host.Run("03-characters.txt");
+		Upload(data, "hat.png", "small.png", "hat.dae");
+		Host.Run("05-workshop.txt", data);
+		SerialisedWorkshopMeta meta = Assert.Single(CustomisationManager.inst.userWorkshopItemsMeta);
+		Assert.True(File.Exists(Path.Combine(data, UserManager.master.identifier + "_WS_" + meta.id + ".bytes")));
+		SerialisedWorkshopItem saved = CustomisationManager.inst.LoadUserWorkshopItem_Individual(meta);
+		Assert.Equal("COOL HAT", saved.itemName);
+		Assert.Equal((int)CustomisationItemType.Head, saved.type);
+		Assert.EndsWith("hat.dae", saved.meshFN);
+		Assert.EndsWith("hat.png", saved.textFN);
+		Assert.Equal(0ul, saved.publishedFileID);
+		Assert.Equal("UPLOADING WORKSHOP ITEM FAILED! MAYBE TRY AGAIN?", GM.inst.messageLabel.text);
+	}
+
+	[Fact]
+	public void A_mesh_over_500_triangles_is_refused_and_the_item_cannot_be_published()
+	{
+		string data = Host.Run("03-characters.txt");
+		string upload = Upload(data, "hat.png", "small.png", "hat.dae");
+		string dae = File.ReadAllText(Path.Combine(upload, "hat.dae"));
+		File.Delete(Path.Combine(upload, "hat.dae"));
+		File.WriteAllText(Path.Combine(upload, "big.dae"), dae.Replace("<triangles count=\"4\">", "<triangles count=\"501\">").Replace("0 1 2 0 1 3 1 2 3 2 0 3", string.Join(" ", Enumerable.Repeat("0 1 2", 501))));
+		Host.Run("05-workshop.txt", data);
+		Assert.Equal("MESH HAS TOO MANY TRIANGLES", UIAddCustomItem.inst.meshName.text);
+		Assert.Null(UIAddCustomItem.inst.newItem.mesh);
+		Assert.True(UIAddCustomItem.inst.submitButton.disabled);
 	}
 }
