@@ -35,7 +35,8 @@ public static partial class Program
 			case "mouse": Input.SetMousePosition(new Vector3(Float(w[1]), Float(w[2]), 0f)); break;
 			case "point": Input.SetMousePosition(Camera.main.WorldToScreenPoint(new Vector3(Float(w[1]), Float(w[2]), Float(w[3])))); break;
 			case "pad": Pad(int.Parse(w[1]), w.Length > 2 ? w[2] : ""); break;
-			case "send": Send(w); break;
+			// As NGUI delivers a mouse click: the touch is the left button's (-1), or the right's (-2) while Mouse1 is held.
+			case "send": UICamera.currentTouchID = Input.GetMouseButton(1) ? -2 : -1; Send(w); UICamera.currentTouchID = -100; break;
 			case "type": Type(w); break;
 			case "screen": Screen(); break;
 			case "quit": Application.Quit(); break;
@@ -115,7 +116,7 @@ public static partial class Program
 			: Value(f.FieldType, value));
 	}
 
-	// A list or array given as its entries "a,b,...": plain values, or "@Prefab" entries of the prefab table.
+	// A list or array given as its entries "a,b,...": plain values, "@Prefab" entries of the prefab table, or callbacks "Script.Method".
 	static object Values(Type type, string value, GameObject g)
 	{
 		Type e = type.IsArray ? type.GetElementType() : type.GetGenericArguments()[0];
@@ -123,10 +124,19 @@ public static partial class Program
 		var list = type.IsArray ? (System.Collections.IList)Array.CreateInstance(e, w.Length) : (System.Collections.IList)Activator.CreateInstance(type);
 		for (int i = 0; i < w.Length; i++)
 		{
-			object v = w[i].StartsWith("@") ? Prefab(e, w[i].Substring(1), w[i].Substring(1)) : Value(e, w[i]);
+			object v = w[i].StartsWith("@") ? Prefab(e, w[i].Substring(1), w[i].Substring(1)) : e == typeof(EventDelegate) ? Delegate(w[i], g.transform) : Value(e, w[i]);
 			if (type.IsArray) list[i] = v; else list.Add(v);
 		}
 		return list;
+	}
+
+	// An inspector callback "Script.Method": that method of the script on the scene object or one of its parts.
+	static EventDelegate Delegate(string value, Transform t)
+	{
+		string[] w = value.Split('.');
+		var target = (MonoBehaviour)t.GetComponent(Script(w[0]));
+		foreach (Transform child in t) if (target == null) target = Delegate(value, child).target;
+		return new EventDelegate(target, w[1]);
 	}
 
 	// A plain value: a number, text, an enum member, a vector "x;y;z", or a curve "time:value,time:value...".
@@ -153,11 +163,11 @@ public static partial class Program
 	}
 
 	// A part of the scene object given as ":Script[,Script...][^field]" (engine or game scripts): a child named after the field
-	// holding them, under the scene object or under the part another field holds.
+	// holding them, under the scene object, under the part another field holds, or ("^" alone) under the list entry being set.
 	static object Part(Type type, string name, string spec, GameObject g, object o)
 	{
 		string[] w = spec.Split('^');
-		object under = w.Length > 1 ? o.GetType().GetField(w[1]).GetValue(o) : null;
+		object under = w.Length > 1 ? (w[1] == "" ? o : o.GetType().GetField(w[1]).GetValue(o)) : null;
 		var child = Engine.NewChild(name, under is Component ? ((Component)under).gameObject : under as GameObject ?? g);
 		foreach (string s in w[0].Split(',')) Engine.FillSerializedFields(child.AddComponent(typeof(GM).Assembly.GetType(s) ?? typeof(Engine).Assembly.GetType("UnityEngine." + s) ?? typeof(Engine).Assembly.GetType(s)));
 		return type == typeof(GameObject) ? child : type == typeof(Transform) ? child.transform : (object)child.GetComponent(type);
@@ -242,8 +252,12 @@ public static partial class Program
 	{
 		GameObject g = GameObject.Find(w[1]);
 		if (g == null) { Console.WriteLine("no such object: " + w[1]); return; }
-		if (w.Length > 3) g.SendMessage(w[2], string.Join(" ", w, 3, w.Length - 3));
-		else g.SendMessage(w[2]);
+		if (w.Length == 3) { g.SendMessage(w[2]); return; }
+		// The argument the click carries, as its handler takes it (text, a number, true or false).
+		string a = string.Join(" ", w, 3, w.Length - 3);
+		foreach (MonoBehaviour m in g.GetComponentsInChildren<MonoBehaviour>())
+			foreach (var mi in m.GetType().GetMethods()) if (mi.Name == w[2] && mi.GetParameters().Length == 1) { g.SendMessage(w[2], Convert.ChangeType(a, mi.GetParameters()[0].ParameterType, CultureInfo.InvariantCulture)); return; }
+		g.SendMessage(w[2], a);
 	}
 
 	static KeyCode Key(string name) { return (KeyCode)Enum.Parse(typeof(KeyCode), name, true); }

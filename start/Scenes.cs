@@ -20,7 +20,7 @@ public static partial class Program
 			"IC",
 			"PropManager",
 			"EnemyManager",
-			"SoundManager menuSfxClips=7",
+			"SoundManager menuSfxClips=7 sfxClips=17",
 			"MusicManager musicTracks=3",
 			"ThemeManager themes=1 themes.meshMaterials=3 themes.meshMaterials.blocks=1",
 			"HintManager",
@@ -36,16 +36,24 @@ public static partial class Program
 		{ "__Setup03", new string[0] },
 		{ "_Menu", new[] {
 			"MenuManager startSoundsFighter=2 startSoundsRogue=2 tilePrefab=@Tile playerHut=@/Door,CharacterMenu,BackPack,Loadout signAdventure=@SignAdventure signCustomise=@SignCustomise signCreate=@SignCreate signOnline=@SignOnline signDragon=@SignDragon signSparring=@SignSparring signShrine=@SignShrine dragonTelerporter=@DragonTeleporter lootShrine=@LootShrine",
-			"MapManager",
+			"MapManager prefabLand=@MapLand prefabWater=@MapWater prefabEmpty=@MapEmpty",
 			"CameraManager _transform=1 targetTransform=1 playerTargets=1 cameraRotate=1 cameraPitch=1 cameraPosition=1 cameraPivot=1 cameraPivotXdelta=1 actualCamera=1 theCameras=1 theCameras.tag=MainCamera cameraAA=1 cameraV=1 ao=1 inventoryLight=1 maskCameras=1 rotationDelta=1 positionDelta=1 positionDeltaMenu=1 lastFocusTime=1",
 			"DayNightManager",
 			"CharacterClassSelect charButtons=4 classStats=4 keys=4 profilePics=4 genderSelectedCheckmarks=2 nameInput=:UIInputData nameInput.uiType=CharacterName _container=:UIContainer",
 			"UIControllerDisplay id=0",
-			"UIAdvancedSearch searchOrder=6",
+			"UIAdvancedSearch searchOrder=6 searchOrder.group=1 searchOrder.onChange=UIAdvancedSearch.OnToggle_Setorder",
 			"UISettingsDisplay",
 			"UICharacterPanelMenu id=0",
 			"UICharacterPanelMenu id=1",
 			"UIHintManager",
+			"UIItemPickupPanel",
+			"UICheckpoint root=2 rootT=2 healthBars=2 healthAmount=2 healthRoot=2 healthMessage=2",
+			"UIItemDisplay widgetInfo=2 helpInfo=2 dragonMessageTop=2",
+			"UIAlertBox container=:UIContainer buttonCancel=:UIControllerKeys buttonConfirm=:UIControllerKeys buttonCancelLabel=:UILabel^buttonCancel buttonOKLabel=:UILabel^buttonConfirm",
+			"UIDropInMessage",
+			"UIGalleryAdventure root=-:UIPanel searchResultInfo=:UILabel^root mainResultInfo=:UILabel^root stubs=3 stubs.aName=:UILabel^ stubs.aCreator=:UILabel^ stubs.aDiff=:UILabel^ stubs.rankNumber=:UILabel^ stubs.tabHeading=:UILabel^ stubs.stats=3 switchCheckMarks=2 paginationButtonBlockers=2 diffColours=4 searchTerm=:UIInput,UIInputData searchTerm.uiType=SearchTerm searchTerm.uiInput.onChange=UIInputData.OnInputChanged localButton=:UIControllerKeys localButton.onClick=UIGalleryAdventure.OnClicked_Local",
+			"UIDifficultySettings _root=-:UIPanel totalLabel=:UILabel^_root options=3 options.0.difficultyType=LivesOnStart options.1.difficultyType=CheckPointLives options.2.difficultyType=CheckpointHealing options.nameLabel=-:UILabel^ options.descriptionLabel=-:UILabel^ options.cycleLabel=-:UILabel^ options.percentageLabel=-:UILabel^",
+			"UIMapInfo panels=3 input=2 inputGallery=2 playAdventureLabels=2 galleryUI=2 tagGO=3 tags=3 ugcBadge=3 rating=3 icons=2",
 		} },
 		{ "_Adventure", new[] {
 			"LevelManager marquee=:Renderer indicator=:Rigidbody,Renderer _groundMesh=:MeshFilter,Renderer",
@@ -115,6 +123,7 @@ public static partial class Program
 	{
 		{ "SignAdventure", Use + "MenuAdventure" }, { "SignCustomise", Use + "MenuCustomise" }, { "SignCreate", Use + "MenuEditor" }, { "SignOnline", Use + "MenuOnline" },
 		{ "SignDragon", "Animation" }, { "SignSparring", "Animation" }, { "SignShrine", "Animation" }, { "DragonTeleporter", Use + "MenuDragon" }, { "LootShrine", Use + "LootShrinePillar" },
+		{ "MapLand", MapTile }, { "MapWater", MapTile }, { "MapEmpty", MapTile + " isEmpty=true" },
 		{ "playerHut/CharacterMenu", Use + "MenuSwitchCharacter" }, { "playerHut/BackPack", Use + "InventoryBag" }, { "playerHut/Loadout", Use + "LoadoutBook" },
 		{ "Player_Fighter", Hero }, { "Player_Fighter_Female", Hero }, { "Player_FireLord", Hero }, { "Player_FireLord_Female", Hero },
 		{ "Player_IceWizard", Hero }, { "Player_IceWizard_Female", Hero }, { "Player_Rogue", Hero }, { "Player_Rogue_Female", Hero },
@@ -131,6 +140,9 @@ public static partial class Program
 
 	// An item's look, one for each item type, good for every rarity (the game picks a look by type and rarity).
 	const string Look = " validRarities=Junk,Common,Rare,Extraordinary,Legendary";
+
+	// A world map tile: what a click on the map meets (its collider), its map cube drawn by a renderer.
+	const string MapTile = "BoxCollider+MapMarker size=9;1;9 mapCube=:Renderer";
 
 	// A hero's body: the networked character, its collider and body, its own parts (hands, splash) blank.
 	const string Hero = "Rigidbody+CapsuleCollider+PhotonView+CharController tag=Player fireSwordActive=false _splash=:WaterSplash";

@@ -15,6 +15,7 @@ public static class Host
 		UserManager.users.Clear();
 		UserManager.master = UserManager.slave = null;
 		GM.theCharacters.Clear();
+		GM.splitScreenChar.Clear();
 		GM.isQuitting = false;
 		string data = Path.Combine(Path.GetTempPath(), "GameTests", Guid.NewGuid().ToString("N"));
 		Directory.CreateDirectory(data);

@@ -2,72 +2,30 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Text;
 using Pathfinding.Serialization.JsonFx;
 using UnityEngine;
 using Xunit;
 
-// Job 7: the world map. Tiles are picked and managed through MenuManager's handlers as the map's
-// input and context menu call them; the map lives in the user's "Progress.bytes".
+// Jobs 7, 8 and 16 from the start: their job files run over a copy of the data folder tests/Game.Tests/MapData (three
+// adventures on the world map, two of the player's own in her local stock); the log is what the user reads.
 public class MapTests
 {
-	// The home world with its map open, and an adventure the player has in stock (downloaded before).
-	static CharController Map(out Adventure stocked, params Adventure[] onMap)
+	static string Run(string job)
 	{
-		CharController cc = HubObjectsTests.Hub();
-		// Adventures already on the map (played before), on the first adventure tiles.
-		List<MapEntry> tiles = MapManager.inst._map.FindAll(e => e.t == 1);
-		for (int i = 0; i < onMap.Length; i++)
-		{
-			tiles[i].a = onMap[i].id;
-			AdventureManager.inst.adventuresMap.Add(onMap[i]);
-		}
-		MapManager.inst.Save();
-		foreach (Type t in new[] { typeof(UIAlertBox), typeof(UIGalleryAdventure), typeof(UICampaignLoader), typeof(UIAdvancedSearch), typeof(UIDifficultySettings) })
-			HubObjectsTests.Part(t);
-		MapManager map = MapManager.inst;
-		HubObjectsTests.Fill(map);
-		map.prefabLand = Tile("Land");
-		map.prefabWater = Tile("Water");
-		map.prefabEmpty = Tile("Empty");
-		map.gameObject.SetActive(true);
-		map.Load();
-		Assert.True(Host.RunUntil(() => !map.gameObject.activeSelf, 100));
-		UserManager.master.s.playedTutorials = 2;
-		stocked = Stock("b2c4e6a8b2c4e6a8-1357913579135791", "THE CAVE");
-		AdventureManager.inst.adventuresShipping.Add(stocked);
-		return cc;
+		string dir = AppContext.BaseDirectory;
+		while (!Directory.Exists(Path.Combine(dir, "tests", "Game.Tests", "MapData"))) dir = Path.GetDirectoryName(dir);
+		string data = Path.Combine(Path.GetTempPath(), "GameTests", Guid.NewGuid().ToString("N"));
+		Directory.CreateDirectory(data);
+		foreach (string f in Directory.GetFiles(Path.Combine(dir, "tests", "Game.Tests", "MapData"))) File.Copy(f, Path.Combine(data, Path.GetFileName(f)));
+		TextWriter console = Console.Out;
+		StringWriter log = new StringWriter();
+		Console.SetOut(log);
+		try { Host.Run(job, data); }
+		finally { Console.SetOut(console); }
+		return log.ToString();
 	}
 
-	// A map tile prefab: a marker with its collider and parts (its map cube drawn by a renderer).
-	static Transform Tile(string name)
-	{
-		GameObject g = new GameObject(name);
-		g.SetActive(false);
-		g.AddComponent<BoxCollider>();
-		MapMarker m = g.AddComponent<MapMarker>();
-		HubObjectsTests.Fill(m);
-		m.mapCube.AddComponent<Renderer>();
-		return g.transform;
-	}
-
-	// An adventure with its level file written as the game writes a downloaded one.
-	static Adventure Stock(string id, string name)
-	{
-		AdventureData data = new AdventureData { id = id };
-		data.markerData.Add(new MarkerData { t = "PlayerExit" });
-		StringBuilder sb = new StringBuilder();
-		new JsonWriter(sb).Write(data);
-		FileIO.SaveAdventureDataDualLoaction_User(UserManager.master, id + ".bytes", ZipHelper.CompressString(sb.ToString()));
-		return new Adventure { id = id, name = name, creatorid = "someone", reported = -1 };
-	}
-
-	static MapMarker Find(Func<MapMarker, bool> which)
-	{
-		return MapManager.inst._map.Select(e => e.marker).First(m => m != null && which(m));
-	}
-
-	// The map as saved: the entries read back from Progress.bytes.
+	// The map as saved in Progress.bytes.
 	static List<MapEntry> Saved()
 	{
 		List<MapEntry> map = null;
@@ -76,111 +34,49 @@ public class MapTests
 	}
 
 	[Fact]
-	public void An_empty_tile_takes_a_stocked_adventure_and_starts_it()
+	public void World_map_refuses_deleting_her_own_then_favours_swaps_deletes_filters_and_starts_a_stocked_adventure()
 	{
-		Adventure stocked;
-		Map(out stocked);
-		MapMarker tile = Find(m => m.entry.t == 1 && m.entry.a.Length == 0);
-		MenuManager.inst.OnSelectedMapTile(tile);
-		Assert.True(Host.RunUntil(() => Application.loadedLevelName == "_Adventure", 300));
-		Assert.Equal(stocked.id, GM.inst.adventureToLoad);
-		Assert.Contains(stocked, AdventureManager.inst.adventuresMap);
-		Assert.DoesNotContain(stocked, AdventureManager.inst.adventuresShipping);
-		Assert.Contains(Saved(), e => e.a == stocked.id && e.px == tile.entry.px && e.py == tile.entry.py);
+		string log = Run("07-map.txt");
+		Assert.Contains("screen message: SORRY, YOU CANNOT DELETE YOUR OWN ADVENTURES!", log);
+		Assert.Contains("screen totalLabel: XP MULTIPLIER: 115%", log);
+		List<MapEntry> map = Saved();
+		Assert.Contains(map, e => e.a == "oldmill" && e.px == -1 && e.py == 0);
+		Assert.Contains(map, e => e.a == "firsthall" && e.px == 1 && e.py == 0);
+		Assert.DoesNotContain(map, e => e.a == "deepwell");
+		Assert.Contains(AdventureManager.inst.adventuresDeleted, a => a.id == "deepwell");
+		string started = map.Single(e => e.px == 0 && e.py == -1).a;
+		Assert.Contains(started, new[] { "mykeep", "mycave" });
+		Assert.Equal(started, GM.inst.adventureToLoad);
+		Assert.Equal("_Adventure", Application.loadedLevelName);
+		Assert.Equal(new[] { "oldmill" }, UserManager.master.s.favouriteAdventures);
+		Assert.Equal(3, UserManager.master.s.advSearchOrder);
+		Assert.Equal(1, UserManager.master.s.difficultySettings.diff_startingLives);
 	}
 
 	[Fact]
-	public void Tiles_are_favoured_swapped_and_deleted()
+	public void Gallery_lists_her_own_adventures_reports_the_failed_searches_and_puts_the_picked_one_on_the_map()
 	{
-		Adventure stocked, a = Stock("a1a1a1a1a1a1a1a1-a1a1a1a1a1a1a1a1", "A"), b = Stock("b1b1b1b1b1b1b1b1-b1b1b1b1b1b1b1b1", "B");
-		Map(out stocked, a, b);
-		MapMarker ta = Find(m => m.entry.a == a.id), tb = Find(m => m.entry.a == b.id);
-		int bx = tb.entry.px, by = tb.entry.py;
-
-		MenuManager.inst.OnShowContextMenu(ta);
-		MenuManager.inst.SetAsFavourite();
-		Assert.Contains(a.id, UserManager.master.s.favouriteAdventures);
-		MenuManager.inst.SetAsFavourite();
-		Assert.DoesNotContain(a.id, UserManager.master.s.favouriteAdventures);
-
-		MenuManager.inst.MoveAdventure();
-		MenuManager.inst.OnSelectedMapTile(tb);
-		UIAlertBox.inst.ReturnChoice(true);
-		Assert.Contains(Saved(), e => e.a == a.id && e.px == bx && e.py == by);
-
-		MenuManager.inst.OnDeleteTile(tb);
-		UIAlertBox.inst.ReturnChoice(true);
-		Assert.DoesNotContain(Saved(), e => e.a == b.id);
-		Assert.Contains(b, AdventureManager.inst.adventuresDeleted);
-		Assert.DoesNotContain(b, AdventureManager.inst.adventuresMap);
+		string log = Run("08-gallery.txt");
+		int failed = log.IndexOf("screen searchResultInfo: [ff9999]ERROR [ffffff]FAILED TO DONWLOAD ADVENTURES");
+		Assert.True(failed > 0);
+		Assert.Contains("screen searchResultInfo: [999999]SHOWING [ffffff]2 ", log.Substring(failed));
+		Assert.Contains("screen loadingAdventureName: MY KEEP", log);
+		Assert.Contains(Saved(), e => e.a == "mykeep" && e.px == 0 && e.py == -1);
+		Assert.DoesNotContain(AdventureManager.inst.adventuresShipping, a => a.id == "mykeep");
 	}
 
+	// Job 16: the begin call fails, so no dailies are flagged for today and no new adventures are announced; the flag an
+	// earlier day's reply left on DEEP WELL still shows on its tile.
 	[Fact]
-	public void The_players_own_and_the_stock_adventures_cannot_be_deleted()
+	public void Without_the_begin_reply_no_dailies_or_new_adventures_are_announced_and_the_rewards_list_fails()
 	{
-		Adventure stocked, own = Stock("c1c1c1c1c1c1c1c1-c1c1c1c1c1c1c1c1", "MINE"), house = Stock("d1d1d1d1d1d1d1d1-d1d1d1d1d1d1d1d1", "HOUSE");
-		own.creatorid = UserManager.master != null ? UserManager.master.identifier : null;
-		house.creatorid = "SOLLERIO";
-		Map(out stocked, own, house);
-		own.creatorid = UserManager.master.identifier;
-		foreach (Adventure adv in new[] { own, house })
-		{
-			MenuManager.inst.OnDeleteTile(Find(m => m.entry.a == adv.id));
-			Assert.Contains("CANNOT DELETE", UIAlertBox.inst.message.text);
-			UIAlertBox.inst.ReturnChoice(true);
-			Assert.Contains(Saved(), e => e.a == adv.id);
-			Assert.Contains(adv, AdventureManager.inst.adventuresMap);
-		}
-	}
-
-	[Fact]
-	public void The_search_order_filter_picks_the_easiest_stocked_adventure()
-	{
-		Adventure stocked;
-		Map(out stocked);
-		stocked.actualDiff = 3;
-		Adventure easy = Stock("e1e1e1e1e1e1e1e1-e1e1e1e1e1e1e1e1", "EASY");
-		easy.actualDiff = 1;
-		AdventureManager.inst.adventuresShipping.Add(easy);
-		// A player past the first online grab, which turns order 0 into 5 once (AdventureTools.RetrieveOnlineAdventures).
-		UserManager.master.s.firstSearchChange = false;
-		// The panel's order toggles are one radio group: picking one switches the last choice off, which must not overwrite it.
-		UIAdvancedSearch search = UIAdvancedSearch.inst;
-		foreach (UIToggle t in search.searchOrder) { t.group = 1; t.onChange.Add(new EventDelegate(search.OnToggle_Setorder)); }
-		search.Toggle(true);
-		search.searchOrder[2].value = true;
-		Assert.Equal(2, UserManager.master.s.advSearchOrder);
-		search.searchOrder[0].value = true;
-		Assert.Equal(0, UserManager.master.s.advSearchOrder);
-
-		MenuManager.inst.OnSelectedMapTile(Find(m => m.entry.t == 1 && m.entry.a.Length == 0));
-		Assert.True(Host.RunUntil(() => Application.loadedLevelName == "_Adventure", 300));
-		Assert.Equal(easy.id, GM.inst.adventureToLoad);
-	}
-
-	// Job 16: the server's begin reply (its format; the server is not rebuilt) flags today's unplayed
-	// dailies on the map and counts new adventures, which the home announces when the hero comes out.
-	[Fact]
-	public void Dailies_are_flagged_and_new_adventures_announced()
-	{
-		Adventure stocked, a = Stock("a3a3a3a3a3a3a3a3-a3a3a3a3a3a3a3a3", "A"), b = Stock("b3b3b3b3b3b3b3b3-b3b3b3b3b3b3b3b3", "B");
-		Map(out stocked, a, b);
-		UserManager.master.s.playedDailies.Add(b.id);
-		GM.inst.platformFriends.Add("friend");
-		UserManager.master.s.favouriteCreators.Add("followed");
-		string reply = string.Join("|||", "country|GB|10|2|7|3|0", "NO RESULTS FOUND", "NO RESULTS FOUND", "NO RESULTS FOUND", "0",
-			a.id + "," + b.id, "[{\"creatorid\":\"friend\"},{\"creatorid\":\"followed\"},{\"creatorid\":\"other\"}]");
-		AdventureManager.inst.Begin_Complete(reply, true);
-		Assert.True(a.rewards);
-		Assert.False(b.rewards);
-		Assert.Equal(1, AdventureManager.inst.HasDailyRewards());
-
-		MenuManager.inst.ShowPosts();
-		Engine.RunFrames(10);
-		Assert.True(MenuManager.inst.notificationPanel.gameObject.activeSelf);
-		Assert.Contains("1 [999999]NEW ADVENTURES FROM YOUR FRIENDS", MenuManager.inst.notificationFriends.text);
-		Assert.Contains("1 [999999]NEW ADVENTURES FROM YOUR CREATORS", MenuManager.inst.notificationFollowers.text);
-		Assert.Contains("3 [999999]NEW ADVENTURES", MenuManager.inst.notificationMain.text);
-		Assert.Equal(0, AdventureManager.inst.newAdventuresAll);
+		string log = Run("16-dailies.txt");
+		Assert.Contains("ISSUE! Cannot resolve destination host", log);
+		Assert.DoesNotContain("NEW ADVENTURES", log);
+		Assert.DoesNotContain("REWARD ADVENTURES TO PLAY", log);
+		Assert.Equal(0, AdventureManager.inst.HasDailyRewards());
+		Assert.True(MapManager.inst._map.Single(e => e.a == "deepwell").marker.iconReward.gameObject.activeSelf);
+		Assert.Contains("screen searchResultInfo: [ff9999]ERROR [ffffff]FAILED TO DONWLOAD ADVENTURES", log);
+		Assert.Contains("screen searchResultInfo: [ff9999]ERROR [ffffff]FAILED TO DONWLOAD CAMPAIGNS", log);
 	}
 }

@@ -95,56 +95,6 @@ public class OnlineTests : System.IDisposable
 
 	static UIControllerKeys Keys() { return Panel<UIControllerKeys>(k => { }); }
 
-	// Job 8: the gallery opens on the local adventures, an entry shows its name and creator, and picking it
-	// puts it on the world map marker and in the player's saved map list.
-	[Fact]
-	public void Gallery_lists_local_adventures_and_a_picked_one_lands_on_the_world_map()
-	{
-		BootToMenu();
-		Hero(GM.theCharacter, Vector3.zero);
-		AdventureManager.inst.adventuresShipping = new List<Adventure> { Stored("lost-keep", "LOST KEEP") };
-		MapMarker marker = Marker();
-		UIGalleryAdventure gallery = Gallery();
-
-		gallery.Toggle(true, marker);
-		UIGalleryAdventureItem item = gallery.stubs[0];
-		Assert.Equal("LOST KEEP", item.aName.text);
-		Assert.Contains("ANNA", item.aCreator.text);
-		Assert.Contains("SHOWING [ffffff]1 ", gallery.searchResultInfo.text);
-
-		item.OnClick();
-		Engine.RunFrames(60);
-		Assert.Equal("lost-keep", marker.entry.a);
-		Assert.Empty(AdventureManager.inst.adventuresShipping);
-		AdventureManager.inst.adventuresMap.Clear();
-		AdventureManager.inst.Load_MapAdventures();
-		Assert.Equal("LOST KEEP", Assert.Single(AdventureManager.inst.adventuresMap).name);
-	}
-
-	// Searching and downloading online meet the unreachable server: each reports it and frees the panel.
-	[Fact]
-	public void Gallery_search_and_download_report_the_unreachable_server_and_free_the_panel()
-	{
-		BootToMenu();
-		Hero(GM.theCharacter, Vector3.zero);
-		UIGalleryAdventure gallery = Gallery();
-		gallery.Toggle(true, Marker());
-
-		gallery.searchTerm.uiInput.value = "DRAGON";
-		gallery.searchTerm.OnInputChanged();
-		gallery.OnClicked_SearchGo();
-		Engine.RunFrames(5);
-		Assert.Equal("[ff9999]ERROR [ffffff]FAILED TO DONWLOAD ADVENTURES", gallery.searchResultInfo.text);
-
-		gallery.OnClicked_New();
-		Engine.RunFrames(5);
-		Assert.Equal("NEW", gallery.currentSearchType);
-		gallery.GrabOnlineAdventure("far-away");
-		Engine.RunFrames(5);
-		Assert.Equal("FAILED TO DOWNLOAD ADVENTURE, SORRY!", gallery.mainResultInfo.text);
-		Assert.DoesNotContain(AdventureManager.inst.adventuresMap, a => a.id == "far-away");
-	}
-
 	// The gallery server's reply: a JSON list of entries is shown (a full page of 36 would allow the next
 	// page); a plain "NO RESULTS FOUND" says so.
 	[Fact]
