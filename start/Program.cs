@@ -35,7 +35,8 @@ public static partial class Program
 			case "mouse": Input.SetMousePosition(new Vector3(Float(w[1]), Float(w[2]), 0f)); break;
 			case "point": Input.SetMousePosition(Camera.main.WorldToScreenPoint(new Vector3(Float(w[1]), Float(w[2]), Float(w[3])))); break;
 			case "pad": Pad(int.Parse(w[1]), w.Length > 2 ? w[2] : ""); break;
-			case "send": Send(w); break;
+			// As NGUI delivers a mouse click: the touch is the left button's (-1), or the right's (-2) while Mouse1 is held.
+			case "send": UICamera.currentTouchID = Input.GetMouseButton(1) ? -2 : -1; Send(w); UICamera.currentTouchID = -100; break;
 			case "type": Type(w); break;
 			case "slide": Slide(w); break;
 			case "screen": Screen(); break;
