@@ -425,13 +425,16 @@ public class GM : MonoBehaviour
 	#region Players
 
 	/// <summary>
-	/// Records that the player on this camera opened (true) or closed (false) a shared menu.
+	/// Records that the player on this camera opened (true) or closed (false) a shared menu; closing
+	/// gives the player his controls back (the notice board, graveyard and customise panels rely on it).
 	/// </summary>
 	public void SetPlayersMenuState(int cameraID, bool state)
 	{
 		playersInMenu.Remove(cameraID);
 		if (state)
 			playersInMenu.Add(cameraID);
+		else if (cameraID >= 0 && cameraID < theCharacters.Count && theCharacters[cameraID].controller != null)
+			theCharacters[cameraID].controller.inMenu = false;
 	}
 
 	/// <summary>

@@ -133,13 +133,14 @@ public static partial class Program
 	static object Value(Type type, string value)
 	{
 		if (type.IsEnum) return Enum.Parse(type, value);
+		if (type == typeof(LayerMask)) return (LayerMask)int.Parse(value);
 		if (type == typeof(Vector3)) { string[] v = value.Split(';'); return new Vector3(Float(v[0]), Float(v[1]), Float(v[2])); }
 		if (type == typeof(AnimationCurve)) return new AnimationCurve(Array.ConvertAll(value.Split(','), k => new Keyframe(Float(k.Split(':')[0]), Float(k.Split(':')[1]))));
 		return Convert.ChangeType(value, type, CultureInfo.InvariantCulture);
 	}
 
 	// A prefab field given as "@[Script][/Part,Part...]": the asset holding that game script (or none) and the
-	// named blank parts the code looks up in it, its fields filled as a scene's are.
+	// named blank parts the code looks up in it ("-Part": one that starts inactive), its fields filled as a scene's are.
 	static object Prefab(Type type, string name, string spec)
 	{
 		string[] w = spec.Split('/');
@@ -148,7 +149,12 @@ public static partial class Program
 		UnityEngine.Object a = Resources.Load(name, script);
 		GameObject go = a as GameObject ?? ((Component)a).gameObject;
 		if (a is Component) Engine.FillSerializedFields((Component)a);
-		if (w.Length > 1) foreach (string part in w[1].Split(',')) ((GameObject)Resources.Load(name + "/" + part, typeof(GameObject))).transform.parent = go.transform;
+		if (w.Length > 1) foreach (string part in w[1].Split(','))
+		{
+			GameObject p = (GameObject)Resources.Load(name + "/" + part.TrimStart('-'), typeof(GameObject));
+			p.transform.parent = go.transform;
+			if (part.StartsWith("-")) p.SetActive(false);
+		}
 		return type == typeof(GameObject) ? go : type == typeof(Transform) ? go.transform : a is Component ? a : go.GetComponent(type);
 	}
 
@@ -214,7 +220,7 @@ public static partial class Program
 		foreach (UILabel l in UnityEngine.Object.FindObjectsOfType<UILabel>())
 			if (l.enabled && l.text != "") Console.WriteLine("screen " + l.name + ": " + l.text.Replace("\n", " | "));
 		foreach (Collider c in UnityEngine.Object.FindObjectsOfType<Collider>())
-			if (c.enabled && (c.isTrigger || c.CompareTag("Player"))) Console.WriteLine("screen " + c.name + " at " + c.transform.position);
+			if (c.enabled && (c.isTrigger || c.CompareTag("Player"))) Console.WriteLine("screen " + c.name + " at " + c.bounds.center);
 	}
 
 	// A pad plugged in (pad N), or its button pressed for one frame (pad N Button: Start, Back, A, B, X, Y, LeftShoulder, RightShoulder).

@@ -10,7 +10,7 @@ public static partial class Program
 			"SteamManager",
 			"UserManager",
 			"GM controllerSwitcher=-:UIControllerSwitch",
-			"GM/UIOnlineServerListV3",
+			"GM/UIOnlineServerListV3 container=:UIContainer",
 			"UIOnlineServerListV3/UIOnlineServerButton+UIControllerKeys",
 			"GM/GamepadManager",
 			"GM/UIInputErrorMessage",
@@ -20,7 +20,7 @@ public static partial class Program
 			"IC",
 			"PropManager",
 			"EnemyManager",
-			"SoundManager menuSfxClips=7",
+			"SoundManager menuSfxClips=7 sfxClips=17",
 			"MusicManager musicTracks=3",
 			"ThemeManager themes=1 themes.meshMaterials=3 themes.meshMaterials.blocks=1",
 			"HintManager",
@@ -35,17 +35,31 @@ public static partial class Program
 		} },
 		{ "__Setup03", new string[0] },
 		{ "_Menu", new[] {
-			"MenuManager startSoundsFighter=2 startSoundsRogue=2 tilePrefab=@Tile playerHut=@/Door,CharacterMenu,BackPack,Loadout signAdventure=@SignAdventure signCustomise=@SignCustomise signCreate=@SignCreate signOnline=@SignOnline signDragon=@SignDragon signSparring=@SignSparring signShrine=@SignShrine dragonTelerporter=@DragonTeleporter lootShrine=@LootShrine",
+			"MenuManager startSoundsFighter=2 startSoundsRogue=2 tilePrefab=@Tile playerHut=@/Door,-CharacterMenu,-BackPack,-Loadout signAdventure=@SignAdventure signCustomise=@SignCustomise signCreate=@SignCreate signOnline=@SignOnline signDragon=@SignDragon signSparring=@SignSparring signShrine=@SignShrine dragonTelerporter=@DragonTeleporter lootShrine=@LootShrine",
 			"MapManager",
 			"CameraManager _transform=1 targetTransform=1 playerTargets=1 cameraRotate=1 cameraPitch=1 cameraPosition=1 cameraPivot=1 cameraPivotXdelta=1 actualCamera=1 theCameras=1 theCameras.tag=MainCamera cameraAA=1 cameraV=1 ao=1 inventoryLight=1 maskCameras=1 rotationDelta=1 positionDelta=1 positionDeltaMenu=1 lastFocusTime=1",
 			"DayNightManager",
-			"CharacterClassSelect charButtons=4 classStats=4 keys=4 profilePics=4 genderSelectedCheckmarks=2 nameInput=:UIInputData nameInput.uiType=CharacterName _container=:UIContainer",
+			"CharacterClassSelect charButtons=4 classStats=4 keys=4 profilePics=4 genderSelectedCheckmarks=2 nameInput=:UIInputData nameInput.uiType=CharacterName _container=:UIContainer thumbnailCamera=:Camera",
 			"UIControllerDisplay id=0",
 			"UIAdvancedSearch searchOrder=6",
 			"UISettingsDisplay",
 			"UICharacterPanelMenu id=0",
 			"UICharacterPanelMenu id=1",
 			"UIHintManager",
+			"InteractiveObject+UnityEngine.BoxCollider name=NoticeBoard isTrigger=true size=1;3;1 center=0;1;1 checkNoPlayerInMenu=true objectType=NoticeBoard",
+			"InteractiveObject+UnityEngine.BoxCollider name=Graveyard isTrigger=true size=1;3;1 center=3;1;-1 checkNoPlayerInMenu=true objectType=MenuGraveyard",
+			"UIAchievementPanel _root=-:UIPanel achievementParent=:UIGrid^_root completeLabel=:UILabel^_root widgetPrefab=@UIAchievementWidget",
+			"UIGraveyard _root=-:UIPanel",
+			"UIItemDisplay id=0 widgetInfo=2 helpInfo=2",
+			"UIItemDisplay id=1 widgetInfo=2 helpInfo=2",
+			"UIItemPickupPanel id=0",
+			"UIItemPickupPanel id=1",
+			"UIDropInMessage",
+			"UIEditorErrorPanel",
+			"UIGalleryAdventure",
+			"UICheckpoint root=2 rootT=2 healthBars=2 healthAmount=2 healthRoot=2 healthMessage=2",
+			"UIAlertBox container=:UIContainer buttonCancel=:UIControllerKeys buttonConfirm=:UIControllerKeys buttonCancelLabel=:UILabel^buttonCancel buttonOKLabel=:UILabel^buttonConfirm",
+			"UICustomiseCharacter charSelectionButtons=2 charSelectionIcons=2 triggerButtons=2 mods=3",
 		} },
 		{ "_Adventure", new[] {
 			"LevelManager marquee=:Renderer indicator=:Rigidbody,Renderer _groundMesh=:MeshFilter,Renderer",
@@ -115,7 +129,10 @@ public static partial class Program
 	{
 		{ "SignAdventure", Use + "MenuAdventure" }, { "SignCustomise", Use + "MenuCustomise" }, { "SignCreate", Use + "MenuEditor" }, { "SignOnline", Use + "MenuOnline" },
 		{ "SignDragon", "Animation" }, { "SignSparring", "Animation" }, { "SignShrine", "Animation" }, { "DragonTeleporter", Use + "MenuDragon" }, { "LootShrine", Use + "LootShrinePillar" },
-		{ "playerHut/CharacterMenu", Use + "MenuSwitchCharacter" }, { "playerHut/BackPack", Use + "InventoryBag" }, { "playerHut/Loadout", Use + "LoadoutBook" },
+		{ "playerHut/CharacterMenu", Use + "MenuSwitchCharacter center=0;0;-1" }, { "playerHut/BackPack", Use + "InventoryBag center=-1;0;0" }, { "playerHut/Loadout", Use + "LoadoutBook center=1;0;0" },
+		{ "Tile", "Tile+BoxCollider tag=Tile" },
+		{ "Mannequins/Mannequin_Fighter_MALE", "CharMannequin" }, { "Mannequins/Mannequin_Fighter_FEMALE", "CharMannequin" }, { "Mannequins/Mannequin_FireLord_MALE", "CharMannequin" }, { "Mannequins/Mannequin_FireLord_FEMALE", "CharMannequin" },
+		{ "Mannequins/Mannequin_IceWizard_MALE", "CharMannequin" }, { "Mannequins/Mannequin_IceWizard_FEMALE", "CharMannequin" }, { "Mannequins/Mannequin_Rogue_MALE", "CharMannequin" }, { "Mannequins/Mannequin_Rogue_FEMALE", "CharMannequin" },
 		{ "Player_Fighter", Hero }, { "Player_Fighter_Female", Hero }, { "Player_FireLord", Hero }, { "Player_FireLord_Female", Hero },
 		{ "Player_IceWizard", Hero }, { "Player_IceWizard_Female", Hero }, { "Player_Rogue", Hero }, { "Player_Rogue_Female", Hero },
 		{ "SwordSteelShort", "ItemVisual itemType=Sword" + Look }, { "ShieldWoodRound", "ItemVisual itemType=Shield" + Look }, { "SwordFireLord", "ItemVisual itemType=Sword" }, { "Axe", "ItemVisual itemType=Axe" + Look }, { "Club", "ItemVisual itemType=Club" + Look },
@@ -127,11 +144,11 @@ public static partial class Program
 	};
 
 	// A hub object: what the hero uses (F) while he stands in its reach.
-	const string Use = "Animation+BoxCollider+InteractiveObject isTrigger=true size=3;3;3 checkNoPlayerInMenu=true objectType=";
+	const string Use = "Animation+BoxCollider+InteractiveObject isTrigger=true size=1;3;1 checkNoPlayerInMenu=true objectType=";
 
 	// An item's look, one for each item type, good for every rarity (the game picks a look by type and rarity).
 	const string Look = " validRarities=Junk,Common,Rare,Extraordinary,Legendary";
 
-	// A hero's body: the networked character, its collider and body, its own parts (hands, splash) blank.
-	const string Hero = "Rigidbody+CapsuleCollider+PhotonView+CharController tag=Player fireSwordActive=false _splash=:WaterSplash";
+	// A hero's body: the networked character, its collider and body, the layers it stands on (Default, Tile), its own parts (hands, splash) blank.
+	const string Hero = "Rigidbody+CapsuleCollider+PhotonView+CharController tag=Player isGroundedMask=513 fireSwordActive=false _splash=:WaterSplash";
 }

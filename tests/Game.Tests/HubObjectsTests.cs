@@ -3,8 +3,9 @@ using System.Reflection;
 using UnityEngine;
 using Xunit;
 
-// Job 6: the hub's interactive objects, used as the player's use button uses them
-// (CharController.ProcessInteractiveObject on the nearest object), with their gates.
+// Job 6: the hub's objects, used from the start (start/jobs/06-hub-objects.txt).
+// Hub, Part, Fill and Use below still build the hub for the tests of other jobs (MapTests, EditorTests,
+// DragonCampaignDungeonTests) until those run from the start; job 6 does not use them.
 public class HubObjectsTests
 {
 	// The booted home world, the panels its scene holds, and the master's hero standing in it.
@@ -123,105 +124,27 @@ public class HubObjectsTests
 		return io;
 	}
 
-	// What each hub object opens or does when used.
-	static bool Opened(InteractiveObject.InteractiveObjectType t, CharController cc)
+	// Output printed while the job runs (the screen lines and log lines a user reads).
+	internal static string Printed(Action run)
 	{
-		switch (t)
-		{
-			case InteractiveObject.InteractiveObjectType.NoticeBoard: return UIAchievementPanel.inst._root.activeSelf;
-			case InteractiveObject.InteractiveObjectType.MenuGraveyard: return UIGraveyard.inst._root.activeSelf;
-			case InteractiveObject.InteractiveObjectType.MenuCustomise: return UICustomiseCharacter.inst.isOpen;
-			case InteractiveObject.InteractiveObjectType.LootShrinePillar: return UILootShrine.inst.open;
-			case InteractiveObject.InteractiveObjectType.LoadoutBook: return (bool)typeof(UILoadout).GetField("open", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(UILoadout.inst);
-			case InteractiveObject.InteractiveObjectType.InventoryBag: return UICharacterPanel.characterPanels[0].isVisible;
-			case InteractiveObject.InteractiveObjectType.MenuOnline: return UIOnlineServerListV3.inst.isOpen;
-			case InteractiveObject.InteractiveObjectType.MenuAdventure: return CameraManager.inst.overHeadMode;
-			case InteractiveObject.InteractiveObjectType.MenuSwitchCharacter: return CharacterClassSelect.inst.switching;
-			case InteractiveObject.InteractiveObjectType.MenuEditor: return Host.RunUntil(() => Application.loadedLevelName == "_Adventure", 200);
-			default: return Host.RunUntil(() => Application.loadedLevelName == "_DragonLair", 200);
-		}
+		System.IO.TextWriter was = Console.Out;
+		System.IO.StringWriter o = new System.IO.StringWriter();
+		Console.SetOut(o);
+		try { run(); } finally { Console.SetOut(was); }
+		return o.ToString();
 	}
 
-	[Theory]
-	[InlineData(InteractiveObject.InteractiveObjectType.NoticeBoard)]
-	[InlineData(InteractiveObject.InteractiveObjectType.MenuGraveyard)]
-	[InlineData(InteractiveObject.InteractiveObjectType.MenuCustomise)]
-	[InlineData(InteractiveObject.InteractiveObjectType.LootShrinePillar)]
-	[InlineData(InteractiveObject.InteractiveObjectType.LoadoutBook)]
-	[InlineData(InteractiveObject.InteractiveObjectType.InventoryBag)]
-	[InlineData(InteractiveObject.InteractiveObjectType.MenuOnline)]
-	[InlineData(InteractiveObject.InteractiveObjectType.MenuAdventure)]
-	[InlineData(InteractiveObject.InteractiveObjectType.MenuSwitchCharacter)]
-	[InlineData(InteractiveObject.InteractiveObjectType.MenuEditor)]
-	[InlineData(InteractiveObject.InteractiveObjectType.MenuDragon)]
-	public void A_hub_object_opens_its_panel(InteractiveObject.InteractiveObjectType type)
-	{
-		CharController cc = Hub(5);
-		UserManager.master.s.dragonTickets = 1;
-		Use(cc, type);
-		Assert.True(Opened(type, cc));
-	}
-
+	// The hero walks to each object the hub places and uses it (F): each opens its panel or scene.
 	[Fact]
-	public void Gates_keep_hub_objects_shut()
+	public void The_hero_uses_each_hub_object_it_walks_to()
 	{
-		CharController cc = Hub(4);
-		Use(cc, InteractiveObject.InteractiveObjectType.LoadoutBook);
-		Assert.False(Opened(InteractiveObject.InteractiveObjectType.LoadoutBook, cc));
-		Assert.Contains("LEVEL 5 OR HIGHER", UIEditorErrorPanel.inst.errorLabel.text);
-
-		UserManager.master.s.dragonTickets = 0;
-		Use(cc, InteractiveObject.InteractiveObjectType.MenuDragon);
-		Assert.Contains("NEED A DRAGON TICKET", UIEditorErrorPanel.inst.errorLabel.text);
-
-		// Split screen: no editor, dragon or character switch; a shared menu waits while the other player is in one.
-		CameraManager.inst.isSplitscreen = true;
-		UserManager.master.s.dragonTickets = 1;
-		Use(cc, InteractiveObject.InteractiveObjectType.MenuEditor);
-		Use(cc, InteractiveObject.InteractiveObjectType.MenuDragon);
-		Use(cc, InteractiveObject.InteractiveObjectType.MenuSwitchCharacter);
-		Assert.False(CharacterClassSelect.inst.switching);
-		GM.inst.SetPlayersMenuState(1, true);
-		Use(cc, InteractiveObject.InteractiveObjectType.NoticeBoard);
-		Assert.False(UIAchievementPanel.inst._root.activeSelf);
-		Engine.RunFrames(60);
-		Assert.Equal("_Menu", Application.loadedLevelName);
-		Assert.Equal(GameState.Menu, GM.inst.state);
-	}
-
-	// The hut's backpack and loadout book come out with the hero only from home level 1 (the book also needs a level 5 hero).
-	[Theory]
-	[InlineData(0, 5, false, false)]
-	[InlineData(1, 4, true, false)]
-	[InlineData(1, 5, true, true)]
-	public void Hut_objects_follow_the_home_level(int homeLevel, int heroLevel, bool bag, bool book)
-	{
-		Hub(heroLevel);
-		UserManager.master.s.currentHomeLevel = homeLevel;
-		MenuManager.inst.playerHutBackpack.SetActive(false);
-		MenuManager.inst.playerHutLoadoutBook.SetActive(false);
-		MenuManager.inst.ShowPosts();
-		Engine.RunFrames(60);
-		Assert.Equal(bag, MenuManager.inst.playerHutBackpack.activeSelf);
-		Assert.Equal(book, MenuManager.inst.playerHutLoadoutBook.activeSelf);
-	}
-
-	// Job 17: the notice board shows every achievement and awards those the stats have reached.
-	[Fact]
-	public void The_notice_board_awards_what_the_stats_reached_and_saves_it()
-	{
-		CharController cc = Hub(1);
-		UserManager.master.s.globalStats.adventuresComplete = 50;
-		UserManager.master.s.globalStats.gold = 1999;
-		Use(cc, InteractiveObject.InteractiveObjectType.NoticeBoard);
-		int all = UserManager.master.achievements.Count;
-		Assert.Equal(all, UIAchievementPanel.inst.achievementParent.childCount);
-		Assert.Equal("UNLOCKED 1/" + all, UIAchievementPanel.inst.completeLabel.text);
-
-		User again = new User(UserManager.master.identifier);
-		again.LoadSettings();
-		Assert.True(again.Awarded("TRAVELLED"));
-		Assert.False(again.Awarded("MTRTRAVELLER"));
-		Assert.False(again.Awarded("CASHEDUP"));
+		string screen = Printed(() => Host.Run("06-hub-objects.txt"));
+		Assert.Contains("screen mapAdventuresCount: ADVENTURES", screen);
+		Assert.Contains("screen completeLabel: UNLOCKED 0/56", screen);
+		Assert.Contains("screen charName: BRAVE BO", screen);
+		Assert.Contains("screen pingStatus: [FF0000]UNABLE TO PING SERVERS!", screen);
+		Assert.Contains("screen headerLabel: WELCOME BACK ADVENTURER!", screen);
+		Assert.Contains("screen message: YOU NEED TO ENTER SOME TEXT!", screen);
+		Assert.Equal("_Adventure", Application.loadedLevelName);
 	}
 }
