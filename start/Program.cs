@@ -248,8 +248,17 @@ public static partial class Program
 	{
 		GameObject g = GameObject.Find(w[1]);
 		if (g == null) { Console.WriteLine("no such object: " + w[1]); return; }
-		if (w.Length > 3) g.SendMessage(w[2], string.Join(" ", w, 3, w.Length - 3));
+		if (w.Length > 3) g.SendMessage(w[2], Argument(g, w[2], string.Join(" ", w, 3, w.Length - 3)));
 		else g.SendMessage(w[2]);
+	}
+
+	// A click's argument is typed where the button's delegate is set up: the text read as the receiving method's parameter.
+	static object Argument(GameObject g, string method, string text)
+	{
+		foreach (MonoBehaviour m in g.GetComponentsInChildren<MonoBehaviour>())
+			foreach (System.Reflection.MethodInfo mi in m.GetType().GetMethods(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic))
+				if (mi.Name == method && mi.GetParameters().Length == 1) return Value(mi.GetParameters()[0].ParameterType, text);
+		return text;
 	}
 
 	static KeyCode Key(string name) { return (KeyCode)Enum.Parse(typeof(KeyCode), name, true); }

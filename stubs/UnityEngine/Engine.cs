@@ -317,7 +317,10 @@ namespace UnityEngine
 			if (!typeof(Object).IsAssignableFrom(t) || t.IsAbstract || t == typeof(Object)) return null;
 			if (t.Assembly != typeof(Object).Assembly)
 			{
+				foreach (Component c in owner.components) if (c.GetType() == t) return c;
 				foreach (GameObject g in objects) if (!g.dead) foreach (Component c in g.components) if (c.GetType() == t) return c;
+				// Else one of a script derived from it (a settings display: the desktop settings panel).
+				foreach (GameObject g in objects) if (!g.dead) foreach (Component c in g.components) if (t.IsInstanceOfType(c)) return c;
 				return null;
 			}
 			if (t != typeof(GameObject) && !typeof(Component).IsAssignableFrom(t)) return New(t);
