@@ -34,7 +34,7 @@ public static partial class Program
 			case "release": Input.SetKey(Key(w[1]), false); break;
 			case "mouse": Input.SetMousePosition(new Vector3(Float(w[1]), Float(w[2]), 0f)); break;
 			case "point": Input.SetMousePosition(Camera.main.WorldToScreenPoint(new Vector3(Float(w[1]), Float(w[2]), Float(w[3])))); break;
-			case "pad": Pad(int.Parse(w[1]), w.Length > 2 ? w[2] : ""); break;
+			case "pad": Pad(int.Parse(w[1]), w.Length > 2 ? w[2] : "", w.Length > 4 ? new Vector2(Float(w[3]), Float(w[4])) : Vector2.zero); break;
 			case "send": Send(w); break;
 			case "type": Type(w); break;
 			case "screen": Screen(); break;
@@ -213,26 +213,29 @@ public static partial class Program
 		return typeof(GM).Assembly.GetType(name) ?? typeof(Engine).Assembly.GetType("UnityEngine." + name) ?? typeof(Engine).Assembly.GetType(name) ?? typeof(PhotonView).Assembly.GetType(name);
 	}
 
-	// What the screen shows, as far as a user reads it: each active label's text under its object's name, and where the
-	// players and the things one can walk into (triggers) stand.
+	// What the screen shows, as far as a user reads it: each active label's text under its object's name, where the
+	// players and the things one can walk into (triggers) stand, and the part of the screen a camera shows when split.
 	static void Screen()
 	{
 		foreach (UILabel l in UnityEngine.Object.FindObjectsOfType<UILabel>())
 			if (l.enabled && l.text != "") Console.WriteLine("screen " + l.name + ": " + l.text.Replace("\n", " | "));
 		foreach (Collider c in UnityEngine.Object.FindObjectsOfType<Collider>())
 			if (c.enabled && (c.isTrigger || c.CompareTag("Player"))) Console.WriteLine("screen " + c.name + " at " + c.bounds.center);
+		foreach (Camera c in UnityEngine.Object.FindObjectsOfType<Camera>())
+			if (c.enabled && c.rect.width < 1f) Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "screen {0} shows {1:0.##}..{2:0.##} of the width", c.name, c.rect.x, c.rect.x + c.rect.width));
 	}
 
-	// A pad plugged in (pad N), or its button pressed for one frame (pad N Button: Start, Back, A, B, X, Y, LeftShoulder, RightShoulder).
-	static void Pad(int pad, string button)
+	// A pad plugged in (pad N), its button pressed for one frame (pad N Button: Start, Back, A, B, X, Y, LeftShoulder, RightShoulder),
+	// or its left stick held over (pad N Stick X Y, each -1..1) until its next event.
+	static void Pad(int pad, string button, Vector2 stick)
 	{
 		ButtonState r = ButtonState.Released;
 		Func<string, ButtonState> b = n => n == button ? ButtonState.Pressed : r;
 		GamePad.SetState((PlayerIndex)pad, new GamePadState(true, new GamePadButtons(b("Start"), b("Back"), b("LeftStick"), b("RightStick"), b("LeftShoulder"), b("RightShoulder"), b("A"), b("B"), b("X"), b("Y")),
-			new GamePadDPad(b("Up"), b("Down"), b("Left"), b("Right")), new GamePadThumbSticks(), new GamePadTriggers()));
-		if (button == "") return;
+			new GamePadDPad(b("Up"), b("Down"), b("Left"), b("Right")), new GamePadThumbSticks(new GamePadThumbSticks.StickValue(stick.x, stick.y), new GamePadThumbSticks.StickValue()), new GamePadTriggers()));
+		if (button == "" || button == "Stick") return;
 		Engine.RunFrame();
-		Pad(pad, "");
+		Pad(pad, "", Vector2.zero);
 	}
 
 	// Text typed into the input field of an object (the field's own or its input data's), as the keyboard fills it.

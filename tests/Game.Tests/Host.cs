@@ -18,6 +18,7 @@ public static class Host
 		GM.isQuitting = false;
 		GM.splitScreenChar.Clear();
 		Item.itemsLoaded = false;
+		for (int i = 0; i < 4; i++) XInputDotNetPure.GamePad.SetState((XInputDotNetPure.PlayerIndex)i, new XInputDotNetPure.GamePadState());
 		string data = Path.Combine(Path.GetTempPath(), "GameTests", Guid.NewGuid().ToString("N"));
 		Directory.CreateDirectory(data);
 		Engine.dataFolder = data;
