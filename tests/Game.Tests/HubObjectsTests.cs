@@ -134,6 +134,18 @@ public class HubObjectsTests
 		return o.ToString();
 	}
 
+	// A copy of start/jobs/hub-data, the data folder of a player further on (home level 2, a level-5 hero).
+	internal static string HubData()
+	{
+		string dir = AppContext.BaseDirectory;
+		while (!System.IO.Directory.Exists(System.IO.Path.Combine(dir, "start", "jobs"))) dir = System.IO.Path.GetDirectoryName(dir);
+		string copy = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "GameTests", Guid.NewGuid().ToString("N"));
+		System.IO.Directory.CreateDirectory(copy);
+		foreach (string f in System.IO.Directory.GetFiles(System.IO.Path.Combine(dir, "start", "jobs", "hub-data")))
+			System.IO.File.Copy(f, System.IO.Path.Combine(copy, System.IO.Path.GetFileName(f)));
+		return copy;
+	}
+
 	// The hero walks to each object the hub places and uses it (F): each opens its panel or scene.
 	[Fact]
 	public void The_hero_uses_each_hub_object_it_walks_to()
@@ -146,5 +158,27 @@ public class HubObjectsTests
 		Assert.Contains("screen headerLabel: WELCOME BACK ADVENTURER!", screen);
 		Assert.Contains("screen message: YOU NEED TO ENTER SOME TEXT!", screen);
 		Assert.Equal("_Adventure", Application.loadedLevelName);
+	}
+
+	// Further on, the dragon teleporter refuses a player with no ticket and the loadout book a hero below level 5.
+	[Fact]
+	public void The_dragon_needs_a_ticket_and_the_loadout_book_level_5()
+	{
+		string screen = Printed(() => Host.Run("06-hub-gates.txt", HubData()));
+		Assert.Contains("screen errorLabel: NEED A DRAGON TICKET!", screen);
+		Assert.Contains("YOU NEED TO BE LEVEL 5 OR HIGHER TO OPEN THE LOADOUT SYSTEM", screen);
+		Assert.Contains("screen currentTierLabel: [999999]CURRENT TIER [ffffff]NONE", screen);
+	}
+
+	// Job 17: the notice board awards what the stats have reached (50 adventures finished) and the achievements file holds it.
+	[Fact]
+	public void The_notice_board_awards_what_the_stats_reached_and_saves_it()
+	{
+		string screen = Printed(() => Host.Run("17-notice-board.txt", HubData()));
+		Assert.Contains("screen completeLabel: UNLOCKED 1/56", screen);
+		User again = new User(UserManager.master.identifier);
+		again.LoadSettings();
+		Assert.True(again.Awarded("TRAVELLED"));
+		Assert.False(again.Awarded("MTRTRAVELLER"));
 	}
 }
