@@ -34,7 +34,7 @@ public static partial class Program
 			case "release": Input.SetKey(Key(w[1]), false); break;
 			case "mouse": Input.SetMousePosition(new Vector3(Float(w[1]), Float(w[2]), 0f)); break;
 			case "point": Input.SetMousePosition(Camera.main.WorldToScreenPoint(new Vector3(Float(w[1]), Float(w[2]), Float(w[3])))); break;
-			case "pad": Pad(int.Parse(w[1]), w.Length > 2 ? w[2] : ""); break;
+			case "pad": Pad(int.Parse(w[1]), w.Length > 2 ? w[2] : "", w.Length > 4 ? new Vector2(Float(w[3]), Float(w[4])) : Vector2.zero); break;
 			// As NGUI delivers a mouse click: the touch is the left button's (-1), or the right's (-2) while Mouse1 is held.
 			case "send": UICamera.currentTouchID = Input.GetMouseButton(1) ? -2 : -1; Send(w); UICamera.currentTouchID = -100; break;
 			case "type": Type(w); break;
@@ -159,7 +159,7 @@ public static partial class Program
 	}
 
 	// A prefab field given as "@[Script][/Part,Part...]": the asset holding that game script (or none) and the
-	// named blank parts the code looks up in it, its fields filled as a scene's are.
+	// named blank parts the code looks up in it ("-Part": one that starts inactive), its fields filled as a scene's are.
 	static object Prefab(Type type, string name, string spec)
 	{
 		string[] w = spec.Split('/');
@@ -168,7 +168,12 @@ public static partial class Program
 		UnityEngine.Object a = Resources.Load(name, script);
 		GameObject go = a as GameObject ?? ((Component)a).gameObject;
 		if (a is Component) Engine.FillSerializedFields((Component)a);
-		if (w.Length > 1) foreach (string part in w[1].Split(',')) ((GameObject)Resources.Load(name + "/" + part, typeof(GameObject))).transform.parent = go.transform;
+		if (w.Length > 1) foreach (string part in w[1].Split(','))
+		{
+			GameObject p = (GameObject)Resources.Load(name + "/" + part.TrimStart('-'), typeof(GameObject));
+			p.transform.parent = go.transform;
+			if (part.StartsWith("-")) p.SetActive(false);
+		}
 		return type == typeof(GameObject) ? go : type == typeof(Transform) ? go.transform : a is Component ? a : go.GetComponent(type);
 	}
 
@@ -227,26 +232,29 @@ public static partial class Program
 		return typeof(GM).Assembly.GetType(name) ?? typeof(Engine).Assembly.GetType("UnityEngine." + name) ?? typeof(Engine).Assembly.GetType(name) ?? typeof(PhotonView).Assembly.GetType(name);
 	}
 
-	// What the screen shows, as far as a user reads it: each active label's text under its object's name, and where the
-	// players and the things one can walk into (triggers) stand.
+	// What the screen shows, as far as a user reads it: each active label's text under its object's name, where the
+	// players and the things one can walk into (triggers) stand, and the part of the screen a camera shows when split.
 	static void Screen()
 	{
 		foreach (UILabel l in UnityEngine.Object.FindObjectsOfType<UILabel>())
 			if (l.enabled && l.text != "") Console.WriteLine("screen " + l.name + ": " + l.text.Replace("\n", " | "));
 		foreach (Collider c in UnityEngine.Object.FindObjectsOfType<Collider>())
-			if (c.enabled && (c.isTrigger || c.CompareTag("Player"))) Console.WriteLine("screen " + c.name + " at " + c.transform.position);
+			if (c.enabled && (c.isTrigger || c.CompareTag("Player"))) Console.WriteLine("screen " + c.name + " at " + c.bounds.center);
+		foreach (Camera c in UnityEngine.Object.FindObjectsOfType<Camera>())
+			if (c.enabled && c.rect.width < 1f) Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "screen {0} shows {1:0.##}..{2:0.##} of the width", c.name, c.rect.x, c.rect.x + c.rect.width));
 	}
 
-	// A pad plugged in (pad N), or its button pressed for one frame (pad N Button: Start, Back, A, B, X, Y, LeftShoulder, RightShoulder).
-	static void Pad(int pad, string button)
+	// A pad plugged in (pad N), its button pressed for one frame (pad N Button: Start, Back, A, B, X, Y, LeftShoulder, RightShoulder),
+	// or its left stick held over (pad N Stick X Y, each -1..1) until its next event.
+	static void Pad(int pad, string button, Vector2 stick)
 	{
 		ButtonState r = ButtonState.Released;
 		Func<string, ButtonState> b = n => n == button ? ButtonState.Pressed : r;
 		GamePad.SetState((PlayerIndex)pad, new GamePadState(true, new GamePadButtons(b("Start"), b("Back"), b("LeftStick"), b("RightStick"), b("LeftShoulder"), b("RightShoulder"), b("A"), b("B"), b("X"), b("Y")),
-			new GamePadDPad(b("Up"), b("Down"), b("Left"), b("Right")), new GamePadThumbSticks(), new GamePadTriggers()));
-		if (button == "") return;
+			new GamePadDPad(b("Up"), b("Down"), b("Left"), b("Right")), new GamePadThumbSticks(new GamePadThumbSticks.StickValue(stick.x, stick.y), new GamePadThumbSticks.StickValue()), new GamePadTriggers()));
+		if (button == "" || button == "Stick") return;
 		Engine.RunFrame();
-		Pad(pad, "");
+		Pad(pad, "", Vector2.zero);
 	}
 
 	// Text typed into the input field of an object (the field's own or its input data's), as the keyboard fills it.
@@ -275,11 +283,17 @@ public static partial class Program
 		for (; g == null && i + 1 < w.Length; i++) g = GameObject.Find(string.Join(" ", w, 1, i));
 		if (g == null) { Console.WriteLine("no such object: " + w[1]); return; }
 		if (w.Length == i + 1) { g.SendMessage(w[i]); return; }
-		// The argument the click carries, as its handler takes it (text, a number, true or false).
-		string a = string.Join(" ", w, i + 1, w.Length - i - 1);
+		// The argument the click carries, as its handler takes it (text, a number, true or false, an enum member).
+		g.SendMessage(w[i], Argument(g, w[i], string.Join(" ", w, i + 1, w.Length - i - 1)));
+	}
+
+	// A click's argument is typed where the button's delegate is set up: the text read as the receiving method's parameter.
+	static object Argument(GameObject g, string method, string text)
+	{
 		foreach (MonoBehaviour m in g.GetComponentsInChildren<MonoBehaviour>())
-			foreach (var mi in m.GetType().GetMethods()) if (mi.Name == w[i] && mi.GetParameters().Length == 1) { g.SendMessage(w[i], Convert.ChangeType(a, mi.GetParameters()[0].ParameterType, CultureInfo.InvariantCulture)); return; }
-		g.SendMessage(w[i], a);
+			foreach (System.Reflection.MethodInfo mi in m.GetType().GetMethods(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic))
+				if (mi.Name == method && mi.GetParameters().Length == 1) return Value(mi.GetParameters()[0].ParameterType, text);
+		return text;
 	}
 
 	static KeyCode Key(string name) { return (KeyCode)Enum.Parse(typeof(KeyCode), name, true); }

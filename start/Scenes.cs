@@ -10,7 +10,7 @@ public static partial class Program
 			"SteamManager",
 			"UserManager",
 			"GM controllerSwitcher=-:UIControllerSwitch",
-			"GM/UIOnlineServerListV3 container=:UIContainer find_Back_Key=:UIControllerKeys listFilter=3 listFilterKeys=3 localConnectButton=:UIControllerKeys ipAddress=:UIInput,UIInputData ipAddress.uiType=IPAddress ipAddress.uiInput.onChange=UIInputData.OnInputChanged",
+			"GM/UIOnlineServerListV3+UIContainer find_Back_Key=:UIControllerKeys listFilter=3 listFilterKeys=3 localConnectButton=:UIControllerKeys ipAddress=:UIInput,UIInputData ipAddress.uiType=IPAddress ipAddress.uiInput.onChange=UIInputData.OnInputChanged",
 			"UIOnlineServerListV3/UIOnlineServerButton+UIControllerKeys",
 			"GM/GamepadManager",
 			"GM/UIInputErrorMessage",
@@ -24,7 +24,7 @@ public static partial class Program
 			"MusicManager musicTracks=3",
 			"ThemeManager themes=1 themes.meshMaterials=3 themes.meshMaterials.blocks=1",
 			"HintManager",
-			"ItemProgressManager _cachedItems=@SwordSteelShort,@ShieldWoodRound,@SwordFireLord,@Axe,@Club,@Crossbow,@Bow,@Helmet,@Chest,@Shoulders,@Boots,@Gloves,@Hammer,@Spear,@Greatsword,@FireStaff,@FrostStaff,@Daggers,@ShortSwords,@Hatchet,@DragonRing,@Shuriken,@Crystal,@Wand,@Tome unlockSequences=5 unlockSequences.upgrades=1 unlockSequences.1.targetClass=Fighter unlockSequences.1.upgrades.0.unlockedAbility=ShieldPush unlockSequences.2.targetClass=FireLord unlockSequences.3.targetClass=IceWizard unlockSequences.4.targetClass=Rogue",
+			"ItemProgressManager _cachedItems=@SwordSteelShort,@ShieldWoodRound,@SwordFireLord,@Axe,@Club,@Crossbow,@Bow,@Helmet,@Chest,@Shoulders,@Boots,@Gloves,@Hammer,@Spear,@Greatsword,@FireStaff,@FrostStaff,@Daggers,@ShortSwords,@Hatchet,@DragonRing,@Shuriken,@Crystal,@Wand,@Tome unlockSequences=5 unlockSequences.upgrades=1 unlockSequences.1.targetClass=Fighter unlockSequences.1.upgrades.0.unlockedAbility=ShieldPush unlockSequences.2.targetClass=FireLord unlockSequences.3.targetClass=IceWizard unlockSequences.4.targetClass=Rogue itemRarityColors=5 itemRarityTextColors=5 itemRarityDisabledColors=5 itemRarityGlowColors=5",
 			"AdventureManager+AdventureTools",
 			"CoroutineHandler",
 			"CampaignManager",
@@ -35,28 +35,38 @@ public static partial class Program
 		} },
 		{ "__Setup03", new string[0] },
 		{ "_Menu", new[] {
-			"MenuManager startSoundsFighter=2 startSoundsRogue=2 tilePrefab=@Tile playerHut=@/Door,CharacterMenu,BackPack,Loadout signAdventure=@SignAdventure signCustomise=@SignCustomise signCreate=@SignCreate signOnline=@SignOnline signDragon=@SignDragon signSparring=@SignSparring signShrine=@SignShrine dragonTelerporter=@DragonTeleporter lootShrine=@LootShrine",
+			"MenuManager startSoundsFighter=2 startSoundsRogue=2 tilePrefab=@Tile playerHut=@/Door,-CharacterMenu,-BackPack,-Loadout signAdventure=@SignAdventure signCustomise=@SignCustomise signCreate=@SignCreate signOnline=@SignOnline signDragon=@SignDragon signSparring=@SignSparring signShrine=@SignShrine dragonTelerporter=@DragonTeleporter lootShrine=@LootShrine",
 			"MapManager prefabLand=@MapLand prefabWater=@MapWater prefabEmpty=@MapEmpty",
-			"CameraManager _transform=1 targetTransform=1 playerTargets=1 cameraRotate=1 cameraPitch=1 cameraPosition=1 cameraPivot=1 cameraPivotXdelta=1 actualCamera=1 theCameras=1 theCameras.tag=MainCamera cameraAA=1 cameraV=1 ao=1 inventoryLight=1 maskCameras=1 rotationDelta=1 positionDelta=1 positionDeltaMenu=1 lastFocusTime=1",
+			"CameraManager _transform=1 targetTransform=1 playerTargets=1 cameraRotate=1 cameraPitch=1 cameraPosition=1 cameraPivot=1 cameraPivotXdelta=1 actualCamera=1 theCameras=1 theCameras.tag=MainCamera cameraAA=1 cameraV=1 ao=1 inventoryLight=1 maskCameras=1 rotationDelta=1 positionDelta=1 positionDeltaMenu=1 lastFocusTime=1 cameraPrefab=@CameraConnector",
 			"DayNightManager",
 			"CharacterClassSelect charButtons=4 classStats=4 keys=4 profilePics=4 genderSelectedCheckmarks=2 nameInput=:UIInputData nameInput.uiType=CharacterName _container=:UIContainer characterWidgets=6 characterWidgets.key=:UIControllerKeys^ characterWidgets.1.id=1 characterWidgets.2.id=2 characterWidgets.3.id=3 characterWidgets.4.id=4 characterWidgets.5.id=5 colorEmpty=3 colorClassFighter=3 colorClassFiremage=3 colorClassIceWizzard=3 colorClassRogue=3 thumbnailCamera=:Camera",
 			"UIControllerDisplay id=0",
+			"UIControllerDisplay id=1",
 			"UIAdvancedSearch searchOrder=6 searchOrder.group=1 searchOrder.onChange=UIAdvancedSearch.OnToggle_Setorder",
-			"UISettingsDisplay_Desktop roots=6 keys=6 mouseInputGuides=2",
+			"UISettingsDisplay_Desktop+UIContainer root=-:UIPanel roots=6 keys=6 mouseInputGuides=2 resetUIContainer=-:UIContainer,UIResetData controllerLabel=:UILabel^root musicLabel=:UILabel^root sfxLabel=:UILabel^root bloodLabel=:UILabel^root enemyHUDlabel=:UILabel^root cameraSnapLabel=:UILabel^root confirmDonationLabel=:UILabel^root vibrateLabel=:UILabel^root camRotationLockLabel=:UILabel^root camShakeLabel=:UILabel^root potionAutoPickupLabel=:UILabel^root invertPitchLabel=:UILabel^root autopitchLabel=:UILabel^root moveLabel=:UILabel^root rotateLabel=:UILabel^root zoomLabel=:UILabel^root gammaLabel=:UILabel^root uiScaleLabel=:UILabel^root resLabel=:UILabel^root fullscreenLabel=:UILabel^root qualityLabel=:UILabel^root qualityDescription=:UILabel^root showKBBindingLabel=:UILabel^root mouseInputType=:UILabel^root mouseLockOn=:UILabel^root customCursorLabel=:UILabel^root lockCursorLabel=:UILabel^root useAALabel=:UILabel^root useVsyncLabel=:UILabel^root invertScrollLabel=:UILabel^root",
+			"UIKeybindingManager root=-:UIPanel",
+			"UILootShrine root=-:UIPanel cycleCharacterButtons=4 inventoryCards=2 inventoryCards.roots=2 inventoryLines=2 inventoryIcons=36 stashIcons=28 rewardStageText=NONE,BRONZE,SILVER,GOLD,PLATINUM noBagRewardStageText=NONE,BRONZE,SILVER,GOLD,PLATINUM rewardInfoLabels=5 attributeLabel=4 giftIcons=4 optionButtonRoots=4 optionLabels=4",
+			"UICharacterPanel id=0 root=-:UIPanel",
 			"UICharacterPanelMenu id=0",
 			"UICharacterPanelMenu id=1",
 			"UIHintManager",
-			"UIItemPickupPanel",
+			"InteractiveObject+UnityEngine.BoxCollider name=NoticeBoard isTrigger=true size=1;3;1 center=0;1;1 checkNoPlayerInMenu=true objectType=NoticeBoard",
+			"InteractiveObject+UnityEngine.BoxCollider name=Graveyard isTrigger=true size=1;3;1 center=3;1;-1 checkNoPlayerInMenu=true objectType=MenuGraveyard",
+			"UIAchievementPanel _root=-:UIPanel achievementParent=:UIGrid^_root completeLabel=:UILabel^_root widgetPrefab=@UIAchievementWidget",
+			"UIGraveyard _root=-:UIPanel",
+			"UIItemDisplay id=0 widgetInfo=2 helpInfo=2 dragonMessageTop=2 dragonMessageBottom=2 dragonHelpInfo=2",
+			"UIItemDisplay id=1 widgetInfo=2 helpInfo=2 dragonMessageTop=2 dragonMessageBottom=2 dragonHelpInfo=2",
+			"UIItemPickupPanel id=0 spawnedWidgets=4",
+			"UIItemPickupPanel id=1 spawnedWidgets=4",
+			"UIDropInMessage",
+			"UIEditorErrorPanel",
+			"UIGalleryAdventure root=-:UIPanel searchResultInfo=:UILabel^root mainResultInfo=:UILabel^root stubs=3 stubs.aName=:UILabel^ stubs.aCreator=:UILabel^ stubs.aDiff=:UILabel^ stubs.rankNumber=:UILabel^ stubs.tabHeading=:UILabel^ stubs.stats=3 switchCheckMarks=2 paginationButtonBlockers=2 diffColours=4 searchTerm=:UIInput,UIInputData searchTerm.uiType=SearchTerm searchTerm.uiInput.onChange=UIInputData.OnInputChanged localButton=:UIControllerKeys localButton.onClick=UIGalleryAdventure.OnClicked_Local",
 			"UICheckpoint root=2 rootT=2 healthBars=2 healthAmount=2 healthRoot=2 healthMessage=2",
-			"UIItemDisplay widgetInfo=2 helpInfo=2 dragonMessageTop=2",
-			"UILootShrine root=-:UIPanel",
+			"UIAlertBox root=-:UIPanel heading=:UILabel^root message=:UILabel^root container=:UIContainer buttonCancel=:UIControllerKeys^root buttonConfirm=:UIControllerKeys^root buttonCancelLabel=:UILabel^buttonCancel buttonOKLabel=:UILabel^buttonConfirm",
 			"UICustomiseCharacter mods=3 paletteMods=2 charSelectionButtons=2 charSelectionIcons=2 triggerButtons=3 workshopButons=2 nameChangeInput=:UIInputData nameChangeInput.uiType=CharacterName root=-:UIPanel colorRoot=:UIWidget^root colorPicker=:UIColorPicker^colorRoot colorPicker.sliderR=:UISlider^ colorPicker.sliderR.onChange=UIColorPicker.OnAdjustedR colorPicker.onColorChange=UICustomiseCharacter.OnChangedColor",
-			"UIAlertBox container=:UIContainer buttonCancel=:UIControllerKeys buttonConfirm=:UIControllerKeys buttonCancelLabel=:UILabel^buttonCancel buttonOKLabel=:UILabel^buttonConfirm",
 			"UIWorkshopManager itemsList=1 wsAddName=:UIInput,UIInputData wsAddName.uiType=WorkshopItemName wsAddName.uiInput.onChange=UIInputData.OnInputChanged",
 			"UIAddCustomItem root=-:UIPanel workshopRoot=:UIWidget^root container=:UIContainer^root fileImportPanel=:UIFileImportPanel^container fileImportPanel.fileItems=1 fileImportPanel.fileItems.key=:UIControllerKeys^ theCollider=:BoxCollider meshTransform=3 meshFilter=3 meshRenderer=3 classBodyMeshesMale=4 classBodyMeshesFemale=4 itemType=3 itemTypeCheckmarks=3 itemClass=4 itemClassCheckmarks=4 itemGender=2 itemGenderCheckmarks=2 itemShader=3 itemShaderCheckmarks=3 rgbKeys=2 meshKeys=2 alphaKeys=2 adjustmentKeys=2 rotateTransforms=2 itemName=:UIInput,UIInputData itemName.uiType=WorkshopItemName itemName.uiInput.onChange=UIInputData.OnInputChanged itemDesciption=:UIInput,UIInputData itemDesciption.uiType=WorkshopDescription itemDesciption.uiInput.onChange=UIInputData.OnInputChanged itemColorPicker=:UIColorPicker submitButton=:UIControllerKeys submitButton.onClick=UIAddCustomItem.PublishItem",
 			"UIProgressIndicator",
-			"UIDropInMessage",
-			"UIGalleryAdventure root=-:UIPanel searchResultInfo=:UILabel^root mainResultInfo=:UILabel^root stubs=3 stubs.aName=:UILabel^ stubs.aCreator=:UILabel^ stubs.aDiff=:UILabel^ stubs.rankNumber=:UILabel^ stubs.tabHeading=:UILabel^ stubs.stats=3 switchCheckMarks=2 paginationButtonBlockers=2 diffColours=4 searchTerm=:UIInput,UIInputData searchTerm.uiType=SearchTerm searchTerm.uiInput.onChange=UIInputData.OnInputChanged localButton=:UIControllerKeys localButton.onClick=UIGalleryAdventure.OnClicked_Local",
 			"UIDifficultySettings _root=-:UIPanel totalLabel=:UILabel^_root options=3 options.0.difficultyType=LivesOnStart options.1.difficultyType=CheckPointLives options.2.difficultyType=CheckpointHealing options.nameLabel=-:UILabel^ options.descriptionLabel=-:UILabel^ options.cycleLabel=-:UILabel^ options.percentageLabel=-:UILabel^",
 			"UIMapInfo panels=3 input=2 inputGallery=2 playAdventureLabels=2 galleryUI=2 tagGO=3 tags=3 ugcBadge=3 rating=3 icons=2",
 		} },
@@ -130,11 +140,11 @@ public static partial class Program
 		{ "SignAdventure", Use + "MenuAdventure" }, { "SignCustomise", Use + "MenuCustomise" }, { "SignCreate", Use + "MenuEditor" }, { "SignOnline", Use + "MenuOnline" },
 		{ "SignDragon", "Animation" }, { "SignSparring", "Animation" }, { "SignShrine", "Animation" }, { "DragonTeleporter", Use + "MenuDragon" }, { "LootShrine", Use + "LootShrinePillar" },
 		{ "MapLand", MapTile }, { "MapWater", MapTile }, { "MapEmpty", MapTile + " isEmpty=true" },
-		{ "playerHut/CharacterMenu", Use + "MenuSwitchCharacter" }, { "playerHut/BackPack", Use + "InventoryBag" }, { "playerHut/Loadout", Use + "LoadoutBook" },
-		{ "Player_Fighter", Hero }, { "Player_Fighter_Female", Hero }, { "Player_FireLord", Hero }, { "Player_FireLord_Female", Hero },
-		{ "Player_IceWizard", Hero }, { "Player_IceWizard_Female", Hero }, { "Player_Rogue", Hero }, { "Player_Rogue_Female", Hero },
+		{ "playerHut/CharacterMenu", Use + "MenuSwitchCharacter center=0;0;-1" }, { "playerHut/BackPack", Use + "InventoryBag center=-1;0;0" }, { "playerHut/Loadout", Use + "LoadoutBook center=1;0;0" },
 		{ "Mannequins/Mannequin_Fighter_MALE", "CharMannequin" }, { "Mannequins/Mannequin_Fighter_FEMALE", "CharMannequin" }, { "Mannequins/Mannequin_FireLord_MALE", "CharMannequin" }, { "Mannequins/Mannequin_FireLord_FEMALE", "CharMannequin" },
 		{ "Mannequins/Mannequin_IceWizard_MALE", "CharMannequin" }, { "Mannequins/Mannequin_IceWizard_FEMALE", "CharMannequin" }, { "Mannequins/Mannequin_Rogue_MALE", "CharMannequin" }, { "Mannequins/Mannequin_Rogue_FEMALE", "CharMannequin" },
+		{ "Player_Fighter", Hero }, { "Player_Fighter_Female", Hero }, { "Player_FireLord", Hero }, { "Player_FireLord_Female", Hero },
+		{ "Player_IceWizard", Hero }, { "Player_IceWizard_Female", Hero }, { "Player_Rogue", Hero }, { "Player_Rogue_Female", Hero },
 		{ "SwordSteelShort", "ItemVisual itemType=Sword" + Look }, { "ShieldWoodRound", "ItemVisual itemType=Shield" + Look }, { "SwordFireLord", "ItemVisual itemType=Sword" }, { "Axe", "ItemVisual itemType=Axe" + Look }, { "Club", "ItemVisual itemType=Club" + Look },
 		{ "Crossbow", "ItemVisual itemType=Crossbow" + Look }, { "Bow", "ItemVisual itemType=Bow" + Look }, { "Helmet", "ItemVisual itemType=Helmet" + Look }, { "Chest", "ItemVisual itemType=Chest" + Look },
 		{ "Shoulders", "ItemVisual itemType=Shoulders" + Look }, { "Boots", "ItemVisual itemType=Boots" + Look }, { "Gloves", "ItemVisual itemType=Gloves" + Look }, { "Hammer", "ItemVisual itemType=Hammer" + Look },
@@ -144,7 +154,7 @@ public static partial class Program
 	};
 
 	// A hub object: what the hero uses (F) while he stands in its reach.
-	const string Use = "Animation+BoxCollider+InteractiveObject isTrigger=true size=3;3;3 checkNoPlayerInMenu=true objectType=";
+	const string Use = "Animation+BoxCollider+InteractiveObject isTrigger=true size=1;3;1 checkNoPlayerInMenu=true objectType=";
 
 	// An item's look, one for each item type, good for every rarity (the game picks a look by type and rarity).
 	const string Look = " validRarities=Junk,Common,Rare,Extraordinary,Legendary";
@@ -152,6 +162,6 @@ public static partial class Program
 	// A world map tile: what a click on the map meets (its collider), its map cube drawn by a renderer.
 	const string MapTile = "BoxCollider+MapMarker size=9;1;9 mapCube=:Renderer";
 
-	// A hero's body: the networked character, its collider and body, its own parts (hands, splash) blank.
-	const string Hero = "Rigidbody+CapsuleCollider+PhotonView+CharController tag=Player fireSwordActive=false _splash=:WaterSplash isGroundedMask=-1";
+	// A hero's body: the networked character, its collider and body, the layers it stands on (Default, Tile), its own parts (hands, splash) blank.
+	const string Hero = "Rigidbody+CapsuleCollider+PhotonView+CharController tag=Player isGroundedMask=513 fireSwordActive=false _splash=:WaterSplash";
 }

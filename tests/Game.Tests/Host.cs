@@ -17,6 +17,9 @@ public static class Host
 		GM.theCharacters.Clear();
 		GM.splitScreenChar.Clear();
 		GM.isQuitting = false;
+		GM.splitScreenChar.Clear();
+		Item.itemsLoaded = false;
+		for (int i = 0; i < 4; i++) XInputDotNetPure.GamePad.SetState((XInputDotNetPure.PlayerIndex)i, new XInputDotNetPure.GamePadState());
 		string data = Path.Combine(Path.GetTempPath(), "GameTests", Guid.NewGuid().ToString("N"));
 		Directory.CreateDirectory(data);
 		Engine.dataFolder = data;
