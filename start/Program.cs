@@ -51,6 +51,7 @@ public static partial class Program
 		Engine.sceneNames = new List<string>(scenes.Keys).ToArray();
 		Engine.sceneLoader = Place;
 		Engine.prefabFiller = FillPrefab;
+		foreach (var c in clips) Engine.clipEvents[Animator.StringToHash(c.Key)] = c.Value;
 		Engine.LoadScene(Engine.sceneNames[0]);
 	}
 
@@ -133,6 +134,7 @@ public static partial class Program
 	static object Value(Type type, string value)
 	{
 		if (type.IsEnum) return Enum.Parse(type, value);
+		if (type == typeof(LayerMask)) return (LayerMask)int.Parse(value);
 		if (type == typeof(Vector3)) { string[] v = value.Split(';'); return new Vector3(Float(v[0]), Float(v[1]), Float(v[2])); }
 		if (type == typeof(AnimationCurve)) return new AnimationCurve(Array.ConvertAll(value.Split(','), k => new Keyframe(Float(k.Split(':')[0]), Float(k.Split(':')[1]))));
 		return Convert.ChangeType(value, type, CultureInfo.InvariantCulture);
@@ -183,7 +185,7 @@ public static partial class Program
 		return list;
 	}
 
-	// A prefab that the game loads by name: the prefab table's entry, its scripts added and its values set as a scene's.
+	// A prefab that the game loads by name: the prefab table's entry, its scripts added and its values set as a scene's (tag=T, layer=N on the object).
 	static bool FillPrefab(string path, GameObject g)
 	{
 		string entry;
@@ -195,7 +197,7 @@ public static partial class Program
 		for (int i = 1; i < w.Length; i++)
 		{
 			string[] kv = w[i].Split('=');
-			if (kv[0] == "tag") g.tag = kv[1];
+			if (kv[0] == "tag" || kv[0] == "layer") Set(g, kv[0], kv[1], g);
 			else foreach (Type t in types) Set(g.GetComponent(t), kv[0], kv[1], g);
 		}
 		foreach (Type t in types) Engine.FillSerializedFields(g.GetComponent(t));
@@ -242,8 +244,17 @@ public static partial class Program
 	{
 		GameObject g = GameObject.Find(w[1]);
 		if (g == null) { Console.WriteLine("no such object: " + w[1]); return; }
-		if (w.Length > 3) g.SendMessage(w[2], string.Join(" ", w, 3, w.Length - 3));
+		if (w.Length > 3) g.SendMessage(w[2], Argument(g, w[2], string.Join(" ", w, 3, w.Length - 3)));
 		else g.SendMessage(w[2]);
+	}
+
+	// A click's argument as the method takes it (a button set to call ReturnChoice(true) passes a bool, not text).
+	static object Argument(GameObject g, string method, string text)
+	{
+		foreach (MonoBehaviour c in g.GetComponentsInChildren<MonoBehaviour>())
+			foreach (var m in c.GetType().GetMethods(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic))
+				if (m.Name == method && m.GetParameters().Length == 1 && m.GetParameters()[0].ParameterType.IsPrimitive) return Convert.ChangeType(text, m.GetParameters()[0].ParameterType, CultureInfo.InvariantCulture);
+		return text;
 	}
 
 	static KeyCode Key(string name) { return (KeyCode)Enum.Parse(typeof(KeyCode), name, true); }

@@ -18,13 +18,13 @@ public static partial class Program
 			"LoadingIcon isMaster=true",
 			"NM+PhotonView",
 			"IC",
-			"PropManager",
-			"EnemyManager",
-			"SoundManager menuSfxClips=7",
-			"MusicManager musicTracks=3",
+			"PropManager propColors=8 _cachedStatic=@PlayerSpawn,@PlayerExit,@DoorRed,@HealingPortal",
+			"EnemyManager _cachedMarkers=@Ogre keyPrefabs=@NoKey,@KeyRed",
+			"SoundManager menuSfxClips=7 sfxClips=17 sfxSwooshSmall=1 mPain=1 fPain=1 sfxDeathClipsFemale=1 sfxDeathClipsMale=1",
+			"MusicManager musicTracks=3 musicThemes=2",
 			"ThemeManager themes=1 themes.meshMaterials=3 themes.meshMaterials.blocks=1",
 			"HintManager",
-			"ItemProgressManager _cachedItems=@SwordSteelShort,@ShieldWoodRound,@SwordFireLord,@Axe,@Club,@Crossbow,@Bow,@Helmet,@Chest,@Shoulders,@Boots,@Gloves,@Hammer,@Spear,@Greatsword,@FireStaff,@FrostStaff,@Daggers,@ShortSwords,@Hatchet,@DragonRing,@Shuriken,@Crystal,@Wand,@Tome unlockSequences=5 unlockSequences.upgrades=1 unlockSequences.1.targetClass=Fighter unlockSequences.1.upgrades.0.unlockedAbility=ShieldPush unlockSequences.2.targetClass=FireLord unlockSequences.3.targetClass=IceWizard unlockSequences.4.targetClass=Rogue",
+			"ItemProgressManager _cachedItems=@SwordSteelShort,@ShieldWoodRound,@SwordFireLord,@Axe,@Club,@Crossbow,@Bow,@Helmet,@Chest,@Shoulders,@Boots,@Gloves,@Hammer,@Spear,@Greatsword,@FireStaff,@FrostStaff,@Daggers,@ShortSwords,@Hatchet,@DragonRing,@Shuriken,@Crystal,@Wand,@Tome itemRarityColors=5 itemRarityTextColors=5 difficultyCurve=0:1,50:1 strengthCurve=0:0,50:100 defenseCurve=0:0,50:100 luckCurve=0:0,50:100 enduranceCurve=0:0,50:100 damageCurve=0:2,50:100 requirementCurve=0:1,50:100 enemyHealthCurveLow=0:5,50:500 enemyHealthCurveMedium=0:10,50:1000 enemyHealthCurveHigh=0:20,50:2000 enemyDamageCurveLow=0:2,50:100 enemyDamageCurveMedium=0:4,50:200 enemyDamageCurveHigh=0:6,50:300 unlockSequences=5 unlockSequences.upgrades=1 unlockSequences.1.targetClass=Fighter unlockSequences.1.upgrades.0.unlockedAbility=ShieldPush unlockSequences.2.targetClass=FireLord unlockSequences.3.targetClass=IceWizard unlockSequences.4.targetClass=Rogue",
 			"AdventureManager+AdventureTools",
 			"CoroutineHandler",
 			"CampaignManager",
@@ -48,12 +48,12 @@ public static partial class Program
 			"UIHintManager",
 		} },
 		{ "_Adventure", new[] {
-			"LevelManager marquee=:Renderer indicator=:Rigidbody,Renderer _groundMesh=:MeshFilter,Renderer",
-			"UIManager editorStatusPanel=:UITogglePanel",
+			"LevelManager marquee=:Renderer indicator=:Rigidbody,Renderer _groundMesh=:MeshFilter,Renderer tilePrefab=@Tile tileLavaPrefab=@Tile",
+			"UIManager editorStatusPanel=:UITogglePanel playerDisplayPrefab=@UIPlayerDisplay enemyDisplayPrefab=@EnemyDisplay",
 			"LevelTriggerManager",
 			"MarkerManager",
 			"NPCManager",
-			"PoolManager",
+			"PoolManager numberPrefab=@Multiplier bloodTypes=@Blood",
 			"FileIOManager",
 			"FileIOPublish+UIContainer difficultyColors=5 diffButtons=4 adventureNameField=:UIInputData playerNameField=:UIInputData adventureDescField=:UIInputData",
 			"CameraManager _transform=1 targetTransform=1 playerTargets=2 cameraRotate=2 cameraPitch=2 cameraPosition=2 cameraPivot=2 cameraPivotXdelta=2 actualCamera=2 theCameras=2 theCameras.tag=MainCamera cameraAA=2 cameraV=2 ao=2 inventoryLight=2 maskCameras=2 rotationDelta=2 positionDelta=2 positionDeltaMenu=2 zoomPositionDelta=2 zoomRotationDelta=2 lastFocusTime=2",
@@ -118,13 +118,28 @@ public static partial class Program
 		{ "playerHut/CharacterMenu", Use + "MenuSwitchCharacter" }, { "playerHut/BackPack", Use + "InventoryBag" }, { "playerHut/Loadout", Use + "LoadoutBook" },
 		{ "Player_Fighter", Hero }, { "Player_Fighter_Female", Hero }, { "Player_FireLord", Hero }, { "Player_FireLord_Female", Hero },
 		{ "Player_IceWizard", Hero }, { "Player_IceWizard_Female", Hero }, { "Player_Rogue", Hero }, { "Player_Rogue_Female", Hero },
-		{ "SwordSteelShort", "ItemVisual itemType=Sword" + Look }, { "ShieldWoodRound", "ItemVisual itemType=Shield" + Look }, { "SwordFireLord", "ItemVisual itemType=Sword" }, { "Axe", "ItemVisual itemType=Axe" + Look }, { "Club", "ItemVisual itemType=Club" + Look },
+		{ "SwordSteelShort", "ItemVisual itemType=Sword colliderBoundsSize=0.2;0.2;1 colliderBoundsCenter=0;0;0.5" + Look }, { "ShieldWoodRound", "ItemVisual itemType=Shield" + Look }, { "SwordFireLord", "ItemVisual itemType=Sword" }, { "Axe", "ItemVisual itemType=Axe" + Look }, { "Club", "ItemVisual itemType=Club" + Look },
 		{ "Crossbow", "ItemVisual itemType=Crossbow" + Look }, { "Bow", "ItemVisual itemType=Bow" + Look }, { "Helmet", "ItemVisual itemType=Helmet" + Look }, { "Chest", "ItemVisual itemType=Chest" + Look },
 		{ "Shoulders", "ItemVisual itemType=Shoulders" + Look }, { "Boots", "ItemVisual itemType=Boots" + Look }, { "Gloves", "ItemVisual itemType=Gloves" + Look }, { "Hammer", "ItemVisual itemType=Hammer" + Look },
 		{ "Spear", "ItemVisual itemType=Spear" + Look }, { "Greatsword", "ItemVisual itemType=Greatsword" + Look }, { "FireStaff", "ItemVisual itemType=FireStaff" + Look }, { "FrostStaff", "ItemVisual itemType=FrostStaff" + Look },
 		{ "Daggers", "ItemVisual itemType=Daggers" + Look }, { "ShortSwords", "ItemVisual itemType=ShortSwords" + Look }, { "Hatchet", "ItemVisual itemType=Hatchet" + Look }, { "DragonRing", "ItemVisual itemType=DragonRing" + Look },
 		{ "Shuriken", "ItemVisual itemType=Shuriken" + Look }, { "Crystal", "ItemVisual itemType=Crystal" + Look }, { "Wand", "ItemVisual itemType=Wand" + Look }, { "Tome", "ItemVisual itemType=Tome" + Look },
+		{ "Tile", "Tile+BoxCollider tag=Tile layer=9" },
+		{ "PlayerSpawn", "Prop+MarkerPlayerSpawn type=HIDDEN category=Hidden isPlayerSpawn=true arrows=2" }, { "PlayerExit", "Prop+MarkerPlayerExit+InteractiveObject+BoxCollider type=HIDDEN category=Hidden objectType=LevelExit isTrigger=true size=3;3;3" },
+		{ "DoorRed", "Prop+Door+BoxCollider type=DOOR category=Interactive isTrigger=true doorRoots=2 doorColliders=2" }, { "HealingPortal", "Prop+MarkerHealerSpawn+HealingPortal+BoxCollider type=HIDDEN category=Hidden isTrigger=true ringRenderers=2 arrows=2 arrowsT=2" },
+		{ "Ogre", "EnemyMarker enemyType=MINIBOSS enemyPrefab=@OgreBody card=:Renderer" }, { "OgreBody", "Rigidbody+CapsuleCollider+PhotonView+EnemyController tag=Enemy enemyName=OGRE awakeCollider=:SphereCollider awakeCollider.isTrigger=true awakeCollider.radius=3 _animator=:Animator,EnemyEventForwarder" },
+		{ "EnemyDisplay", "UIEnemyDisplay moveRoot=2 healthSlider=2 label=2 gameNames=2 panel=2 enemyDiffLevelUp=2 enemyDiffLevelDown=2" },
+		{ "NoKey", "Transform" }, { "KeyRed", "BoxCollider+InteractiveObject isTrigger=true size=2;2;2 objectType=Key_Red" },
 	};
+
+	// The animation clips' events that the game's code waits for (the motion itself is art): state -> "time Function [argument],...".
+	public static readonly Dictionary<string, string> clips = new Dictionary<string, string>
+	{
+		{ "Attack1", Swing("Attack1") }, { "Attack2", Swing("Attack2") }, { "Attack3", Swing("Attack3") },
+	};
+
+	// A light attack of the chain: the blade's hit box is on while it swings, then the hero may attack again.
+	static string Swing(string a) { return "0 OnAttackStart " + a + ",0.1 ToggleWeaponTrail 1,0.3 ToggleWeaponTrail 0,0.35 OnAttackEnd " + a + ",0.4 EnableAttack"; }
 
 	// A hub object: what the hero uses (F) while he stands in its reach.
 	const string Use = "Animation+BoxCollider+InteractiveObject isTrigger=true size=3;3;3 checkNoPlayerInMenu=true objectType=";
@@ -133,5 +148,5 @@ public static partial class Program
 	const string Look = " validRarities=Junk,Common,Rare,Extraordinary,Legendary";
 
 	// A hero's body: the networked character, its collider and body, its own parts (hands, splash) blank.
-	const string Hero = "Rigidbody+CapsuleCollider+PhotonView+CharController tag=Player fireSwordActive=false _splash=:WaterSplash";
+	const string Hero = "Rigidbody+CapsuleCollider+PhotonView+CharController tag=Player fireSwordActive=false _splash=:WaterSplash _animator=:Animator,CharacterEventForwarder isGroundedMask=513 clickMovementLayerMask=512 defaultCombatAnimationSet.attackStage1=Attack1 defaultCombatAnimationSet.attackStage2=Attack2 defaultCombatAnimationSet.attackStage3=Attack3";
 }

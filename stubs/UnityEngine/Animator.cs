@@ -42,6 +42,7 @@ namespace UnityEngine
 		public void Play(int stateNameHash, int layer = -1, float normalizedTime = float.NegativeInfinity)
 		{
 			Own().states[layer < 0 ? 0 : layer] = new AnimatorStateInfo(stateNameHash, float.IsInfinity(normalizedTime) ? 0f : normalizedTime);
+			Engine.PlayClip(this, stateNameHash);
 		}
 
 		public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity) { Play(StringToHash(stateName), layer, normalizedTime); }

@@ -23,6 +23,9 @@ namespace UnityEngine
 		internal static readonly List<Coroutine> routines = new List<Coroutine>();
 		internal static readonly List<(MonoBehaviour m, string name, float time)> invokes = new List<(MonoBehaviour, string, float)>();
 		internal static readonly List<(Object o, float time)> destroys = new List<(Object, float)>();
+		// The animation clips' events (the host's, by state hash): "time Function [argument],..." sent to the animator's object as the state plays.
+		public static readonly Dictionary<int, string> clipEvents = new Dictionary<int, string>();
+		static readonly List<(Animator a, float time, string fn, string arg)> clipQueue = new List<(Animator, float, string, string)>();
 		static List<MonoBehaviour> starting = new List<MonoBehaviour>();
 		static readonly List<GameObject> placed = new List<GameObject>();
 		static readonly Dictionary<(System.Type, string, bool), MethodInfo> methods = new Dictionary<(System.Type, string, bool), MethodInfo>();
@@ -61,6 +64,18 @@ namespace UnityEngine
 				invokes.RemoveAt(i--);
 				if (v.m) Call(v.m, v.name, null);
 			}
+			for (int i = 0; i < clipQueue.Count; i++)
+			{
+				if (!Due(clipQueue[i].time)) continue;
+				var e = clipQueue[i];
+				clipQueue.RemoveAt(i--);
+				if (e.a && e.a.isActiveAndEnabled)
+					foreach (Component c in e.a.go.components.ToArray())
+					{
+						MethodInfo f = c is MonoBehaviour m && !m.dead ? Method(m.GetType(), e.fn, e.arg != null) : null;
+						if (f != null) Run((MonoBehaviour)c, f, e.arg == null || f.GetParameters().Length == 0 ? null : System.Convert.ChangeType(e.arg, f.GetParameters()[0].ParameterType, System.Globalization.CultureInfo.InvariantCulture));
+					}
+			}
 			Each("LateUpdate");
 			Tick(true);
 			for (int i = 0; i < destroys.Count; i++)
@@ -96,6 +111,19 @@ namespace UnityEngine
 					Step(c);
 			}
 			routines.RemoveAll(c => c.done);
+		}
+
+		// An animator starts a state: the events of the state left behind are dropped, the new state's are due from now.
+		internal static void PlayClip(Animator a, int state)
+		{
+			clipQueue.RemoveAll(e => e.a == a);
+			string events;
+			if (clipEvents.TryGetValue(state, out events))
+				foreach (string e in events.Split(','))
+				{
+					string[] w = e.Split(' ');
+					clipQueue.Add((a, Time.time + float.Parse(w[0], System.Globalization.CultureInfo.InvariantCulture), w[1], w.Length > 2 ? w[2] : null));
+				}
 		}
 
 		// Game time has reached t (the float clock drifts a little from whole steps).
@@ -303,12 +331,12 @@ namespace UnityEngine
 				{
 					if (f.IsInitOnly || !(f.IsPublic || f.IsDefined(typeof(SerializeField), false)) || f.IsDefined(typeof(System.NonSerializedAttribute), false)) continue;
 					object v = f.GetValue(o);
-					if (v == null && (v = Blank(f.FieldType, owner, f.Name)) != null) f.SetValue(o, v);
+					if (v == null && (v = Blank(f.FieldType, owner, f.Name, o)) != null) f.SetValue(o, v);
 					if (v != null && depth < 7 && Plain(f.FieldType)) Fill(v, owner, depth + 1);
 				}
 		}
 
-		static object Blank(System.Type t, GameObject owner, string name)
+		static object Blank(System.Type t, GameObject owner, string name, object o)
 		{
 			if (t == typeof(string)) return "";
 			if (t.IsArray) return t.GetArrayRank() == 1 ? System.Array.CreateInstance(t.GetElementType(), 0) : null;
@@ -317,6 +345,10 @@ namespace UnityEngine
 			if (!typeof(Object).IsAssignableFrom(t) || t.IsAbstract || t == typeof(Object)) return null;
 			if (t.Assembly != typeof(Object).Assembly)
 			{
+				// A prefab's reference to another script of its own, on the part or above it, is that script (a door prop's door, a model's controller).
+				if (!owner.inScene && !t.IsInstanceOfType(o))
+					for (Transform up = owner.transform; !(up is null); up = up.p)
+						if (up.go.GetComponent(t) != null) return up.go.GetComponent(t);
 				foreach (GameObject g in objects) if (!g.dead) foreach (Component c in g.components) if (c.GetType() == t) return c;
 				return null;
 			}
@@ -357,6 +389,7 @@ namespace UnityEngine
 			routines.Clear();
 			invokes.Clear();
 			destroys.Clear();
+			clipQueue.Clear();
 			placed.Clear();
 			Physics.Reset();
 			pendingLoad = null;

@@ -317,7 +317,6 @@ public class EditorPlacementTests
 	{
 		Editor();
 		Adventure a = AdventureManager.inst.currentAdventure;
-		MusicManager.inst.musicThemes.AddRange(new[] { new MusicTheme(), new MusicTheme() });
 		UIMusicManager music = Engine.Place<UIMusicManager>("MusicPanel");
 		UIButtonFX rain = Engine.Place<UIButtonFX>("RainButton");
 		rain.effectID = EnvEffectType.Rain;

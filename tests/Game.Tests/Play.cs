@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Reflection;
 using System.Text;
 using Pathfinding.Serialization.JsonFx;
@@ -12,6 +13,15 @@ using Xunit;
 // The prefabs and inspector data are the host's part: made here, blank but for the scripts the code uses.
 public static class Play
 {
+	// A data folder a user could have, copied from start/jobs/NAME as the README copies it; gives the copy.
+	public static string Data(string name)
+	{
+		string dir = AppContext.BaseDirectory, data = Host.NewWorld();
+		while (!Directory.Exists(Path.Combine(dir, "start", "jobs"))) dir = Path.GetDirectoryName(dir);
+		foreach (string f in Directory.GetFiles(Path.Combine(dir, "start", "jobs", name))) File.Copy(f, Path.Combine(data, Path.GetFileName(f)));
+		return data;
+	}
+
 	// A level: a row of ground tiles along x (one unit apart, tops at y = 1), the player spawn on the first.
 	public static AdventureData Level(int length)
 	{

@@ -5,53 +5,16 @@ using Xunit;
 // Jobs 9 and 10: an adventure played from the map to its end, and what the player does after it.
 public class PlayTests
 {
+	// Job 9 from the start (start/jobs/09-play.txt over a copy of start/jobs/play-data): the hero's stats hold the
+	// adventure, the ogre and the death in the lava; the checkpoint's life was spent on it.
 	[Fact]
 	public void An_adventure_is_played_from_the_map_spawn_to_the_exit_through_a_fight_and_a_locked_door()
 	{
-		Play.Menu();
-		AdventureData d = Play.Level(10);
-		Play.Put(d, "DoorRed", PropType.DOOR, 6);
-		Play.Put(d, "PlayerExit", PropType.HIDDEN, 9);
-		Play.EnemyTemplate("Ogre", EnemyType.MINIBOSS);
-		d.enemyMarkerData.Add(new EnemyMarkerData { n = "Ogre", t = (int)EnemyType.MINIBOSS, tID = 3, p = d.tiledata[3].cT, data = new EnemyBehaviourData { dropsKey = 1 } });
-		CharController hero = Play.Start(Play.Save(d));
-		Assert.Equal(new Vector2(0f, 0f), new Vector2(hero.transform.position.x, hero.transform.position.z));
-
-		// Move: D held walks the hero off the spawn.
-		Vector3 start = hero.transform.position;
-		Input.SetKey(KeyCode.D, true);
-		Engine.RunFrames(100);
-		Input.SetKey(KeyCode.D, false);
-		Assert.True(Vector3.Distance(start, hero.transform.position) > 0.3f);
-
-		// Fight: each click swings the sword; the engine tells the ogre its blade met him, until he dies.
-		EnemyController ogre = UnityEngine.Object.FindObjectOfType<EnemyController>();
-		Collider sword = Array.Find(hero.GetComponentsInChildren<Collider>(), c => c.CompareTag("PlayerWeapon"));
-		for (int swing = 0; swing < 40 && ogre && ogre.Health > 0f; swing++)
-		{
-			Input.SetMouseButton(0, true);
-			Engine.RunFrame();
-			Input.SetMouseButton(0, false);
-			ogre.SendMessage("OnTriggerEnter", sword);
-			Engine.RunFrames(25);
-		}
-		Assert.False(ogre);
-
-		// Loot and key: the ogre dropped the red key; the hero picks it up and the locked door lets him through.
-		InteractiveObject key = Array.Find(UnityEngine.Object.FindObjectsOfType<InteractiveObject>(), o => o.objectType == InteractiveObject.InteractiveObjectType.Key_Red);
-		Play.Touch(hero, key);
-		Play.Press(KeyCode.F);
-		Assert.True(LevelManager.inst.Key_Use(LockKeys.RED, false));
-		Door door = UnityEngine.Object.FindObjectOfType<Door>();
-		Play.Touch(hero, door);
-		Assert.True(door.open);
-		// The exit: the hero walks into it, uses it and confirms; the adventure is complete.
-		hero.transform.position = MarkerPlayerExit.currentExit.transform.position;
-		Play.Touch(hero, MarkerPlayerExit.currentExit);
-		Play.Press(KeyCode.F);
-		UIAlertBox.inst.ReturnChoice(true);
-		Assert.True(Host.RunUntil(() => LevelManager.inst.gameOver, 100));
+		Host.Run("09-play.txt", Play.Data("play-data"));
 		Assert.True(LevelManager.inst.completedSuccessfully);
+		PlayerStats stats = UserManager.master.s.globalStats;
+		Assert.Equal(new[] { 1, 1, 1 }, new[] { stats.adventuresComplete, stats.TotalEnemyKills, stats.playerDeaths });
+		Assert.Equal(2, (int)GM.theCharacter.lives);
 	}
 
 	// An adventure played to its exit: the game-over panel is up.
