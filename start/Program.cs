@@ -107,6 +107,8 @@ public static partial class Program
 			else if (v != null) Set(v, p[1], value, g);
 			return;
 		}
+		// "field=none": left empty in the inspector (a destroyed object, which the game's code reads as null).
+		if (value == "none") { var e = new GameObject(f.Name); UnityEngine.Object.DestroyImmediate(e); f.SetValue(o, f.FieldType == typeof(GameObject) ? (object)e : e.transform); return; }
 		// "field=-:Script": a part that starts inactive (a panel the game switches on later).
 		if (value.StartsWith("-:")) { object v = Part(f.FieldType, f.Name, value.Substring(2), g, o); f.SetValue(o, v); (v as GameObject ?? ((Component)v).gameObject).SetActive(false); return; }
 		bool many = f.FieldType.IsArray || typeof(System.Collections.IList).IsAssignableFrom(f.FieldType);

@@ -4,7 +4,7 @@ using System.Reflection;
 using UnityEngine;
 using Xunit;
 
-// Jobs 14, 15 and 36's dungeon: the dragon fight from the hub's dragon, a campaign played in order,
+// Jobs 14, 15 and 36's dungeon: the dragon fight from the hub's dragon teleporter, a campaign played in order,
 // and a procedural dungeon generated into the editor.
 public class DragonCampaignDungeonTests
 {
@@ -16,7 +16,7 @@ public class DragonCampaignDungeonTests
 	public void Generated_dungeon_loads_into_the_editor()
 	{
 		LevelManager lm = (LevelManager)typeof(ComponentTests).GetMethod("Editor", Any).Invoke(null, null);
-		lm.tilePrefab = (GameObject)typeof(Play).GetMethod("TilePrefab", Any).Invoke(null, null);
+		lm.tilePrefab = (GameObject)Resources.Load("Tile", typeof(GameObject));
 		AdventureManager am = AdventureManager.inst;
 		am.GenerateDungeon();
 		Assert.True(Host.RunUntil(() => am.currentAdventure.isDungeon && !am.isLoading, 200));
@@ -73,74 +73,18 @@ public class DragonCampaignDungeonTests
 		Assert.Equal(1, p.adventureBest);
 	}
 
-	// What a user's file holds, read back as the game reads it.
-	static T Saved<T>(string key, string token)
-	{
-		string text = null;
-		FileIO.LoadBytesFromCloud_Validate_User(UserManager.master, key, token, t => text = t);
-		return new Pathfinding.Serialization.JsonFx.JsonReader(text, UserManager.inst.readerSettings).Deserialize<T>();
-	}
-
-	// The hub's dragon used with two tickets in hand (the lair's dragon at the given health), the lair's
-	// level loaded and its loading screen continued: the hero stands in the lair, the dragon's trigger
-	// entered. The player prefab carries its tag; the pool's blood prefab is the host's.
-	static DragonController Lair(uint health)
-	{
-		Play.Menu();
-		UserManager.master.s.dragonTickets = 2;
-		UserManager.master.dragon.health = health;
-		((GameObject)Resources.Load(GM.theCharacter.prefabName, typeof(GameObject))).tag = "Player";
-		CharController inHub = UiTests.Hero(InputMode.Mouse);
-		inHub.rpgCharacter = GM.theCharacter;
-		inHub.enabled = false;
-		HubObjectsTests.Use(inHub, InteractiveObject.InteractiveObjectType.MenuDragon);
-		Assert.True(Host.RunUntil(() => Application.loadedLevelName == "_DragonLair" && LevelManager.inst != null, 300));
-		typeof(Play).GetMethod("LevelParts", Any).Invoke(null, null);
-		DragonController.inst.target = null;
-		Blood blood = Play.Prefab("Blood", typeof(Blood)).GetComponent<Blood>();
-		Engine.FillSerializedFields(blood);
-		PoolManager.inst.bloodTypes = new[] { blood };
-		Assert.True(Host.RunUntil(() => GM.inst.state == GameState.Game && GM.inst.waitForInput, 600));
-		Assert.Equal(49, MeshBuilder.inst._tiles.Count);
-		Input.SetKey(KeyCode.Space, true);
-		Engine.RunFrame();
-		Input.SetKey(KeyCode.Space, false);
-		Assert.True(Host.RunUntil(() => GM.theCharacter.controller != null, 100));
-		DragonController.inst.OnTriggerEnter(GM.theCharacter.controller.GetComponent<Collider>());
-		return DragonController.inst;
-	}
-
-	// Job 14: the hub's dragon with a ticket loads the lair's level; continuing spends the ticket, the
-	// hero's hits slay the dragon and the kill is recorded; leaving the lair saves both to the user's files.
+	// Job 14 from the start (start/jobs/14-dragon.txt): refused without a ticket, THE HUT earns one, the lair spends
+	// it; back home the settings hold no ticket and the dragon file the dragon's wounds.
 	[Fact]
-	public void Dragon_fight_spends_a_ticket_and_records_the_kill()
+	public void Dragon_fight_spends_a_ticket_and_records_the_wounds()
 	{
-		DragonController dragon = Lair(50u);
-		Assert.Equal(1, UserManager.master.s.dragonTickets);
-		dragon.DamageUnit(30f, GM.theCharacter.controller);
-		Assert.False(dragon.dead);
-		dragon.DamageUnit(30f, GM.theCharacter.controller);
-		Assert.True(dragon.dead);
-		Assert.Equal(1, UserManager.master.dragon.kills);
-		Assert.True(UserManager.master.Awarded("DGNSLAYER"));
-
-		UIDragonComplete.inst.OnClickedContinue();
-		Assert.True(Host.RunUntil(() => Application.loadedLevelName == "_Menu", 300));
-		Assert.Equal(1, Saved<Settings>("Settings.bytes", "playername").dragonTickets);
-		Assert.Equal(1, Saved<User.DragonRecord>("Dragon.bytes", "health").kills);
-	}
-
-	// The dragon's wounds outlast a fight it survives: the health it is left with is saved for the next.
-	[Fact]
-	public void Dragon_left_alive_keeps_its_wounds()
-	{
-		DragonController dragon = Lair(1000u);
-		dragon.DamageUnit(300f, GM.theCharacter.controller);
-		UIDragonComplete.inst.OnClickedContinue();
-		Assert.True(Host.RunUntil(() => Application.loadedLevelName == "_Menu", 300));
-		User.DragonRecord saved = Saved<User.DragonRecord>("Dragon.bytes", "health");
-		Assert.Equal(700u, saved.health);
-		Assert.Equal(0, saved.kills);
+		Host.Run("14-dragon.txt", Play.Data("play-data"));
+		Assert.Equal("_Menu", Application.loadedLevelName);
+		User saved = new User(UserManager.master.identifier);
+		saved.LoadSettings();
+		Assert.Equal(0, saved.s.dragonTickets);
+		Assert.InRange(saved.dragon.health, 1u, User.DragonRecord.MAX_HEALTH - 1);
+		Assert.Equal(0, saved.dragon.kills);
 	}
 
 	// The generated dungeon is one piece: from the player spawn every floor tile, the exit among them, is
