@@ -79,6 +79,7 @@ public static partial class Program
 			"UICommentAdventure container=:UIContainer reportDescField=:UIInputData reportItems=4 downRouteKeys=2",
 			"UIReportAdventure container=:UIContainer reportDescField=:UIInputData reportItems=4 reportDefinitions=4",
 			"UICheckpoint root=2 rootT=2 healthBars=2 healthAmount=2 healthRoot=2 healthMessage=2",
+			"UILevelupInfo",
 		} },
 		{ "_DragonLair", new[] {
 			"DragonController+UnityEngine.Animator+UnityEngine.SphereCollider roarClips=3 target=none isTrigger=true radius=4",

@@ -392,6 +392,7 @@ namespace UnityEngine
 			clipQueue.Clear();
 			placed.Clear();
 			Physics.Reset();
+			Resources.Clear();
 			pendingLoad = null;
 			sceneName = "";
 			busy = placing = quitRequested = false;

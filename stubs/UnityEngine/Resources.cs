@@ -44,6 +44,9 @@ namespace UnityEngine
 			return go;
 		}
 
+		// A new world (the host's reset) has loaded nothing yet.
+		internal static void Clear() { cache.Clear(); }
+
 		public static void UnloadAsset(Object assetToUnload)
 		{
 			foreach (string key in cache.Where(p => p.Value == assetToUnload).Select(p => p.Key).ToList()) cache.Remove(key);

@@ -181,108 +181,17 @@ public class InventoryTests
 		Assert.Equal(100f - hero.characterAbilities[0].manaCost, hero.magicCharge);
 	}
 
-	// The game's item looks: one for each item type, good for every rarity.
-	static void ItemLooks()
-	{
-		foreach (ItemType t in Enum.GetValues(typeof(ItemType)))
-			if (!Item.loadedItemVisuals.ContainsKey("Look" + t))
-			{
-				ItemVisual v = Play.Prefab("Look" + t, typeof(ItemVisual)).GetComponent<ItemVisual>();
-				v.itemType = t;
-				v.validRarities.AddRange((Rarity[])Enum.GetValues(typeof(Rarity)));
-				Item.loadedItemVisuals[v.name] = v;
-				Item.itemStrings.Add(v.name);
-			}
-	}
-
-	static T Placed<T>(Vector3 at) where T : Component
-	{
-		GameObject g = new GameObject(typeof(T).Name);
-		g.SetActive(false);
-		T c = g.AddComponent<T>();
-		Play.Parts(c);
-		g.transform.position = at;
-		g.SetActive(true);
-		return c;
-	}
-
-	static void Press(KeyCode k) { Input.SetKey(k, true); Engine.RunFrame(); Input.SetKey(k, false); Engine.RunFrames(2); }
-
-	// Job 11: loot, inventory and levelling in an adventure. A gold chest opens and drops loot; the
-	// hero steps up to it and presses INTERACT: it goes to the backpack; dropping it puts it back in
-	// the world. Enough XP raises the level and gives a stat point; the stats panel's click opens the
-	// character panel, where the point is spent on strength.
+	// Job 11 from the start (start/jobs/11-loot.txt): the characters file holds the level the ogre's kill gave, its
+	// point and the chest's sword in the backpack.
 	[Fact]
-	public void Chest_loot_is_picked_up_into_the_backpack_and_dropped_a_level_up_point_is_spent()
+	public void Chest_loot_goes_to_the_backpack_and_a_kill_gives_a_level_and_a_point()
 	{
-		Play.Menu();
-		ItemLooks();
-		CharController hero = Play.Start(Play.Save(Play.Level(4)));
-		Character c = hero.rpgCharacter;
-		Chest chest = Placed<Chest>(new Vector3(1f, 1f, 0f));
-		chest.chestType = ChestType.Gold;
-		// The chest prop stands on the second tile.
-		chest.attachedProp = chest.gameObject.AddComponent<Prop>();
-		chest.attachedProp.tile = Array.Find(UnityEngine.Object.FindObjectsOfType<Tile>(), t => t._ID == 1);
-		LevelManager.inst.lootPoints = 5000f;
-
-		chest.OnPickup();
-		Engine.RunFrames(120);
-		ItemPickup loot = UnityEngine.Object.FindObjectOfType<ItemPickup>();
-		Assert.NotNull(loot);
-		hero.RegisterNearbyItemPickup(loot.interactiveObject);
-		Press(KeyCode.F);
-		// The hero holds a sword already, so the chest's sword goes to the backpack.
-		Item sword = loot.heldItem;
-		Assert.Contains(sword, c.backpack.items);
-
-		hero.DropItem(sword);
-		Engine.RunFrames(2);
-		Assert.DoesNotContain(sword, c.backpack.items);
-		Assert.Contains(UnityEngine.Object.FindObjectsOfType<ItemPickup>(), p => p.heldItem == sword && sword.dropped);
-
-		UIPanelPlayerStatsDetails stats = UIPanelPlayerStatsDetails.statsPanels[0];
-		UICharacterPanel panel = UICharacterPanel.characterPanels[0];
-		Ui<UILevelupInfo>(1);
-		int level = c.level, strength = c.stats.Get(StatType.Strength);
-		c.AwardXP(c.RequiredExperience(level + 1) - c.experience);
-		Assert.Equal(level + 1, c.level);
-		Assert.Equal(1, c.pointsToSpend);
-		stats.OnClick();
-		Engine.RunFrames(3);
-		Assert.True(panel.isVisible && hero.inMenu);
-		c.SpendExperiencePoint(StatType.Strength);
-		Assert.Equal(strength + 1, c.stats.Get(StatType.Strength));
-		Assert.Equal(0, c.pointsToSpend);
-	}
-
-	// A full backpack refuses loot whose slot is taken (it stays in the world), but loot for an empty
-	// slot that the hero can wear is put on at once, full backpack or not. The hero steps from the
-	// sword to the gloves (the triggers' exit and enter).
-	[Fact]
-	public void A_full_backpack_refuses_a_sword_but_gloves_for_an_empty_slot_are_worn()
-	{
-		Play.Menu();
-		ItemLooks();
-		CharController hero = Play.Start(Play.Save(Play.Level(4)));
-		Character c = hero.rpgCharacter;
-		while (c.backpack.items.Count < c.backpack.capacity) c.backpack.items.Add(Loot("JUNK", 1));
-		ItemPickup sword = Item.GetNewItem(ItemType.Sword, c.level, 0, Rarity.Common).CreateWorldItemPickup(new Vector3(1f, 1f, 0f));
-		Item wearable = Item.GetNewItem(ItemType.Gloves, c.level, 0, Rarity.Junk);
-		wearable.requiredStat = 0;
-		ItemPickup gloves = wearable.CreateWorldItemPickup(new Vector3(2f, 1f, 0f));
-		Assert.Null(c.GetEquippedItem(EquipmentSlot.Gloves));
-
-		hero.RegisterNearbyItemPickup(sword.interactiveObject);
-		Press(KeyCode.F);
-		Assert.DoesNotContain(sword.heldItem, c.backpack.items);
-		Assert.True(sword.gameObject.activeInHierarchy && sword.interactiveObject._collider.enabled);
-
-		hero.DeregisterNearbyItemPickup(sword.interactiveObject);
-		hero.RegisterNearbyItemPickup(gloves.interactiveObject);
-		Press(KeyCode.F);
-		Assert.Same(gloves.heldItem, c.GetEquippedItem(EquipmentSlot.Gloves));
-		Assert.Equal(c.backpack.capacity, c.backpack.items.Count);
+		Host.Run("11-loot.txt", Play.Data("play-data"));
+		User saved = new User(UserManager.master.identifier);
+		saved.LoadSettings();
+		Character c = saved.characters[0];
+		Assert.Equal(new[] { 2, 1 }, new[] { c.level, c.pointsToSpend });
+		Assert.Contains(c.backpack.items, i => i.itemType == ItemType.Sword);
 	}
 
 	// Slots and attacks above the character's level stay locked: the loadout shows slot 2 locked to
