@@ -20,11 +20,11 @@ public static partial class Program
 			"IC",
 			"PropManager propColors=8 _cachedStatic=@PlayerSpawn,@PlayerExit,@DoorRed,@HealingPortal,@ChestGold",
 			"EnemyManager _cachedMarkers=@Ogre keyPrefabs=@NoKey,@KeyRed",
-			"SoundManager menuSfxClips=7 sfxClips=17 sfxSwooshSmall=1 mPain=1 fPain=1 sfxDeathClipsFemale=1 sfxDeathClipsMale=1",
+			"SoundManager menuSfxClips=7 sfxClips=17 sfxSwooshSmall=1 mPain=1 fPain=1 sfxDeathClipsFemale=1 sfxDeathClipsMale=1 fighterSpecialAttackSounds=4 fighterSpecialAttackSoundsFemale=4",
 			"MusicManager musicTracks=3 musicThemes=2",
 			"ThemeManager themes=1 themes.meshMaterials=3 themes.meshMaterials.blocks=1",
 			"HintManager",
-			"ItemProgressManager _cachedItems=@SwordSteelShort,@ShieldWoodRound,@SwordFireLord,@Axe,@Club,@Crossbow,@Bow,@Helmet,@Chest,@Shoulders,@Boots,@Gloves,@Hammer,@Spear,@Greatsword,@FireStaff,@FrostStaff,@Daggers,@ShortSwords,@Hatchet,@DragonRing,@Shuriken,@Crystal,@Wand,@Tome itemRarityColors=5 itemRarityTextColors=5 difficultyCurve=0:1,50:1 strengthCurve=0:0,50:100 defenseCurve=0:0,50:100 luckCurve=0:0,50:100 enduranceCurve=0:0,50:100 damageCurve=0:2,50:100 requirementCurve=0:1,50:100 enemyHealthCurveLow=0:5,50:500 enemyHealthCurveMedium=0:10,50:1000 enemyHealthCurveHigh=0:20,50:2000 enemyDamageCurveLow=0:2,50:100 enemyDamageCurveMedium=0:4,50:200 enemyDamageCurveHigh=0:6,50:300 unlockSequences=5 unlockSequences.upgrades=1 unlockSequences.1.targetClass=Fighter unlockSequences.1.upgrades.0.unlockedAbility=ShieldPush unlockSequences.2.targetClass=FireLord unlockSequences.3.targetClass=IceWizard unlockSequences.4.targetClass=Rogue",
+			"ItemProgressManager _cachedItems=@SwordSteelShort,@ShieldWoodRound,@SwordFireLord,@Axe,@Club,@Crossbow,@Bow,@Helmet,@Chest,@Shoulders,@Boots,@Gloves,@Hammer,@Spear,@Greatsword,@FireStaff,@FrostStaff,@Daggers,@ShortSwords,@Hatchet,@DragonRing,@Shuriken,@Crystal,@Wand,@Tome itemRarityColors=5 itemRarityTextColors=5 difficultyCurve=0:1,50:1 strengthCurve=0:0,50:100 defenseCurve=0:0,50:100 luckCurve=0:0,50:100 enduranceCurve=0:0,50:100 damageCurve=0:2,50:100 requirementCurve=0:1,50:100 enemyHealthCurveLow=0:5,50:500 enemyHealthCurveMedium=0:10,50:1000 enemyHealthCurveHigh=0:20,50:2000 enemyDamageCurveLow=0:2,50:100 enemyDamageCurveMedium=0:4,50:200 enemyDamageCurveHigh=0:6,50:300 unlockSequences=5 unlockSequences.upgrades=1 unlockSequences.1.targetClass=Fighter unlockSequences.1.upgrades.0.unlockedAbility=ShieldPush unlockSequences.1.upgrades.0.abilityPrefab=@ShieldPush unlockSequences.2.targetClass=FireLord unlockSequences.3.targetClass=IceWizard unlockSequences.4.targetClass=Rogue",
 			"AdventureManager+AdventureTools",
 			"CoroutineHandler",
 			"CampaignManager",
@@ -39,7 +39,7 @@ public static partial class Program
 			"MapManager",
 			"CameraManager _transform=1 targetTransform=1 playerTargets=1 cameraRotate=1 cameraPitch=1 cameraPosition=1 cameraPivot=1 cameraPivotXdelta=1 actualCamera=1 theCameras=1 theCameras.tag=MainCamera cameraAA=1 cameraV=1 ao=1 inventoryLight=1 maskCameras=1 rotationDelta=1 positionDelta=1 positionDeltaMenu=1 lastFocusTime=1",
 			"DayNightManager",
-			"CharacterClassSelect charButtons=4 classStats=4 keys=4 profilePics=4 genderSelectedCheckmarks=2 nameInput=:UIInputData nameInput.uiType=CharacterName _container=:UIContainer",
+			"CharacterClassSelect thumbnailCamera=:Camera colorClassFighter=2 colorClassFiremage=2 colorClassIceWizzard=2 colorClassRogue=2 charButtons=4 classStats=4 keys=4 profilePics=4 genderSelectedCheckmarks=2 nameInput=:UIInputData nameInput.uiType=CharacterName _container=:UIContainer",
 			"UIControllerDisplay id=0",
 			"UIAdvancedSearch searchOrder=6",
 			"UISettingsDisplay",
@@ -47,6 +47,9 @@ public static partial class Program
 			"UICharacterPanelMenu id=1",
 			"UIHintManager",
 			"UIEditorErrorPanel",
+			"UIItemDisplay widgetInfo=2 helpInfo=2",
+			"UIItemPickupPanel",
+			"UILoadout _slots=4 _slots.1.slotID=1 _slots.2.slotID=2 _slots.3.slotID=3 _attacks=4",
 		} },
 		{ "_Adventure", new[] {
 			"LevelManager marquee=:Renderer indicator=:Rigidbody,Renderer _groundMesh=:MeshFilter,Renderer tilePrefab=@Tile tileLavaPrefab=@Tile",
@@ -67,7 +70,7 @@ public static partial class Program
 			"UIItemPickupPanel",
 			"UIPlayerInfo",
 			"UICharacterDamageBorder",
-			"UISecondaryAttack",
+			"UISecondaryAttack _attackItems=4 _attackItems.infoIcons=2",
 			"UIHintManager",
 			"UIKeyManager _keys=5 keyColorsOff=5",
 			"UIDropInMessage",
@@ -98,7 +101,7 @@ public static partial class Program
 			"UIItemPickupPanel",
 			"UIPlayerInfo",
 			"UICharacterDamageBorder",
-			"UISecondaryAttack",
+			"UISecondaryAttack _attackItems=4 _attackItems.infoIcons=2",
 			"UIHintManager",
 			"UIKeyManager _keys=5 keyColorsOff=5",
 			"UIDropInMessage",
@@ -132,12 +135,15 @@ public static partial class Program
 		{ "ChestGold", "Prop+Chest+InteractiveObject+BoxCollider type=LOOT category=Chests chestType=Gold numberOfItems=2 objectType=Chest isTrigger=true size=3;3;3" },
 		{ "Ogre", "EnemyMarker enemyType=MINIBOSS enemyPrefab=@OgreBody card=:Renderer" }, { "OgreBody", "Rigidbody+CapsuleCollider+PhotonView+EnemyController tag=Enemy enemyName=OGRE xpMultiplier=14 awakeCollider=:SphereCollider awakeCollider.isTrigger=true awakeCollider.radius=3 _animator=:Animator,EnemyEventForwarder" },
 		{ "EnemyDisplay", "UIEnemyDisplay moveRoot=2 healthSlider=2 label=2 gameNames=2 panel=2 enemyDiffLevelUp=2 enemyDiffLevelDown=2" },
+		{ "ShieldPush", "CA_ShieldPush abilityType=ShieldPush manaCost=25 shieldPushEffect=@HeatWaveEffect" },
+		{ "Mannequins/Mannequin_Fighter_FEMALE", "CharMannequin" },
 		{ "NoKey", "Transform" }, { "KeyRed", "BoxCollider+InteractiveObject isTrigger=true size=2;2;2 objectType=Key_Red" },
 	};
 
 	// The animation clips' events that the game's code waits for (the motion itself is art): state -> "time Function [argument],...".
 	public static readonly Dictionary<string, string> clips = new Dictionary<string, string>
 	{
+		{ "Special Attacks.SpecialForcePush", "0.3 TriggerForcePush,0.8 CompletedForcePush" },
 		{ "Attack1", Swing("Attack1") }, { "Attack2", Swing("Attack2") }, { "Attack3", Swing("Attack3") },
 	};
 

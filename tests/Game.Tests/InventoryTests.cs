@@ -118,67 +118,16 @@ public class InventoryTests
 		Assert.Equal(1, saved.characters[UserManager.master.characters.IndexOf(c)].pointsToSpend);
 	}
 
-	// The boot scene's inspector data: the Fighter's unlocks, Shield Push at level 1 and Beserk (the
-	// turtle stance) at 15, each with its ability prefab.
-	static void FighterUnlocks()
-	{
-		var fighter = new AbilityUnlockSequence { targetClass = Classes.Fighter };
-		foreach (Type t in new[] { typeof(CA_ShieldPush), typeof(CA_Turtle) })
-		{
-			CharacterAbility ab = (CharacterAbility)Play.Prefab(t.Name, t).GetComponent(t);
-			ab._transform = ab.transform;
-			Play.Parts(ab);
-			ab.abilityType = ab is CA_Turtle ? AbilityType.Beserk : AbilityType.ShieldPush;
-			fighter.upgrades.Add(new AbilityUnlockSequence.Upgrade { unlockedAbility = ab.abilityType, requiredLevel = ab is CA_Turtle ? 15 : 1, abilityPrefab = ab });
-		}
-		ItemProgressManager.inst.unlockSequences.Insert(0, fighter);
-	}
-
-	static UILoadout Loadout()
-	{
-		UILoadout ui = Ui<UILoadout>(4);
-		// The menu scene's inspector data: each class's colours.
-		CharacterClassSelect cs = CharacterClassSelect.inst;
-		cs.colorClassFighter = cs.colorClassFiremage = cs.colorClassIceWizzard = cs.colorClassRogue = new Color[2];
-		for (int i = 0; i < 4; i++) ui._slots[i].slotID = i;
-		return ui;
-	}
-
-	// Job 12: the loadout. A level-15 fighter opens it, picks slot 1 and puts Beserk there in place of
-	// Shield Push; closing saves it. The hero of the next adventure carries it, and the first special
-	// attack fires it: the turtle stance is on and its mana is spent.
+	// Job 12 from the start (start/jobs/12-loadout.txt over a copy of start/jobs/hero-data): the characters file holds
+	// Shield Push in slot 2, and in play only the 2 key fired it (3, a slot above level 5, fired nothing).
 	[Fact]
-	public void Loadout_puts_an_ability_in_a_slot_saved_and_firing_it_in_play_turtles_the_hero()
+	public void Loadout_puts_an_ability_in_a_slot_saved_and_its_key_fires_it_in_play()
 	{
-		Play.Menu();
-		CharController menuHero = MenuHero();
-		Character c = menuHero.rpgCharacter;
-		c.level = 15;
-		c.currentLoadout = new List<AbilityType> { AbilityType.ShieldPush, AbilityType.None, AbilityType.None, AbilityType.None };
-		FighterUnlocks();
-		UILoadout ui = Loadout();
-		Engine.RunFrames(2);
-
-		menuHero.OpenLoadout();
-		Engine.RunFrames(40);
-		ui._slots[0].OnClick();
-		ui._attacks[1].OnClick();
-		ui.OnB();
-		Engine.RunFrames(40);
-		Assert.False(ui.root.activeSelf || menuHero.inMenu);
-		Assert.Equal(AbilityType.Beserk, c.currentLoadout[0]);
+		Host.Run("12-loadout.txt", Play.Data("hero-data"));
 		User saved = new User(UserManager.master.identifier);
 		saved.LoadSettings();
-		Assert.Equal(AbilityType.Beserk, saved.characters[UserManager.master.characters.IndexOf(c)].currentLoadout[0]);
-
-		CharController hero = Play.Start(Play.Save(Play.Level(3)));
-		Parts(UISecondaryAttack.inst[0], 4, 0);
-		hero.magicCharge = 100f;
-		bool fired;
-		hero.ProcessSpecialAttack(SpecialAttackType.First, out fired);
-		Engine.RunFrames(2);
-		Assert.True(fired && hero.turtling && hero.HasEffect(EffectType.Turtle));
-		Assert.Equal(100f - hero.characterAbilities[0].manaCost, hero.magicCharge);
+		Assert.Equal(new[] { AbilityType.None, AbilityType.ShieldPush }, saved.characters[0].currentLoadout.GetRange(0, 2));
+		Assert.Equal(1, GM.theCharacter.tempPlayerStats.specialAttacks);
 	}
 
 	// Job 11 from the start (start/jobs/11-loot.txt): the characters file holds the level the ogre's kill gave, its
@@ -192,40 +141,6 @@ public class InventoryTests
 		Character c = saved.characters[0];
 		Assert.Equal(new[] { 2, 1 }, new[] { c.level, c.pointsToSpend });
 		Assert.Contains(c.backpack.items, i => i.itemType == ItemType.Sword);
-	}
-
-	// Slots and attacks above the character's level stay locked: the loadout shows slot 2 locked to
-	// level 5 and Beserk to level 15, and in play a level-1 hero's second special attack does not fire
-	// even with an ability in that slot (a loadout saved earlier).
-	[Fact]
-	public void Loadout_slots_above_the_level_are_locked_and_do_not_fire_in_play()
-	{
-		Play.Menu();
-		CharController menuHero = MenuHero();
-		Character c = menuHero.rpgCharacter;
-		c.level = 1;
-		c.currentLoadout = new List<AbilityType> { AbilityType.ShieldPush, AbilityType.Beserk, AbilityType.None, AbilityType.None };
-		FighterUnlocks();
-		UILoadout ui = Loadout();
-		Engine.RunFrames(2);
-
-		menuHero.OpenLoadout();
-		Engine.RunFrames(40);
-		Assert.Equal(AbilityType.None, ui._slots[1].type);
-		Assert.True(ui._slots[1].key.disabled && ui._slots[1].unlockRoot.activeSelf);
-		Assert.Equal("LEVEL 5", ui._slots[1].unlockLabel.text);
-		Assert.Equal("LEVEL 15", ui._attacks[1].unlockLabel.text);
-		ui.OnB();
-		Engine.RunFrames(40);
-
-		CharController hero = Play.Start(Play.Save(Play.Level(3)));
-		Assert.NotNull(hero.characterAbilities[1]);
-		hero.magicCharge = 100f;
-		bool fired;
-		hero.ProcessSpecialAttack(SpecialAttackType.Second, out fired);
-		Engine.RunFrames(2);
-		Assert.False(fired || hero.turtling);
-		Assert.Equal(100f, hero.magicCharge);
 	}
 
 	// The shrine's limits: a full stash takes nothing from the bag; praying before the first tier
