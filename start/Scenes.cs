@@ -24,7 +24,7 @@ public static partial class Program
 			"MusicManager musicTracks=3 musicThemes=2",
 			"ThemeManager themes=1 themes.meshMaterials=3 themes.meshMaterials.blocks=1",
 			"HintManager",
-			"ItemProgressManager _cachedItems=@SwordSteelShort,@ShieldWoodRound,@SwordFireLord,@Axe,@Club,@Crossbow,@Bow,@Helmet,@Chest,@Shoulders,@Boots,@Gloves,@Hammer,@Spear,@Greatsword,@FireStaff,@FrostStaff,@Daggers,@ShortSwords,@Hatchet,@DragonRing,@Shuriken,@Crystal,@Wand,@Tome itemRarityColors=5 itemRarityTextColors=5 difficultyCurve=0:1,50:1 strengthCurve=0:0,50:100 defenseCurve=0:0,50:100 luckCurve=0:0,50:100 enduranceCurve=0:0,50:100 damageCurve=0:2,50:100 requirementCurve=0:1,50:100 enemyHealthCurveLow=0:5,50:500 enemyHealthCurveMedium=0:10,50:1000 enemyHealthCurveHigh=0:20,50:2000 enemyDamageCurveLow=0:2,50:100 enemyDamageCurveMedium=0:4,50:200 enemyDamageCurveHigh=0:6,50:300 unlockSequences=5 unlockSequences.upgrades=1 unlockSequences.1.targetClass=Fighter unlockSequences.1.upgrades.0.unlockedAbility=ShieldPush unlockSequences.1.upgrades.0.abilityPrefab=@ShieldPush unlockSequences.2.targetClass=FireLord unlockSequences.3.targetClass=IceWizard unlockSequences.4.targetClass=Rogue",
+			"ItemProgressManager _cachedItems=@SwordSteelShort,@ShieldWoodRound,@SwordFireLord,@Axe,@Club,@Crossbow,@Bow,@Helmet,@Chest,@Shoulders,@Boots,@Gloves,@Hammer,@Spear,@Greatsword,@FireStaff,@FrostStaff,@Daggers,@ShortSwords,@Hatchet,@DragonRing,@Shuriken,@Crystal,@Wand,@Tome itemRarityColors=5 itemRarityTextColors=5 difficultyCurve=0:1,50:1 strengthCurve=0:0,50:100 defenseCurve=0:0,50:100 luckCurve=0:0,50:100 enduranceCurve=0:0,50:100 damageCurve=0:2,50:100 requirementCurve=0:1,50:100 enemyHealthCurveLow=0:5,50:500 enemyHealthCurveMedium=0:10,50:1000 enemyHealthCurveHigh=0:20,50:2000 enemyDamageCurveLow=0:2,50:100 enemyDamageCurveMedium=0:4,50:200 enemyDamageCurveHigh=0:6,50:300 shrineGoldThresholds=0:1000,50:1000 rewardStages=1 rewardStages.stage=Bronze rewardStages.gifts=StatPoint,HealthIncrease,ThreeDragonTickets rewardStages.chances=100,100,100 unlockSequences=5 unlockSequences.upgrades=1 unlockSequences.1.targetClass=Fighter unlockSequences.1.upgrades.0.unlockedAbility=ShieldPush unlockSequences.1.upgrades.0.abilityPrefab=@ShieldPush unlockSequences.2.targetClass=FireLord unlockSequences.3.targetClass=IceWizard unlockSequences.4.targetClass=Rogue",
 			"AdventureManager+AdventureTools",
 			"CoroutineHandler",
 			"CampaignManager",
@@ -49,6 +49,8 @@ public static partial class Program
 			"UIEditorErrorPanel",
 			"UIItemDisplay widgetInfo=2 helpInfo=2",
 			"UIItemPickupPanel",
+			"UIAlertBox container=:UIContainer buttonCancel=:UIControllerKeys buttonConfirm=:UIControllerKeys buttonCancelLabel=:UILabel^buttonCancel buttonOKLabel=:UILabel^buttonConfirm",
+			"UILootShrine inventoryContainer=:UIContainer stashContainer=:UIContainer giftContainer=:UIContainer inventoryIcons=20 stashIcons=28 giftIcons=3 inventoryLines=2 inventoryCards=2 rewardInfoLabels=4 attributeLabel=4 optionButtonRoots=3 optionLabels=2 cycleCharacterButtons=4 inventoryCards.roots=2 rewardStageText=NONE,BRONZE,SILVER,GOLD,PLATINUM noBagRewardStageText=NONE,BRONZE,SILVER,GOLD,PLATINUM",
 			"UILoadout _slots=4 _slots.1.slotID=1 _slots.2.slotID=2 _slots.3.slotID=3 _attacks=4",
 		} },
 		{ "_Adventure", new[] {
