@@ -27,12 +27,10 @@ public class DragonCampaignDungeonTests
 		Assert.Equal(GameState.Editor, GM.inst.state);
 	}
 
-	// The adventure scene after a load: its prefabs placed, continue pressed on the loading screen,
-	// frames run until the hero stands in the level.
+	// The adventure scene after a load: continue pressed on the loading screen, frames run until the hero stands in the level.
 	static void PlayLoaded()
 	{
 		Assert.True(Host.RunUntil(() => Application.loadedLevelName == "_Adventure" && LevelManager.inst != null, 300));
-		typeof(Play).GetMethod("LevelParts", Any).Invoke(null, null);
 		Assert.True(Host.RunUntil(() => GM.inst.state == GameState.Game && GM.inst.waitForInput, 600));
 		Input.SetKey(KeyCode.Space, true);
 		Engine.RunFrame();
