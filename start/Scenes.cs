@@ -117,7 +117,7 @@ public static partial class Program
 	};
 
 	// The prefabs that the game loads or instantiates by name (Resources.Load, PhotonNetwork.Instantiate): path -> an
-	// entry "Script[+Script...] [field=value ...]" as a scene's (tag=T sets the object's tag), art and audio blank.
+	// entry "Script[+Script...] [field=value ...]" as a scene's (tag=T, layer=N set the object's), art and audio blank.
 	public static readonly Dictionary<string, string> prefabs = new Dictionary<string, string>
 	{
 		{ "SignAdventure", Use + "MenuAdventure" }, { "SignCustomise", Use + "MenuCustomise" }, { "SignCreate", Use + "MenuEditor" }, { "SignOnline", Use + "MenuOnline" },
