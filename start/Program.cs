@@ -53,6 +53,7 @@ public static partial class Program
 		Engine.sceneNames = new List<string>(scenes.Keys).ToArray();
 		Engine.sceneLoader = Place;
 		Engine.prefabFiller = FillPrefab;
+		foreach (var c in clips) Engine.clipEvents[Animator.StringToHash(c.Key)] = c.Value;
 		Engine.LoadScene(Engine.sceneNames[0]);
 	}
 
@@ -108,6 +109,8 @@ public static partial class Program
 			else if (v != null) Set(v, p[1], value, g);
 			return;
 		}
+		// "field=none": left empty in the inspector (a destroyed object, which the game's code reads as null).
+		if (value == "none") { var e = new GameObject(f.Name); UnityEngine.Object.DestroyImmediate(e); f.SetValue(o, f.FieldType == typeof(GameObject) ? (object)e : e.transform); return; }
 		// "field=-:Script": a part that starts inactive (a panel the game switches on later).
 		if (value.StartsWith("-:")) { object v = Part(f.FieldType, f.Name, value.Substring(2), g, o); f.SetValue(o, v); (v as GameObject ?? ((Component)v).gameObject).SetActive(false); return; }
 		bool many = f.FieldType.IsArray || typeof(System.Collections.IList).IsAssignableFrom(f.FieldType);
@@ -208,7 +211,7 @@ public static partial class Program
 		return list;
 	}
 
-	// A prefab that the game loads by name: the prefab table's entry, its scripts added and its values set as a scene's.
+	// A prefab that the game loads by name: the prefab table's entry, its scripts added and its values set as a scene's (tag=T, layer=N on the object).
 	static bool FillPrefab(string path, GameObject g)
 	{
 		string entry;
@@ -220,7 +223,7 @@ public static partial class Program
 		for (int i = 1; i < w.Length; i++)
 		{
 			string[] kv = w[i].Split('=');
-			if (kv[0] == "tag") g.tag = kv[1];
+			if (kv[0] == "tag" || kv[0] == "layer") Set(g, kv[0], kv[1], g);
 			else foreach (Type t in types) Set(g.GetComponent(t), kv[0], kv[1], g);
 		}
 		foreach (Type t in types) Engine.FillSerializedFields(g.GetComponent(t));
