@@ -62,7 +62,7 @@ public static partial class Program
 		Console.WriteLine("scene " + scene);
 		string[] entries;
 		if (!scenes.TryGetValue(scene, out entries)) { Console.WriteLine("no such scene: " + scene); return; }
-		var placed = new Dictionary<string, GameObject>();
+		placed.Clear();
 		foreach (string entry in entries)
 		{
 			string[] w = entry.Split(' ');
@@ -86,6 +86,9 @@ public static partial class Program
 		}
 	}
 
+	// The scene's objects placed so far, by name.
+	static readonly Dictionary<string, GameObject> placed = new Dictionary<string, GameObject>();
+
 	// A scene value: "field=value", "field=N" (a list or array of N blank entries), "field=@Script" (a
 	// prefab holding that script); "field.sub=value" sets sub on each entry of field.
 	static void Set(object o, string path, string value, GameObject g)
@@ -95,8 +98,12 @@ public static partial class Program
 		// "list.N.sub=value": entry N of a list.
 		if (o is System.Collections.IList && int.TryParse(p[0], out index)) { Set(((System.Collections.IList)o)[index], p[1], value, g); return; }
 		var f = o.GetType().GetField(p[0]);
-		var prop = f == null && p.Length == 1 ? o.GetType().GetProperty(p[0]) : null;
-		if (prop != null) prop.SetValue(o, Value(prop.PropertyType, value));
+		var prop = f == null ? o.GetType().GetProperty(p[0]) : null;
+		// "part.transform.localScale=x;y;z", "part.mesh.vertices=...": through a property to its value's own.
+		if (prop != null && p.Length > 1) { Set(prop.GetValue(o), p[1], value, g); return; }
+		// A field of another script on the same object (a button's own response type beside its keys).
+		if (f == null && prop == null && o is Component && Holder(((Component)o).gameObject, p[0]) != null) { Set(Holder(((Component)o).gameObject, p[0]), path, value, g); return; }
+		if (prop != null) prop.SetValue(o, prop.PropertyType.IsArray ? Values(prop.PropertyType, value, g) : Value(prop.PropertyType, value));
 		if (f == null) return;
 		if (p.Length > 1)
 		{
@@ -106,12 +113,24 @@ public static partial class Program
 			else if (v != null) Set(v, p[1], value, g);
 			return;
 		}
+		// "list=>Script.Method[(field,...)]": an inspector callback (NGUI's onClick...) to Method of that script on the object holding
+		// the list, else on the scene's object of that name; its arguments are those fields of the object's scripts.
+		if (value.StartsWith(">"))
+		{
+			string[] m = value.Substring(1).TrimEnd(')').Split('.', '(', ',');
+			GameObject own = ((Component)o).gameObject;
+			var d = new EventDelegate((MonoBehaviour)(own.GetComponent(Script(m[0])) ?? placed[m[0]].GetComponent(Script(m[0]))), m[1]);
+			d.parameters = Array.ConvertAll(m[2..], a => new EventDelegate.Parameter(Holder(own, a), a));
+			f.SetValue(o, new List<EventDelegate> { d });
+			return;
+		}
 		// "field=-:Script": a part that starts inactive (a panel the game switches on later).
 		if (value.StartsWith("-:")) { object v = Part(f.FieldType, f.Name, value.Substring(2), g, o); f.SetValue(o, v); (v as GameObject ?? ((Component)v).gameObject).SetActive(false); return; }
 		bool many = f.FieldType.IsArray || typeof(System.Collections.IList).IsAssignableFrom(f.FieldType);
 		int n = 0;
-		if (many && !int.TryParse(value, out n)) { f.SetValue(o, Values(f.FieldType, value, g)); return; }
-		f.SetValue(o, value.StartsWith("@") ? Prefab(f.FieldType, f.Name, value.Substring(1)) : value.StartsWith(":") ? Part(f.FieldType, f.Name, value.Substring(1), g, o) : many ? Many(f.FieldType, n, g)
+		string[] nu = value.Split('^');
+		if (many && !int.TryParse(nu[0], out n)) { f.SetValue(o, Values(f.FieldType, value, g)); return; }
+		f.SetValue(o, value.StartsWith("@") ? Prefab(f.FieldType, f.Name, value.Substring(1)) : value.StartsWith(":") ? Part(f.FieldType, f.Name, value.Substring(1), g, o) : many ? Many(f.FieldType, n, g, nu.Length > 1 ? (System.Collections.IList)o.GetType().GetField(nu[1]).GetValue(o) : null)
 			: Value(f.FieldType, value));
 	}
 
@@ -133,6 +152,7 @@ public static partial class Program
 	static object Value(Type type, string value)
 	{
 		if (type.IsEnum) return Enum.Parse(type, value);
+		if (type == typeof(LayerMask)) return (LayerMask)int.Parse(value);
 		if (type == typeof(Vector3)) { string[] v = value.Split(';'); return new Vector3(Float(v[0]), Float(v[1]), Float(v[2])); }
 		if (type == typeof(AnimationCurve)) return new AnimationCurve(Array.ConvertAll(value.Split(','), k => new Keyframe(Float(k.Split(':')[0]), Float(k.Split(':')[1]))));
 		return Convert.ChangeType(value, type, CultureInfo.InvariantCulture);
@@ -163,8 +183,9 @@ public static partial class Program
 		return type == typeof(GameObject) ? child : type == typeof(Transform) ? child.transform : (object)child.GetComponent(type);
 	}
 
-	// A list or array field given as a count: that many blank entries, objects as children of the scene object, assets (clips) blank.
-	static object Many(Type type, int n, GameObject g)
+	// A list or array field given as a count: that many blank entries, objects as children of the scene object (or "N^list": each
+	// a child of that list's entry of its index, as a camera rig's parts nest), assets (clips) blank.
+	static object Many(Type type, int n, GameObject g, System.Collections.IList under)
 	{
 		Type e = type.IsArray ? type.GetElementType() : type.GetGenericArguments()[0];
 		var list = type.IsArray ? (System.Collections.IList)Array.CreateInstance(e, n) : (System.Collections.IList)Activator.CreateInstance(type);
@@ -173,7 +194,7 @@ public static partial class Program
 			object v = e.IsValueType ? Activator.CreateInstance(e) : null;
 			if (typeof(Component).IsAssignableFrom(e) || e == typeof(GameObject))
 			{
-				var child = Engine.NewChild(e.Name + i, g);
+				var child = Engine.NewChild(e.Name + i, under == null ? g : ((Component)under[Math.Min(i, under.Count - 1)]).gameObject);
 				v = e == typeof(GameObject) ? child : e == typeof(Transform) ? child.transform : (object)child.AddComponent(e);
 				if (v is MonoBehaviour) Engine.FillSerializedFields((Component)v);
 			}
@@ -200,6 +221,14 @@ public static partial class Program
 		}
 		foreach (Type t in types) Engine.FillSerializedFields(g.GetComponent(t));
 		return true;
+	}
+
+	// The script on an object that has this field (a game or engine script).
+	static Component Holder(GameObject g, string field)
+	{
+		foreach (var a in new[] { typeof(GM).Assembly, typeof(Engine).Assembly })
+			foreach (Type t in a.GetTypes()) if (typeof(Component).IsAssignableFrom(t) && t.GetField(field) != null && g.GetComponent(t) != null) return g.GetComponent(t);
+		return null;
 	}
 
 	static Type Script(string name)

@@ -20,7 +20,7 @@ public static partial class Program
 			"IC",
 			"PropManager",
 			"EnemyManager",
-			"SoundManager menuSfxClips=7",
+			"SoundManager menuSfxClips=7 sfxClips=17",
 			"MusicManager musicTracks=3",
 			"ThemeManager themes=1 themes.meshMaterials=3 themes.meshMaterials.blocks=1",
 			"HintManager",
@@ -48,15 +48,16 @@ public static partial class Program
 			"UIHintManager",
 		} },
 		{ "_Adventure", new[] {
-			"LevelManager marquee=:Renderer indicator=:Rigidbody,Renderer _groundMesh=:MeshFilter,Renderer",
+			"LevelManager sculptInfoOption=3 marquee=:Renderer indicator=:Rigidbody,Renderer _groundMesh=:MeshFilter,Renderer,BoxCollider _groundMesh.tag=Ground _groundMesh.mesh.vertices=-0.5;0;-0.5,0.5;0;0.5 _groundMesh.transform.localScale=40;1;40 _groundMesh.size=1;0;1 tilePrefab=@Tile",
 			"UIManager editorStatusPanel=:UITogglePanel",
 			"LevelTriggerManager",
 			"MarkerManager",
 			"NPCManager",
 			"PoolManager",
 			"FileIOManager",
+			"UIControllerKeys+UIControllerEditMode name=Sculpt editMode=Design subMode=Sculpt onClick=>LevelManager.SetCurrentEditMode(editMode,subMode)",
 			"FileIOPublish+UIContainer difficultyColors=5 diffButtons=4 adventureNameField=:UIInputData playerNameField=:UIInputData adventureDescField=:UIInputData",
-			"CameraManager _transform=1 targetTransform=1 playerTargets=2 cameraRotate=2 cameraPitch=2 cameraPosition=2 cameraPivot=2 cameraPivotXdelta=2 actualCamera=2 theCameras=2 theCameras.tag=MainCamera cameraAA=2 cameraV=2 ao=2 inventoryLight=2 maskCameras=2 rotationDelta=2 positionDelta=2 positionDeltaMenu=2 zoomPositionDelta=2 zoomRotationDelta=2 lastFocusTime=2",
+			"CameraManager _transform=1 targetTransform=1 playerTargets=2 cameraRotate=2^_transform cameraPitch=2^cameraRotate cameraPosition=2^cameraPitch cameraPivot=2^cameraPosition cameraPivotXdelta=2 actualCamera=2^cameraPivot theCameras=2^actualCamera theCameras.tag=MainCamera cameraPivot.localPosition=0;0;-12 cameraAA=2 cameraV=2 ao=2 inventoryLight=2 maskCameras=2 rotationDelta=50;0;0,50;0;0 positionDelta=2 positionDeltaMenu=2 zoomPositionDelta=2 zoomRotationDelta=2 lastFocusTime=2",
 			"DayNightManager",
 			"UIEditorStats",
 			"UIControllerDisplay id=0",
@@ -72,7 +73,8 @@ public static partial class Program
 			"UIDropInMessage",
 			"UIPlayerArrow id=0",
 			"UIPlayerArrow id=1",
-			"UIAlertBox container=:UIContainer buttonCancel=:UIControllerKeys buttonConfirm=:UIControllerKeys buttonCancelLabel=:UILabel^buttonCancel buttonOKLabel=:UILabel^buttonConfirm",
+			"UIAlertBox container=:UIContainer buttonCancel=:UIControllerKeys,UIAlertBoxOptions buttonConfirm=:UIControllerKeys,UIAlertBoxOptions buttonConfirm.alertResponseType=OK buttonCancelLabel=:UILabel^buttonCancel buttonOKLabel=:UILabel^buttonConfirm",
+			"UICreatorDashboard _campaigns=1 _campaigns.adventures=5 firstHelpKey=:UIControllerKeys firstHelpKey.onClick=>UICreatorDashboard.CloseFirstHelp",
 			"UIGameOverPanel container=:UIContainer characterStats=4 characterStatsTotal=:UIGameOverCharacterStat ugcInfo=2 table=:UITableCentre closeButtonKey=:UIControllerKeys rateGood=:UIControllerKeys rateBad=:UIControllerKeys rateNeutral=:UIControllerKeys rateReport=:UIControllerKeys rateComment=:UIControllerKeys buttonFavourites=:UIControllerKeys buttonFavouriteAdventure=:UIControllerKeys buttonTags=:UIControllerKeys",
 			"UITagManager _containter=:UIContainer tags=3 selectedTags=3",
 			"UICommentAdventure container=:UIContainer reportDescField=:UIInputData reportItems=4 downRouteKeys=2",
@@ -116,6 +118,7 @@ public static partial class Program
 		{ "SignAdventure", Use + "MenuAdventure" }, { "SignCustomise", Use + "MenuCustomise" }, { "SignCreate", Use + "MenuEditor" }, { "SignOnline", Use + "MenuOnline" },
 		{ "SignDragon", "Animation" }, { "SignSparring", "Animation" }, { "SignShrine", "Animation" }, { "DragonTeleporter", Use + "MenuDragon" }, { "LootShrine", Use + "LootShrinePillar" },
 		{ "playerHut/CharacterMenu", Use + "MenuSwitchCharacter" }, { "playerHut/BackPack", Use + "InventoryBag" }, { "playerHut/Loadout", Use + "LoadoutBook" },
+		{ "Tile", "Tile+BoxCollider tag=Tile center=0;0.5;0" },
 		{ "Player_Fighter", Hero }, { "Player_Fighter_Female", Hero }, { "Player_FireLord", Hero }, { "Player_FireLord_Female", Hero },
 		{ "Player_IceWizard", Hero }, { "Player_IceWizard_Female", Hero }, { "Player_Rogue", Hero }, { "Player_Rogue_Female", Hero },
 		{ "SwordSteelShort", "ItemVisual itemType=Sword" + Look }, { "ShieldWoodRound", "ItemVisual itemType=Shield" + Look }, { "SwordFireLord", "ItemVisual itemType=Sword" }, { "Axe", "ItemVisual itemType=Axe" + Look }, { "Club", "ItemVisual itemType=Club" + Look },
@@ -133,5 +136,5 @@ public static partial class Program
 	const string Look = " validRarities=Junk,Common,Rare,Extraordinary,Legendary";
 
 	// A hero's body: the networked character, its collider and body, its own parts (hands, splash) blank.
-	const string Hero = "Rigidbody+CapsuleCollider+PhotonView+CharController tag=Player fireSwordActive=false _splash=:WaterSplash";
+	const string Hero = "Rigidbody+CapsuleCollider+PhotonView+CharController tag=Player isGroundedMask=513 fireSwordActive=false _splash=:WaterSplash";
 }

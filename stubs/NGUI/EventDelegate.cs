@@ -9,7 +9,17 @@ public class EventDelegate
 
 	public MonoBehaviour target;
 	public string methodName;
+	// The method's arguments: each the value of a field of an object (as the inspector links them).
+	public Parameter[] parameters = new Parameter[0];
 	Callback mCallback;
+
+	public class Parameter
+	{
+		public Object obj;
+		public string field;
+		public Parameter(Object obj, string field) { this.obj = obj; this.field = field; }
+		public object value { get { return obj.GetType().GetField(this.field).GetValue(obj); } }
+	}
 
 	public EventDelegate(Callback call) { mCallback = call; }
 
@@ -25,9 +35,13 @@ public class EventDelegate
 		if (target == null || string.IsNullOrEmpty(methodName)) return false;
 		MethodInfo m = null;
 		for (System.Type t = target.GetType(); t != null && m == null; t = t.BaseType)
-			m = t.GetMethod(methodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, System.Type.EmptyTypes, null);
+			foreach (MethodInfo c in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+				if (c.Name == methodName && c.GetParameters().Length >= parameters.Length && (c.GetParameters().Length == parameters.Length || c.GetParameters()[parameters.Length].IsOptional)) { m = c; break; }
 		if (m == null) return false;
-		m.Invoke(target, null);
+		// Arguments the inspector leaves out take their defaults.
+		object[] args = System.Array.ConvertAll(m.GetParameters(), p => p.Position < parameters.Length ? parameters[p.Position].value : p.DefaultValue);
+		// The called method's own exception, as a direct call would throw it.
+		try { m.Invoke(target, args.Length == 0 ? null : args); } catch (TargetInvocationException e) { System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw(); }
 		return true;
 	}
 

@@ -366,6 +366,7 @@ namespace UnityEngine
 			Time.timeScale = 1f;
 			Time.frameCount = 0;
 			Input.Reset();
+			Resources.Reset();
 		}
 	}
 }

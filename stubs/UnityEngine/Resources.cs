@@ -44,6 +44,9 @@ namespace UnityEngine
 			return go;
 		}
 
+		// A new world starts with the prefabs as the host holds them (what a test changed on one does not outlive it).
+		internal static void Reset() { cache.Clear(); }
+
 		public static void UnloadAsset(Object assetToUnload)
 		{
 			foreach (string key in cache.Where(p => p.Value == assetToUnload).Select(p => p.Key).ToList()) cache.Remove(key);

@@ -96,22 +96,28 @@ public class EditorTests
 		return g.GetComponent<Collider>();
 	}
 
-	// Job 21: from the menu the editor opens on the creator dashboard with a new empty adventure;
-	// Quit, answered YES, goes back to the menu.
+	// What the user reads while a job's lines run from the start (Host.Run): the start's output.
+	internal static string Run(string job, string data = null)
+	{
+		TextWriter was = System.Console.Out;
+		StringWriter seen = new StringWriter();
+		System.Console.SetOut(seen);
+		try { Host.Run(job, data); }
+		finally { System.Console.SetOut(was); }
+		return seen.ToString();
+	}
+
+	// Job 21: the create sign opens the editor on the dashboard with a new empty adventure; Quit asks,
+	// NO stays, YES goes home.
 	[Fact]
 	public void The_editor_opens_on_the_dashboard_and_quits_to_the_menu()
 	{
-		EnterEditor();
-		Assert.Equal(GameState.Editor, GM.inst.state);
-		Assert.True(UICreatorDashboard.inst._root.activeSelf);
-		Adventure a = AdventureManager.inst.currentAdventure;
-		Assert.True(a != AdventureManager.inst.empty && a.id.Length > 0 && a.id != "default");
-		Assert.Empty(MeshBuilder.inst._tiles);
-
-		FileIOManager io = Object.FindObjectOfType<FileIOManager>();
-		io.ExitToMenu();
-		UIAlertBox.inst.ReturnChoice(true);
-		Assert.True(Host.RunUntil(() => Application.loadedLevelName == "_Menu", 300));
+		string seen = Run("21-editor.txt");
+		Assert.Contains("screen currentRank: [999999]YOU ARE CURRENTLY UN-RANKED", seen);
+		Assert.Contains("0 TOTAL TILES", seen);
+		Assert.Contains("screen message: ARE YOU SURE YOU WANT TO QUIT THE ACK?", seen);
+		Assert.Equal(2, seen.Split("scene _Menu").Length - 1);
+		Assert.Equal("_Menu", Application.loadedLevelName);
 	}
 
 	// Job 22: a click on the ground raises a ground tile, in water mode a water tile, in lava mode
