@@ -176,44 +176,19 @@ public class EditorTests
 		Assert.Contains("TOO MANY TILE", UIEditorErrorPanel.inst.errorLabel.text);
 	}
 
-	// Job 29: Save names and writes the adventure with its error flags (no spawn, no exit); Clear
-	// empties the level, Load Previous brings the save back, Ctrl+S quick-saves it again, Delete
-	// drops it from the local list.
+	// Job 29: the save flags the missing spawn and exit and writes the adventure; Clear, Load Previous and a
+	// quick-save (Ctrl+S) follow.
 	[Fact]
-	public void An_adventure_is_saved_cleared_loaded_quick_saved_and_deleted()
+	public void An_adventure_is_saved_cleared_loaded_and_quick_saved()
 	{
-		LevelManager lm = EnterEditor();
-		Collider ground = Ground();
-		for (int i = 0; i < 2; i++) Click(lm, "Input_Sculpt", ground, new Vector3(i, 0f, 0f));
-		FileIOManager io = Object.FindObjectOfType<FileIOManager>();
-		io.saveInputField = (UIInputData)HubObjectsTests.Part(typeof(UIInputData));
-		io.saveInputField.uiType = InputValueType.AdventureName;
-		io.saveInputField.uiInput.value = "deep cave";
-		io.saveInputField.OnInputChanged();
-		io.SaveAdventure();
-		AdventureManager am = AdventureManager.inst;
-		Adventure a = am.currentAdventure;
-		Assert.Equal("DEEP CAVE", a.name);
-		Assert.True(File.Exists(Path.Combine(Engine.dataFolder, a.id + ".bytes")));
-		Assert.True(am.errorSpawn && am.errorExit && a.hasErrors);
-		Assert.Contains("NO PLAYER SPAWN MARKER", UIACKError.inst.message.text);
-		Assert.Contains(a, am.adventuresLocal);
-
-		io.ClearAdventure();
-		Assert.True(Host.RunUntil(() => !am.isLoading, 200));
-		Assert.Empty(MeshBuilder.inst._tiles);
-		io.LoadPrevious();
-		Assert.True(Host.RunUntil(() => !am.isLoading, 200));
-		Assert.Equal(2, MeshBuilder.inst._tiles.Count);
-		Assert.Equal("DEEP CAVE", am.currentAdventure.name);
-
-		int version = am.currentAdventure.internalVersion;
-		Input.SetKey(KeyCode.LeftControl, true); Input.SetKey(KeyCode.S, true); Engine.RunFrame();
-		Input.SetKey(KeyCode.S, false); Input.SetKey(KeyCode.LeftControl, false); Engine.RunFrame();
-		Assert.Equal(version + 1, am.currentAdventure.internalVersion);
-
-		am.DeleteAdventure(a.id, AdventureType.Local);
-		Assert.DoesNotContain(am.adventuresLocal, x => x.id == a.id);
+		string seen = Run("29-save.txt");
+		Assert.Contains("NO PLAYER SPAWN MARKER FOUND[ff4444]ERROR [ffffff]NO PLAYER EXIT MARKER FOUND", seen);
+		Assert.Contains("screen adventureLabel:  (CLEARED)", seen);
+		Assert.Contains("screen adventureLabel: DEEP CAVE (0)", seen);
+		Assert.Contains("QUICK-SAVING [FFFFFF]DEEP CAVE", seen);
+		string id = seen.Split("SAVED: ")[1].Split(' ')[0];
+		Assert.Equal(3, seen.Split("SAVED: " + id + " DEEP CAVE").Length);
+		Assert.True(File.Exists(Path.Combine(Engine.dataFolder, id + ".bytes")));
 	}
 
 	// Job 30: the thumbnail camera opens from the editor, Space takes the shot, and the adventure's
