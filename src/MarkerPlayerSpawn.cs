@@ -4,17 +4,20 @@ using System.Collections.Generic;
 /// <summary>
 /// The level's player spawn, a hidden prop. Its arrows give the players' facing (0) and the
 /// camera's yaw (1); its event lists fire when play starts and when a player respawns here.
-/// Only the placed spawn (OnPlaced) is the current one, never the editor preview.
+/// Only the placed spawn (OnPlaced) is the current one, never the editor preview; before one is
+/// placed, inst is the first preview, whose lists the prop panel shows.
 /// </summary>
 public class MarkerPlayerSpawn : Marker
 {
 	public static MarkerPlayerSpawn inst;
 	public static Prop currentProp;
 
-	/// <summary>The current spawn marker; the same object as inst.</summary>
-	public static MarkerPlayerSpawn currentMarker
+	/// <summary>The current (placed) spawn marker.</summary>
+	public static MarkerPlayerSpawn currentMarker;
+
+	void Awake()
 	{
-		get { return inst; }
+		if (inst == null) inst = this;
 	}
 
 	/// <summary>The marker that holds the spawn's event lists, which is the marker itself.</summary>
@@ -78,7 +81,7 @@ public class MarkerPlayerSpawn : Marker
 	/// <summary>Sent by PropManager when the prop is placed or loaded.</summary>
 	void OnPlaced()
 	{
-		inst = this;
+		inst = currentMarker = this;
 		currentProp = GetComponent<Prop>();
 	}
 
@@ -94,9 +97,10 @@ public class MarkerPlayerSpawn : Marker
 
 	void Release()
 	{
-		if (inst == this)
+		if (inst == this) inst = null;
+		if (currentMarker == this)
 		{
-			inst = null;
+			currentMarker = null;
 			currentProp = null;
 		}
 	}

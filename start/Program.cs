@@ -81,7 +81,7 @@ public static partial class Program
 			for (int i = 1; i < w.Length; i++)
 			{
 				string[] kv = w[i].Split('=');
-				foreach (Type t in types) Set(g.GetComponent(t), kv[0], kv[1], g);
+				Set(g.GetComponent(types[0]), kv[0], kv[1], g);
 			}
 		}
 	}
@@ -162,6 +162,8 @@ public static partial class Program
 	// named blank parts the code looks up in it, its fields filled as a scene's are.
 	static object Prefab(Type type, string name, string spec)
 	{
+		// An asset that is no object (a material, a clip): the blank one of that name.
+		if (type != typeof(GameObject) && !typeof(Component).IsAssignableFrom(type)) return Resources.Load(spec, type);
 		string[] w = spec.Split('/');
 		if (prefabs.ContainsKey(w[0])) { name = w[0]; w[0] = ""; }
 		Type script = w[0] == "" ? typeof(GameObject) : typeof(GM).Assembly.GetType(w[0]);
@@ -217,17 +219,18 @@ public static partial class Program
 		{
 			string[] kv = w[i].Split('=');
 			if (kv[0] == "tag") g.tag = kv[1];
-			else foreach (Type t in types) Set(g.GetComponent(t), kv[0], kv[1], g);
+			else if (kv[0] == "layer") g.layer = LayerMask.NameToLayer(kv[1]);
+			else Set(g.GetComponent(types[0]), kv[0], kv[1], g);
 		}
 		foreach (Type t in types) Engine.FillSerializedFields(g.GetComponent(t));
 		return true;
 	}
 
-	// The script on an object that has this field (a game or engine script).
+	// The script on an object that has this field or property (a game or engine script).
 	static Component Holder(GameObject g, string field)
 	{
 		foreach (var a in new[] { typeof(GM).Assembly, typeof(Engine).Assembly })
-			foreach (Type t in a.GetTypes()) if (typeof(Component).IsAssignableFrom(t) && t.GetField(field) != null && g.GetComponent(t) != null) return g.GetComponent(t);
+			foreach (Type t in a.GetTypes()) if (typeof(Component).IsAssignableFrom(t) && (t.GetField(field) ?? (object)t.GetProperty(field)) != null && g.GetComponent(t) != null) return g.GetComponent(t);
 		return null;
 	}
 

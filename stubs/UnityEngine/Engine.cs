@@ -317,6 +317,9 @@ namespace UnityEngine
 			if (!typeof(Object).IsAssignableFrom(t) || t.IsAbstract || t == typeof(Object)) return null;
 			if (t.Assembly != typeof(Object).Assembly)
 			{
+				// The object's own script of that type; a prefab links to no scene object.
+				if (owner.GetComponent(t) != null) return owner.GetComponent(t);
+				if (!owner.inScene) return null;
 				foreach (GameObject g in objects) if (!g.dead) foreach (Component c in g.components) if (c.GetType() == t) return c;
 				return null;
 			}

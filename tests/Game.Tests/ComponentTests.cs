@@ -147,27 +147,6 @@ public class ComponentTests
 	}
 
 	[Fact]
-	public void PlayerSpawnPlacedInTheEditorIsWherePlayStarts()
-	{
-		LevelManager lm = Editor();
-		Prop spawn = MarkerPrefab("PlayerSpawn", typeof(MarkerPlayerSpawn));
-		spawn.isPlayerSpawn = true;
-		Transform facing = Prefab("Arrow").transform, view = Prefab("Arrow").transform;
-		facing.parent = spawn.transform;
-		view.parent = spawn.transform;
-		spawn.GetComponent<MarkerPlayerSpawn>().arrows = new[] { facing, view };
-
-		Prop placed = PlaceMarker(lm, EditSubModes.MarkerPlayer, NewTile(new Vector3(4f, 1f, 6f)));
-		MarkerPlayerSpawn.inst.RotateArrow(0, 90f);
-
-		Assert.Same(placed.GetComponent<MarkerPlayerSpawn>(), MarkerPlayerSpawn.inst);
-		Assert.Equal(new Vector3(4f, 2f, 6f), lm.GetLevelSpawnPos());
-		Transform player = SpawnPlayer(lm).transform;
-		Assert.Equal(0f, Vector3.Distance(new Vector3(4f, 0f, 6f), player.position), 3);
-		Assert.Equal(90f, player.eulerAngles.y, 3);
-	}
-
-	[Fact]
 	public void ReachingTheExitInATestRunEndsTheLevel()
 	{
 		LevelManager lm = Editor();

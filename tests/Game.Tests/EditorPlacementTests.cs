@@ -203,45 +203,6 @@ public class EditorPlacementTests
 		Assert.Contains(m, EnemyManager.inst.enemyMarkers);
 	}
 
-	// Job 25: a sign post and a checkpoint put down from the marker modes; clicking the sign opens
-	// its inspector, whose edit and submit write the sign's text (upper case, as the game shows it).
-	[Fact]
-	public void A_sign_placed_in_the_editor_takes_its_text_and_a_checkpoint_counts()
-	{
-		LevelManager lm = Editor();
-		NPCMarker sign = Prefab("NPC_Sign_Post", typeof(NPCMarker)).GetComponent<NPCMarker>();
-		CT("Rig", sign);
-		sign.npcType = -1;
-		GameObject npcs = new GameObject("NPCManager");
-		npcs.SetActive(false);
-		npcs.AddComponent<NPCManager>()._cachedMarkers.Add(sign);
-		npcs.SetActive(true);
-		UISignPostInspector inspector = Engine.Place("SignPostInspector", typeof(UISignPostInspector), typeof(UIContainer)).GetComponent<UISignPostInspector>();
-		Prop portal = PropPrefab("HealingPortal", PropType.HIDDEN, typeof(MarkerHealerSpawn));
-		portal.category = PropCategory.Hidden;
-		portal.attachedHealerMarker = portal.GetComponent<MarkerHealerSpawn>();
-		Tile at = NewTile(2f, 2f), cp = NewTile(5f, 2f);
-
-		lm.currentEditSubMode = EditSubModes.MarkerSignPost;
-		Click(lm, "Input_MarkerNPCStatic", at);
-		NPCMarker placed = (NPCMarker)at._marker;
-		Assert.Contains(placed, NPCManager.inst.markers);
-		Click(lm, "Input_MarkerNPCStatic", at);
-		Assert.True(inspector.root.activeSelf);
-		inspector.OnClickedEdit();
-		inspector.textInput.uiInput.value = "mind the gap\n";
-		inspector.OnClickedSubmit();
-		Assert.Equal("MIND THE GAP", placed.displayText[0]);
-
-		lm.currentEditMode = EditModes.Props;
-		lm.currentEditSubMode = EditSubModes.MarkerSave;
-		typeof(LevelManager).GetField("oldTile", Any).SetValue(lm, cp);
-		PropManager.inst.UpdatePreviewProp();
-		Click(lm, "Input_MarkerSave", cp);
-		Assert.NotNull(cp.AttachedProp.attachedHealerMarker);
-		Assert.Equal(1, PropManager.inst.CheckpointCount());
-	}
-
 	// The event picker's own parts: the receiver buttons and the action toggles it fills.
 	static UIEventActionPicker Picker()
 	{
@@ -271,42 +232,6 @@ public class EditorPlacementTests
 		r._gate = p._gate;
 		r.receiverType = ReceiverType.Gate;
 		return p;
-	}
-
-	// Job 26: a trigger put down and wired from the event picker to a gate's OPEN; in a test run
-	// the player stepping on the trigger opens the gate.
-	[Fact]
-	public void A_trigger_wired_to_a_gate_opens_it_when_the_player_steps_on_it_in_test_play()
-	{
-		LevelManager lm = Editor();
-		UIEventActionPicker picker = Picker();
-		LevelTrigger prefab = Prefab("Trigger", typeof(BoxCollider), typeof(LevelTrigger)).GetComponent<LevelTrigger>();
-		CT("Rig", prefab);
-		prefab._collider = prefab.GetComponent<BoxCollider>();
-		LevelTriggerManager.inst.triggerPrefab = prefab;
-		Tile at = NewTile(0f, 0f), gt = NewTile(4f, 0f);
-		Gate gate = PlaceFromPalette(lm, GatePrefab(), EditSubModes.PropInteractive, gt)._gate;
-
-		lm.currentEditSubMode = EditSubModes.TriggerPlacement;
-		Click(lm, "Input_TriggerPlacement", at);
-		LevelTrigger trigger = at._trigger;
-		Assert.Contains(trigger, LevelTriggerManager.inst.triggers);
-		picker.Toggle(true, trigger.onTriggerEnter, null, trigger.transform, "ON ENTER");
-		picker.OnClickedFind();
-		Assert.Equal(EditSubModes.EventReceiverSelection, lm.currentEditSubMode);
-		Click(lm, "Input_EventReceiverSelection", gt);
-		picker.OnClickedAdd();
-		Assert.Equal("OPEN", trigger.onTriggerEnter[0].action);
-		Assert.Same(gt, trigger.onTriggerEnter[0].tile);
-
-		lm.currentEditMode = EditModes.Test;
-		GM.inst.state = GameState.Test;
-		LevelTriggerManager.inst.NotifyTriggersGameModeStart();
-		CharController player = (CharController)CT("SpawnPlayer", lm);
-		player.gameObject.tag = "Player";
-		Assert.False(gate.open);
-		trigger.SendMessage("OnTriggerEnter", player.GetComponent<Collider>());
-		Assert.True(gate.open);
 	}
 
 	// Job 27: the environment panel's controls: the time-of-day and day-cycle sliders, a weather

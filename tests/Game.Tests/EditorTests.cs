@@ -120,60 +120,39 @@ public class EditorTests
 		Assert.Equal("_Menu", Application.loadedLevelName);
 	}
 
-	// Job 22: a click on the ground raises a ground tile, in water mode a water tile, in lava mode
-	// lava; a paint at its cap places no more.
+	// Job 22: ground, water and lava sculpted with the mouse, a drag fill, a raise, paint from the palette and
+	// the eyedropper, copy and paste (refused over tiles), and a drag past the paint's 1350 tiles refused.
 	[Fact]
-	public void Sculpting_places_ground_water_and_lava_up_to_the_paint_cap()
+	public void Terrain_is_sculpted_painted_copied_and_capped()
 	{
-		LevelManager lm = EnterEditor();
-		Collider ground = Ground();
-		EditSubModes[] modes = { EditSubModes.Sculpt, EditSubModes.SculptWater, EditSubModes.SculptLava };
-		for (int i = 0; i < modes.Length; i++)
-		{
-			lm.currentEditSubMode = modes[i];
-			Click(lm, "Input_Sculpt", ground, new Vector3(2 * i, 0f, 3f));
-		}
-		Assert.Equal(new[] { TileType.Level, TileType.Water, TileType.Lava }, MeshBuilder.inst._tiles.ConvertAll(t => t._Type).ToArray());
-		Assert.Equal(new Vector3(2f, 0f, 3f), MeshBuilder.inst._tiles[1]._centerBottom);
-		Assert.Equal(3, lm.currentLevelPoints);
-
-		lm.currentEditSubMode = EditSubModes.Sculpt;
-		MeshBuilder.inst.tileCount[lm.currentMeshID] = LevelManager.MAX_TILE_COUNT;
-		Click(lm, "Input_Sculpt", ground, new Vector3(8f, 0f, 3f));
-		Assert.Equal(3, MeshBuilder.inst._tiles.Count);
-		Assert.Contains("TOO MANY TILES", UIEditorErrorPanel.inst.errorLabel.text);
+		string seen = Run("22-terrain.txt");
+		Assert.Contains("9 TOTAL TILES", seen);
+		Assert.Contains("CURRENT PAINT | TILES [aaaaaa]6 [6699FF]OF", seen);
+		Assert.Contains("CURRENT PAINT | TILES [aaaaaa]7 [6699FF]OF", seen);
+		Assert.Contains("screen errorLabel: CANNOT PASTE TILES - PASTE AREA IS INTERSECTING OTHER TILES", seen);
+		Assert.Contains("15 TOTAL TILES", seen);
+		Assert.Contains("screen errorLabel: COULD NOT ADD ALL TILES - MAX TILE COUNT FOR THIS PAINT REACHED!", seen);
+		List<Tile> tiles = MeshBuilder.inst._tiles;
+		Assert.Equal(1f, tiles.Find(t => t._centerBottom == Vector3.zero)._centerTop.y);
+		Assert.Equal(TileType.Water, tiles.Find(t => t._centerBottom == new Vector3(2f, 0f, 0f))._Type);
+		Assert.Equal(TileType.Lava, tiles.Find(t => t._centerBottom == new Vector3(4f, 0f, 0f))._Type);
 	}
 
-	// Job 22, heights and copy/paste: a click on a ground tile raises it; a copied pair pastes
-	// elsewhere with its heights; a paste that would pass the paint's cap places nothing.
+	// Job 25: the player spawn, the exit, a checkpoint, a sign post with its text (a one-letter text refused) and
+	// an NPC placed from the marker modes; the save finds the spawn and the exit.
 	[Fact]
-	public void Tiles_are_raised_copied_and_pasted_within_the_paint_cap()
+	public void Markers_are_placed_and_the_sign_takes_its_text()
 	{
-		LevelManager lm = EnterEditor();
-		Collider ground = Ground();
-		lm.currentEditSubMode = EditSubModes.Sculpt;
-		for (int i = 0; i < 2; i++) Click(lm, "Input_Sculpt", ground, new Vector3(i, 0f, 0f));
-		List<Tile> tiles = new List<Tile>(MeshBuilder.inst._tiles);
-		float before = tiles[1]._centerTop.y;
-		typeof(LevelManager).GetField("oldTile", Any).SetValue(lm, tiles[1]);
-		Click(lm, "Input_Sculpt", tiles[1].GetComponent<Collider>(), tiles[1]._centerTop);
-		Assert.Equal(before + lm.currentSculptHeight, tiles[1]._centerTop.y, 3);
-
-		// The paste preview's box, which follows the cursor.
-		lm.pasteRenderer = lm.pastePreview.gameObject.AddComponent<Renderer>();
-		LevelTools.CopyTiles(tiles[0]._centerBottom, tiles);
-		lm.currentEditSubMode = EditSubModes.Paste;
-		Click(lm, "Input_Paste", ground, new Vector3(5f, 0f, 3f));
-		Assert.Equal(4, MeshBuilder.inst._tiles.Count);
-		Tile copy = MeshBuilder.inst._tiles.Find(t => t._centerBottom == new Vector3(6f, 0f, 3f));
-		Assert.Equal(tiles[1]._centerTop.y, copy._centerTop.y, 3);
-		Assert.Equal(EditSubModes.Sculpt, lm.currentEditSubMode);
-
-		MeshBuilder.inst.tileCount[lm.currentMeshID] = LevelManager.MAX_TILE_COUNT - 2;
-		lm.currentEditSubMode = EditSubModes.Paste;
-		Click(lm, "Input_Paste", ground, new Vector3(-5f, 0f, -3f));
-		Assert.Equal(4, MeshBuilder.inst._tiles.Count);
-		Assert.Contains("TOO MANY TILE", UIEditorErrorPanel.inst.errorLabel.text);
+		string seen = Run("25-markers.txt");
+		Assert.Contains("screen message: YOU HAVE ENTERED TOO FEW CHARACTERS!", seen);
+		Assert.Contains("screen displayText: MIND THE GAP", seen);
+		Assert.Contains("[ffffff]1 [aaaaaa]CHECKPOINTS", seen);
+		Assert.Contains("screen PlayerExit at (3.0, 0.5, 1.0)", seen);
+		Assert.Contains("screen NPC_Male_01 at (3.0, 0.5, 0.0)", seen);
+		string save = seen.Substring(seen.IndexOf("SAVING: MARKED CAVE"));
+		Assert.Contains("MARKED CAVE", save.Split("SAVED: ")[1]);
+		Assert.DoesNotContain("NO PLAYER", save.Split("SAVED: ")[0]);
+		Assert.Equal(new Vector3(0f, 0.5f, 0f), MarkerPlayerSpawn.currentMarker.transform.position);
 	}
 
 	// Job 29: the save flags the missing spawn and exit and writes the adventure; Clear, Load Previous and a
