@@ -146,33 +146,6 @@ public class ComponentTests
 		return GM.theCharacter.controller;
 	}
 
-	[Fact]
-	public void ReachingTheExitInATestRunEndsTheLevel()
-	{
-		LevelManager lm = Editor();
-		MarkerPrefab("PlayerSpawn", typeof(MarkerPlayerSpawn)).isPlayerSpawn = true;
-		Prop exit = MarkerPrefab("PlayerExit", typeof(MarkerPlayerExit), typeof(InteractiveObject));
-		exit.GetComponent<InteractiveObject>().objectType = InteractiveObject.InteractiveObjectType.LevelExit;
-		exit.gameObject.AddComponent<BoxCollider>().isTrigger = true;
-		// Ending the run opens the editor menu (its container, from which the run was started, still on the
-		// master's stack) and closes the editor's inspectors.
-		foreach (Type ui in new[] { typeof(UIControlPosition), typeof(UIEnemySpawnManager), typeof(UITriggerInspector), typeof(UIBlockerInspector), typeof(UILogicBlockInspector), typeof(UILogicSwitchInspector) })
-			Engine.Place(ui.Name, ui);
-		GamepadManager.inst.containerStack[IC.inst.masterID].Push(lm.menuMain.gameObject.AddComponent<UIContainer>());
-		PlaceMarker(lm, EditSubModes.MarkerPlayer, NewTile(new Vector3(0f, 1f, 0f)));
-		Prop placed = PlaceMarker(lm, EditSubModes.MarkerEnd, NewTile(new Vector3(3f, 1f, 0f)));
-		Assert.Same(placed.GetComponent<MarkerPlayerExit>(), MarkerPlayerExit.currentExit);
-
-		lm.currentEditMode = EditModes.Test;
-		GM.inst.state = GameState.Test;
-		CharController player = SpawnPlayer(lm);
-		Interact(player, placed);
-
-		Assert.Equal(EditModes.None, lm.currentEditMode);
-		Assert.True(lm.canFinishAdventure);
-		Assert.True(lm.menuMain.isOpen);
-	}
-
 	// A test run with the master player spawned (no spawn marker: the level's fallback point).
 	static CharController TestRun(out LevelManager lm)
 	{

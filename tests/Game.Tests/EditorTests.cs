@@ -155,6 +155,34 @@ public class EditorTests
 		Assert.Equal(new Vector3(0f, 0.5f, 0f), MarkerPlayerSpawn.currentMarker.transform.position);
 	}
 
+	// Job 27: the environment controls set the adventure's time of day, day cycle (0 reads as a fixed time),
+	// weather and music.
+	[Fact]
+	public void The_environment_panel_sets_the_adventures_settings()
+	{
+		string seen = Run("27-environment.txt");
+		Assert.Contains("screen timeMoveLabel: FIXED TIME", seen);
+		Assert.Contains("screen timeOfDayLabel: 18", seen);
+		Assert.Contains("screen timeMoveLabel: 1 HR / 60.0sec", seen);
+		Assert.Contains("screen musicTheme: THEME 2", seen);
+		Adventure a = AdventureManager.inst.currentAdventure;
+		Assert.Equal((18f, 0.5f, (int)EnvEffectType.Rain, 0.5f, 1), (a.timeOfDayCached, a.timeCyclesFloatCached, a.envEffect, a.envEffectAmount, a.musicid));
+	}
+
+	// Job 28: test play from the editor menu spawns the hero at the spawn (an exit on the spawn's tile refused first);
+	// the exit ends the test and the editor comes back, the hero gone.
+	[Fact]
+	public void Test_play_runs_from_the_spawn_to_the_exit_and_returns_to_editing()
+	{
+		string seen = Run("28-testplay.txt");
+		Assert.Contains("screen errorLabel: CANNOT PLACE ITEM HERE", seen);
+		Assert.Contains("screen Player_1 at (1.0, 1.0, 0.0)", seen);
+		string after = seen.Substring(seen.IndexOf("Publish test completed"));
+		Assert.Contains("Warning: EDIT", after);
+		Assert.DoesNotContain("Player_1", after);
+		Assert.Equal(GameState.Editor, GM.inst.state);
+	}
+
 	// Job 29: the save flags the missing spawn and exit and writes the adventure; Clear, Load Previous and a
 	// quick-save (Ctrl+S) follow.
 	[Fact]
