@@ -103,7 +103,7 @@ public static partial class Program
 		if (prop != null && p.Length > 1) { Set(prop.GetValue(o), p[1], value, g); return; }
 		// A field of another script on the same object (a button's own response type beside its keys).
 		if (f == null && prop == null && o is Component && Holder(((Component)o).gameObject, p[0]) != null) { Set(Holder(((Component)o).gameObject, p[0]), path, value, g); return; }
-		if (prop != null) prop.SetValue(o, prop.PropertyType.IsArray ? Values(prop.PropertyType, value, g) : Value(prop.PropertyType, value));
+		if (prop != null) prop.SetValue(o, value.StartsWith("@") ? Prefab(prop.PropertyType, p[0], value.Substring(1)) : prop.PropertyType.IsArray ? Values(prop.PropertyType, value, g) : Value(prop.PropertyType, value));
 		if (f == null) return;
 		if (p.Length > 1)
 		{
@@ -124,6 +124,8 @@ public static partial class Program
 			f.SetValue(o, new List<EventDelegate> { d });
 			return;
 		}
+		// "field=none": left empty in the inspector (a destroyed object, which the game's code reads as null).
+		if (value == "none") { var e = new GameObject(f.Name); object v = f.FieldType == typeof(GameObject) ? e : f.FieldType == typeof(Transform) ? e.transform : (object)e.AddComponent(f.FieldType); UnityEngine.Object.DestroyImmediate(e); f.SetValue(o, v); return; }
 		// "field=-:Script": a part that starts inactive (a panel the game switches on later).
 		if (value.StartsWith("-:")) { object v = Part(f.FieldType, f.Name, value.Substring(2), g, o); f.SetValue(o, v); (v as GameObject ?? ((Component)v).gameObject).SetActive(false); return; }
 		bool many = f.FieldType.IsArray || typeof(System.Collections.IList).IsAssignableFrom(f.FieldType);

@@ -18,8 +18,8 @@ public static partial class Program
 			"LoadingIcon isMaster=true",
 			"NM+PhotonView",
 			"IC",
-			"PropManager propColors=4 _cachedStatic=@PlayerSpawn,@PlayerExit,@HealingPortal",
-			"EnemyManager",
+			"PropManager propColors=4 _cachedStatic=@PlayerSpawn,@PlayerExit,@HealingPortal,@Crate,@DoorRed,@SpikeTrap,@TeleporterInstant,@TeleporterSlow,@ChestGold,@Runes,@Fire,@BridgeWood,@StepsStone,@EnemySpawner",
+			"EnemyManager _cachedMarkers=@Card_Rat,@Card_Ogre",
 			"SoundManager menuSfxClips=7 sfxClips=17",
 			"MusicManager musicTracks=3 musicThemes=2",
 			"ThemeManager themes=1 themes.meshMaterials=3 themes.meshMaterials.blocks=1 themes.meshMaterials.0.def=true themes.meshMaterials.material=@Paint",
@@ -66,6 +66,18 @@ public static partial class Program
 			Mode + "name=NPC editMode=Markers subMode=MarkerNPC",
 			Mode + "name=Test editMode=Test subMode=None",
 			Mode + "name=Environment editMode=TimeOfDay subMode=TOD",
+			Mode + "name=Static editMode=Props subMode=PropStatic",
+			Mode + "name=Interactive editMode=Props subMode=PropInteractive",
+			Mode + "name=Destructible editMode=Props subMode=PropDestructible",
+			Mode + "name=Loot editMode=Props subMode=PropLoot",
+			Mode + "name=Decals editMode=Props subMode=Decals",
+			Mode + "name=Effects editMode=Props subMode=Effects",
+			Mode + "name=Bridges editMode=Props subMode=PropBridge",
+			Mode + "name=Steps editMode=Props subMode=PropSteps",
+			Mode + "name=Spawners editMode=Props subMode=Spawners",
+			Mode + "name=Enemies editMode=Markers subMode=Enemies",
+			"UIToolbarEnemies+UIContainer type=Enemy cachedTabItem=none cachedPropSample=none cachedEnemySample=none cachedTextureSample=none cachedProp=none tabsList=2 tabsList.type=Enemy tabsList.0.name=EnemyTab0 tabsList.1.name=EnemyTab1 samples=3 samples.propType=Enemy",
+			"UIToolbarProps+UIContainer type=Prop cachedTabItem=none cachedPropSample=none cachedEnemySample=none cachedTextureSample=none cachedProp=none tabsList=6 tabsList.type=Prop samples=4 samples.propType=Prop",
 			"UIButtonFX name=Rain effectID=Rain effectAmount=:UISlider",
 			"UIMusicManager",
 			"FileIOPublish+UIContainer difficultyColors=5 diffButtons=4 adventureNameField=:UIInputData playerNameField=:UIInputData adventureDescField=:UIInputData",
@@ -89,14 +101,14 @@ public static partial class Program
 			"UICreatorDashboard+UIContainer returnContainer=:UIContainer adventureDetails=:UIAdventureDetails adventureDetails.loadingResults=3 _campaigns=1 _campaigns.adventures=5 firstHelpKey=:UIControllerKeys firstHelpKey.onClick=>UICreatorDashboard.CloseFirstHelp",
 			"UIACKError+UIContainer",
 			"UIControlPosition",
-			"UIToolbarPaint+UIContainer type=Paint tabsList=1 tabsList.type=Paint samples=3 samples.propType=Paint",
+			"UIToolbarPaint+UIContainer type=Paint cachedTabItem=none cachedPropSample=none cachedEnemySample=none cachedTextureSample=none cachedProp=none tabsList=1 tabsList.type=Paint tabsList.name=PaintTab samples=3 samples.propType=Paint",
 			"UIEnemySpawnManager+UIContainer root=-:UIPanel",
 			"UITriggerInspector+UIContainer root=-:UIPanel",
 			"UIBlockerInspector+UIContainer root=-:UIPanel",
 			"UILogicBlockInspector+UIContainer root=-:UIPanel",
 			"UILogicSwitchInspector+UIContainer root=-:UIPanel",
-			"UIPropControlManager+UIContainer root=-:UIPanel",
-			"UIEnemyControlManager+UIContainer root=-:UIPanel",
+			"UIPropControlManager+UIContainer root=-:UIPanel teleporterKeys=:UIControllerKeys teleporterKeys.onClick=>UIPropControlManager.OnSelectTeleporterConnection",
+			"UIEnemyControlManager+UIContainer root=-:UIPanel visColor=:UIColorSwatchController visColor.swatches=4 visColor.colors=4",
 			"UIContextMenu+UIContainer root=-:UIPanel buttons=6",
 			"UINPCInspector+UIContainer root=-:UIPanel",
 			"UIEventActionPicker+UIContainer _root=-:UIPanel",
@@ -154,6 +166,13 @@ public static partial class Program
 		{ "Tile", "Tile+BoxCollider tag=Tile layer=Tile center=0;0.5;0" }, { "TileWater", "Tile+BoxCollider tag=Tile layer=Tile center=0;0.5;0 _Type=Water" }, { "TileLava", "Tile+BoxCollider tag=Tile layer=Tile center=0;0.5;0 _Type=Lava" },
 		{ "EditorNameDisplay", "UIEditorNameDisplay" }, { "PlayerDisplay", "UIPlayerDisplay" },
 		{ "PlayerSpawn", "Prop+MarkerPlayerSpawn isPlayerSpawn=true arrows=2" + Marker }, { "PlayerExit", "Prop+MarkerPlayerExit+InteractiveObject+BoxCollider isTrigger=true objectType=LevelExit" + Marker },
+		{ "Crate", "Prop+Breakable+BoxCollider type=CRATES category=Destructible" + Item }, { "DoorRed", "Prop+Door+BoxCollider type=DOOR category=Interactive isTrigger=true requiresKey=1 doorRoots=2 doorColliders=2" + Item },
+		{ "SpikeTrap", "Prop+TrapSpinning+BoxCollider type=TRAP category=Interactive isTrigger=true" + Item }, { "ChestGold", "Prop+Chest+BoxCollider type=LOOT category=Chests chestType=Gold" + Item },
+		{ "TeleporterInstant", "Prop+Teleporter+BoxCollider type=TELEPORTER category=Interactive isTrigger=true teleportType=Instant" + Item }, { "TeleporterSlow", "Prop+Teleporter+BoxCollider type=TELEPORTER category=Interactive isTrigger=true teleportType=Lerp" + Item },
+		{ "Runes", "Prop type=GROUNDDECAL category=Decals" + Item }, { "Fire", "Prop type=EFFECTS category=Effects" + Item }, { "BridgeWood", "Prop type=BRIDGE category=Bridges" + Item }, { "StepsStone", "Prop+Steps type=STEPS category=Steps" + Item },
+		{ "EnemySpawner", "Prop+EnemySpawner type=SPAWNER category=Spawner availableEnemies=@Rat,@Rat" + Item },
+		{ "Card_Rat", "EnemyMarker enemyType=MELEE enemyName=RAT enemyPrefab=@Rat card=:Renderer card.sharedMaterial.mainTexture=@RatCard" }, { "Rat", Enemy + "enemyName=RAT" },
+		{ "Card_Ogre", "EnemyMarker enemyType=MINIBOSS enemyName=OGRE requiredPoints=4000 enemyPrefab=@Ogre card=:Renderer card.sharedMaterial.mainTexture=@OgreCard" }, { "Ogre", Enemy + "enemyName=OGRE" },
 		{ "Markers/PlayerExit", "MarkerPlayerExit" }, { "HealingPortal", "Prop+MarkerHealerSpawn+BoxCollider isTrigger=true" + Marker },
 		{ "NPC_Sign_Post", "NPCMarker+BoxCollider isTrigger=true npcType=-1" }, { "NPC_Male_01", "NPCMarker+BoxCollider isTrigger=true npcPrefabs=@NPCStub animatorControllers=@Talk" }, { "NPCStub", "NPCStub+Animator" },
 		{ "Player_Fighter", Hero }, { "Player_Fighter_Female", Hero }, { "Player_FireLord", Hero }, { "Player_FireLord_Female", Hero },
@@ -169,14 +188,20 @@ public static partial class Program
 	// An editor mode key: its click switches the editor to the mode and sub-mode it is tagged with.
 	const string Mode = "UIControllerKeys+UIControllerEditMode onClick=>LevelManager.SetCurrentEditMode(editMode,subMode) ";
 
+	// A prop of the editor's catalogue: no colour of the palette, the area it blocks on its tile.
+	const string Item = " colorLookup=-1 tileBlockArea=:Renderer";
+
 	// A marker the editor places as a hidden prop on a tile.
-	const string Marker = " type=HIDDEN category=Hidden colorLookup=-1 tileBlockArea=:Renderer";
+	const string Marker = " type=HIDDEN category=Hidden" + Item;
 
 	// A hub object: what the hero uses (F) while he stands in its reach.
 	const string Use = "Animation+BoxCollider+InteractiveObject isTrigger=true size=3;3;3 checkNoPlayerInMenu=true objectType=";
 
 	// An item's look, one for each item type, good for every rarity (the game picks a look by type and rarity).
 	const string Look = " validRarities=Junk,Common,Rare,Extraordinary,Legendary";
+
+	// An enemy's body: the networked enemy, its collider and body.
+	const string Enemy = "Rigidbody+CapsuleCollider+PhotonView+EnemyController tag=Enemy ";
 
 	// A hero's body: the networked character, its collider and body, its own parts (hands, splash) blank.
 	const string Hero = "Rigidbody+CapsuleCollider+PhotonView+CharController tag=Player isGroundedMask=513 fireSwordActive=false _splash=:WaterSplash";

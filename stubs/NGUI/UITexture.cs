@@ -3,5 +3,6 @@ using UnityEngine;
 
 public class UITexture : UIWidget
 {
-	public Texture mainTexture;
+	// A property, as in NGUI: a new texture widget shows none until one is given.
+	public Texture mainTexture { get; set; }
 }

@@ -303,7 +303,8 @@ namespace UnityEngine
 				{
 					if (f.IsInitOnly || !(f.IsPublic || f.IsDefined(typeof(SerializeField), false)) || f.IsDefined(typeof(System.NonSerializedAttribute), false)) continue;
 					object v = f.GetValue(o);
-					if (v == null && (v = Blank(f.FieldType, owner, f.Name)) != null) f.SetValue(o, v);
+					// (A script's field of its own type is another one: a partner, never itself.)
+					if (v == null && (v = Blank(f.FieldType, owner, f.Name)) != null && v != o) f.SetValue(o, v);
 					if (v != null && depth < 7 && Plain(f.FieldType)) Fill(v, owner, depth + 1);
 				}
 		}

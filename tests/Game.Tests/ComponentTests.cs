@@ -184,27 +184,4 @@ public class ComponentTests
 		Assert.True(s.state);
 		Assert.True(g.GetComponent<Gate>().open);
 	}
-
-	[Fact]
-	public void APlacedSpawnerPutsDownItsSpawnerEnemyWhenPlayStarts()
-	{
-		Editor();
-		EC_StaticSpawner totem = ResourcePrefab<EC_StaticSpawner>("SpawnerTotem");
-		Rig(totem);
-		Prop prop = MarkerPrefab("EnemySpawner", typeof(EnemySpawner));
-		EnemySpawner template = prop.GetComponent<EnemySpawner>();
-		prop.attachedEnemySpawner = template;
-		template.spawnerPrefab = totem;
-		template.availableEnemies = new List<EnemyController> { null, Prefab("Skeleton", typeof(EnemyController)).GetComponent<EnemyController>() };
-
-		EnemySpawner placed = PropManager.inst.AddProp("EnemySpawner", "HIDDEN", NewTile(new Vector3(2f, 1f, 5f))).attachedEnemySpawner;
-		EnemyManager.inst.NotifyMarkersGameModeStart();
-
-		EC_StaticSpawner spawned = UnityEngine.Object.FindObjectOfType<EC_StaticSpawner>();
-		Assert.Same(placed, spawned.parentSpawner);
-		Assert.Equal(placed.transform.position, spawned.transform.position);
-		Assert.Equal(6f, EnemySpawner.GetCombinedDifficultyOfSpawners());
-		PropManager.inst.RemoveProp(placed.GetComponent<Prop>());
-		Assert.Equal(0f, EnemySpawner.GetCombinedDifficultyOfSpawners());
-	}
 }

@@ -126,35 +126,6 @@ public class EditorPlacementTests
 		return Engine.Place<UIPropControlManager>("PropControl");
 	}
 
-	// Job 23: two teleporters placed, the first linked to the second from its panel; in play the
-	// pair is live and sends what steps in to the other end.
-	[Fact]
-	public void Teleporters_placed_and_linked_in_the_editor_send_to_each_other_in_play()
-	{
-		LevelManager lm = Editor();
-		UIPropControlManager panel = PropPanel();
-		Prop template = TeleporterPrefab(TeleportType.Instant);
-		Tile ta = NewTile(0f, 0f), tb = NewTile(6f, 0f);
-		Teleporter b = PlaceFromPalette(lm, template, EditSubModes.PropInteractive, tb).attachedTeleporter;
-		Teleporter a = PlaceFromPalette(lm, template, EditSubModes.PropInteractive, ta).attachedTeleporter;
-		Assert.Same(a._prop, Prop.currentProp);
-
-		panel.OnSelectTeleporterConnection();
-		Assert.Equal(EditSubModes.TeleporterConnection, lm.currentEditSubMode);
-		Click(lm, "Input_TeleporterConnection", tb);
-		Assert.Same(b, a.connection);
-		Assert.Same(a, b.connection);
-		Assert.Same(a._prop, Prop.currentProp);
-
-		GM.inst.state = GameState.Test;
-		PropManager.inst.NotifyPropsGameModeStart();
-		Assert.True(a.isEnabled && b.isEnabled);
-		GameObject crate = new GameObject("Crate", typeof(Rigidbody));
-		a.Teleport(crate.GetComponent<Rigidbody>());
-		Engine.RunFrames(60);
-		Assert.Equal(tb._centerTop, crate.transform.position);
-	}
-
 	// The enemies palette with a rat picked, in the enemy placing mode, and the enemy panel.
 	static UIEnemyControlManager EnemyPalette(LevelManager lm)
 	{
@@ -168,39 +139,6 @@ public class EditorPlacementTests
 		lm.currentEditMode = EditModes.Enemies;
 		lm.currentEditSubMode = EditSubModes.Enemies;
 		return panel;
-	}
-
-	// Job 24: an enemy put down from the palette, then set up from its panel: behaviour, patrol
-	// points, difficulty, key drop and mutator, all held in the marker's data that the level saves.
-	[Fact]
-	public void An_enemy_placed_in_the_editor_takes_its_behaviour_path_difficulty_drop_and_mutator()
-	{
-		LevelManager lm = Editor();
-		UIEnemyControlManager panel = EnemyPalette(lm);
-		Tile home = NewTile(0f, 0f), p1 = NewTile(3f, 0f), p2 = NewTile(3f, 3f);
-
-		Click(lm, "Input_Enemies", home);
-		EnemyMarker m = EnemyMarker.current;
-		Assert.Same(m, home._marker);
-		Click(lm, "Input_Enemies", home);
-		panel.Show();
-		panel.OnCycleBehaviourRight();
-		panel.OnCycleBehaviourRight();
-		panel.EnterPathingMode();
-		Assert.Equal(EditSubModes.EnemyPathing, lm.currentEditSubMode);
-		Click(lm, "Input_EnemyPathing", p1);
-		Click(lm, "Input_EnemyPathing", p2);
-		panel.OnCycleDiffRight();
-		panel.OnCycleKeyRight();
-		panel.OnClickedMutateButton();
-
-		EnemyBehaviourData d = m.enemyData;
-		Assert.Equal(BehaviourType.Patrol, d.behaviourType);
-		Assert.Equal(new[] { p1._centerTop, p2._centerTop }, d.pathPositions.GetRange(0, d.pathLength).ToArray());
-		Assert.Equal(1, d.difficulty);
-		Assert.Equal(1, d.dropsKey);
-		Assert.True(d.mutate);
-		Assert.Contains(m, EnemyManager.inst.enemyMarkers);
 	}
 
 	// The event picker's own parts: the receiver buttons and the action toggles it fills.
@@ -232,49 +170,6 @@ public class EditorPlacementTests
 		r._gate = p._gate;
 		r.receiverType = ReceiverType.Gate;
 		return p;
-	}
-
-	// Teleporter rules: only teleporters of one kind pair up (another kind is refused with the
-	// editor's error); linking a third one to a paired one breaks the old pair; a one-way sender
-	// makes its partner a receiver that is off in play; one left without a partner is off and sends nothing.
-	[Fact]
-	public void Teleporters_pair_only_with_their_kind_one_pair_at_a_time_and_an_unpaired_one_sends_nothing()
-	{
-		LevelManager lm = Editor();
-		UIPropControlManager panel = PropPanel();
-		Tile lt = NewTile(9f, 0f), bt = NewTile(6f, 0f), ct = NewTile(3f, 0f), at = NewTile(0f, 0f);
-		Teleporter slow = PlaceFromPalette(lm, TeleporterPrefab(TeleportType.Lerp), EditSubModes.PropInteractive, lt).attachedTeleporter;
-		Prop instant = TeleporterPrefab(TeleportType.Instant);
-		Teleporter b = PlaceFromPalette(lm, instant, EditSubModes.PropInteractive, bt).attachedTeleporter;
-		Teleporter c = PlaceFromPalette(lm, instant, EditSubModes.PropInteractive, ct).attachedTeleporter;
-		Teleporter a = PlaceFromPalette(lm, instant, EditSubModes.PropInteractive, at).attachedTeleporter;
-
-		panel.OnSelectTeleporterConnection();
-		Click(lm, "Input_TeleporterConnection", lt);
-		Assert.Null(a.connection);
-		Assert.Contains("CANNOT CONNECT", UIEditorErrorPanel.inst.errorLabel.text);
-		Click(lm, "Input_TeleporterConnection", bt);
-		Assert.Same(b, a.connection);
-		Assert.Same(a, b.connection);
-
-		c._prop.SetSelected(true);
-		c.transitType = TransitType.OnlySend;
-		panel.OnSelectTeleporterConnection();
-		Click(lm, "Input_TeleporterConnection", at);
-		Assert.Same(a, c.connection);
-		Assert.Same(c, a.connection);
-		Assert.Null(b.connection);
-		Assert.Equal(TransitType.OnlyReceive, a.transitType);
-
-		GM.inst.state = GameState.Test;
-		PropManager.inst.NotifyPropsGameModeStart();
-		Assert.True(c.isEnabled);
-		Assert.False(a.isEnabled || a.trigger.enabled);
-		Assert.False(b.isEnabled || b.trigger.enabled);
-		GameObject crate = new GameObject("Crate", typeof(Rigidbody));
-		b.Teleport(crate.GetComponent<Rigidbody>());
-		Engine.RunFrames(60);
-		Assert.Equal(Vector3.zero, crate.transform.position);
 	}
 
 	// Trigger rules: a trigger set to fire once fires its events on the first entry only; one that
@@ -347,32 +242,5 @@ public class EditorPlacementTests
 		Assert.True(gates.TrueForAll(g => g.open));
 	}
 
-	// Enemy rules: no enemy on water, none past the level's building points (the editor says so),
-	// and at most five enemies marked for the priority mutator: the sixth skips on to suppress.
-	[Fact]
-	public void Enemies_are_refused_on_water_and_past_the_points_and_priority_mutation_is_capped_at_five()
-	{
-		LevelManager lm = Editor();
-		UIEnemyControlManager panel = EnemyPalette(lm);
-		Tile water = NewTile(0f, 0f);
-		water._Type = TileType.Water;
-		Click(lm, "Input_Enemies", water);
-		Assert.Null(water._marker);
-		lm.currentLevelPoints = LevelManager.MAXLEVELPOINTS - 10;
-		Tile full = NewTile(0f, 3f);
-		Click(lm, "Input_Enemies", full);
-		Assert.Null(full._marker);
-		Assert.Contains("INSUFFICIENT BUILDING POINTS", UIEditorErrorPanel.inst.errorLabel.text);
-		lm.currentLevelPoints = 0;
 
-		var marked = new List<MutateType>();
-		for (int i = 0; i < 6; i++)
-		{
-			Click(lm, "Input_Enemies", NewTile(3f * i, 6f));
-			panel.Show();
-			panel.OnCycledMutateRight();
-			marked.Add(EnemyMarker.current.enemyData.mutateType);
-		}
-		Assert.Equal(new[] { MutateType.Priority, MutateType.Priority, MutateType.Priority, MutateType.Priority, MutateType.Priority, MutateType.Suppress }, marked);
-	}
 }

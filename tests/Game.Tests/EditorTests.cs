@@ -138,6 +138,38 @@ public class EditorTests
 		Assert.Equal(TileType.Lava, tiles.Find(t => t._centerBottom == new Vector3(4f, 0f, 0f))._Type);
 	}
 
+	// Job 23: the props of each kind from the palettes; two instant teleporters linked in the prop panel (the slow one
+	// refused).
+	[Fact]
+	public void Props_of_each_kind_are_placed_and_two_teleporters_linked()
+	{
+		string seen = Run("23-props.txt");
+		Assert.Contains("screen errorLabel: YOUR TELEPORTER CANNOT CONNECT TO THIS TELEPORTER", seen);
+		Assert.Contains("screen teleporterConnectionLabel: TELEPORTER", seen);
+		Assert.Contains("[ffffff]1 [aaaaaa]ENEMY SPAWNERS | [ffffff]1 [aaaaaa]TRAPS", seen);
+		List<string> names = PropManager.inst._props.ConvertAll(p => p.name);
+		names.Sort();
+		Assert.Equal("BridgeWood ChestGold Crate DoorRed EnemySpawner Fire Runes SpikeTrap StepsStone TeleporterInstant TeleporterInstant TeleporterSlow", string.Join(" ", names));
+		Teleporter a = PropManager.inst._props.Find(p => p.name == "TeleporterInstant").attachedTeleporter;
+		Assert.Same(a, a.connection.connection);
+	}
+
+	// Job 24: an enemy from the palette (refused on water) set up in its panel; the third ogre passes the building points.
+	[Fact]
+	public void An_enemy_is_placed_and_set_up_and_the_points_limit_refuses_more()
+	{
+		string seen = Run("24-enemies.txt");
+		Assert.Contains("screen behaviourLabel: PATROL", seen);
+		Assert.Contains("screen pathPointsLabel: [999999]PATROL POINTS [FFFFFF]2", seen);
+		Assert.Contains("screen diffLevelLabel: HARDER", seen);
+		Assert.Contains("screen keyLabel: RED KEY", seen);
+		Assert.Contains("screen mutateTypeLabel: PRIORITY", seen);
+		Assert.Contains("screen errorLabel: INSUFFICIENT BUILDING POINTS", seen);
+		Assert.Equal("Card_Rat@(0.0, 0.5, 0.0) Card_Ogre@(1.0, 0.5, 2.0) Card_Ogre@(2.0, 0.5, 2.0)", string.Join(" ", EnemyManager.inst.enemyMarkers.ConvertAll(m => m.name + "@" + m.transform.position)));
+		EnemyBehaviourData rat = EnemyManager.inst.enemyMarkers[0].enemyData;
+		Assert.True(rat.mutate);
+	}
+
 	// Job 25: the player spawn, the exit, a checkpoint, a sign post with its text (a one-letter text refused) and
 	// an NPC placed from the marker modes; the save finds the spawn and the exit.
 	[Fact]
