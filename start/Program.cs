@@ -65,7 +65,7 @@ public static partial class Program
 		Console.WriteLine("scene " + scene);
 		string[] entries;
 		if (!scenes.TryGetValue(scene, out entries)) { Console.WriteLine("no such scene: " + scene); return; }
-		var placed = new Dictionary<string, GameObject>();
+		placed.Clear();
 		foreach (string entry in entries)
 		{
 			string[] w = entry.Split(' ');
@@ -84,10 +84,13 @@ public static partial class Program
 			for (int i = 1; i < w.Length; i++)
 			{
 				string[] kv = w[i].Split('=');
-				foreach (Type t in types) Set(g.GetComponent(t), kv[0], kv[1], g);
+				Set(g.GetComponent(types[0]), kv[0], kv[1], g);
 			}
 		}
 	}
+
+	// The scene's objects placed so far, by name.
+	static readonly Dictionary<string, GameObject> placed = new Dictionary<string, GameObject>();
 
 	// A scene value: "field=value", "field=N" (a list or array of N blank entries), "field=@Script" (a
 	// prefab holding that script); "field.sub=value" sets sub on each entry of field.
@@ -98,8 +101,12 @@ public static partial class Program
 		// "list.N.sub=value": entry N of a list.
 		if (o is System.Collections.IList && int.TryParse(p[0], out index)) { Set(((System.Collections.IList)o)[index], p[1], value, g); return; }
 		var f = o.GetType().GetField(p[0]);
-		var prop = f == null && p.Length == 1 ? o.GetType().GetProperty(p[0]) : null;
-		if (prop != null) prop.SetValue(o, Value(prop.PropertyType, value));
+		var prop = f == null ? o.GetType().GetProperty(p[0]) : null;
+		// "part.transform.localScale=x;y;z", "part.mesh.vertices=...": through a property to its value's own.
+		if (prop != null && p.Length > 1) { Set(prop.GetValue(o), p[1], value, g); return; }
+		// A field of another script on the same object (a button's own response type beside its keys).
+		if (f == null && prop == null && o is Component && Holder(((Component)o).gameObject, p[0]) != null) { Set(Holder(((Component)o).gameObject, p[0]), path, value, g); return; }
+		if (prop != null) prop.SetValue(o, value.StartsWith("@") ? Prefab(prop.PropertyType, p[0], value.Substring(1)) : prop.PropertyType.IsArray ? Values(prop.PropertyType, value, g) : Value(prop.PropertyType, value));
 		if (f == null) return;
 		if (p.Length > 1)
 		{
@@ -109,14 +116,26 @@ public static partial class Program
 			else if (v != null) Set(v, p[1], value, g);
 			return;
 		}
+		// "list=>Script.Method[(field,...)]": an inspector callback (NGUI's onClick...) to Method of that script on the object holding
+		// the list, else on the scene's object of that name; its arguments are those fields of the object's scripts.
+		if (value.StartsWith(">"))
+		{
+			string[] m = value.Substring(1).TrimEnd(')').Split('.', '(', ',');
+			GameObject own = ((Component)o).gameObject;
+			var d = new EventDelegate((MonoBehaviour)(own.GetComponent(Script(m[0])) ?? placed[m[0]].GetComponent(Script(m[0]))), m[1]);
+			d.parameters = Array.ConvertAll(m[2..], a => new EventDelegate.Parameter(Holder(own, a), a));
+			f.SetValue(o, new List<EventDelegate> { d });
+			return;
+		}
 		// "field=none": left empty in the inspector (a destroyed object, which the game's code reads as null).
-		if (value == "none") { var e = new GameObject(f.Name); UnityEngine.Object.DestroyImmediate(e); f.SetValue(o, f.FieldType == typeof(GameObject) ? (object)e : e.transform); return; }
+		if (value == "none") { var e = new GameObject(f.Name); object v = f.FieldType == typeof(GameObject) ? e : f.FieldType == typeof(Transform) ? e.transform : (object)e.AddComponent(f.FieldType); UnityEngine.Object.DestroyImmediate(e); f.SetValue(o, v); return; }
 		// "field=-:Script": a part that starts inactive (a panel the game switches on later).
 		if (value.StartsWith("-:")) { object v = Part(f.FieldType, f.Name, value.Substring(2), g, o); f.SetValue(o, v); (v as GameObject ?? ((Component)v).gameObject).SetActive(false); return; }
 		bool many = f.FieldType.IsArray || typeof(System.Collections.IList).IsAssignableFrom(f.FieldType);
 		int n = 0;
-		if (many && !int.TryParse(value, out n)) { f.SetValue(o, Values(f.FieldType, value, o is Component ? ((Component)o).gameObject : g)); return; }
-		f.SetValue(o, value.StartsWith("@") ? Prefab(f.FieldType, f.Name, value.Substring(1)) : value.StartsWith(":") ? Part(f.FieldType, f.Name, value.Substring(1), g, o) : many ? Many(f.FieldType, n, g)
+		string[] nu = value.Split('^');
+		if (many && !int.TryParse(nu[0], out n)) { f.SetValue(o, Values(f.FieldType, value, o is Component ? ((Component)o).gameObject : g)); return; }
+		f.SetValue(o, value.StartsWith("@") ? Prefab(f.FieldType, f.Name, value.Substring(1)) : value.StartsWith(":") ? Part(f.FieldType, f.Name, value.Substring(1), g, o) : many ? Many(f.FieldType, n, g, nu.Length > 1 ? (System.Collections.IList)o.GetType().GetField(nu[1]).GetValue(o) : null)
 			: Value(f.FieldType, value));
 	}
 
@@ -165,6 +184,8 @@ public static partial class Program
 	// named blank parts the code looks up in it ("-Part": one that starts inactive), its fields filled as a scene's are.
 	static object Prefab(Type type, string name, string spec)
 	{
+		// An asset that is no object (a material, a clip): the blank one of that name.
+		if (type != typeof(GameObject) && !typeof(Component).IsAssignableFrom(type)) return Resources.Load(spec, type);
 		string[] w = spec.Split('/');
 		if (prefabs.ContainsKey(w[0])) { name = w[0]; w[0] = ""; }
 		Type script = w[0] == "" ? typeof(GameObject) : typeof(GM).Assembly.GetType(w[0]);
@@ -191,8 +212,9 @@ public static partial class Program
 		return type == typeof(GameObject) ? child : type == typeof(Transform) ? child.transform : (object)child.GetComponent(type);
 	}
 
-	// A list or array field given as a count: that many blank entries, objects as children of the scene object, assets (clips) blank.
-	static object Many(Type type, int n, GameObject g)
+	// A list or array field given as a count: that many blank entries, objects as children of the scene object (or "N^list": each
+	// a child of that list's entry of its index, as a camera rig's parts nest), assets (clips) blank.
+	static object Many(Type type, int n, GameObject g, System.Collections.IList under)
 	{
 		Type e = type.IsArray ? type.GetElementType() : type.GetGenericArguments()[0];
 		var list = type.IsArray ? (System.Collections.IList)Array.CreateInstance(e, n) : (System.Collections.IList)Activator.CreateInstance(type);
@@ -201,7 +223,7 @@ public static partial class Program
 			object v = e.IsValueType ? Activator.CreateInstance(e) : null;
 			if (typeof(Component).IsAssignableFrom(e) || e == typeof(GameObject))
 			{
-				var child = Engine.NewChild(e.Name + i, g);
+				var child = Engine.NewChild(e.Name + i, under == null ? g : ((Component)under[Math.Min(i, under.Count - 1)]).gameObject);
 				v = e == typeof(GameObject) ? child : e == typeof(Transform) ? child.transform : (object)child.AddComponent(e);
 				if (v is MonoBehaviour) Engine.FillSerializedFields((Component)v);
 			}
@@ -223,11 +245,20 @@ public static partial class Program
 		for (int i = 1; i < w.Length; i++)
 		{
 			string[] kv = w[i].Split('=');
-			if (kv[0] == "tag" || kv[0] == "layer") Set(g, kv[0], kv[1], g);
+			if (kv[0] == "tag") g.tag = kv[1];
+			else if (kv[0] == "layer") g.layer = int.TryParse(kv[1], out int layer) ? layer : LayerMask.NameToLayer(kv[1]);
 			else foreach (Type t in types) Set(g.GetComponent(t), kv[0], kv[1], g);
 		}
 		foreach (Type t in types) Engine.FillSerializedFields(g.GetComponent(t));
 		return true;
+	}
+
+	// The script on an object that has this field or property (a game or engine script).
+	static Component Holder(GameObject g, string field)
+	{
+		foreach (var a in new[] { typeof(GM).Assembly, typeof(Engine).Assembly })
+			foreach (Type t in a.GetTypes()) if (typeof(Component).IsAssignableFrom(t) && (t.GetField(field) ?? (object)t.GetProperty(field)) != null && g.GetComponent(t) != null) return g.GetComponent(t);
+		return null;
 	}
 
 	static Type Script(string name)
@@ -260,11 +291,15 @@ public static partial class Program
 		Pad(pad, "", Vector2.zero);
 	}
 
-	// Text typed into the input field of an object (the field's own or its input data's), as the keyboard fills it.
+	// Text typed into the input field of an object (the field's own or its input data's), as the keyboard fills it; or the
+	// value a slider of the object is dragged to.
 	static void Type(string[] w)
 	{
 		GameObject g = GameObject.Find(w[1]);
 		UIInput input = g == null ? null : g.GetComponentInChildren<UIInput>() ?? (g.GetComponent<UIInputData>() != null ? g.GetComponent<UIInputData>().uiInput : null);
+		// A slider takes the value the drag leaves it at (0..1).
+		UISlider slider = g == null ? null : g.GetComponentInChildren<UISlider>();
+		if (input == null && slider != null) { slider.value = Float(w[2]); return; }
 		if (input == null) { Console.WriteLine("no input field: " + w[1]); return; }
 		input.value = string.Join(" ", w, 2, w.Length - 2);
 	}

@@ -18,11 +18,11 @@ public static partial class Program
 			"LoadingIcon isMaster=true",
 			"NM+PhotonView",
 			"IC",
-			"PropManager propColors=8 _cachedStatic=@PlayerSpawn,@PlayerExit,@DoorRed,@HealingPortal,@ChestGold",
-			"EnemyManager _cachedMarkers=@Ogre keyPrefabs=@NoKey,@KeyRed",
+			"PropManager propColors=8 _cachedStatic=@PlayerSpawn,@PlayerExit,@HealingPortal,@Crate,@DoorRed,@SpikeTrap,@TeleporterInstant,@TeleporterSlow,@ChestGold,@Runes,@Fire,@BridgeWood,@StepsStone,@EnemySpawner",
+			"EnemyManager _cachedMarkers=@Card_Rat,@Ogre keyPrefabs=@NoKey,@KeyRed",
 			"SoundManager menuSfxClips=7 sfxClips=17 sfxSwooshSmall=1 mPain=1 fPain=1 sfxDeathClipsFemale=1 sfxDeathClipsMale=1 fighterSpecialAttackSounds=4 fighterSpecialAttackSoundsFemale=4",
 			"MusicManager musicTracks=3 musicThemes=2",
-			"ThemeManager themes=1 themes.meshMaterials=3 themes.meshMaterials.blocks=1",
+			"ThemeManager themes=1 themes.meshMaterials=3 themes.meshMaterials.blocks=1 themes.meshMaterials.0.def=true themes.meshMaterials.material=@Paint",
 			"HintManager",
 			"ItemProgressManager itemRarityDisabledColors=5 itemRarityGlowColors=5 _cachedItems=@SwordSteelShort,@ShieldWoodRound,@SwordFireLord,@Axe,@Club,@Crossbow,@Bow,@Helmet,@Chest,@Shoulders,@Boots,@Gloves,@Hammer,@Spear,@Greatsword,@FireStaff,@FrostStaff,@Daggers,@ShortSwords,@Hatchet,@DragonRing,@Shuriken,@Crystal,@Wand,@Tome itemRarityColors=5 itemRarityTextColors=5 difficultyCurve=0:1,50:1 strengthCurve=0:0,50:100 defenseCurve=0:0,50:100 luckCurve=0:0,50:100 enduranceCurve=0:0,50:100 damageCurve=0:2,50:100 requirementCurve=0:1,50:100 enemyHealthCurveLow=0:5,50:500 enemyHealthCurveMedium=0:10,50:1000 enemyHealthCurveHigh=0:20,50:2000 enemyDamageCurveLow=0:2,50:100 enemyDamageCurveMedium=0:4,50:200 enemyDamageCurveHigh=0:6,50:300 shrineGoldThresholds=0:1000,50:1000 rewardStages=1 rewardStages.stage=Bronze rewardStages.gifts=StatPoint,HealthIncrease,ThreeDragonTickets rewardStages.chances=100,100,100 unlockSequences=5 unlockSequences.upgrades=1 unlockSequences.1.targetClass=Fighter unlockSequences.1.upgrades.0.unlockedAbility=ShieldPush unlockSequences.1.upgrades.0.abilityPrefab=@ShieldPush unlockSequences.2.targetClass=FireLord unlockSequences.3.targetClass=IceWizard unlockSequences.4.targetClass=Rogue",
 			"AdventureManager+AdventureTools",
@@ -72,15 +72,40 @@ public static partial class Program
 			"UILoadout _slots=4 _slots.1.slotID=1 _slots.2.slotID=2 _slots.3.slotID=3 _attacks=4",
 		} },
 		{ "_Adventure", new[] {
-			"LevelManager marquee=:Renderer indicator=:Rigidbody,Renderer _groundMesh=:MeshFilter,Renderer tilePrefab=@Tile tileLavaPrefab=@Tile",
-			"UIManager editorStatusPanel=:UITogglePanel playerDisplayPrefab=@UIPlayerDisplay enemyDisplayPrefab=@EnemyDisplay",
+			"LevelManager sculptInfoOption=3 marquee=:Renderer indicator=:Rigidbody,Renderer _groundMesh=:MeshFilter,Renderer,BoxCollider _groundMesh.tag=Ground _groundMesh.mesh.vertices=-0.5;0;-0.5,0.5;0;0.5 _groundMesh.transform.localScale=40;1;40 _groundMesh.size=1;0;1 _groundMesh.gameObject.layer=9 selectionMaskCraft=512 tilePrefab=@Tile tileWaterPrefab=@TileWater tileLavaPrefab=@TileLava pastePreview=-:MeshFilter pasteScaler=:MeshFilter^pastePreview pasteRenderer=:MeshFilter,Renderer^pasteScaler pasteRenderer.mesh.vertices=-0.5;-0.5;-0.5,0.5;0.5;0.5",
+			"UIManager editorStatusPanel=:UITogglePanel editorNameDisplayPrefab=@EditorNameDisplay playerDisplayPrefab=@UIPlayerDisplay enemyDisplayPrefab=@EnemyDisplay timeOfDaySlider=:UISlider timeOfDaySlider.onChange=>UIManager.OnSetTimeOfDayFromSlider timeMoveSlider=:UISlider timeMoveSlider.onChange=>UIManager.OnSetTimeMoveSider",
 			"LevelTriggerManager",
 			"MarkerManager",
-			"NPCManager",
+			"NPCManager _cachedMarkers=@NPC_Sign_Post,@NPC_Male_01",
 			"PoolManager numberPrefab=@Multiplier bloodTypes=@Blood",
-			"FileIOManager",
+			"FileIOManager saveInputField=:UIInput,UIInputData saveInputField.uiType=AdventureName saveInputField.uiInput.onChange=>UIInputData.OnInputChanged",
+			Mode + "name=Sculpt editMode=Design subMode=Sculpt",
+			Mode + "name=Water editMode=Design subMode=SculptWater",
+			Mode + "name=Lava editMode=Design subMode=SculptLava",
+			Mode + "name=Paint editMode=Design subMode=Paint",
+			Mode + "name=Spawn editMode=Markers subMode=MarkerPlayer",
+			Mode + "name=Exit editMode=Markers subMode=MarkerEnd",
+			Mode + "name=Checkpoint editMode=Markers subMode=MarkerSave",
+			Mode + "name=SignPost editMode=Markers subMode=MarkerSignPost",
+			Mode + "name=NPC editMode=Markers subMode=MarkerNPC",
+			Mode + "name=Test editMode=Test subMode=None",
+			Mode + "name=Environment editMode=TimeOfDay subMode=TOD",
+			Mode + "name=Static editMode=Props subMode=PropStatic",
+			Mode + "name=Interactive editMode=Props subMode=PropInteractive",
+			Mode + "name=Destructible editMode=Props subMode=PropDestructible",
+			Mode + "name=Loot editMode=Props subMode=PropLoot",
+			Mode + "name=Decals editMode=Props subMode=Decals",
+			Mode + "name=Effects editMode=Props subMode=Effects",
+			Mode + "name=Bridges editMode=Props subMode=PropBridge",
+			Mode + "name=Steps editMode=Props subMode=PropSteps",
+			Mode + "name=Spawners editMode=Props subMode=Spawners",
+			Mode + "name=Enemies editMode=Markers subMode=Enemies",
+			"UIToolbarEnemies+UIContainer type=Enemy cachedTabItem=none cachedPropSample=none cachedEnemySample=none cachedTextureSample=none cachedProp=none tabsList=2 tabsList.type=Enemy tabsList.0.name=EnemyTab0 tabsList.1.name=EnemyTab1 samples=3 samples.propType=Enemy",
+			"UIToolbarProps+UIContainer type=Prop cachedTabItem=none cachedPropSample=none cachedEnemySample=none cachedTextureSample=none cachedProp=none tabsList=6 tabsList.type=Prop samples=4 samples.propType=Prop",
+			"UIButtonFX name=Rain effectID=Rain effectAmount=:UISlider",
+			"UIMusicManager",
 			"FileIOPublish+UIContainer difficultyColors=5 diffButtons=4 adventureNameField=:UIInputData playerNameField=:UIInputData adventureDescField=:UIInputData",
-			"CameraManager _transform=1 targetTransform=1 playerTargets=2 cameraRotate=2 cameraPitch=2 cameraPosition=2 cameraPivot=2 cameraPivotXdelta=2 actualCamera=2 theCameras=2 theCameras.tag=MainCamera cameraAA=2 cameraV=2 ao=2 inventoryLight=2 maskCameras=2 rotationDelta=2 positionDelta=2 positionDeltaMenu=2 zoomPositionDelta=2 zoomRotationDelta=2 lastFocusTime=2",
+			"CameraManager _transform=1 targetTransform=1 playerTargets=2 cameraRotate=2^_transform cameraPitch=2^cameraRotate cameraPosition=2^cameraPitch cameraPivot=2^cameraPosition cameraPivotXdelta=2 actualCamera=2^cameraPivot theCameras=2^actualCamera theCameras.tag=MainCamera cameraPivot.localPosition=0;0;-12 cameraAA=2 cameraV=2 ao=2 inventoryLight=2 maskCameras=2 rotationDelta=50;0;0,50;0;0 positionDelta=2 positionDeltaMenu=2 zoomPositionDelta=2 zoomRotationDelta=2 lastFocusTime=2",
 			"DayNightManager",
 			"UIEditorStats",
 			"UIControllerDisplay id=0",
@@ -96,7 +121,29 @@ public static partial class Program
 			"UIDropInMessage",
 			"UIPlayerArrow id=0",
 			"UIPlayerArrow id=1",
-			"UIAlertBox container=:UIContainer buttonCancel=:UIControllerKeys buttonConfirm=:UIControllerKeys buttonCancelLabel=:UILabel^buttonCancel buttonOKLabel=:UILabel^buttonConfirm",
+			"UIAlertBox container=:UIContainer buttonCancel=:UIControllerKeys,UIAlertBoxOptions buttonConfirm=:UIControllerKeys,UIAlertBoxOptions buttonConfirm.alertResponseType=OK buttonCancelLabel=:UILabel^buttonCancel buttonOKLabel=:UILabel^buttonConfirm",
+			"UICreatorDashboard+UIContainer returnContainer=:UIContainer adventureDetails=:UIAdventureDetails adventureDetails.loadingResults=3 _campaigns=1 _campaigns.adventures=5 firstHelpKey=:UIControllerKeys firstHelpKey.onClick=>UICreatorDashboard.CloseFirstHelp",
+			"UIACKError+UIContainer",
+			"UIControlPosition",
+			"UIToolbarPaint+UIContainer type=Paint cachedTabItem=none cachedPropSample=none cachedEnemySample=none cachedTextureSample=none cachedProp=none tabsList=1 tabsList.type=Paint tabsList.name=PaintTab samples=3 samples.propType=Paint",
+			"UIEnemySpawnManager+UIContainer root=-:UIPanel",
+			"UITriggerInspector+UIContainer root=-:UIPanel",
+			"UIBlockerInspector+UIContainer root=-:UIPanel",
+			"UILogicBlockInspector+UIContainer root=-:UIPanel",
+			"UILogicSwitchInspector+UIContainer root=-:UIPanel",
+			"UIPropControlManager+UIContainer root=-:UIPanel teleporterKeys=:UIControllerKeys teleporterKeys.onClick=>UIPropControlManager.OnSelectTeleporterConnection",
+			"UIEnemyControlManager+UIContainer root=-:UIPanel visColor=:UIColorSwatchController visColor.swatches=4 visColor.colors=4",
+			"UIContextMenu+UIContainer root=-:UIPanel buttons=6",
+			"UINPCInspector+UIContainer root=-:UIPanel",
+			"UIEventActionPicker+UIContainer _root=-:UIPanel",
+			"UISignPostInspector+UIContainer textInput=:UIInput,UIInputData editKeys=:UIControllerKeys editKeys.onClick=>UISignPostInspector.OnClickedEdit",
+			"UIBookInspector+UIContainer root=-:UIPanel",
+			"UINotificationInspector+UIContainer",
+			"UILogicRandomInspector+UIContainer root=-:UIPanel",
+			"UILogicCameraShakeInspector+UIContainer root=-:UIPanel",
+			"UILogicAudioClipInspector+UIContainer",
+			"UILogicVFXInspector+UIContainer root=-:UIPanel",
+			"UIEditorErrorPanel",
 			"UIGameOverPanel container=:UIContainer characterStats=4 characterStatsTotal=:UIGameOverCharacterStat ugcInfo=2 table=:UITableCentre closeButtonKey=:UIControllerKeys rateGood=:UIControllerKeys rateBad=:UIControllerKeys rateNeutral=:UIControllerKeys rateReport=:UIControllerKeys rateComment=:UIControllerKeys buttonFavourites=:UIControllerKeys buttonFavouriteAdventure=:UIControllerKeys buttonTags=:UIControllerKeys",
 			"UITagManager _containter=:UIContainer tags=3 selectedTags=3",
 			"UICommentAdventure container=:UIContainer reportDescField=:UIInputData reportItems=4 downRouteKeys=2",
@@ -145,6 +192,18 @@ public static partial class Program
 		{ "playerHut/CharacterMenu", Use + "MenuSwitchCharacter center=0;0;-1" }, { "playerHut/BackPack", Use + "InventoryBag center=-1;0;0" }, { "playerHut/Loadout", Use + "LoadoutBook center=1;0;0" },
 		{ "Mannequins/Mannequin_Fighter_MALE", "CharMannequin" }, { "Mannequins/Mannequin_Fighter_FEMALE", "CharMannequin" }, { "Mannequins/Mannequin_FireLord_MALE", "CharMannequin" }, { "Mannequins/Mannequin_FireLord_FEMALE", "CharMannequin" },
 		{ "Mannequins/Mannequin_IceWizard_MALE", "CharMannequin" }, { "Mannequins/Mannequin_IceWizard_FEMALE", "CharMannequin" }, { "Mannequins/Mannequin_Rogue_MALE", "CharMannequin" }, { "Mannequins/Mannequin_Rogue_FEMALE", "CharMannequin" },
+		{ "TileWater", "Tile+BoxCollider tag=Tile layer=Tile center=0;0.5;0 _Type=Water" }, { "TileLava", "Tile+BoxCollider tag=Tile layer=Tile center=0;0.5;0 _Type=Lava" },
+		{ "EditorNameDisplay", "UIEditorNameDisplay" }, { "PlayerDisplay", "UIPlayerDisplay" },
+		{ "PlayerSpawn", "Prop+MarkerPlayerSpawn isPlayerSpawn=true arrows=2" + Marker }, { "PlayerExit", "Prop+MarkerPlayerExit+InteractiveObject+BoxCollider objectType=LevelExit isTrigger=true size=3;3;3" + Marker },
+		{ "Crate", "Prop+Breakable+BoxCollider type=CRATES category=Destructible" + Item }, { "DoorRed", "Prop+Door+BoxCollider type=DOOR category=Interactive isTrigger=true requiresKey=1 doorRoots=2 doorColliders=2" + Item },
+		{ "SpikeTrap", "Prop+TrapSpinning+BoxCollider type=TRAP category=Interactive isTrigger=true" + Item }, { "ChestGold", "Prop+Chest+InteractiveObject+BoxCollider type=LOOT category=Chests chestType=Gold numberOfItems=2 objectType=Chest isTrigger=true size=3;3;3" + Item },
+		{ "TeleporterInstant", "Prop+Teleporter+BoxCollider type=TELEPORTER category=Interactive isTrigger=true teleportType=Instant" + Item }, { "TeleporterSlow", "Prop+Teleporter+BoxCollider type=TELEPORTER category=Interactive isTrigger=true teleportType=Lerp" + Item },
+		{ "Runes", "Prop type=GROUNDDECAL category=Decals" + Item }, { "Fire", "Prop type=EFFECTS category=Effects" + Item }, { "BridgeWood", "Prop type=BRIDGE category=Bridges" + Item }, { "StepsStone", "Prop+Steps type=STEPS category=Steps" + Item },
+		{ "EnemySpawner", "Prop+EnemySpawner type=SPAWNER category=Spawner availableEnemies=@Rat,@Rat" + Item },
+		{ "Card_Rat", "EnemyMarker enemyType=MELEE enemyName=RAT enemyPrefab=@Rat card=:Renderer card.sharedMaterial.mainTexture=@RatCard" }, { "Rat", Enemy + "enemyName=RAT" },
+		{ "Ogre", "EnemyMarker enemyType=MINIBOSS enemyName=OGRE requiredPoints=4000 enemyPrefab=@OgreBody card=:Renderer card.sharedMaterial.mainTexture=@OgreCard" },
+		{ "Markers/PlayerExit", "MarkerPlayerExit" }, { "HealingPortal", "Prop+MarkerHealerSpawn+HealingPortal+BoxCollider isTrigger=true ringRenderers=2 arrows=2 arrowsT=2" + Marker },
+		{ "NPC_Sign_Post", "NPCMarker+BoxCollider isTrigger=true npcType=-1" }, { "NPC_Male_01", "NPCMarker+BoxCollider isTrigger=true npcPrefabs=@NPCStub animatorControllers=@Talk" }, { "NPCStub", "NPCStub+Animator" },
 		{ "Player_Fighter", Hero }, { "Player_Fighter_Female", Hero }, { "Player_FireLord", Hero }, { "Player_FireLord_Female", Hero },
 		{ "Player_IceWizard", Hero }, { "Player_IceWizard_Female", Hero }, { "Player_Rogue", Hero }, { "Player_Rogue_Female", Hero },
 		{ "SwordSteelShort", "ItemVisual itemType=Sword colliderBoundsSize=0.2;0.2;1 colliderBoundsCenter=0;0;0.5" + Look }, { "ShieldWoodRound", "ItemVisual itemType=Shield" + Look }, { "SwordFireLord", "ItemVisual itemType=Sword" }, { "Axe", "ItemVisual itemType=Axe" + Look }, { "Club", "ItemVisual itemType=Club" + Look },
@@ -153,10 +212,7 @@ public static partial class Program
 		{ "Spear", "ItemVisual itemType=Spear" + Look }, { "Greatsword", "ItemVisual itemType=Greatsword" + Look }, { "FireStaff", "ItemVisual itemType=FireStaff" + Look }, { "FrostStaff", "ItemVisual itemType=FrostStaff" + Look },
 		{ "Daggers", "ItemVisual itemType=Daggers" + Look }, { "ShortSwords", "ItemVisual itemType=ShortSwords" + Look }, { "Hatchet", "ItemVisual itemType=Hatchet" + Look }, { "DragonRing", "ItemVisual itemType=DragonRing" + Look },
 		{ "Shuriken", "ItemVisual itemType=Shuriken" + Look }, { "Crystal", "ItemVisual itemType=Crystal" + Look }, { "Wand", "ItemVisual itemType=Wand" + Look }, { "Tome", "ItemVisual itemType=Tome" + Look },
-		{ "PlayerSpawn", "Prop+MarkerPlayerSpawn type=HIDDEN category=Hidden isPlayerSpawn=true arrows=2" }, { "PlayerExit", "Prop+MarkerPlayerExit+InteractiveObject+BoxCollider type=HIDDEN category=Hidden objectType=LevelExit isTrigger=true size=3;3;3" },
-		{ "DoorRed", "Prop+Door+BoxCollider type=DOOR category=Interactive isTrigger=true doorRoots=2 doorColliders=2" }, { "HealingPortal", "Prop+MarkerHealerSpawn+HealingPortal+BoxCollider type=HIDDEN category=Hidden isTrigger=true ringRenderers=2 arrows=2 arrowsT=2" },
-		{ "ChestGold", "Prop+Chest+InteractiveObject+BoxCollider type=LOOT category=Chests chestType=Gold numberOfItems=2 objectType=Chest isTrigger=true size=3;3;3" },
-		{ "Ogre", "EnemyMarker enemyType=MINIBOSS enemyPrefab=@OgreBody card=:Renderer" }, { "OgreBody", "Rigidbody+CapsuleCollider+PhotonView+EnemyController tag=Enemy enemyName=OGRE xpMultiplier=14 awakeCollider=:SphereCollider awakeCollider.isTrigger=true awakeCollider.radius=3 _animator=:Animator,EnemyEventForwarder" },
+		{ "OgreBody", "Rigidbody+CapsuleCollider+PhotonView+EnemyController tag=Enemy enemyName=OGRE xpMultiplier=14 awakeCollider=:SphereCollider awakeCollider.isTrigger=true awakeCollider.radius=3 _animator=:Animator,EnemyEventForwarder" },
 		{ "EnemyDisplay", "UIEnemyDisplay moveRoot=2 healthSlider=2 label=2 gameNames=2 panel=2 enemyDiffLevelUp=2 enemyDiffLevelDown=2" },
 		{ "ShieldPush", "CA_ShieldPush abilityType=ShieldPush manaCost=25 shieldPushEffect=@HeatWaveEffect" },
 		{ "NoKey", "Transform" }, { "KeyRed", "BoxCollider+InteractiveObject isTrigger=true size=2;2;2 objectType=Key_Red" },
@@ -172,6 +228,15 @@ public static partial class Program
 	// A light attack of the chain: the blade's hit box is on while it swings, then the hero may attack again.
 	static string Swing(string a) { return "0 OnAttackStart " + a + ",0.1 ToggleWeaponTrail 1,0.3 ToggleWeaponTrail 0,0.35 OnAttackEnd " + a + ",0.4 EnableAttack"; }
 
+	// An editor mode key: its click switches the editor to the mode and sub-mode it is tagged with.
+	const string Mode = "UIControllerKeys+UIControllerEditMode onClick=>LevelManager.SetCurrentEditMode(editMode,subMode) ";
+
+	// A prop of the editor's catalogue: no colour of the palette, the area it blocks on its tile.
+	const string Item = " colorLookup=-1 tileBlockArea=:Renderer";
+
+	// A marker the editor places as a hidden prop on a tile.
+	const string Marker = " type=HIDDEN category=Hidden" + Item;
+
 	// A hub object: what the hero uses (F) while he stands in its reach.
 	const string Use = "Animation+BoxCollider+InteractiveObject isTrigger=true size=1;3;1 checkNoPlayerInMenu=true objectType=";
 
@@ -180,6 +245,9 @@ public static partial class Program
 
 	// A world map tile: what a click on the map meets (its collider), its map cube drawn by a renderer.
 	const string MapTile = "BoxCollider+MapMarker size=9;1;9 mapCube=:Renderer";
+
+	// An enemy's body: the networked enemy, its collider and body.
+	const string Enemy = "Rigidbody+CapsuleCollider+PhotonView+EnemyController tag=Enemy ";
 
 	// A hero's body: the networked character, its collider and body, its own parts (hands, splash) blank.
 	const string Hero = "Rigidbody+CapsuleCollider+PhotonView+CharController tag=Player fireSwordActive=false _splash=:WaterSplash _animator=:Animator,CharacterEventForwarder isGroundedMask=513 clickMovementLayerMask=512 defaultCombatAnimationSet.attackStage1=Attack1 defaultCombatAnimationSet.attackStage2=Attack2 defaultCombatAnimationSet.attackStage3=Attack3";

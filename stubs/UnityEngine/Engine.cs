@@ -331,7 +331,8 @@ namespace UnityEngine
 				{
 					if (f.IsInitOnly || !(f.IsPublic || f.IsDefined(typeof(SerializeField), false)) || f.IsDefined(typeof(System.NonSerializedAttribute), false)) continue;
 					object v = f.GetValue(o);
-					if (v == null && (v = Blank(f.FieldType, owner, f.Name, o)) != null) f.SetValue(o, v);
+					// (A script's field of its own type is another one: a partner, never itself.)
+					if (v == null && (v = Blank(f.FieldType, owner, f.Name, o)) != null && v != o) f.SetValue(o, v);
 					if (v != null && depth < 7 && Plain(f.FieldType)) Fill(v, owner, depth + 1);
 				}
 		}
@@ -350,6 +351,7 @@ namespace UnityEngine
 					for (Transform up = owner.transform; !(up is null); up = up.p)
 						if (up.go.GetComponent(t) != null) return up.go.GetComponent(t);
 				foreach (Component c in owner.components) if (c.GetType() == t) return c;
+				if (!owner.inScene) return null;
 				foreach (GameObject g in objects) if (!g.dead) foreach (Component c in g.components) if (c.GetType() == t) return c;
 				// Else one of a script derived from it (a settings display: the desktop settings panel).
 				foreach (GameObject g in objects) if (!g.dead) foreach (Component c in g.components) if (t.IsInstanceOfType(c)) return c;

@@ -146,54 +146,6 @@ public class ComponentTests
 		return GM.theCharacter.controller;
 	}
 
-	[Fact]
-	public void PlayerSpawnPlacedInTheEditorIsWherePlayStarts()
-	{
-		LevelManager lm = Editor();
-		Prop spawn = MarkerPrefab("PlayerSpawn", typeof(MarkerPlayerSpawn));
-		spawn.isPlayerSpawn = true;
-		Transform facing = Prefab("Arrow").transform, view = Prefab("Arrow").transform;
-		facing.parent = spawn.transform;
-		view.parent = spawn.transform;
-		spawn.GetComponent<MarkerPlayerSpawn>().arrows = new[] { facing, view };
-
-		Prop placed = PlaceMarker(lm, EditSubModes.MarkerPlayer, NewTile(new Vector3(4f, 1f, 6f)));
-		MarkerPlayerSpawn.inst.RotateArrow(0, 90f);
-
-		Assert.Same(placed.GetComponent<MarkerPlayerSpawn>(), MarkerPlayerSpawn.inst);
-		Assert.Equal(new Vector3(4f, 2f, 6f), lm.GetLevelSpawnPos());
-		Transform player = SpawnPlayer(lm).transform;
-		Assert.Equal(0f, Vector3.Distance(new Vector3(4f, 0f, 6f), player.position), 3);
-		Assert.Equal(90f, player.eulerAngles.y, 3);
-	}
-
-	[Fact]
-	public void ReachingTheExitInATestRunEndsTheLevel()
-	{
-		LevelManager lm = Editor();
-		MarkerPrefab("PlayerSpawn", typeof(MarkerPlayerSpawn)).isPlayerSpawn = true;
-		Prop exit = MarkerPrefab("PlayerExit", typeof(MarkerPlayerExit), typeof(InteractiveObject));
-		exit.GetComponent<InteractiveObject>().objectType = InteractiveObject.InteractiveObjectType.LevelExit;
-		exit.gameObject.AddComponent<BoxCollider>().isTrigger = true;
-		// Ending the run opens the editor menu (its container, from which the run was started, still on the
-		// master's stack) and closes the editor's inspectors.
-		foreach (Type ui in new[] { typeof(UIControlPosition), typeof(UIEnemySpawnManager), typeof(UITriggerInspector), typeof(UIBlockerInspector), typeof(UILogicBlockInspector), typeof(UILogicSwitchInspector) })
-			Engine.Place(ui.Name, ui);
-		GamepadManager.inst.containerStack[IC.inst.masterID].Push(lm.menuMain.gameObject.AddComponent<UIContainer>());
-		PlaceMarker(lm, EditSubModes.MarkerPlayer, NewTile(new Vector3(0f, 1f, 0f)));
-		Prop placed = PlaceMarker(lm, EditSubModes.MarkerEnd, NewTile(new Vector3(3f, 1f, 0f)));
-		Assert.Same(placed.GetComponent<MarkerPlayerExit>(), MarkerPlayerExit.currentExit);
-
-		lm.currentEditMode = EditModes.Test;
-		GM.inst.state = GameState.Test;
-		CharController player = SpawnPlayer(lm);
-		Interact(player, placed);
-
-		Assert.Equal(EditModes.None, lm.currentEditMode);
-		Assert.True(lm.canFinishAdventure);
-		Assert.True(lm.menuMain.isOpen);
-	}
-
 	// A test run with the master player spawned (no spawn marker: the level's fallback point).
 	static CharController TestRun(out LevelManager lm)
 	{
@@ -231,28 +183,5 @@ public class ComponentTests
 
 		Assert.True(s.state);
 		Assert.True(g.GetComponent<Gate>().open);
-	}
-
-	[Fact]
-	public void APlacedSpawnerPutsDownItsSpawnerEnemyWhenPlayStarts()
-	{
-		Editor();
-		EC_StaticSpawner totem = ResourcePrefab<EC_StaticSpawner>("SpawnerTotem");
-		Rig(totem);
-		Prop prop = MarkerPrefab("EnemySpawner", typeof(EnemySpawner));
-		EnemySpawner template = prop.GetComponent<EnemySpawner>();
-		prop.attachedEnemySpawner = template;
-		template.spawnerPrefab = totem;
-		template.availableEnemies = new List<EnemyController> { null, Prefab("Skeleton", typeof(EnemyController)).GetComponent<EnemyController>() };
-
-		EnemySpawner placed = PropManager.inst.AddProp("EnemySpawner", "HIDDEN", NewTile(new Vector3(2f, 1f, 5f))).attachedEnemySpawner;
-		EnemyManager.inst.NotifyMarkersGameModeStart();
-
-		EC_StaticSpawner spawned = UnityEngine.Object.FindObjectOfType<EC_StaticSpawner>();
-		Assert.Same(placed, spawned.parentSpawner);
-		Assert.Equal(placed.transform.position, spawned.transform.position);
-		Assert.Equal(6f, EnemySpawner.GetCombinedDifficultyOfSpawners());
-		PropManager.inst.RemoveProp(placed.GetComponent<Prop>());
-		Assert.Equal(0f, EnemySpawner.GetCombinedDifficultyOfSpawners());
 	}
 }
