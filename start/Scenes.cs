@@ -15,6 +15,7 @@ public static partial class Program
 			"GM/GamepadManager",
 			"GM/UIInputErrorMessage",
 			"GM/UIControllerInfo",
+			"GM/UICampaignLoader root=-:UIPanel container=:UIContainer^root campaignName=:UILabel^root campaignCreator=:UILabel^root campaignDescription=:UILabel^root adventureRows=3 adventureNames=3 adventureKeys=3 playButton=:UIControllerKeys^root closeButton=:UIControllerKeys^root downloadingMessage=:UILabel^root",
 			"LoadingIcon isMaster=true",
 			"NM+PhotonView",
 			"IC",

@@ -1,10 +1,9 @@
-using System;
 using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
 using Xunit;
 
-// Jobs 14, 15 and 36's dungeon: the dragon fight from the hub's dragon teleporter, a campaign played in order,
+// Jobs 14, 15 and 36's dungeon: the dragon fight from the hub's dragon teleporter, a campaign played in order from its map tile,
 // and a procedural dungeon generated into the editor.
 public class DragonCampaignDungeonTests
 {
@@ -27,48 +26,17 @@ public class DragonCampaignDungeonTests
 		Assert.Equal(GameState.Editor, GM.inst.state);
 	}
 
-	// The adventure scene after a load: continue pressed on the loading screen, frames run until the hero stands in the level.
-	static void PlayLoaded()
-	{
-		Assert.True(Host.RunUntil(() => Application.loadedLevelName == "_Adventure" && LevelManager.inst != null, 300));
-		Assert.True(Host.RunUntil(() => GM.inst.state == GameState.Game && GM.inst.waitForInput, 600));
-		Input.SetKey(KeyCode.Space, true);
-		Engine.RunFrame();
-		Input.SetKey(KeyCode.Space, false);
-		Assert.True(Host.RunUntil(() => GM.theCharacter.controller != null, 100));
-	}
-
-	// Job 15: a campaign from the map plays its first adventure; Next on the game-over panel moves
-	// the saved progress on and plays the second.
+	// Job 15 from the start (start/jobs/15-campaign.txt over a copy of start/jobs/campaign-data): NEXT after the first
+	// adventure plays the second; the next start (15-campaign-again.txt) resumes there and completes the campaign.
 	[Fact]
-	public void Campaign_plays_its_adventures_in_order_and_saves_progress()
+	public void Campaign_plays_its_adventures_in_order_and_the_next_start_resumes_where_it_was_left()
 	{
-		Play.Menu();
-		Adventure first = Play.Save(Play.Level(3), "c1c1c1c1c1c1c1c1-c1c1c1c1c1c1c1c1", "FIRST HALL");
-		Adventure second = Play.Save(Play.Level(4), "c2c2c2c2c2c2c2c2-c2c2c2c2c2c2c2c2", "SECOND HALL");
-		AdventureManager.inst.adventuresCampaign.AddRange(new[] { first, second });
-		Campaign c = new Campaign { id = "camp1", name = "TWO HALLS", creator = "someone", adventures = new List<string> { first.id, second.id } };
-		CampaignManager.inst.onlineCampaigns.Add(c);
-		UICampaignLoader loader = Engine.Place<UICampaignLoader>("CampaignLoader");
-		loader.transform.parent = GM.inst.transform;
-
-		loader.PopulateAndPlay(c);
-		PlayLoaded();
-		Assert.Equal(first.id, AdventureManager.inst.currentAdventure.id);
-
-		LevelManager.inst.GameOver(true);
-		Assert.True(Host.RunUntil(() => UIGameOverPanel.inst.isReady, 600));
-		Engine.RunFrames(5);
-		LevelManager played = LevelManager.inst;
-		UIGameOverPanel.inst.OnClickedNextAdventure();
-		Assert.True(Host.RunUntil(() => LevelManager.inst != played, 300));
-		PlayLoaded();
-		Assert.Equal(second.id, AdventureManager.inst.currentAdventure.id);
-		string saved = null;
-		FileIO.LoadBytesFromCloud_Validate_User(UserManager.master, "PC", "adventureIndex", t => saved = t);
-		CampaignProgress p = new Pathfinding.Serialization.JsonFx.JsonReader(saved).Deserialize<List<CampaignProgress>>().Find(x => x.id == c.id);
-		Assert.Equal(1, p.adventureIndex);
-		Assert.Equal(1, p.adventureBest);
+		const string second = "e1b2c3d4e5f6a7b8-e1b2c3d4e5f6a7b8";
+		string data = Host.Run("15-campaign.txt", Play.Data("campaign-data"));
+		Assert.Equal(second, AdventureManager.inst.currentAdventure.id);
+		Host.Run("15-campaign-again.txt", data);
+		Assert.Equal(second, AdventureManager.inst.currentAdventure.id);
+		Assert.True(CampaignManager.inst.currentCampaign.progress.complete);
 	}
 
 	// Job 14 from the start (start/jobs/14-dragon.txt): refused without a ticket, THE HUT earns one, the lair spends
@@ -104,40 +72,5 @@ public class DragonCampaignDungeonTests
 			Assert.Contains(exit, reached);
 			Assert.Equal(d.tiledata.FindAll(t => t.h < 2f).Count, reached.Count);
 		}
-	}
-
-	// A campaign's saved progress comes back on the next start: the loader opens the adventures up to the
-	// best one reached, locks those past it, and Play resumes at the saved one.
-	[Fact]
-	public void Campaign_progress_comes_back_on_the_next_start_and_locks_what_lies_ahead()
-	{
-		UiTests.BootToMenu();
-		string data = Engine.dataFolder;
-		List<string> ids = new List<string> { "k1", "k2", "k3" };
-		CampaignManager.inst.onlineCampaigns.Add(new Campaign { id = "camp2", name = "THREE HALLS", creator = "someone", adventures = ids });
-		CampaignManager.inst.progress.Add(new CampaignProgress { id = "camp2", adventureIndex = 1, adventureBest = 1 });
-		CampaignManager.inst.SaveCampaigns_Online();
-		CampaignManager.inst.SaveCampaigns_Progress();
-
-		Host.NewWorld();
-		Program.Boot(data);
-		Assert.True(Host.RunUntil(() => Application.loadedLevelName == "_Menu" && CampaignManager.ready, 600));
-		Campaign c = Assert.Single(CampaignManager.inst.onlineCampaigns);
-		foreach (string id in ids) AdventureManager.inst.adventuresCampaign.Add(new Adventure { id = id, name = id });
-		UICampaignLoader loader = Engine.Place<UICampaignLoader>("CampaignLoader");
-		loader.adventureRows = new GameObject[3];
-		loader.adventureNames = new UILabel[3];
-		loader.adventureKeys = new UIControllerKeys[3];
-		for (int i = 0; i < 3; i++)
-		{
-			loader.adventureRows[i] = new GameObject("Row" + i);
-			loader.adventureNames[i] = loader.adventureRows[i].AddComponent<UILabel>();
-			loader.adventureKeys[i] = loader.adventureRows[i].AddComponent<UIControllerKeys>();
-		}
-		loader.Populate(c, false);
-		Assert.Equal(new[] { false, false, true }, Array.ConvertAll(loader.adventureKeys, k => k.disabled));
-		loader.OnClickedPlay();
-		Assert.Equal("k2", GM.inst.adventureToLoad);
-		Assert.True(GM.inst.adventureIsCampaign);
 	}
 }
