@@ -315,11 +315,12 @@ namespace UnityEngine
 			if (t.IsArray) return t.GetArrayRank() == 1 ? System.Array.CreateInstance(t.GetElementType(), 0) : null;
 			if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) return System.Activator.CreateInstance(t);
 			if (Plain(t)) return New(t);
+			// A game script's field: the object's own script of that type (its receiver, its panel's container).
+			if (t.Assembly != typeof(Object).Assembly && typeof(Component).IsAssignableFrom(t) && owner.GetComponent(t) != null) return owner.GetComponent(t);
 			if (!typeof(Object).IsAssignableFrom(t) || t.IsAbstract || t == typeof(Object)) return null;
 			if (t.Assembly != typeof(Object).Assembly)
 			{
-				// The object's own script of that type; a prefab links to no scene object.
-				if (owner.GetComponent(t) != null) return owner.GetComponent(t);
+				// A prefab links to no scene object.
 				if (!owner.inScene) return null;
 				foreach (GameObject g in objects) if (!g.dead) foreach (Component c in g.components) if (c.GetType() == t) return c;
 				return null;

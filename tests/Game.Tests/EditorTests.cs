@@ -187,6 +187,24 @@ public class EditorTests
 		Assert.Equal(new Vector3(0f, 0.5f, 0f), MarkerPlayerSpawn.currentMarker.transform.position);
 	}
 
+	// Job 26: a trigger wired to a gate's OPEN and to a logic block that fires a notification, a camera shake, an
+	// audio clip and the rain (a wire to itself refused), a switch and a named blocker; in test play the hero steps on
+	// the trigger: the gate opens and the notification shows.
+	[Fact]
+	public void Logic_is_wired_in_the_event_picker_and_fires_in_test_play()
+	{
+		string seen = Run("26-logic.txt");
+		Assert.Contains("screen errorLabel: CANNOT CONNECT TO SELF!", seen);
+		foreach (string action in new[] { "FIRE NOTIFIFCATION", "SHAKE CAMERA", "PLAY CLIP", "SET VFX", "OPEN", "TRIGGER" })
+			Assert.Contains("event name " + action, seen);
+		Assert.Contains("screen startStateLabel: [999999]STARTS [ffffff]OPEN", seen);
+		Assert.Contains("screen nameLabel: NORTH GATE", seen);
+		Assert.Contains("screen message: THE GATE IS OPEN", seen.Substring(seen.IndexOf("spawning player")));
+		Assert.True(PropManager.inst._props.Find(p => p.name == "Gate01")._gate.open);
+		Assert.Equal((int)EnvEffectType.Rain, AdventureManager.inst.currentAdventure.cachedEffectType[0]);
+		Assert.Single(LogicSwitch.logicSwitches);
+	}
+
 	// Job 27: the environment controls set the adventure's time of day, day cycle (0 reads as a fixed time),
 	// weather and music.
 	[Fact]
@@ -424,4 +442,42 @@ public class EditorTests
 		am.AdjustPlaythrough(TileNavigation.Right);
 		Assert.Same(AnalyticsPopup.current, am.playthrough.bits[1].popup);
 	}
+	// Job 36: a generated dungeon stands in the editor's level; saved (first without a name, refused) and test-played
+	// from its spawn.
+	[Fact]
+	public void A_generated_dungeon_is_saved_and_test_played()
+	{
+		string seen = Run("36-dungeon.txt");
+		Adventure a = AdventureManager.inst.currentAdventure;
+		Assert.True(a.isDungeon);
+		Assert.Contains(string.Format("[999999]{0} TOTAL TILES", a.data.tiledata.Count), seen);
+		Assert.Contains("screen message: INVALID ADVENTURE NAME!", seen);
+		Assert.Contains("SAVED: " + a.id + " DEEP DUNGEON", seen);
+		Vector3 spawn = MarkerPlayerSpawn.currentMarker.transform.position;
+		string hero = System.Array.FindLast(seen.Split('\n'), l => l.StartsWith("screen Player_1 at "));
+		Assert.StartsWith(string.Format("screen Player_1 at ({0:0.0}, ", spawn.x), hero);
+		Assert.EndsWith(string.Format(", {0:0.0})", spawn.z), hero);
+	}
+
+	// The generated dungeon is one piece: from the player spawn every floor tile, the exit among them, is
+	// reached through neighbours the hero can step to (walls are the only tiles taller than the floor).
+	[Fact]
+	public void Generated_dungeon_joins_its_spawn_to_its_exit()
+	{
+		Host.Boot();
+		for (int seed = 1; seed <= 20; seed++)
+		{
+			UnityEngine.Random.InitState(seed);
+			AdventureData d = new DungeonGenerator().GenerateDungeon().data;
+			int spawn = d.propdata.Find(p => p.a == "PlayerSpawn").tID, exit = d.propdata.Find(p => p.a == "PlayerExit").tID;
+			HashSet<int> reached = new HashSet<int> { spawn };
+			Queue<int> next = new Queue<int>(reached);
+			while (next.Count > 0)
+				foreach (int n in d.tiledata[next.Dequeue()].nIDs)
+					if (n > -1 && d.tiledata[n].h < 2f && reached.Add(n)) next.Enqueue(n);
+			Assert.Contains(exit, reached);
+			Assert.Equal(d.tiledata.FindAll(t => t.h < 2f).Count, reached.Count);
+		}
+	}
+
 }

@@ -66,44 +66,4 @@ public class UiTests
 		Assert.False(hero.isPaused || menu.root.activeSelf);
 		Assert.Equal(1f, Time.timeScale);
 	}
-
-	// Job: configure a blocker in the editor. A blocker placed on the selected tile fills the
-	// inspector; the inspector's toggle and name box write back to the blocker.
-	[Fact]
-	public void Blocker_inspector_fills_from_the_placed_blocker_and_writes_back()
-	{
-		BootToMenu();
-		if (GM.theCharacter == null) UserManager.master.characters.Add(new Character());
-		Engine.Place<UIControllerDisplay>("ControllerDisplay");
-		LevelManager lm = Level();
-		LevelTriggerManager triggers = Engine.Place<LevelTriggerManager>("LevelTriggerManager");
-		GameObject prefab = new GameObject("Blocker");
-		triggers.blockerPrefab = prefab.AddComponent<LevelBlocker>();
-		Engine.FillSerializedFields(triggers.blockerPrefab);
-		UIInputData nameInput = Engine.Place<UIInputData>("NameInput");
-		nameInput.uiType = InputValueType.SpecialCharName;
-		Engine.Place<UIControlPosition>("PositionControl");
-		UIBlockerInspector ui = Engine.Place<UIBlockerInspector>("BlockerInspector");
-		Tile tile = Engine.Place<Tile>("Tile");
-		tile._Type = TileType.Level;
-		LevelBlocker blocker = triggers.AddBlocker(tile);
-		blocker.customName = "GATE";
-		// The tile under the editor's cursor.
-		typeof(LevelManager).GetField("oldTile", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(lm, tile);
-		lm.currentEditSubMode = EditSubModes.BlockerPlacement;
-
-		lm.OnSelectedNewTile();
-		Assert.True(ui.root.activeSelf);
-		Assert.Same(blocker, ui.cachedBlocker);
-		Assert.Equal("GATE", nameInput.uiInput.value);
-		Assert.Contains("BLOCKED", ui.startStateLabel.text);
-
-		ui.OnToggledStartsBlocked();
-		nameInput.uiInput.value = "north gate";
-		nameInput.OnInputChanged();
-		ui.OnSubmitName();
-		Assert.False(blocker.startsBlocked);
-		Assert.Contains("OPEN", ui.startStateLabel.text);
-		Assert.Equal("NORTH GATE", blocker.customName);
-	}
 }
