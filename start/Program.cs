@@ -183,7 +183,10 @@ public static partial class Program
 		string[] w = spec.Split('^');
 		object under = w.Length > 1 ? o.GetType().GetField(w[1]).GetValue(o) : null;
 		var child = Engine.NewChild(name, under is Component ? ((Component)under).gameObject : under as GameObject ?? g);
-		foreach (string s in w[0].Split(',')) Engine.FillSerializedFields(child.AddComponent(typeof(GM).Assembly.GetType(s) ?? typeof(Engine).Assembly.GetType("UnityEngine." + s) ?? typeof(Engine).Assembly.GetType(s)));
+		var added = new List<Component>();
+		foreach (string s in w[0].Split(',')) added.Add(child.AddComponent(typeof(GM).Assembly.GetType(s) ?? typeof(Engine).Assembly.GetType("UnityEngine." + s) ?? typeof(Engine).Assembly.GetType(s)));
+		// Filled once all are there, so the part's scripts find each other.
+		added.ForEach(Engine.FillSerializedFields);
 		return type == typeof(GameObject) ? child : type == typeof(Transform) ? child.transform : (object)child.GetComponent(type);
 	}
 
