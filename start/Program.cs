@@ -102,7 +102,8 @@ public static partial class Program
 		// "part.transform.localScale=x;y;z", "part.mesh.vertices=...": through a property to its value's own.
 		if (prop != null && p.Length > 1) { Set(prop.GetValue(o), p[1], value, g); return; }
 		// A field of another script on the same object (a button's own response type beside its keys).
-		if (f == null && prop == null && o is Component && Holder(((Component)o).gameObject, p[0]) != null) { Set(Holder(((Component)o).gameObject, p[0]), path, value, g); return; }
+		GameObject own = o as GameObject ?? (o as Component)?.gameObject;
+		if (f == null && prop == null && own != null && Holder(own, p[0]) != null) { Set(Holder(own, p[0]), path, value, g); return; }
 		if (prop != null) prop.SetValue(o, value.StartsWith("@") ? Prefab(prop.PropertyType, p[0], value.Substring(1)) : prop.PropertyType.IsArray ? Values(prop.PropertyType, value, g) : Value(prop.PropertyType, value));
 		if (f == null) return;
 		if (p.Length > 1)
@@ -118,7 +119,7 @@ public static partial class Program
 		if (value.StartsWith(">"))
 		{
 			string[] m = value.Substring(1).TrimEnd(')').Split('.', '(', ',');
-			GameObject own = ((Component)o).gameObject;
+			own = ((Component)o).gameObject;
 			var d = new EventDelegate((MonoBehaviour)(own.GetComponent(Script(m[0])) ?? placed[m[0]].GetComponent(Script(m[0]))), m[1]);
 			d.parameters = Array.ConvertAll(m[2..], a => new EventDelegate.Parameter(Holder(own, a), a));
 			f.SetValue(o, new List<EventDelegate> { d });
@@ -283,8 +284,17 @@ public static partial class Program
 	{
 		GameObject g = GameObject.Find(w[1]);
 		if (g == null) { Console.WriteLine("no such object: " + w[1]); return; }
-		if (w.Length > 3) g.SendMessage(w[2], string.Join(" ", w, 3, w.Length - 3));
+		if (w.Length > 3) g.SendMessage(w[2], Argument(g, w[2], string.Join(" ", w, 3, w.Length - 3)));
 		else g.SendMessage(w[2]);
+	}
+
+	// A click's argument as the method takes it (a button set to call ReturnChoice(true) passes a bool, not text).
+	static object Argument(GameObject g, string method, string text)
+	{
+		foreach (MonoBehaviour c in g.GetComponentsInChildren<MonoBehaviour>())
+			foreach (var m in c.GetType().GetMethods(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic))
+				if (m.Name == method && m.GetParameters().Length == 1 && m.GetParameters()[0].ParameterType.IsPrimitive) return Convert.ChangeType(text, m.GetParameters()[0].ParameterType, CultureInfo.InvariantCulture);
+		return text;
 	}
 
 	static KeyCode Key(string name) { return (KeyCode)Enum.Parse(typeof(KeyCode), name, true); }

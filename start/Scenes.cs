@@ -49,7 +49,7 @@ public static partial class Program
 		} },
 		{ "_Adventure", new[] {
 			"LevelManager sculptInfoOption=3 marquee=:Renderer indicator=:Rigidbody,Renderer _groundMesh=:MeshFilter,Renderer,BoxCollider _groundMesh.tag=Ground _groundMesh.mesh.vertices=-0.5;0;-0.5,0.5;0;0.5 _groundMesh.transform.localScale=40;1;40 _groundMesh.size=1;0;1 _groundMesh.gameObject.layer=9 selectionMaskCraft=512 tilePrefab=@Tile tileWaterPrefab=@TileWater tileLavaPrefab=@TileLava _logicBlock=@LogicBlock _logicSwitch=@LogicSwitch _notificationNode=@NotificationNode _logicCameraShake=@LogicCameraShake _logicAudioClip=@LogicAudioClip _logicVFX=@LogicVFX pastePreview=-:MeshFilter pasteScaler=:MeshFilter^pastePreview pasteRenderer=:MeshFilter,Renderer^pasteScaler pasteRenderer.mesh.vertices=-0.5;-0.5;-0.5,0.5;0.5;0.5",
-			"UIManager editorStatusPanel=:UITogglePanel editorNameDisplayPrefab=@EditorNameDisplay playerDisplayPrefab=@PlayerDisplay enemyDisplayPrefab=@EnemyDisplay timeOfDaySlider=:UISlider timeOfDaySlider.onChange=>UIManager.OnSetTimeOfDayFromSlider timeMoveSlider=:UISlider timeMoveSlider.onChange=>UIManager.OnSetTimeMoveSider",
+			"UIManager editorStatusPanel=:UITogglePanel editorNameDisplayPrefab=@EditorNameDisplay playerDisplayPrefab=@PlayerDisplay campaignManager=-:UIPanelLoadCampaignMenu,UIContainer campaignManager.focusSetsActive=false campaignManager.campaignButtons=1 campaignManager.campaignAdventureList=5 campaignManager.difficultyCheckmarks=4 campaignManager.adventurePicker=:UIAdventurePicker,UIContainer campaignManager.adventurePicker.rows=3 campaignManager.campaignAddName=:UIInput,UIInputData campaignManager.campaignAddName.uiType=CampaignName campaignManager.campaignAddName.uiInput.onChange=>UIInputData.OnInputChanged campaignManager.campaignDetailsName=:UIInput,UIInputData campaignManager.campaignDetailsName.uiType=CampaignName campaignManager.campaignDetailsName.uiInput.onChange=>UIInputData.OnInputChanged campaignManager.campaignDetailsAuthor=:UIInput,UIInputData campaignManager.campaignDetailsAuthor.uiType=AdventureAuthor campaignManager.campaignDetailsAuthor.uiInput.onChange=>UIInputData.OnInputChanged campaignManager.campaignDetailsDescription=:UIInput,UIInputData campaignManager.campaignDetailsDescription.uiType=CampaignDescription campaignManager.campaignDetailsDescription.uiInput.onChange=>UIInputData.OnInputChanged enemyDisplayPrefab=@EnemyDisplay timeOfDaySlider=:UISlider timeOfDaySlider.onChange=>UIManager.OnSetTimeOfDayFromSlider timeMoveSlider=:UISlider timeMoveSlider.onChange=>UIManager.OnSetTimeMoveSider",
 			"LevelTriggerManager triggerPrefab=@Trigger blockerPrefab=@Blocker",
 			"MarkerManager",
 			"NPCManager _cachedMarkers=@NPC_Sign_Post,@NPC_Male_01",
@@ -66,6 +66,7 @@ public static partial class Program
 			Mode + "name=NPC editMode=Markers subMode=MarkerNPC",
 			Mode + "name=Test editMode=Test subMode=None",
 			Mode + "name=Playthrough editMode=Analytics subMode=AnalyticsPlaythrough",
+			Mode + "name=Campaigns editMode=CampaignMain subMode=None",
 			Mode + "name=Environment editMode=TimeOfDay subMode=TOD",
 			Mode + "name=Static editMode=Props subMode=PropStatic",
 			Mode + "name=Interactive editMode=Props subMode=PropInteractive",

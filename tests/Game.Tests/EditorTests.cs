@@ -338,51 +338,17 @@ public class EditorTests
 		Assert.DoesNotContain(a, AdventureManager.inst.adventuresShipping);
 	}
 
-	// Job 32: a new campaign is named, given two local adventures through the picker, described,
-	// set to easy and saved; Publish, answered YES, uploads it and the server stand-in answers as
-	// with no internet, so it stays unpublished.
+	// Job 32: a campaign (a two-letter name refused) takes both saved adventures, a description and EASY, is saved to
+	// the local campaigns; publishing meets the WWW stand-in and fails.
 	[Fact]
 	public void A_campaign_is_authored_saved_and_published()
 	{
-		EnterEditor();
-		AdventureManager am = AdventureManager.inst;
-		foreach (string n in new[] { "FIRST CAVE", "SECOND CAVE" }) am.adventuresLocal.Add(new Adventure { id = n.Replace(' ', '-'), name = n });
-		UIPanelLoadCampaignMenu menu = (UIPanelLoadCampaignMenu)HubObjectsTests.Part(typeof(UIPanelLoadCampaignMenu));
-		for (int i = 0; i < menu.campaignAdventureList.Length; i++) { menu.campaignAdventureList[i] = new GameObject("Slot" + i).AddComponent<UIButtonCampaignAdventure>(); Engine.FillSerializedFields(menu.campaignAdventureList[i]); }
-		menu.adventurePicker = (UIAdventurePicker)HubObjectsTests.Part(typeof(UIAdventurePicker));
-		menu.publishButton = new GameObject("PublishCampaign").AddComponent<UIControllerKeys>();
-		menu.campaignAddName = Box("CampaignName");
-		menu.campaignDetailsName = Box("DetailsName");
-		menu.campaignDetailsAuthor = Box("DetailsAuthor");
-		menu.campaignDetailsDescription = Box("DetailsDescription");
-		menu.Open();
-		Type(menu.campaignAddName, InputValueType.CampaignName, "tour");
-		menu.AddNewCampaign();
-		Campaign c = CampaignManager.inst.localCampaigns.Find(x => x.name == "TOUR");
-		Assert.NotNull(c);
-
-		CampaignManager.inst.currentCampaign = c;
-		menu.LoadCampaignDetails();
-		for (int i = 0; i < 2; i++) { menu.ShowAdventurePicker(); menu.adventurePicker.OnPick(0); }
-		Assert.Equal(new[] { "FIRST-CAVE", "SECOND-CAVE" }, c.adventures.ToArray());
-		Assert.Equal(c.id, am.adventuresLocal.Find(x => x.id == "SECOND-CAVE").campaignID);
-		Type(menu.campaignDetailsName, InputValueType.CampaignName, "TOUR");
-		Type(menu.campaignDetailsAuthor, InputValueType.AdventureAuthor, "ARIA");
-		Type(menu.campaignDetailsDescription, InputValueType.CampaignDescription, "TWO CAVES ONE AFTER THE OTHER");
-		menu.OnSetCampaignDiffEasy();
-		menu.CloseCampaignDetails();
-		string saved = null;
-		FileIO.LoadBytesFromCloud_Validate_User(UserManager.master, "LC", "adventures", t => saved = t);
-		Assert.Contains("TWO CAVES ONE AFTER THE OTHER", saved);
-		Assert.Contains("SECOND-CAVE", saved);
-		Engine.RunFrame();
-		Assert.True(menu.publishButton.gameObject.activeSelf);
-
-		menu.PublishCampaign();
-		UIAlertBox.inst.ReturnChoice(true);
-		Assert.True(Host.RunUntil(() => GM.inst.messageLabel.text.Contains("::"), 100));
-		Assert.Contains("PUBLISHING TOUR :: FAILED", GM.inst.messageLabel.text);
-		Assert.Equal(AdventureState.UNPUBLISHED, c.state);
+		string seen = Run("32-campaign.txt");
+		Assert.Contains("PUBLISHING TOUR :: FAILED", seen);
+		Campaign c = Assert.Single(CampaignManager.inst.localCampaigns);
+		Assert.Equal(("TOUR", 2, (int)AdventureDifficulty.EASY, AdventureState.UNPUBLISHED), (c.name, c.adventures.Count, c.diff, c.state));
+		byte[] saved = File.ReadAllBytes(Path.Combine(Engine.dataFolder, UserManager.master.identifier + "_LC"));
+		Assert.Contains("TWO CAVES ONE AFTER THE OTHER", ZipHelper.UncompressString(saved));
 	}
 
 	// Job 33: a test play records the checkpoint the hero passed, saves it to the analytics file and the playthrough
