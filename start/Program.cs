@@ -105,7 +105,8 @@ public static partial class Program
 		// "part.transform.localScale=x;y;z", "part.mesh.vertices=...": through a property to its value's own.
 		if (prop != null && p.Length > 1) { Set(prop.GetValue(o), p[1], value, g); return; }
 		// A field of another script on the same object (a button's own response type beside its keys).
-		if (f == null && prop == null && o is Component && Holder(((Component)o).gameObject, p[0]) != null) { Set(Holder(((Component)o).gameObject, p[0]), path, value, g); return; }
+		GameObject own = o as GameObject ?? (o as Component)?.gameObject;
+		if (f == null && prop == null && own != null && Holder(own, p[0]) != null) { Set(Holder(own, p[0]), path, value, g); return; }
 		if (prop != null) prop.SetValue(o, value.StartsWith("@") ? Prefab(prop.PropertyType, p[0], value.Substring(1)) : prop.PropertyType.IsArray ? Values(prop.PropertyType, value, g) : Value(prop.PropertyType, value));
 		if (f == null) return;
 		if (p.Length > 1)
@@ -121,7 +122,7 @@ public static partial class Program
 		if (value.StartsWith(">"))
 		{
 			string[] m = value.Substring(1).TrimEnd(')').Split('.', '(', ',');
-			GameObject own = ((Component)o).gameObject;
+			own = ((Component)o).gameObject;
 			var d = new EventDelegate((MonoBehaviour)(own.GetComponent(Script(m[0])) ?? placed[m[0]].GetComponent(Script(m[0]))), m[1]);
 			d.parameters = Array.ConvertAll(m[2..], a => new EventDelegate.Parameter(Holder(own, a), a));
 			f.SetValue(o, new List<EventDelegate> { d });
@@ -208,7 +209,10 @@ public static partial class Program
 		string[] w = spec.Split('^');
 		object under = w.Length > 1 ? (w[1] == "" ? o : o.GetType().GetField(w[1]).GetValue(o)) : null;
 		var child = Engine.NewChild(name, under is Component ? ((Component)under).gameObject : under as GameObject ?? g);
-		foreach (string s in w[0].Split(',')) Engine.FillSerializedFields(child.AddComponent(typeof(GM).Assembly.GetType(s) ?? typeof(Engine).Assembly.GetType("UnityEngine." + s) ?? typeof(Engine).Assembly.GetType(s)));
+		var added = new List<Component>();
+		foreach (string s in w[0].Split(',')) added.Add(child.AddComponent(typeof(GM).Assembly.GetType(s) ?? typeof(Engine).Assembly.GetType("UnityEngine." + s) ?? typeof(Engine).Assembly.GetType(s)));
+		// Filled once all are there, so the part's scripts find each other.
+		added.ForEach(Engine.FillSerializedFields);
 		return type == typeof(GameObject) ? child : type == typeof(Transform) ? child.transform : (object)child.GetComponent(type);
 	}
 
@@ -331,6 +335,15 @@ public static partial class Program
 		foreach (MonoBehaviour m in g.GetComponentsInChildren<MonoBehaviour>())
 			foreach (System.Reflection.MethodInfo mi in m.GetType().GetMethods(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic))
 				if (mi.Name == method && mi.GetParameters().Length == 1) return Value(mi.GetParameters()[0].ParameterType, text);
+		return text;
+	}
+
+	// A click's argument as the method takes it (a button set to call ReturnChoice(true) passes a bool, not text).
+	static object Argument(GameObject g, string method, string text)
+	{
+		foreach (MonoBehaviour c in g.GetComponentsInChildren<MonoBehaviour>())
+			foreach (var m in c.GetType().GetMethods(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic))
+				if (m.Name == method && m.GetParameters().Length == 1 && m.GetParameters()[0].ParameterType.IsPrimitive) return Convert.ChangeType(text, m.GetParameters()[0].ParameterType, CultureInfo.InvariantCulture);
 		return text;
 	}
 

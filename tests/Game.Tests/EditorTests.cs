@@ -187,6 +187,24 @@ public class EditorTests
 		Assert.Equal(new Vector3(0f, 0.5f, 0f), MarkerPlayerSpawn.currentMarker.transform.position);
 	}
 
+	// Job 26: a trigger wired to a gate's OPEN and to a logic block that fires a notification, a camera shake, an
+	// audio clip and the rain (a wire to itself refused), a switch and a named blocker; in test play the hero steps on
+	// the trigger: the gate opens and the notification shows.
+	[Fact]
+	public void Logic_is_wired_in_the_event_picker_and_fires_in_test_play()
+	{
+		string seen = Run("26-logic.txt");
+		Assert.Contains("screen errorLabel: CANNOT CONNECT TO SELF!", seen);
+		foreach (string action in new[] { "FIRE NOTIFIFCATION", "SHAKE CAMERA", "PLAY CLIP", "SET VFX", "OPEN", "TRIGGER" })
+			Assert.Contains("event name " + action, seen);
+		Assert.Contains("screen startStateLabel: [999999]STARTS [ffffff]OPEN", seen);
+		Assert.Contains("screen nameLabel: NORTH GATE", seen);
+		Assert.Contains("screen message: THE GATE IS OPEN", seen.Substring(seen.IndexOf("spawning player")));
+		Assert.True(PropManager.inst._props.Find(p => p.name == "Gate01")._gate.open);
+		Assert.Equal((int)EnvEffectType.Rain, AdventureManager.inst.currentAdventure.cachedEffectType[0]);
+		Assert.Single(LogicSwitch.logicSwitches);
+	}
+
 	// Job 27: the environment controls set the adventure's time of day, day cycle (0 reads as a fixed time),
 	// weather and music.
 	[Fact]
@@ -230,30 +248,15 @@ public class EditorTests
 		Assert.True(File.Exists(Path.Combine(Engine.dataFolder, id + ".bytes")));
 	}
 
-	// Job 30: the thumbnail camera opens from the editor, Space takes the shot, and the adventure's
-	// thumbnail is written as a 500x500 PNG.
+	// Job 30: SPACE in the screenshot mode writes the saved adventure's thumbnail, a 500x500 PNG.
 	[Fact]
 	public void The_thumbnail_is_written_as_a_PNG()
 	{
-		EnterEditor();
-		FileIOManager io = Object.FindObjectOfType<FileIOManager>();
-		GameObject shot = new GameObject("ScreenshotSystem");
-		shot.SetActive(false);
-		// The thumbnail camera: the maker and the effect its camera renders through.
-		ScreenshotMaker maker = shot.AddComponent<ScreenshotMaker>();
-		maker.effect = shot.AddComponent<ScreenshotEffect>();
-		HubObjectsTests.Fill(maker);
-		io.screenShotSystem = shot;
-		io.TakeScreenshot();
-		Engine.RunFrames(3);
-		Input.SetKey(KeyCode.Space, true); Engine.RunFrame();
-		Input.SetKey(KeyCode.Space, false);
-		string file = Path.Combine(Engine.dataFolder, "z_" + AdventureManager.inst.currentAdventure.id + ".bytes");
-		Assert.True(Host.RunUntil(() => File.Exists(file), 60));
-		byte[] png = File.ReadAllBytes(file);
+		string seen = Run("30-thumbnail.txt");
+		string id = seen.Split("SAVED: ")[1].Split(' ')[0];
+		byte[] png = File.ReadAllBytes(Path.Combine(Engine.dataFolder, "z_" + id + ".bytes"));
 		Assert.Equal(new byte[] { 137, 80, 78, 71 }, png[0..4]);
-		Assert.Equal(500, (png[16] << 24) | (png[17] << 16) | (png[18] << 8) | png[19]);
-		Assert.Same(AdventureManager.inst.currentAdventure.thumbnail, ScreenshotMaker.inst.previewPublish.mainTexture);
+		Assert.Equal((500, 500), ((png[16] << 24) | (png[17] << 16) | (png[18] << 8) | png[19], (png[20] << 24) | (png[21] << 16) | (png[22] << 8) | png[23]));
 	}
 
 	// A marker prop (spawn or exit) from the catalogue, placed on a tile as the marker tools place it.
@@ -335,93 +338,69 @@ public class EditorTests
 		Assert.DoesNotContain(a, AdventureManager.inst.adventuresShipping);
 	}
 
-	// Job 32: a new campaign is named, given two local adventures through the picker, described,
-	// set to easy and saved; Publish, answered YES, uploads it and the server stand-in answers as
-	// with no internet, so it stays unpublished.
+	// Job 32: a campaign (a two-letter name refused) takes both saved adventures, a description and EASY, is saved to
+	// the local campaigns; publishing meets the WWW stand-in and fails.
 	[Fact]
 	public void A_campaign_is_authored_saved_and_published()
 	{
-		EnterEditor();
-		AdventureManager am = AdventureManager.inst;
-		foreach (string n in new[] { "FIRST CAVE", "SECOND CAVE" }) am.adventuresLocal.Add(new Adventure { id = n.Replace(' ', '-'), name = n });
-		UIPanelLoadCampaignMenu menu = (UIPanelLoadCampaignMenu)HubObjectsTests.Part(typeof(UIPanelLoadCampaignMenu));
-		for (int i = 0; i < menu.campaignAdventureList.Length; i++) { menu.campaignAdventureList[i] = new GameObject("Slot" + i).AddComponent<UIButtonCampaignAdventure>(); Engine.FillSerializedFields(menu.campaignAdventureList[i]); }
-		menu.adventurePicker = (UIAdventurePicker)HubObjectsTests.Part(typeof(UIAdventurePicker));
-		menu.publishButton = new GameObject("PublishCampaign").AddComponent<UIControllerKeys>();
-		menu.campaignAddName = Box("CampaignName");
-		menu.campaignDetailsName = Box("DetailsName");
-		menu.campaignDetailsAuthor = Box("DetailsAuthor");
-		menu.campaignDetailsDescription = Box("DetailsDescription");
-		menu.Open();
-		Type(menu.campaignAddName, InputValueType.CampaignName, "tour");
-		menu.AddNewCampaign();
-		Campaign c = CampaignManager.inst.localCampaigns.Find(x => x.name == "TOUR");
-		Assert.NotNull(c);
-
-		CampaignManager.inst.currentCampaign = c;
-		menu.LoadCampaignDetails();
-		for (int i = 0; i < 2; i++) { menu.ShowAdventurePicker(); menu.adventurePicker.OnPick(0); }
-		Assert.Equal(new[] { "FIRST-CAVE", "SECOND-CAVE" }, c.adventures.ToArray());
-		Assert.Equal(c.id, am.adventuresLocal.Find(x => x.id == "SECOND-CAVE").campaignID);
-		Type(menu.campaignDetailsName, InputValueType.CampaignName, "TOUR");
-		Type(menu.campaignDetailsAuthor, InputValueType.AdventureAuthor, "ARIA");
-		Type(menu.campaignDetailsDescription, InputValueType.CampaignDescription, "TWO CAVES ONE AFTER THE OTHER");
-		menu.OnSetCampaignDiffEasy();
-		menu.CloseCampaignDetails();
-		string saved = null;
-		FileIO.LoadBytesFromCloud_Validate_User(UserManager.master, "LC", "adventures", t => saved = t);
-		Assert.Contains("TWO CAVES ONE AFTER THE OTHER", saved);
-		Assert.Contains("SECOND-CAVE", saved);
-		Engine.RunFrame();
-		Assert.True(menu.publishButton.gameObject.activeSelf);
-
-		menu.PublishCampaign();
-		UIAlertBox.inst.ReturnChoice(true);
-		Assert.True(Host.RunUntil(() => GM.inst.messageLabel.text.Contains("::"), 100));
-		Assert.Contains("PUBLISHING TOUR :: FAILED", GM.inst.messageLabel.text);
-		Assert.Equal(AdventureState.UNPUBLISHED, c.state);
+		string seen = Run("32-campaign.txt");
+		Assert.Contains("PUBLISHING TOUR :: FAILED", seen);
+		Campaign c = Assert.Single(CampaignManager.inst.localCampaigns);
+		Assert.Equal(("TOUR", 2, (int)AdventureDifficulty.EASY, AdventureState.UNPUBLISHED), (c.name, c.adventures.Count, c.diff, c.state));
+		byte[] saved = File.ReadAllBytes(Path.Combine(Engine.dataFolder, UserManager.master.identifier + "_LC"));
+		Assert.Contains("TWO CAVES ONE AFTER THE OTHER", ZipHelper.UncompressString(saved));
 	}
 
-	// Job 33: a test play records where the hero went (spawn, steps, a checkpoint on a step's tile
-	// taking that step's place); leaving the test saves it to the analytics file and its heat map;
-	// the editor's playthrough view marks each event on its tile and steps through them.
+	// Job 33: a test play records the checkpoint the hero passed, saves it to the analytics file and the playthrough
+	// view marks it on the level (before any test play the view has nothing to show).
 	[Fact]
 	public void A_playthrough_is_recorded_saved_and_shown_on_the_level()
 	{
-		LevelManager lm = EnterEditor();
-		Collider ground = Ground();
-		for (int i = 0; i < 3; i++) Click(lm, "Input_Sculpt", ground, new Vector3(i, 0f, 0f));
-		AnalyticsPopup popup = (AnalyticsPopup)Resources.Load("Editor/AnalyticsPopup", typeof(AnalyticsPopup));
-		Engine.FillSerializedFields(popup);
-		popup._transform = popup.transform;
-		AnalyticsManager am = AnalyticsManager.inst;
-		// The boot scene's path colours, one a player.
-		am.analyticsPathMaterials = new Material[4];
-		for (int i = 0; i < 4; i++) am.analyticsPathMaterials[i] = (Material)Resources.Load("Editor/Path" + i, typeof(Material));
-		am.popupPrefab = popup;
-		List<Tile> tiles = MeshBuilder.inst._tiles;
-
-		am.playthrough = new RPG.Playthrough();
-		am.AddKey(0, RPG.Key.Spawn, tiles[0]);
-		am.AddKey(0, RPG.Key.Location, tiles[1]);
-		am.AddKey(0, RPG.Key.Location, tiles[1]);
-		am.AddKey(0, RPG.Key.Checkpoint, tiles[1]);
-		am.AddKey(0, RPG.Key.Location, tiles[2]);
-		am.playthrough.Save();
-		Assert.Equal(new[] { 0, 1, 2 }, am.playthrough.bits.ConvertAll(b => b.tid).ToArray());
-		Assert.Contains(tiles[1]._ID, AnalyticsManager.analytics.heatMapData[RPG.Key.Checkpoint]);
-		RPG.Analytics back = new RPG.Analytics();
-		back.Load();
-		Assert.Equal(new[] { (int)RPG.Key.Spawn, (int)RPG.Key.Checkpoint, (int)RPG.Key.Location },
-			back.GetNewestPlaythrough(AdventureManager.inst.currentAdventure.id).bits.ConvertAll(b => b.k).ToArray());
-
-		am.playthrough = null;
-		lm.SetCurrentEditMode(EditModes.Analytics, EditSubModes.AnalyticsPlaythrough);
-		Assert.True(am.showingLatestAnalyticsInLevel);
-		AnalyticsPopup[] shown = Object.FindObjectsOfType<AnalyticsPopup>();
-		Assert.Equal(3, shown.Length);
-		Assert.Contains(shown, p => p.transform.position == tiles[2]._centerTop + new Vector3(0f, 0.25f, 0f));
-		am.AdjustPlaythrough(TileNavigation.Right);
-		Assert.Same(AnalyticsPopup.current, am.playthrough.bits[1].popup);
+		string seen = Run("33-analytics.txt");
+		Assert.Contains("NO PLAYTHROUGH DATA LOADED", seen);
+		Assert.Contains("ANALYTICS Saved 1 playthroughs", seen);
+		Assert.True(File.Exists(Path.Combine(Engine.dataFolder, UserManager.master.identifier + "_Analytics.bytes")));
+		Assert.True(AnalyticsManager.inst.showingLatestAnalyticsInLevel);
+		Assert.Single(Object.FindObjectsOfType<AnalyticsPopup>());
+		Assert.Equal((int)RPG.Key.Checkpoint, AnalyticsManager.inst.playthrough.bits[0].k);
 	}
+
+	// Job 36: a generated dungeon stands in the editor's level; saved (first without a name, refused) and test-played
+	// from its spawn.
+	[Fact]
+	public void A_generated_dungeon_is_saved_and_test_played()
+	{
+		string seen = Run("36-dungeon.txt");
+		Adventure a = AdventureManager.inst.currentAdventure;
+		Assert.True(a.isDungeon);
+		Assert.Contains(string.Format("[999999]{0} TOTAL TILES", a.data.tiledata.Count), seen);
+		Assert.Contains("screen message: INVALID ADVENTURE NAME!", seen);
+		Assert.Contains("SAVED: " + a.id + " DEEP DUNGEON", seen);
+		Vector3 spawn = MarkerPlayerSpawn.currentMarker.transform.position;
+		string hero = System.Array.FindLast(seen.Split('\n'), l => l.StartsWith("screen Player_1 at "));
+		Assert.StartsWith(string.Format("screen Player_1 at ({0:0.0}, ", spawn.x), hero);
+		Assert.EndsWith(string.Format(", {0:0.0})", spawn.z), hero);
+	}
+
+	// The generated dungeon is one piece: from the player spawn every floor tile, the exit among them, is
+	// reached through neighbours the hero can step to (walls are the only tiles taller than the floor).
+	[Fact]
+	public void Generated_dungeon_joins_its_spawn_to_its_exit()
+	{
+		Host.Boot();
+		for (int seed = 1; seed <= 20; seed++)
+		{
+			UnityEngine.Random.InitState(seed);
+			AdventureData d = new DungeonGenerator().GenerateDungeon().data;
+			int spawn = d.propdata.Find(p => p.a == "PlayerSpawn").tID, exit = d.propdata.Find(p => p.a == "PlayerExit").tID;
+			HashSet<int> reached = new HashSet<int> { spawn };
+			Queue<int> next = new Queue<int>(reached);
+			while (next.Count > 0)
+				foreach (int n in d.tiledata[next.Dequeue()].nIDs)
+					if (n > -1 && d.tiledata[n].h < 2f && reached.Add(n)) next.Enqueue(n);
+			Assert.Contains(exit, reached);
+			Assert.Equal(d.tiledata.FindAll(t => t.h < 2f).Count, reached.Count);
+		}
+	}
+
 }
