@@ -338,15 +338,6 @@ public static partial class Program
 		return text;
 	}
 
-	// A click's argument as the method takes it (a button set to call ReturnChoice(true) passes a bool, not text).
-	static object Argument(GameObject g, string method, string text)
-	{
-		foreach (MonoBehaviour c in g.GetComponentsInChildren<MonoBehaviour>())
-			foreach (var m in c.GetType().GetMethods(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic))
-				if (m.Name == method && m.GetParameters().Length == 1 && m.GetParameters()[0].ParameterType.IsPrimitive) return Convert.ChangeType(text, m.GetParameters()[0].ParameterType, CultureInfo.InvariantCulture);
-		return text;
-	}
-
 	static KeyCode Key(string name) { return (KeyCode)Enum.Parse(typeof(KeyCode), name, true); }
 
 	static float Float(string s) { return float.Parse(s, CultureInfo.InvariantCulture); }
