@@ -295,15 +295,11 @@ public static partial class Program
 		Pad(pad, "", Vector2.zero);
 	}
 
-	// Text typed into the input field of an object (the field's own or its input data's), as the keyboard fills it; or the
-	// value a slider of the object is dragged to.
+	// Text typed into the input field of an object (the field's own or its input data's), as the keyboard fills it.
 	static void Type(string[] w)
 	{
 		GameObject g = GameObject.Find(w[1]);
 		UIInput input = g == null ? null : g.GetComponentInChildren<UIInput>() ?? (g.GetComponent<UIInputData>() != null ? g.GetComponent<UIInputData>().uiInput : null);
-		// A slider takes the value the drag leaves it at (0..1).
-		UISlider slider = g == null ? null : g.GetComponentInChildren<UISlider>();
-		if (input == null && slider != null) { slider.value = Float(w[2]); return; }
 		if (input == null) { Console.WriteLine("no input field: " + w[1]); return; }
 		input.value = string.Join(" ", w, 2, w.Length - 2);
 	}
