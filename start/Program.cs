@@ -107,7 +107,7 @@ public static partial class Program
 		// A field of another script on the same object (a button's own response type beside its keys).
 		GameObject own = o as GameObject ?? (o as Component)?.gameObject;
 		if (f == null && prop == null && own != null && Holder(own, p[0]) != null) { Set(Holder(own, p[0]), path, value, g); return; }
-		if (prop != null) prop.SetValue(o, value.StartsWith("@") ? Prefab(prop.PropertyType, p[0], value.Substring(1)) : prop.PropertyType.IsArray ? Values(prop.PropertyType, value, g) : Value(prop.PropertyType, value));
+		if (prop != null) prop.SetValue(o, value.StartsWith("@") ? Prefab(prop.PropertyType, p[0], value.Substring(1)) : prop.PropertyType.IsArray ? Values(prop.PropertyType, value) : Value(prop.PropertyType, value));
 		if (f == null) return;
 		if (p.Length > 1)
 		{
@@ -118,12 +118,14 @@ public static partial class Program
 			return;
 		}
 		// "list=>Script.Method[(field,...)]": an inspector callback (NGUI's onClick...) to Method of that script on the object holding
-		// the list, else on the scene's object of that name; its arguments are those fields of the object's scripts.
+		// the list or up its parents, else on the scene's object of that name; its arguments are those fields of the object's scripts.
 		if (value.StartsWith(">"))
 		{
 			string[] m = value.Substring(1).TrimEnd(')').Split('.', '(', ',');
 			own = ((Component)o).gameObject;
-			var d = new EventDelegate((MonoBehaviour)(own.GetComponent(Script(m[0])) ?? placed[m[0]].GetComponent(Script(m[0]))), m[1]);
+			Component target = null;
+			for (Transform t = own.transform; target == null && t != null; t = t.parent) target = t.GetComponent(Script(m[0]));
+			var d = new EventDelegate((MonoBehaviour)(target ?? placed[m[0]].GetComponent(Script(m[0]))), m[1]);
 			d.parameters = Array.ConvertAll(m[2..], a => new EventDelegate.Parameter(Holder(own, a), a));
 			f.SetValue(o, new List<EventDelegate> { d });
 			return;
@@ -135,40 +137,23 @@ public static partial class Program
 		bool many = f.FieldType.IsArray || typeof(System.Collections.IList).IsAssignableFrom(f.FieldType);
 		int n = 0;
 		string[] nu = value.Split('^');
-		if (many && !int.TryParse(nu[0], out n)) { f.SetValue(o, Values(f.FieldType, value, o is Component ? ((Component)o).gameObject : g)); return; }
+		if (many && !int.TryParse(nu[0], out n)) { f.SetValue(o, Values(f.FieldType, value)); return; }
 		f.SetValue(o, value.StartsWith("@") ? Prefab(f.FieldType, f.Name, value.Substring(1)) : value.StartsWith(":") ? Part(f.FieldType, f.Name, value.Substring(1), g, o) : many ? Many(f.FieldType, n, g, nu.Length > 1 ? (System.Collections.IList)o.GetType().GetField(nu[1]).GetValue(o) : null)
 			: Value(f.FieldType, value));
 	}
 
-	// A list or array given as its entries "a,b,...": plain values, "@Prefab" entries of the prefab table, or callbacks "Script.Method"
-	// (g: the object holding the list).
-	static object Values(Type type, string value, GameObject g)
+	// A list or array given as its entries "a,b,...": plain values or "@Prefab" entries of the prefab table.
+	static object Values(Type type, string value)
 	{
 		Type e = type.IsArray ? type.GetElementType() : type.GetGenericArguments()[0];
 		string[] w = value.Split(',');
 		var list = type.IsArray ? (System.Collections.IList)Array.CreateInstance(e, w.Length) : (System.Collections.IList)Activator.CreateInstance(type);
 		for (int i = 0; i < w.Length; i++)
 		{
-			object v = w[i].StartsWith("@") ? Prefab(e, w[i].Substring(1), w[i].Substring(1)) : e == typeof(EventDelegate) ? Delegate(w[i], g.transform) : Value(e, w[i]);
+			object v = w[i].StartsWith("@") ? Prefab(e, w[i].Substring(1), w[i].Substring(1)) : Value(e, w[i]);
 			if (type.IsArray) list[i] = v; else list.Add(v);
 		}
 		return list;
-	}
-
-	// An inspector callback "Script.Method": that method of the nearest such script, on the list's object, its parts, or up its parents.
-	static EventDelegate Delegate(string value, Transform t)
-	{
-		string[] w = value.Split('.');
-		MonoBehaviour target = null;
-		for (; target == null && t != null; t = t.parent) target = Nearest(t, Script(w[0]));
-		return new EventDelegate(target, w[1]);
-	}
-
-	static MonoBehaviour Nearest(Transform t, Type type)
-	{
-		var m = (MonoBehaviour)t.GetComponent(type);
-		foreach (Transform child in t) if (m == null) m = Nearest(child, type);
-		return m;
 	}
 
 	// A plain value: a number, text, an enum member, a vector "x;y;z", or a curve "time:value,time:value...".
