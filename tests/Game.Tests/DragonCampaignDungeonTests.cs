@@ -10,7 +10,7 @@ public class DragonCampaignDungeonTests
 	public void Campaign_plays_its_adventures_in_order_and_the_next_start_resumes_where_it_was_left()
 	{
 		const string second = "e1b2c3d4e5f6a7b8-e1b2c3d4e5f6a7b8";
-		string data = Host.Run("15-campaign.txt", Play.Data("campaign-data"));
+		string data = Host.Run("15-campaign.txt", Host.Data("campaign-data"));
 		Assert.Equal(second, AdventureManager.inst.currentAdventure.id);
 		Host.Run("15-campaign-again.txt", data);
 		Assert.Equal(second, AdventureManager.inst.currentAdventure.id);
@@ -22,7 +22,7 @@ public class DragonCampaignDungeonTests
 	[Fact]
 	public void Dragon_fight_spends_a_ticket_and_records_the_wounds()
 	{
-		Host.Run("14-dragon.txt", Play.Data("play-data"));
+		Host.Run("14-dragon.txt", Host.Data("play-data"));
 		Assert.Equal("_Menu", Application.loadedLevelName);
 		User saved = new User(UserManager.master.identifier);
 		saved.LoadSettings();

@@ -8,23 +8,12 @@ using Xunit;
 // and on the data folder.
 public class EditorTests
 {
-	// What the user reads while a job's lines run from the start (Host.Run): the start's output.
-	internal static string Run(string job, string data = null)
-	{
-		TextWriter was = System.Console.Out;
-		StringWriter seen = new StringWriter();
-		System.Console.SetOut(seen);
-		try { Host.Run(job, data); }
-		finally { System.Console.SetOut(was); }
-		return seen.ToString();
-	}
-
 	// Job 21: the create sign opens the editor on the dashboard with a new empty adventure; Quit asks,
 	// NO stays, YES goes home.
 	[Fact]
 	public void The_editor_opens_on_the_dashboard_and_quits_to_the_menu()
 	{
-		string seen = Run("21-editor.txt");
+		string seen = Host.Printed(() => Host.Run("21-editor.txt"));
 		Assert.Contains("screen currentRank: [999999]YOU ARE CURRENTLY UN-RANKED", seen);
 		Assert.Contains("0 TOTAL TILES", seen);
 		Assert.Contains("screen message: ARE YOU SURE YOU WANT TO QUIT THE ACK?", seen);
@@ -37,7 +26,7 @@ public class EditorTests
 	[Fact]
 	public void Terrain_is_sculpted_painted_copied_and_capped()
 	{
-		string seen = Run("22-terrain.txt");
+		string seen = Host.Printed(() => Host.Run("22-terrain.txt"));
 		Assert.Contains("9 TOTAL TILES", seen);
 		Assert.Contains("CURRENT PAINT | TILES [aaaaaa]6 [6699FF]OF", seen);
 		Assert.Contains("CURRENT PAINT | TILES [aaaaaa]7 [6699FF]OF", seen);
@@ -55,7 +44,7 @@ public class EditorTests
 	[Fact]
 	public void Props_of_each_kind_are_placed_and_two_teleporters_linked()
 	{
-		string seen = Run("23-props.txt");
+		string seen = Host.Printed(() => Host.Run("23-props.txt"));
 		Assert.Contains("screen errorLabel: YOUR TELEPORTER CANNOT CONNECT TO THIS TELEPORTER", seen);
 		Assert.Contains("screen teleporterConnectionLabel: TELEPORTER", seen);
 		Assert.Contains("[ffffff]1 [aaaaaa]ENEMY SPAWNERS | [ffffff]1 [aaaaaa]TRAPS", seen);
@@ -70,7 +59,7 @@ public class EditorTests
 	[Fact]
 	public void An_enemy_is_placed_and_set_up_and_the_points_limit_refuses_more()
 	{
-		string seen = Run("24-enemies.txt");
+		string seen = Host.Printed(() => Host.Run("24-enemies.txt"));
 		Assert.Contains("screen behaviourLabel: PATROL", seen);
 		Assert.Contains("screen pathPointsLabel: [999999]PATROL POINTS [FFFFFF]2", seen);
 		Assert.Contains("screen diffLevelLabel: HARDER", seen);
@@ -87,7 +76,7 @@ public class EditorTests
 	[Fact]
 	public void Markers_are_placed_and_the_sign_takes_its_text()
 	{
-		string seen = Run("25-markers.txt");
+		string seen = Host.Printed(() => Host.Run("25-markers.txt"));
 		Assert.Contains("screen message: YOU HAVE ENTERED TOO FEW CHARACTERS!", seen);
 		Assert.Contains("screen displayText: MIND THE GAP", seen);
 		Assert.Contains("[ffffff]1 [aaaaaa]CHECKPOINTS", seen);
@@ -105,7 +94,7 @@ public class EditorTests
 	[Fact]
 	public void Logic_is_wired_in_the_event_picker_and_fires_in_test_play()
 	{
-		string seen = Run("26-logic.txt");
+		string seen = Host.Printed(() => Host.Run("26-logic.txt"));
 		Assert.Contains("screen errorLabel: CANNOT CONNECT TO SELF!", seen);
 		foreach (string action in new[] { "FIRE NOTIFIFCATION", "SHAKE CAMERA", "PLAY CLIP", "SET VFX", "OPEN", "TRIGGER" })
 			Assert.Contains("event name " + action, seen);
@@ -122,7 +111,7 @@ public class EditorTests
 	[Fact]
 	public void The_environment_panel_sets_the_adventures_settings()
 	{
-		string seen = Run("27-environment.txt");
+		string seen = Host.Printed(() => Host.Run("27-environment.txt"));
 		Assert.Contains("screen timeMoveLabel: FIXED TIME", seen);
 		Assert.Contains("screen timeOfDayLabel: 18", seen);
 		Assert.Contains("screen timeMoveLabel: 1 HR / 60.0sec", seen);
@@ -136,7 +125,7 @@ public class EditorTests
 	[Fact]
 	public void Test_play_runs_from_the_spawn_to_the_exit_and_returns_to_editing()
 	{
-		string seen = Run("28-testplay.txt");
+		string seen = Host.Printed(() => Host.Run("28-testplay.txt"));
 		Assert.Contains("screen errorLabel: CANNOT PLACE ITEM HERE", seen);
 		Assert.Contains("screen Player_1 at (1.0, 1.0, 0.0)", seen);
 		string after = seen.Substring(seen.IndexOf("Publish test completed"));
@@ -150,7 +139,7 @@ public class EditorTests
 	[Fact]
 	public void An_adventure_is_saved_cleared_loaded_and_quick_saved()
 	{
-		string seen = Run("29-save.txt");
+		string seen = Host.Printed(() => Host.Run("29-save.txt"));
 		Assert.Contains("NO PLAYER SPAWN MARKER FOUND[ff4444]ERROR [ffffff]NO PLAYER EXIT MARKER FOUND", seen);
 		Assert.Contains("screen adventureLabel:  (CLEARED)", seen);
 		Assert.Contains("screen adventureLabel: DEEP CAVE (0)", seen);
@@ -164,7 +153,7 @@ public class EditorTests
 	[Fact]
 	public void The_thumbnail_is_written_as_a_PNG()
 	{
-		string seen = Run("30-thumbnail.txt");
+		string seen = Host.Printed(() => Host.Run("30-thumbnail.txt"));
 		string id = seen.Split("SAVED: ")[1].Split(' ')[0];
 		byte[] png = File.ReadAllBytes(Path.Combine(Engine.dataFolder, "z_" + id + ".bytes"));
 		Assert.Equal(new byte[] { 137, 80, 78, 71 }, png[0..4]);
@@ -176,7 +165,7 @@ public class EditorTests
 	[Fact]
 	public void Publishing_refuses_an_unready_adventure_with_the_reasons()
 	{
-		string seen = Run("31-publish.txt");
+		string seen = Host.Printed(() => Host.Run("31-publish.txt"));
 		Assert.Contains("NO PLAYER SPAWN MARKER FOUND[ff4444]ERROR [ffffff]NO PLAYER EXIT MARKER FOUND", seen);
 		Assert.Contains("YOU CANNOT PUBLISH WITH ERRORS", seen);
 		FileIOPublish panel = Object.FindObjectOfType<FileIOPublish>();
@@ -190,7 +179,7 @@ public class EditorTests
 	[Fact]
 	public void A_campaign_is_authored_saved_and_published()
 	{
-		string seen = Run("32-campaign.txt");
+		string seen = Host.Printed(() => Host.Run("32-campaign.txt"));
 		Assert.Contains("PUBLISHING TOUR :: FAILED", seen);
 		Campaign c = Assert.Single(CampaignManager.inst.localCampaigns);
 		Assert.Equal(("TOUR", 2, (int)AdventureDifficulty.EASY, AdventureState.UNPUBLISHED), (c.name, c.adventures.Count, c.diff, c.state));
@@ -203,7 +192,7 @@ public class EditorTests
 	[Fact]
 	public void A_playthrough_is_recorded_saved_and_shown_on_the_level()
 	{
-		string seen = Run("33-analytics.txt");
+		string seen = Host.Printed(() => Host.Run("33-analytics.txt"));
 		Assert.Contains("NO PLAYTHROUGH DATA LOADED", seen);
 		Assert.Contains("ANALYTICS Saved 1 playthroughs", seen);
 		Assert.True(File.Exists(Path.Combine(Engine.dataFolder, UserManager.master.identifier + "_Analytics.bytes")));
@@ -217,7 +206,7 @@ public class EditorTests
 	[Fact]
 	public void A_generated_dungeon_is_saved_and_test_played()
 	{
-		string seen = Run("36-dungeon.txt");
+		string seen = Host.Printed(() => Host.Run("36-dungeon.txt"));
 		Adventure a = AdventureManager.inst.currentAdventure;
 		Assert.True(a.isDungeon);
 		Assert.Contains(string.Format("[999999]{0} TOTAL TILES", a.data.tiledata.Count), seen);

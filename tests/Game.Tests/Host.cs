@@ -36,14 +36,39 @@ public static class Host
 	public static string Run(string job, string data = null)
 	{
 		if (data == null) Boot(); else { NewWorld(); Program.Boot(data); }
-		string dir = AppContext.BaseDirectory;
-		while (!Directory.Exists(Path.Combine(dir, "start", "jobs"))) dir = Path.GetDirectoryName(dir);
-		foreach (string line in File.ReadAllLines(Path.Combine(dir, "start", "jobs", job)))
+		foreach (string line in File.ReadAllLines(Find(job)))
 		{
 			if (Engine.quitRequested) break;
 			Program.Handle(line);
 		}
 		return Engine.dataFolder;
+	}
+
+	// What the start prints while run runs (the screen lines and log lines a user reads).
+	public static string Printed(Action run)
+	{
+		TextWriter was = Console.Out;
+		StringWriter seen = new StringWriter();
+		Console.SetOut(seen);
+		try { run(); } finally { Console.SetOut(was); }
+		return seen.ToString();
+	}
+
+	// A copy of a folder under start/jobs or tests/Game.Tests (a data folder a user could have, copied as the README
+	// copies it) into a new folder or the one given; gives the copy.
+	public static string Data(string folder, string into = null)
+	{
+		into = Directory.CreateDirectory(into ?? Path.Combine(Path.GetTempPath(), "GameTests", Guid.NewGuid().ToString("N"))).FullName;
+		foreach (string f in Directory.GetFiles(Find(folder))) File.Copy(f, Path.Combine(into, Path.GetFileName(f)));
+		return into;
+	}
+
+	// A file or folder of start/jobs, else of tests/Game.Tests.
+	static string Find(string name)
+	{
+		for (string dir = AppContext.BaseDirectory; ; dir = Path.GetDirectoryName(dir))
+			foreach (string under in new[] { Path.Combine(dir, "start", "jobs", name), Path.Combine(dir, "tests", "Game.Tests", name) })
+				if (File.Exists(under) || Directory.Exists(under)) return under;
 	}
 
 	public static bool RunUntil(Func<bool> done, int maxFrames = 2000)

@@ -16,6 +16,9 @@ public class HubJobsTests : IDisposable
 	// The master user's characters as the game loads them from the data folder.
 	static User Saved() { User u = new User(UserManager.master.identifier); u.LoadSettings(); return u; }
 
+	// The upload folder UIFileImportPanel lists: <data>/Data/../FightTheDragon_Workshop/Upload (given start/jobs/upload).
+	static string Upload(string data) { return Path.Combine(data, "FightTheDragon_Workshop", "Upload"); }
+
 	[Fact]
 	public void Space_claims_mouse_then_the_settings_switch_gives_the_master_to_the_pad_pressing_start()
 	{
@@ -37,13 +40,17 @@ public class HubJobsTests : IDisposable
 		Assert.Equal("BRAVE BO", GM.theCharacter.name);
 	}
 
+	// The refusal's message blocks input while it shows, then hides and frees it.
 	[Fact]
 	public void A_name_with_a_banned_word_is_refused_and_nothing_is_saved()
 	{
 		Host.Boot();
-		foreach (string line in new[] { "frames 600", "key Space", "frames 120", "send CharacterClassSelect Select_Fighter", "type nameInput bitchface", "send CharacterClassSelect Begin" })
+		foreach (string line in new[] { "frames 600", "key Space", "frames 120", "send CharacterClassSelect Select_Fighter", "type nameInput bitchface", "send CharacterClassSelect Begin", "frames 30" })
 			Program.Handle(line);
 		Assert.Contains("BANNED", UIInputErrorMessage.inst.message.text);
+		Assert.True(UIInputErrorMessage.inst.root.activeSelf && IC.inst.BlockInput);
+		Assert.True(Host.RunUntil(() => !UIInputErrorMessage.inst.root.activeSelf, 400));
+		Assert.False(IC.inst.BlockInput);
 		Assert.Equal(Classes.None, GM.theCharacter.charClass);
 		Assert.Empty(Saved().characters);
 	}
@@ -60,21 +67,11 @@ public class HubJobsTests : IDisposable
 		Assert.True(UICustomiseCharacter.inst.showArmour);
 	}
 
-	// The upload folder UIFileImportPanel lists: <data>/Data/../FightTheDragon_Workshop/Upload, with these files of start/jobs/upload.
-	static string Upload(string data, params string[] files)
-	{
-		string upload = Directory.CreateDirectory(Path.Combine(data, "FightTheDragon_Workshop", "Upload")).FullName;
-		string dir = AppContext.BaseDirectory;
-		while (!Directory.Exists(Path.Combine(dir, "start", "jobs"))) dir = Path.GetDirectoryName(dir);
-		foreach (string f in files) File.Copy(Path.Combine(dir, "start", "jobs", "upload", f), Path.Combine(upload, f));
-		return upload;
-	}
-
 	[Fact]
 	public void A_head_authored_from_the_upload_folder_is_saved_and_publishing_reports_the_workshop_unreachable()
 	{
 		string data = Host.Run("03-characters.txt");
-		Upload(data, "hat.png", "small.png", "hat.dae");
+		Host.Data("upload", Upload(data));
 		Host.Run("05-workshop.txt", data);
 		SerialisedWorkshopMeta meta = Assert.Single(CustomisationManager.inst.userWorkshopItemsMeta);
 		Assert.True(File.Exists(Path.Combine(data, UserManager.master.identifier + "_WS_" + meta.id + ".bytes")));
@@ -91,7 +88,7 @@ public class HubJobsTests : IDisposable
 	public void A_mesh_over_500_triangles_is_refused_and_the_item_cannot_be_published()
 	{
 		string data = Host.Run("03-characters.txt");
-		string upload = Upload(data, "hat.png", "small.png", "hat.dae");
+		string upload = Host.Data("upload", Upload(data));
 		string dae = File.ReadAllText(Path.Combine(upload, "hat.dae"));
 		File.Delete(Path.Combine(upload, "hat.dae"));
 		File.WriteAllText(Path.Combine(upload, "big.dae"), dae.Replace("<triangles count=\"4\">", "<triangles count=\"501\">").Replace("0 1 2 0 1 3 1 2 3 2 0 3", string.Join(" ", Enumerable.Repeat("0 1 2", 501))));

@@ -8,7 +8,7 @@ public class InventoryTests
 	[Fact]
 	public void Shrine_takes_gold_and_an_item_stashes_one_prays_and_applies_a_gift_saved_on_close()
 	{
-		Host.Run("13-shrine.txt", Play.Data("hero-data"));
+		Host.Run("13-shrine.txt", Host.Data("hero-data"));
 		User saved = new User(UserManager.master.identifier);
 		saved.LoadSettings();
 		Character c = saved.characters[0];
@@ -22,7 +22,7 @@ public class InventoryTests
 	[Fact]
 	public void Loadout_puts_an_ability_in_a_slot_saved_and_its_key_fires_it_in_play()
 	{
-		Host.Run("12-loadout.txt", Play.Data("hero-data"));
+		Host.Run("12-loadout.txt", Host.Data("hero-data"));
 		User saved = new User(UserManager.master.identifier);
 		saved.LoadSettings();
 		Assert.Equal(new[] { AbilityType.None, AbilityType.ShieldPush }, saved.characters[0].currentLoadout.GetRange(0, 2));
@@ -34,7 +34,7 @@ public class InventoryTests
 	[Fact]
 	public void Chest_loot_goes_to_the_backpack_and_a_kill_gives_a_level_and_a_point()
 	{
-		Host.Run("11-loot.txt", Play.Data("play-data"));
+		Host.Run("11-loot.txt", Host.Data("play-data"));
 		User saved = new User(UserManager.master.identifier);
 		saved.LoadSettings();
 		Character c = saved.characters[0];

@@ -1,6 +1,4 @@
-using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using Pathfinding.Serialization.JsonFx;
 using UnityEngine;
@@ -10,21 +8,6 @@ using Xunit;
 // adventures on the world map, two of the player's own in her local stock); the log is what the user reads.
 public class MapTests
 {
-	static string Run(string job)
-	{
-		string dir = AppContext.BaseDirectory;
-		while (!Directory.Exists(Path.Combine(dir, "tests", "Game.Tests", "MapData"))) dir = Path.GetDirectoryName(dir);
-		string data = Path.Combine(Path.GetTempPath(), "GameTests", Guid.NewGuid().ToString("N"));
-		Directory.CreateDirectory(data);
-		foreach (string f in Directory.GetFiles(Path.Combine(dir, "tests", "Game.Tests", "MapData"))) File.Copy(f, Path.Combine(data, Path.GetFileName(f)));
-		TextWriter console = Console.Out;
-		StringWriter log = new StringWriter();
-		Console.SetOut(log);
-		try { Host.Run(job, data); }
-		finally { Console.SetOut(console); }
-		return log.ToString();
-	}
-
 	// The map as saved in Progress.bytes.
 	static List<MapEntry> Saved()
 	{
@@ -36,7 +19,7 @@ public class MapTests
 	[Fact]
 	public void World_map_refuses_deleting_her_own_then_favours_swaps_deletes_filters_and_starts_a_stocked_adventure()
 	{
-		string log = Run("07-map.txt");
+		string log = Host.Printed(() => Host.Run("07-map.txt", Host.Data("MapData")));
 		Assert.Contains("screen message: SORRY, YOU CANNOT DELETE YOUR OWN ADVENTURES!", log);
 		Assert.Contains("screen totalLabel: XP MULTIPLIER: 115%", log);
 		List<MapEntry> map = Saved();
@@ -56,7 +39,7 @@ public class MapTests
 	[Fact]
 	public void Gallery_lists_her_own_adventures_reports_the_failed_searches_and_puts_the_picked_one_on_the_map()
 	{
-		string log = Run("08-gallery.txt");
+		string log = Host.Printed(() => Host.Run("08-gallery.txt", Host.Data("MapData")));
 		int failed = log.IndexOf("screen searchResultInfo: [ff9999]ERROR [ffffff]FAILED TO DONWLOAD ADVENTURES");
 		Assert.True(failed > 0);
 		Assert.Contains("screen searchResultInfo: [999999]SHOWING [ffffff]2 ", log.Substring(failed));
@@ -70,7 +53,7 @@ public class MapTests
 	[Fact]
 	public void Without_the_begin_reply_no_dailies_or_new_adventures_are_announced_and_the_rewards_list_fails()
 	{
-		string log = Run("16-dailies.txt");
+		string log = Host.Printed(() => Host.Run("16-dailies.txt", Host.Data("MapData")));
 		Assert.Contains("ISSUE! Cannot resolve destination host", log);
 		Assert.DoesNotContain("NEW ADVENTURES", log);
 		Assert.DoesNotContain("REWARD ADVENTURES TO PLAY", log);

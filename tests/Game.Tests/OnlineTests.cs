@@ -35,10 +35,8 @@ public class OnlineTests
 	[Fact]
 	public void Second_start_loads_the_saved_lists_and_copies_the_bundled_level()
 	{
-		string data = Host.Run("03-characters.txt"), dir = System.AppContext.BaseDirectory;
-		while (!Directory.Exists(Path.Combine(dir, "start", "jobs"))) dir = Path.GetDirectoryName(dir);
-		foreach (string f in Directory.GetFiles(Path.Combine(dir, "start", "jobs", "35-StreamingAssets")))
-			File.Copy(f, Path.Combine(Application.streamingAssetsPath, Path.GetFileName(f)));
+		string data = Host.Run("03-characters.txt");
+		Host.Data("35-StreamingAssets", Application.streamingAssetsPath);
 
 		Host.Run("35-catalogue.txt", data);
 		Assert.True(AdventureManager.inst.foundShippingAdventures);

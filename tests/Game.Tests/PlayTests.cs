@@ -9,7 +9,7 @@ public class PlayTests
 	[Fact]
 	public void An_adventure_is_played_from_the_map_spawn_to_the_exit_through_a_fight_and_a_locked_door()
 	{
-		Host.Run("09-play.txt", Play.Data("play-data"));
+		Host.Run("09-play.txt", Host.Data("play-data"));
 		Assert.True(LevelManager.inst.completedSuccessfully);
 		PlayerStats stats = UserManager.master.s.globalStats;
 		Assert.Equal(new[] { 1, 1, 1 }, new[] { stats.adventuresComplete, stats.TotalEnemyKills, stats.playerDeaths });
@@ -21,7 +21,7 @@ public class PlayTests
 	[Fact]
 	public void After_an_adventure_the_player_rates_tags_follows_comments_reports_restarts_and_leaves()
 	{
-		Host.Run("10-after.txt", Play.Data("play-data"));
+		Host.Run("10-after.txt", Host.Data("play-data"));
 		Assert.Equal("_Menu", Application.loadedLevelName);
 		AdventureManager.inst.ratings.Clear();
 		AdventureManager.inst.adventureTools.Load_Ratings();
