@@ -12,7 +12,7 @@ public class OnlineTests
 	[Fact]
 	public void Online_sign_shares_on_a_typed_local_server_and_stays_offline()
 	{
-		Host.Run("20-online.txt");
+		Assert.Contains("screen pingStatus: [FF0000]UNABLE TO PING SERVERS!", Host.Printed(() => Host.Run("20-online.txt")));
 		Assert.Equal("127.0.0.1", UserManager.master.s.lastLAN);
 		Assert.Equal("[999999]FAILED TO CONNECT TO [ffffff]127.0.0.1", UIOnlineServerListV3.inst.localConnectionStatus.text);
 		Assert.True(PhotonNetwork.offlineMode);
