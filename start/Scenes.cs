@@ -54,7 +54,7 @@ public static partial class Program
 			"MarkerManager",
 			"NPCManager _cachedMarkers=@NPC_Sign_Post,@NPC_Male_01",
 			"PoolManager",
-			"FileIOManager saveInputField=:UIInput,UIInputData saveInputField.uiType=AdventureName saveInputField.uiInput.onChange=>UIInputData.OnInputChanged",
+			"FileIOManager saveInputField=:UIInput,UIInputData saveInputField.uiType=AdventureName saveInputField.uiInput.onChange=>UIInputData.OnInputChanged screenShotSystem=-:ScreenshotEffect,ScreenshotMaker",
 			Mode + "name=Sculpt editMode=Design subMode=Sculpt",
 			Mode + "name=Water editMode=Design subMode=SculptWater",
 			Mode + "name=Lava editMode=Design subMode=SculptLava",

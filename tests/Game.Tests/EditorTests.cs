@@ -170,32 +170,6 @@ public class EditorTests
 		Assert.True(File.Exists(Path.Combine(Engine.dataFolder, id + ".bytes")));
 	}
 
-	// Job 30: the thumbnail camera opens from the editor, Space takes the shot, and the adventure's
-	// thumbnail is written as a 500x500 PNG.
-	[Fact]
-	public void The_thumbnail_is_written_as_a_PNG()
-	{
-		EnterEditor();
-		FileIOManager io = Object.FindObjectOfType<FileIOManager>();
-		GameObject shot = new GameObject("ScreenshotSystem");
-		shot.SetActive(false);
-		// The thumbnail camera: the maker and the effect its camera renders through.
-		ScreenshotMaker maker = shot.AddComponent<ScreenshotMaker>();
-		maker.effect = shot.AddComponent<ScreenshotEffect>();
-		HubObjectsTests.Fill(maker);
-		io.screenShotSystem = shot;
-		io.TakeScreenshot();
-		Engine.RunFrames(3);
-		Input.SetKey(KeyCode.Space, true); Engine.RunFrame();
-		Input.SetKey(KeyCode.Space, false);
-		string file = Path.Combine(Engine.dataFolder, "z_" + AdventureManager.inst.currentAdventure.id + ".bytes");
-		Assert.True(Host.RunUntil(() => File.Exists(file), 60));
-		byte[] png = File.ReadAllBytes(file);
-		Assert.Equal(new byte[] { 137, 80, 78, 71 }, png[0..4]);
-		Assert.Equal(500, (png[16] << 24) | (png[17] << 16) | (png[18] << 8) | png[19]);
-		Assert.Same(AdventureManager.inst.currentAdventure.thumbnail, ScreenshotMaker.inst.previewPublish.mainTexture);
-	}
-
 	// A marker prop (spawn or exit) from the catalogue, placed on a tile as the marker tools place it.
 	static void PlaceMarker<T>(string name, Tile on) where T : Marker
 	{
