@@ -239,12 +239,14 @@ public static partial class Program
 		return typeof(GM).Assembly.GetType(name) ?? typeof(Engine).Assembly.GetType("UnityEngine." + name) ?? typeof(Engine).Assembly.GetType(name) ?? typeof(PhotonView).Assembly.GetType(name);
 	}
 
-	// What the screen shows, as far as a user reads it: each active label's text under its object's name, and where the
-	// players and the things one can walk into (triggers) stand.
+	// What the screen shows, as far as a user reads it: each active label's text under its object's name (a text in the level
+	// also where it stands), and where the players and the things one can walk into (triggers) stand.
 	static void Screen()
 	{
 		foreach (UILabel l in UnityEngine.Object.FindObjectsOfType<UILabel>())
 			if (l.enabled && l.text != "") Console.WriteLine("screen " + l.name + ": " + l.text.Replace("\n", " | "));
+		foreach (TextMesh t in UnityEngine.Object.FindObjectsOfType<TextMesh>())
+			if (t.gameObject.activeInHierarchy && t.text != "") Console.WriteLine("screen " + t.name + " at " + t.transform.position + ": " + t.text.Replace("\n", " | "));
 		foreach (Collider c in UnityEngine.Object.FindObjectsOfType<Collider>())
 			if (c.enabled && (c.isTrigger || c.CompareTag("Player"))) Console.WriteLine("screen " + c.name + " at " + c.transform.position);
 	}

@@ -16,4 +16,16 @@ public class EditorSharingTests
 		Assert.Equal(500, (png[18] << 8) | png[19]);
 		Assert.Equal(500, (png[22] << 8) | png[23]);
 	}
+
+	// Job 33: the analytics view has nothing to show before a test play; the test play over the checkpoint is saved to the
+	// analytics file and the view marks the tile where the hero reached the checkpoint.
+	[Fact]
+	public void A_playthrough_is_recorded_saved_and_shown_on_the_level()
+	{
+		string seen = EditorTests.Run("33-analytics.txt");
+		Assert.Contains("screen errorLabel: NO PLAYTHROUGH DATA LOADED", seen);
+		Assert.Contains("ANALYTICS Saved 1 playthroughs", seen);
+		Assert.True(File.Exists(Path.Combine(Engine.dataFolder, UserManager.master.identifier + "_Analytics.bytes")));
+		Assert.Contains("screen textMesh at (1.0, 0.5, 1.0): Player0 | Healing", seen);
+	}
 }

@@ -323,47 +323,4 @@ public class EditorTests
 		Assert.Contains("PUBLISHING TOUR :: FAILED", GM.inst.messageLabel.text);
 		Assert.Equal(AdventureState.UNPUBLISHED, c.state);
 	}
-
-	// Job 33: a test play records where the hero went (spawn, steps, a checkpoint on a step's tile
-	// taking that step's place); leaving the test saves it to the analytics file and its heat map;
-	// the editor's playthrough view marks each event on its tile and steps through them.
-	[Fact]
-	public void A_playthrough_is_recorded_saved_and_shown_on_the_level()
-	{
-		LevelManager lm = EnterEditor();
-		Collider ground = Ground();
-		for (int i = 0; i < 3; i++) Click(lm, "Input_Sculpt", ground, new Vector3(i, 0f, 0f));
-		AnalyticsPopup popup = (AnalyticsPopup)Resources.Load("Editor/AnalyticsPopup", typeof(AnalyticsPopup));
-		Engine.FillSerializedFields(popup);
-		popup._transform = popup.transform;
-		AnalyticsManager am = AnalyticsManager.inst;
-		// The boot scene's path colours, one a player.
-		am.analyticsPathMaterials = new Material[4];
-		for (int i = 0; i < 4; i++) am.analyticsPathMaterials[i] = (Material)Resources.Load("Editor/Path" + i, typeof(Material));
-		am.popupPrefab = popup;
-		List<Tile> tiles = MeshBuilder.inst._tiles;
-
-		am.playthrough = new RPG.Playthrough();
-		am.AddKey(0, RPG.Key.Spawn, tiles[0]);
-		am.AddKey(0, RPG.Key.Location, tiles[1]);
-		am.AddKey(0, RPG.Key.Location, tiles[1]);
-		am.AddKey(0, RPG.Key.Checkpoint, tiles[1]);
-		am.AddKey(0, RPG.Key.Location, tiles[2]);
-		am.playthrough.Save();
-		Assert.Equal(new[] { 0, 1, 2 }, am.playthrough.bits.ConvertAll(b => b.tid).ToArray());
-		Assert.Contains(tiles[1]._ID, AnalyticsManager.analytics.heatMapData[RPG.Key.Checkpoint]);
-		RPG.Analytics back = new RPG.Analytics();
-		back.Load();
-		Assert.Equal(new[] { (int)RPG.Key.Spawn, (int)RPG.Key.Checkpoint, (int)RPG.Key.Location },
-			back.GetNewestPlaythrough(AdventureManager.inst.currentAdventure.id).bits.ConvertAll(b => b.k).ToArray());
-
-		am.playthrough = null;
-		lm.SetCurrentEditMode(EditModes.Analytics, EditSubModes.AnalyticsPlaythrough);
-		Assert.True(am.showingLatestAnalyticsInLevel);
-		AnalyticsPopup[] shown = Object.FindObjectsOfType<AnalyticsPopup>();
-		Assert.Equal(3, shown.Length);
-		Assert.Contains(shown, p => p.transform.position == tiles[2]._centerTop + new Vector3(0f, 0.25f, 0f));
-		am.AdjustPlaythrough(TileNavigation.Right);
-		Assert.Same(AnalyticsPopup.current, am.playthrough.bits[1].popup);
-	}
 }

@@ -16,6 +16,7 @@ public static class Host
 		UserManager.master = UserManager.slave = null;
 		GM.theCharacters.Clear();
 		GM.isQuitting = false;
+		AnalyticsManager.analytics = null;
 		string data = Path.Combine(Path.GetTempPath(), "GameTests", Guid.NewGuid().ToString("N"));
 		Directory.CreateDirectory(data);
 		Engine.dataFolder = data;
