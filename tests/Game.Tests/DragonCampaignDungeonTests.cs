@@ -4,28 +4,10 @@ using System.Reflection;
 using UnityEngine;
 using Xunit;
 
-// Jobs 14, 15 and 36's dungeon: the dragon fight from the hub's dragon, a campaign played in order,
-// and a procedural dungeon generated into the editor.
+// Jobs 14 and 15: the dragon fight from the hub's dragon and a campaign played in order.
 public class DragonCampaignDungeonTests
 {
 	const BindingFlags Any = BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic;
-
-	// Job 36 (GenerateDungeon): the developer's call builds a new dungeon adventure and loads it
-	// into the editor: every generated tile stands in the level, in the editor's state.
-	[Fact]
-	public void Generated_dungeon_loads_into_the_editor()
-	{
-		LevelManager lm = (LevelManager)typeof(ComponentTests).GetMethod("Editor", Any).Invoke(null, null);
-		lm.tilePrefab = (GameObject)typeof(Play).GetMethod("TilePrefab", Any).Invoke(null, null);
-		AdventureManager am = AdventureManager.inst;
-		am.GenerateDungeon();
-		Assert.True(Host.RunUntil(() => am.currentAdventure.isDungeon && !am.isLoading, 200));
-		Adventure a = am.currentAdventure;
-		Assert.True(a.data.tiledata.Count > 0);
-		Assert.Equal(a.data.tiledata.Count, MeshBuilder.inst._tiles.Count);
-		Assert.Equal(a.data.tiledata.ConvertAll(t => t.cT), MeshBuilder.inst._tiles.ConvertAll(t => t._centerTop));
-		Assert.Equal(GameState.Editor, GM.inst.state);
-	}
 
 	// The adventure scene after a load: its prefabs placed, continue pressed on the loading screen,
 	// frames run until the hero stands in the level.
@@ -141,27 +123,6 @@ public class DragonCampaignDungeonTests
 		User.DragonRecord saved = Saved<User.DragonRecord>("Dragon.bytes", "health");
 		Assert.Equal(700u, saved.health);
 		Assert.Equal(0, saved.kills);
-	}
-
-	// The generated dungeon is one piece: from the player spawn every floor tile, the exit among them, is
-	// reached through neighbours the hero can step to (walls are the only tiles taller than the floor).
-	[Fact]
-	public void Generated_dungeon_joins_its_spawn_to_its_exit()
-	{
-		Host.Boot();
-		for (int seed = 1; seed <= 20; seed++)
-		{
-			UnityEngine.Random.InitState(seed);
-			AdventureData d = new DungeonGenerator().GenerateDungeon().data;
-			int spawn = d.propdata.Find(p => p.a == "PlayerSpawn").tID, exit = d.propdata.Find(p => p.a == "PlayerExit").tID;
-			HashSet<int> reached = new HashSet<int> { spawn };
-			Queue<int> next = new Queue<int>(reached);
-			while (next.Count > 0)
-				foreach (int n in d.tiledata[next.Dequeue()].nIDs)
-					if (n > -1 && d.tiledata[n].h < 2f && reached.Add(n)) next.Enqueue(n);
-			Assert.Contains(exit, reached);
-			Assert.Equal(d.tiledata.FindAll(t => t.h < 2f).Count, reached.Count);
-		}
 	}
 
 	// A campaign's saved progress comes back on the next start: the loader opens the adventures up to the

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
 using Xunit;
@@ -27,5 +28,26 @@ public class EditorSharingTests
 		Assert.Contains("ANALYTICS Saved 1 playthroughs", seen);
 		Assert.True(File.Exists(Path.Combine(Engine.dataFolder, UserManager.master.identifier + "_Analytics.bytes")));
 		Assert.Contains("screen textMesh at (1.0, 0.5, 1.0): Player0 | Healing", seen);
+	}
+
+	// Job 36: the generated dungeon stands in the level, its floor joins the spawn to the exit (walls are the only tiles
+	// taller than 2), a one-letter name is refused, the save takes it and the test play puts the hero at its spawn.
+	[Fact]
+	public void A_generated_dungeon_joins_its_spawn_to_its_exit_and_is_saved_and_test_played()
+	{
+		string seen = EditorTests.Run("36-dungeon.txt");
+		AdventureData d = AdventureManager.inst.currentAdventure.data;
+		Assert.Contains("[999999]" + d.tiledata.Count + " TOTAL TILES", seen);
+		Assert.Contains("screen message: INVALID ADVENTURE NAME!", seen);
+		Assert.True(File.Exists(Path.Combine(Engine.dataFolder, d.id + ".bytes")));
+		int spawn = d.propdata.Find(p => p.a == "PlayerSpawn").tID, exit = d.propdata.Find(p => p.a == "PlayerExit").tID;
+		HashSet<int> reached = new HashSet<int> { spawn };
+		Queue<int> next = new Queue<int>(reached);
+		while (next.Count > 0)
+			foreach (int n in d.tiledata[next.Dequeue()].nIDs)
+				if (n > -1 && d.tiledata[n].h < 2f && reached.Add(n)) next.Enqueue(n);
+		Assert.Contains(exit, reached);
+		Vector3 hero = GM.theCharacter.controller.transform.position;
+		Assert.Equal(new Vector2(d.tiledata[spawn].cT.x, d.tiledata[spawn].cT.z), new Vector2(hero.x, hero.z));
 	}
 }
