@@ -66,6 +66,9 @@ public static partial class Program
 		foreach (string entry in entries)
 		{
 			string[] w = entry.Split(' ');
+			// "+Name field=value...": more values for the object placed before under that name, set once the scene's other objects
+			// are placed (a part made then is no other script's first match for a link of its type).
+			if (w[0].StartsWith("+")) { GameObject o = placed[w[0].Substring(1)]; for (int i = 1; i < w.Length; i++) Set(Holder(o, w[i].Split('.', '=')[0]), w[i].Split('=')[0], w[i].Split('=')[1], o); continue; }
 			string[] path = w[0].Split('/');
 			List<Type> types = new List<Type>();
 			foreach (string name in path[path.Length - 1].Split('+'))
@@ -101,8 +104,10 @@ public static partial class Program
 		var prop = f == null ? o.GetType().GetProperty(p[0]) : null;
 		// "part.transform.localScale=x;y;z", "part.mesh.vertices=...": through a property to its value's own.
 		if (prop != null && p.Length > 1) { Set(prop.GetValue(o), p[1], value, g); return; }
-		// A field of another script on the same object (a button's own response type beside its keys).
-		if (f == null && prop == null && o is Component && Holder(((Component)o).gameObject, p[0]) != null) { Set(Holder(((Component)o).gameObject, p[0]), path, value, g); return; }
+		// A field of another script on the same object (a button's own response type beside its keys), or of a part's script
+		// ("panel.field=value" on a part "panel=:Script"; the part's own parts go under it).
+		GameObject og = o as GameObject ?? (o as Component)?.gameObject;
+		if (f == null && prop == null && og != null && Holder(og, p[0]) != null) { Set(Holder(og, p[0]), path, value, o is GameObject ? og : g); return; }
 		if (prop != null) prop.SetValue(o, prop.PropertyType.IsArray ? Values(prop.PropertyType, value, g) : Value(prop.PropertyType, value));
 		if (f == null) return;
 		if (p.Length > 1)
@@ -110,16 +115,19 @@ public static partial class Program
 			object v = f.GetValue(o);
 			if (v is System.Collections.IList && char.IsDigit(p[1][0])) Set(v, p[1], value, g);
 			else if (v is System.Collections.IList) foreach (object e in (System.Collections.IList)v) Set(e, p[1], value, g);
+			else if (v is Component && ((Component)v).transform.parent == g.transform) Set(v, p[1], value, ((Component)v).gameObject);
 			else if (v != null) Set(v, p[1], value, g);
 			return;
 		}
 		// "list=>Script.Method[(field,...)]": an inspector callback (NGUI's onClick...) to Method of that script on the object holding
-		// the list, else on the scene's object of that name; its arguments are those fields of the object's scripts.
+		// the list or its parent (a panel's own button), else on the scene's object of that name; its arguments are those fields of
+		// the object's scripts.
 		if (value.StartsWith(">"))
 		{
 			string[] m = value.Substring(1).TrimEnd(')').Split('.', '(', ',');
 			GameObject own = ((Component)o).gameObject;
-			var d = new EventDelegate((MonoBehaviour)(own.GetComponent(Script(m[0])) ?? placed[m[0]].GetComponent(Script(m[0]))), m[1]);
+			Transform up = own.transform.parent;
+			var d = new EventDelegate((MonoBehaviour)(own.GetComponent(Script(m[0])) ?? (up != null ? up.gameObject.GetComponent(Script(m[0])) : null) ?? placed[m[0]].GetComponent(Script(m[0]))), m[1]);
 			d.parameters = Array.ConvertAll(m[2..], a => new EventDelegate.Parameter(Holder(own, a), a));
 			f.SetValue(o, new List<EventDelegate> { d });
 			return;
@@ -280,7 +288,11 @@ public static partial class Program
 	{
 		GameObject g = GameObject.Find(w[1]);
 		if (g == null) { Console.WriteLine("no such object: " + w[1]); return; }
-		if (w.Length > 3) g.SendMessage(w[2], string.Join(" ", w, 3, w.Length - 3));
+		string a = string.Join(" ", w, 3, Math.Max(0, w.Length - 3));
+		// A row's click hands its method the row's index (an inspector's int argument).
+		int n;
+		bool index = int.TryParse(a, out n) && Array.Exists(g.GetComponentsInChildren<MonoBehaviour>(), m => m.gameObject == g && m.GetType().GetMethod(w[2], new[] { typeof(int) }) != null);
+		if (w.Length > 3) g.SendMessage(w[2], index ? (object)n : a);
 		else g.SendMessage(w[2]);
 	}
 

@@ -66,6 +66,7 @@ public static partial class Program
 			Mode + "name=NPC editMode=Markers subMode=MarkerNPC",
 			Mode + "name=Test editMode=Test subMode=None",
 			Mode + "name=Analytics editMode=Analytics subMode=AnalyticsPlaythrough",
+			Mode + "name=Campaigns editMode=CampaignMain subMode=None",
 			Mode + "name=Environment editMode=TimeOfDay subMode=TOD",
 			"UIButtonFX name=Rain effectID=Rain effectAmount=:UISlider",
 			"UIMusicManager",
@@ -114,6 +115,7 @@ public static partial class Program
 			"UICommentAdventure container=:UIContainer reportDescField=:UIInputData reportItems=4 downRouteKeys=2",
 			"UIReportAdventure container=:UIContainer reportDescField=:UIInputData reportItems=4 reportDefinitions=4",
 			"UICheckpoint root=2 rootT=2 healthBars=2 healthAmount=2 healthRoot=2 healthMessage=2",
+			"+UIManager" + CampaignMenu,
 		} },
 		{ "_DragonLair", new[] {
 			"DragonController+UnityEngine.Animator roarClips=3",
@@ -167,6 +169,21 @@ public static partial class Program
 		{ "Daggers", "ItemVisual itemType=Daggers" + Look }, { "ShortSwords", "ItemVisual itemType=ShortSwords" + Look }, { "Hatchet", "ItemVisual itemType=Hatchet" + Look }, { "DragonRing", "ItemVisual itemType=DragonRing" + Look },
 		{ "Shuriken", "ItemVisual itemType=Shuriken" + Look }, { "Crystal", "ItemVisual itemType=Crystal" + Look }, { "Wand", "ItemVisual itemType=Wand" + Look }, { "Tome", "ItemVisual itemType=Tome" + Look },
 	};
+
+	// The editor's campaign menu (UIManager's campaignManager, shown in the campaign mode; made last): its keys and text fields
+	// (each checks its value type on each change), the rows of the campaign list and of a campaign's adventures, the difficulty
+	// checkmarks, the adventure picker and its rows.
+	const string CampaignMenu = " campaignManager=-:UIContainer,UIPanelLoadCampaignMenu campaignManager.stackLevel=1 campaignManager.campaignButtons=1 campaignManager.campaignAdventureList=5"
+		+ " campaignManager.difficultyCheckmarks=4 campaignManager.adventurePicker=-:UIContainer,UIAdventurePicker campaignManager.adventurePicker.stackLevel=2 campaignManager.adventurePicker.rows=3"
+		+ " campaignManager.publishButton=:UIControllerKeys campaignManager.publishButton.onClick=>UIPanelLoadCampaignMenu.PublishCampaign campaignManager.publishButtonLabel=:UILabel^publishButton"
+		+ " campaignManager.addAdventureButton=:UIControllerKeys campaignManager.addAdventureButton.onClick=>UIPanelLoadCampaignMenu.ShowAdventurePicker"
+		+ " campaignManager.rootAddCampaignKey=:UIControllerKeys campaignManager.rootAddCampaignKey.onClick=>UIPanelLoadCampaignMenu.ShowAddNewCampaign"
+		+ " campaignManager.firstPlayKey=:UIControllerKeys campaignManager.firstPlayKey.onClick=>UIPanelLoadCampaignMenu.OnClickedContinue"
+		+ " campaignManager.rootCapaignNameKey=:UIControllerKeys campaignManager.campaignDetailsNameKey=:UIControllerKeys"
+		+ " campaignManager.campaignAddName=:UIInput,UIInputData campaignManager.campaignAddName.uiType=CampaignName campaignManager.campaignAddName.uiInput.onChange=>UIInputData.OnInputChanged"
+		+ " campaignManager.campaignDetailsName=:UIInput,UIInputData campaignManager.campaignDetailsName.uiType=CampaignName campaignManager.campaignDetailsName.uiInput.onChange=>UIInputData.OnInputChanged"
+		+ " campaignManager.campaignDetailsAuthor=:UIInput,UIInputData campaignManager.campaignDetailsAuthor.uiType=AdventureAuthor campaignManager.campaignDetailsAuthor.uiInput.onChange=>UIInputData.OnInputChanged"
+		+ " campaignManager.campaignDetailsDescription=:UIInput,UIInputData campaignManager.campaignDetailsDescription.uiType=CampaignDescription campaignManager.campaignDetailsDescription.uiInput.onChange=>UIInputData.OnInputChanged";
 
 	// An editor mode key: its click switches the editor to the mode and sub-mode it is tagged with.
 	const string Mode = "UIControllerKeys+UIControllerEditMode onClick=>LevelManager.SetCurrentEditMode(editMode,subMode) ";

@@ -50,4 +50,20 @@ public class EditorSharingTests
 		Vector3 hero = GM.theCharacter.controller.transform.position;
 		Assert.Equal(new Vector2(d.tiledata[spawn].cT.x, d.tiledata[spawn].cT.z), new Vector2(hero.x, hero.z));
 	}
+
+	// Job 32: the campaign offers no publish before it has two adventures; with both caves, a description and EASY it is saved
+	// to the local campaign list, and publishing meets the server stand-in's failure.
+	[Fact]
+	public void A_campaign_is_authored_saved_and_published()
+	{
+		string seen = EditorTests.Run("32-campaign.txt");
+		Assert.True(seen.IndexOf("screen UILabel1: SECOND CAVE") < seen.IndexOf("screen publishButtonLabel: PUBLISH CAMPAIGN"));
+		Assert.Contains("screen adventureName: [aaaaaa]2 [ffffff]SECOND CAVE", seen);
+		Assert.Contains("screen messageLabel: PUBLISHING TOUR :: FAILED", seen);
+		Campaign c = CampaignManager.inst.localCampaigns.Find(x => x.name == "TOUR");
+		Assert.Equal((int)AdventureDifficulty.EASY, c.diff);
+		Assert.Equal("TWO CAVES ONE AFTER THE OTHER", c.description);
+		Assert.Equal(AdventureState.UNPUBLISHED, c.state);
+		Assert.True(File.Exists(Path.Combine(Engine.dataFolder, UserManager.master.identifier + "_LC")));
+	}
 }
