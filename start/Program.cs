@@ -34,9 +34,11 @@ public static partial class Program
 			case "release": Input.SetKey(Key(w[1]), false); break;
 			case "mouse": Input.SetMousePosition(new Vector3(Float(w[1]), Float(w[2]), 0f)); break;
 			case "point": Input.SetMousePosition(Camera.main.WorldToScreenPoint(new Vector3(Float(w[1]), Float(w[2]), Float(w[3])))); break;
-			case "pad": Pad(int.Parse(w[1]), w.Length > 2 ? w[2] : ""); break;
-			case "send": Send(w); break;
+			case "pad": Pad(int.Parse(w[1]), w.Length > 2 ? w[2] : "", w.Length > 4 ? new Vector2(Float(w[3]), Float(w[4])) : Vector2.zero); break;
+			// As NGUI delivers a mouse click: the touch is the left button's (-1), or the right's (-2) while Mouse1 is held.
+			case "send": UICamera.currentTouchID = Input.GetMouseButton(1) ? -2 : -1; Send(w); UICamera.currentTouchID = -100; break;
 			case "type": Type(w); break;
+			case "slide": Slide(w); break;
 			case "screen": Screen(); break;
 			case "quit": Application.Quit(); break;
 			default: Console.WriteLine("unknown host event: " + line); break;
@@ -51,6 +53,7 @@ public static partial class Program
 		Engine.sceneNames = new List<string>(scenes.Keys).ToArray();
 		Engine.sceneLoader = Place;
 		Engine.prefabFiller = FillPrefab;
+		foreach (var c in clips) Engine.clipEvents[Animator.StringToHash(c.Key)] = c.Value;
 		Engine.LoadScene(Engine.sceneNames[0]);
 	}
 
@@ -139,12 +142,13 @@ public static partial class Program
 		bool many = f.FieldType.IsArray || typeof(System.Collections.IList).IsAssignableFrom(f.FieldType);
 		int n = 0;
 		string[] nu = value.Split('^');
-		if (many && !int.TryParse(nu[0], out n)) { f.SetValue(o, Values(f.FieldType, value, g)); return; }
+		if (many && !int.TryParse(nu[0], out n)) { f.SetValue(o, Values(f.FieldType, value, o is Component ? ((Component)o).gameObject : g)); return; }
 		f.SetValue(o, value.StartsWith("@") ? Prefab(f.FieldType, f.Name, value.Substring(1)) : value.StartsWith(":") ? Part(f.FieldType, f.Name, value.Substring(1), g, o) : many ? Many(f.FieldType, n, g, nu.Length > 1 ? (System.Collections.IList)o.GetType().GetField(nu[1]).GetValue(o) : null)
 			: Value(f.FieldType, value));
 	}
 
-	// A list or array given as its entries "a,b,...": plain values, or "@Prefab" entries of the prefab table.
+	// A list or array given as its entries "a,b,...": plain values, "@Prefab" entries of the prefab table, or callbacks "Script.Method"
+	// (g: the object holding the list).
 	static object Values(Type type, string value, GameObject g)
 	{
 		Type e = type.IsArray ? type.GetElementType() : type.GetGenericArguments()[0];
@@ -152,10 +156,26 @@ public static partial class Program
 		var list = type.IsArray ? (System.Collections.IList)Array.CreateInstance(e, w.Length) : (System.Collections.IList)Activator.CreateInstance(type);
 		for (int i = 0; i < w.Length; i++)
 		{
-			object v = w[i].StartsWith("@") ? Prefab(e, w[i].Substring(1), w[i].Substring(1)) : Value(e, w[i]);
+			object v = w[i].StartsWith("@") ? Prefab(e, w[i].Substring(1), w[i].Substring(1)) : e == typeof(EventDelegate) ? Delegate(w[i], g.transform) : Value(e, w[i]);
 			if (type.IsArray) list[i] = v; else list.Add(v);
 		}
 		return list;
+	}
+
+	// An inspector callback "Script.Method": that method of the nearest such script, on the list's object, its parts, or up its parents.
+	static EventDelegate Delegate(string value, Transform t)
+	{
+		string[] w = value.Split('.');
+		MonoBehaviour target = null;
+		for (; target == null && t != null; t = t.parent) target = Nearest(t, Script(w[0]));
+		return new EventDelegate(target, w[1]);
+	}
+
+	static MonoBehaviour Nearest(Transform t, Type type)
+	{
+		var m = (MonoBehaviour)t.GetComponent(type);
+		foreach (Transform child in t) if (m == null) m = Nearest(child, type);
+		return m;
 	}
 
 	// A plain value: a number, text, an enum member, a vector "x;y;z", or a curve "time:value,time:value...".
@@ -169,7 +189,7 @@ public static partial class Program
 	}
 
 	// A prefab field given as "@[Script][/Part,Part...]": the asset holding that game script (or none) and the
-	// named blank parts the code looks up in it, its fields filled as a scene's are.
+	// named blank parts the code looks up in it ("-Part": one that starts inactive), its fields filled as a scene's are.
 	static object Prefab(Type type, string name, string spec)
 	{
 		// An asset that is no object (a material, a clip): the blank one of that name.
@@ -180,16 +200,21 @@ public static partial class Program
 		UnityEngine.Object a = Resources.Load(name, script);
 		GameObject go = a as GameObject ?? ((Component)a).gameObject;
 		if (a is Component) Engine.FillSerializedFields((Component)a);
-		if (w.Length > 1) foreach (string part in w[1].Split(',')) ((GameObject)Resources.Load(name + "/" + part, typeof(GameObject))).transform.parent = go.transform;
+		if (w.Length > 1) foreach (string part in w[1].Split(','))
+		{
+			GameObject p = (GameObject)Resources.Load(name + "/" + part.TrimStart('-'), typeof(GameObject));
+			p.transform.parent = go.transform;
+			if (part.StartsWith("-")) p.SetActive(false);
+		}
 		return type == typeof(GameObject) ? go : type == typeof(Transform) ? go.transform : a is Component ? a : go.GetComponent(type);
 	}
 
 	// A part of the scene object given as ":Script[,Script...][^field]" (engine or game scripts): a child named after the field
-	// holding them, under the scene object or under the part another field holds.
+	// holding them, under the scene object, under the part another field holds, or ("^" alone) under the list entry being set.
 	static object Part(Type type, string name, string spec, GameObject g, object o)
 	{
 		string[] w = spec.Split('^');
-		object under = w.Length > 1 ? o.GetType().GetField(w[1]).GetValue(o) : null;
+		object under = w.Length > 1 ? (w[1] == "" ? o : o.GetType().GetField(w[1]).GetValue(o)) : null;
 		var child = Engine.NewChild(name, under is Component ? ((Component)under).gameObject : under as GameObject ?? g);
 		foreach (string s in w[0].Split(',')) Engine.FillSerializedFields(child.AddComponent(typeof(GM).Assembly.GetType(s) ?? typeof(Engine).Assembly.GetType("UnityEngine." + s) ?? typeof(Engine).Assembly.GetType(s)));
 		return type == typeof(GameObject) ? child : type == typeof(Transform) ? child.transform : (object)child.GetComponent(type);
@@ -216,7 +241,7 @@ public static partial class Program
 		return list;
 	}
 
-	// A prefab that the game loads by name: the prefab table's entry, its scripts added and its values set as a scene's.
+	// A prefab that the game loads by name: the prefab table's entry, its scripts added and its values set as a scene's (tag=T, layer=N on the object).
 	static bool FillPrefab(string path, GameObject g)
 	{
 		string entry;
@@ -229,8 +254,8 @@ public static partial class Program
 		{
 			string[] kv = w[i].Split('=');
 			if (kv[0] == "tag") g.tag = kv[1];
-			else if (kv[0] == "layer") g.layer = LayerMask.NameToLayer(kv[1]);
-			else Set(g.GetComponent(types[0]), kv[0], kv[1], g);
+			else if (kv[0] == "layer") g.layer = int.TryParse(kv[1], out int layer) ? layer : LayerMask.NameToLayer(kv[1]);
+			else foreach (Type t in types) Set(g.GetComponent(t), kv[0], kv[1], g);
 		}
 		foreach (Type t in types) Engine.FillSerializedFields(g.GetComponent(t));
 		return true;
@@ -250,7 +275,8 @@ public static partial class Program
 	}
 
 	// What the screen shows, as far as a user reads it: each active label's text under its object's name (a text in the level
-	// also where it stands), and where the players and the things one can walk into (triggers) stand.
+	// also where it stands), where the players and the things one can walk into (triggers) stand, and the part of the screen a
+	// camera shows when split.
 	static void Screen()
 	{
 		foreach (UILabel l in UnityEngine.Object.FindObjectsOfType<UILabel>())
@@ -258,19 +284,22 @@ public static partial class Program
 		foreach (TextMesh t in UnityEngine.Object.FindObjectsOfType<TextMesh>())
 			if (t.gameObject.activeInHierarchy && t.text != "") Console.WriteLine("screen " + t.name + " at " + t.transform.position + ": " + t.text.Replace("\n", " | "));
 		foreach (Collider c in UnityEngine.Object.FindObjectsOfType<Collider>())
-			if (c.enabled && (c.isTrigger || c.CompareTag("Player"))) Console.WriteLine("screen " + c.name + " at " + c.transform.position);
+			if (c.enabled && (c.isTrigger || c.CompareTag("Player"))) Console.WriteLine("screen " + c.name + " at " + c.bounds.center);
+		foreach (Camera c in UnityEngine.Object.FindObjectsOfType<Camera>())
+			if (c.enabled && c.rect.width < 1f) Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "screen {0} shows {1:0.##}..{2:0.##} of the width", c.name, c.rect.x, c.rect.x + c.rect.width));
 	}
 
-	// A pad plugged in (pad N), or its button pressed for one frame (pad N Button: Start, Back, A, B, X, Y, LeftShoulder, RightShoulder).
-	static void Pad(int pad, string button)
+	// A pad plugged in (pad N), its button pressed for one frame (pad N Button: Start, Back, A, B, X, Y, LeftShoulder, RightShoulder),
+	// or its left stick held over (pad N Stick X Y, each -1..1) until its next event.
+	static void Pad(int pad, string button, Vector2 stick)
 	{
 		ButtonState r = ButtonState.Released;
 		Func<string, ButtonState> b = n => n == button ? ButtonState.Pressed : r;
 		GamePad.SetState((PlayerIndex)pad, new GamePadState(true, new GamePadButtons(b("Start"), b("Back"), b("LeftStick"), b("RightStick"), b("LeftShoulder"), b("RightShoulder"), b("A"), b("B"), b("X"), b("Y")),
-			new GamePadDPad(b("Up"), b("Down"), b("Left"), b("Right")), new GamePadThumbSticks(), new GamePadTriggers()));
-		if (button == "") return;
+			new GamePadDPad(b("Up"), b("Down"), b("Left"), b("Right")), new GamePadThumbSticks(new GamePadThumbSticks.StickValue(stick.x, stick.y), new GamePadThumbSticks.StickValue()), new GamePadTriggers()));
+		if (button == "" || button == "Stick") return;
 		Engine.RunFrame();
-		Pad(pad, "");
+		Pad(pad, "", Vector2.zero);
 	}
 
 	// Text typed into the input field of an object (the field's own or its input data's), as the keyboard fills it; or the
@@ -286,16 +315,34 @@ public static partial class Program
 		input.value = string.Join(" ", w, 2, w.Length - 2);
 	}
 
-	static void Send(string[] w)
+	// A slider dragged to a value (0 to 1), as the mouse drags it.
+	static void Slide(string[] w)
 	{
 		GameObject g = GameObject.Find(w[1]);
+		UIProgressBar bar = g == null ? null : g.GetComponent<UIProgressBar>();
+		if (bar == null) { Console.WriteLine("no slider: " + w[1]); return; }
+		bar.value = Float(w[2]);
+	}
+
+	static void Send(string[] w)
+	{
+		// The object's name may hold spaces (a list row "file 0"): the words before the method name.
+		int i = 2;
+		GameObject g = GameObject.Find(w[1]);
+		for (; g == null && i + 1 < w.Length; i++) g = GameObject.Find(string.Join(" ", w, 1, i));
 		if (g == null) { Console.WriteLine("no such object: " + w[1]); return; }
-		string a = string.Join(" ", w, 3, Math.Max(0, w.Length - 3));
-		// A row's click hands its method the row's index (an inspector's int argument).
-		int n;
-		bool index = int.TryParse(a, out n) && Array.Exists(g.GetComponentsInChildren<MonoBehaviour>(), m => m.gameObject == g && m.GetType().GetMethod(w[2], new[] { typeof(int) }) != null);
-		if (w.Length > 3) g.SendMessage(w[2], index ? (object)n : a);
-		else g.SendMessage(w[2]);
+		if (w.Length == i + 1) { g.SendMessage(w[i]); return; }
+		// The argument the click carries, as its handler takes it (text, a number, true or false, an enum member).
+		g.SendMessage(w[i], Argument(g, w[i], string.Join(" ", w, i + 1, w.Length - i - 1)));
+	}
+
+	// A click's argument is typed where the button's delegate is set up: the text read as the receiving method's parameter.
+	static object Argument(GameObject g, string method, string text)
+	{
+		foreach (MonoBehaviour m in g.GetComponentsInChildren<MonoBehaviour>())
+			foreach (System.Reflection.MethodInfo mi in m.GetType().GetMethods(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic))
+				if (mi.Name == method && mi.GetParameters().Length == 1) return Value(mi.GetParameters()[0].ParameterType, text);
+		return text;
 	}
 
 	static KeyCode Key(string name) { return (KeyCode)Enum.Parse(typeof(KeyCode), name, true); }

@@ -165,7 +165,7 @@ public class EditorTests
 		Assert.Contains("screen keyLabel: RED KEY", seen);
 		Assert.Contains("screen mutateTypeLabel: PRIORITY", seen);
 		Assert.Contains("screen errorLabel: INSUFFICIENT BUILDING POINTS", seen);
-		Assert.Equal("Card_Rat@(0.0, 0.5, 0.0) Card_Ogre@(1.0, 0.5, 2.0) Card_Ogre@(2.0, 0.5, 2.0)", string.Join(" ", EnemyManager.inst.enemyMarkers.ConvertAll(m => m.name + "@" + m.transform.position)));
+		Assert.Equal("Card_Rat@(0.0, 0.5, 0.0) Ogre@(1.0, 0.5, 2.0) Ogre@(2.0, 0.5, 2.0)", string.Join(" ", EnemyManager.inst.enemyMarkers.ConvertAll(m => m.name + "@" + m.transform.position)));
 		EnemyBehaviourData rat = EnemyManager.inst.enemyMarkers[0].enemyData;
 		Assert.True(rat.mutate);
 	}

@@ -15,8 +15,12 @@ public static class Host
 		UserManager.users.Clear();
 		UserManager.master = UserManager.slave = null;
 		GM.theCharacters.Clear();
+		GM.splitScreenChar.Clear();
 		GM.isQuitting = false;
 		AnalyticsManager.analytics = null;
+		GM.splitScreenChar.Clear();
+		Item.itemsLoaded = false;
+		for (int i = 0; i < 4; i++) XInputDotNetPure.GamePad.SetState((XInputDotNetPure.PlayerIndex)i, new XInputDotNetPure.GamePadState());
 		string data = Path.Combine(Path.GetTempPath(), "GameTests", Guid.NewGuid().ToString("N"));
 		Directory.CreateDirectory(data);
 		Engine.dataFolder = data;
