@@ -92,6 +92,7 @@ public static partial class Program
 			Mode + "name=Test editMode=Test subMode=None",
 			Mode + "name=Analytics editMode=Analytics subMode=AnalyticsPlaythrough",
 			Mode + "name=Campaigns editMode=CampaignMain subMode=None",
+			Mode + "name=Publish editMode=PublishLevel subMode=None",
 			Mode + "name=Environment editMode=TimeOfDay subMode=TOD",
 			Mode + "name=Static editMode=Props subMode=PropStatic",
 			Mode + "name=Interactive editMode=Props subMode=PropInteractive",
@@ -107,7 +108,6 @@ public static partial class Program
 			"UIToolbarProps+UIContainer type=Prop cachedTabItem=none cachedPropSample=none cachedEnemySample=none cachedTextureSample=none cachedProp=none tabsList=6 tabsList.type=Prop samples=4 samples.propType=Prop",
 			"UIButtonFX name=Rain effectID=Rain effectAmount=:UISlider",
 			"UIMusicManager",
-			"FileIOPublish+UIContainer difficultyColors=5 diffButtons=4 adventureNameField=:UIInputData playerNameField=:UIInputData adventureDescField=:UIInputData",
 			"CameraManager _transform=1 targetTransform=1 playerTargets=2 cameraRotate=2^_transform cameraPitch=2^cameraRotate cameraPosition=2^cameraPitch cameraPivot=2^cameraPosition cameraPivotXdelta=2 actualCamera=2^cameraPivot theCameras=2^actualCamera theCameras.tag=MainCamera cameraPivot.localPosition=0;0;-12 cameraAA=2 cameraV=2 ao=2 inventoryLight=2 maskCameras=2 rotationDelta=50;0;0,50;0;0 positionDelta=2 positionDeltaMenu=2 zoomPositionDelta=2 zoomRotationDelta=2 lastFocusTime=2",
 			"DayNightManager",
 			"UIEditorStats",
@@ -153,7 +153,7 @@ public static partial class Program
 			"UIReportAdventure container=:UIContainer reportDescField=:UIInputData reportItems=4 reportDefinitions=4",
 			"UICheckpoint root=2 rootT=2 healthBars=2 healthAmount=2 healthRoot=2 healthMessage=2",
 			"UILevelupInfo",
-			"+UIManager" + CampaignMenu,
+			"+UIManager" + CampaignMenu + PublishPanel,
 		} },
 		{ "_DragonLair", new[] {
 			"DragonController+UnityEngine.Animator+UnityEngine.SphereCollider roarClips=3 target=none isTrigger=true radius=4",
@@ -205,7 +205,7 @@ public static partial class Program
 		{ "TeleporterInstant", "Prop+Teleporter+BoxCollider type=TELEPORTER category=Interactive isTrigger=true teleportType=Instant" + Item }, { "TeleporterSlow", "Prop+Teleporter+BoxCollider type=TELEPORTER category=Interactive isTrigger=true teleportType=Lerp" + Item },
 		{ "Runes", "Prop type=GROUNDDECAL category=Decals" + Item }, { "Fire", "Prop type=EFFECTS category=Effects" + Item }, { "BridgeWood", "Prop type=BRIDGE category=Bridges" + Item }, { "StepsStone", "Prop+Steps type=STEPS category=Steps" + Item },
 		{ "EnemySpawner", "Prop+EnemySpawner type=SPAWNER category=Spawner availableEnemies=@Rat,@Rat" + Item },
-		{ "Card_Rat", "EnemyMarker enemyType=MELEE enemyName=RAT enemyPrefab=@Rat card=:Renderer card.sharedMaterial.mainTexture=@RatCard" }, { "Rat", Enemy + "enemyName=RAT" },
+		{ "Card_Rat", "EnemyMarker enemyType=MELEE enemyName=RAT enemyPrefab=@Rat card=:Renderer card.sharedMaterial.mainTexture=@RatCard" }, { "Rat", Enemy + "enemyName=RAT awakeCollider=:SphereCollider awakeCollider.isTrigger=true awakeCollider.radius=3 _animator=:Animator,EnemyEventForwarder" },
 		{ "Ogre", "EnemyMarker enemyType=MINIBOSS enemyName=OGRE requiredPoints=4000 enemyPrefab=@OgreBody card=:Renderer card.sharedMaterial.mainTexture=@OgreCard" },
 		{ "Markers/PlayerExit", "MarkerPlayerExit" }, { "HealingPortal", "Prop+MarkerHealerSpawn+HealingPortal+BoxCollider isTrigger=true ringRenderers=2 arrows=2 arrowsT=2" + Marker },
 		{ "NPC_Sign_Post", "NPCMarker+BoxCollider isTrigger=true npcType=-1" }, { "NPC_Male_01", "NPCMarker+BoxCollider isTrigger=true npcPrefabs=@NPCStub animatorControllers=@Talk" }, { "NPCStub", "NPCStub+Animator" },
@@ -232,6 +232,20 @@ public static partial class Program
 
 	// A light attack of the chain: the blade's hit box is on while it swings, then the hero may attack again.
 	static string Swing(string a) { return "0 OnAttackStart " + a + ",0.1 ToggleWeaponTrail 1,0.3 ToggleWeaponTrail 0,0.35 OnAttackEnd " + a + ",0.4 EnableAttack"; }
+
+	// The editor's publish panel (UIManager's publishAdventurePanel, shown in the publish mode; made last): its text fields, the
+	// difficulty toggles and colours, the exploit warning, and its buttons with their captions: publish, test play, tags, cancel, the first-time
+	// notice's continue.
+	const string PublishPanel = " publishAdventurePanel=-:UIContainer,FileIOPublish publishAdventurePanel.difficultyColors=5 publishAdventurePanel.diffButtons=4"
+		+ " publishAdventurePanel.exploitUI=:UIWidget publishAdventurePanel.exploitMessage=:UILabel^exploitUI"
+		+ " publishAdventurePanel.publishButton=:UIControllerKeys,UILabel publishAdventurePanel.publishButton.text=PUBLISH publishAdventurePanel.publishButton.onClick=>FileIOManager.PublishLevel"
+		+ " publishAdventurePanel.publishTestButton=:UIControllerKeys,UILabel publishAdventurePanel.publishTestButton.text=TEST publishAdventurePanel.publishTestButton.onClick=>FileIOPublish.OnClickedTestPublish"
+		+ " publishAdventurePanel.tagsButton=:UIControllerKeys publishAdventurePanel.tagsButton.onClick=>UITagManager.Open"
+		+ " publishAdventurePanel.publishCancel=:UIControllerKeys,UILabel publishAdventurePanel.publishCancel.text=CANCEL publishAdventurePanel.publishCancel.onClick=>FileIOManager.Cancel"
+		+ " publishAdventurePanel.firstPlayKey=:UIControllerKeys publishAdventurePanel.firstPlayKey.onClick=>FileIOPublish.OnClickedContinue"
+		+ " publishAdventurePanel.adventureNameField=:UIInput,UIInputData publishAdventurePanel.adventureNameField.uiType=AdventureName publishAdventurePanel.adventureNameField.uiInput.onChange=>UIInputData.OnInputChanged"
+		+ " publishAdventurePanel.playerNameField=:UIInput,UIInputData publishAdventurePanel.playerNameField.uiType=AdventureAuthor publishAdventurePanel.playerNameField.uiInput.onChange=>UIInputData.OnInputChanged"
+		+ " publishAdventurePanel.adventureDescField=:UIInput,UIInputData publishAdventurePanel.adventureDescField.uiType=AdventureDescription publishAdventurePanel.adventureDescField.uiInput.onChange=>UIInputData.OnInputChanged";
 
 	// The editor's campaign menu (UIManager's campaignManager, shown in the campaign mode; made last): its keys and text fields
 	// (each checks its value type on each change), the rows of the campaign list and of a campaign's adventures, the difficulty

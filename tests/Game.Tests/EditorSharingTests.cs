@@ -66,4 +66,20 @@ public class EditorSharingTests
 		Assert.Equal(AdventureState.UNPUBLISHED, c.state);
 		Assert.True(File.Exists(Path.Combine(Engine.dataFolder, UserManager.master.identifier + "_LC")));
 	}
+
+	// Job 31: the publish panel refuses the adventure while it has one enemy type (neither TEST nor PUBLISH offered); with an
+	// ogre it offers TEST, the test play's kills and exit earn PUBLISH, and the upload's failure leaves it unpublished.
+	[Fact]
+	public void Publishing_refuses_an_unready_adventure_and_sends_a_ready_one()
+	{
+		string seen = EditorTests.Run("31-publish.txt");
+		string refused = seen.Split("screen publishTestButton: TEST")[0];
+		Assert.Contains("screen exploitMessage: YOU NEED TO HAVE MORE THAN 1 ENEMY TYPE", refused);
+		Assert.DoesNotContain("screen publishButton: PUBLISH", refused);
+		Assert.Contains("Publish test completed", seen);
+		Assert.Contains("screen publishButton: PUBLISH", seen);
+		Assert.Contains("screen messageLabel: PUBLISHING DEEP CAVE :: FAILED", seen);
+		Assert.Equal(0, AdventureManager.inst.currentAdventure.state);
+		Assert.DoesNotContain(AdventureManager.inst.currentAdventure, AdventureManager.inst.adventuresShipping);
+	}
 }

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.IO;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -8,94 +7,6 @@ using Xunit;
 // analytics) through the editor's own handlers, in the adventure scene the start loads.
 public class EditorTests
 {
-	static FileIOPublish publish;
-	const BindingFlags Any = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance;
-
-	// From the menu into the adventure scene the start places, with the parts the scene holds beyond
-	// the start's table (the level manager's renderers, the camera rig, the dashboard and editor UI).
-	internal static LevelManager EnterEditor()
-	{
-		UiTests.BootToMenu();
-		IC.inst.masterID = 0;
-		GM.theCharacter.inputMode = InputMode.Mouse;
-		GM.inst.LoadLevel("_Adventure", 0);
-		Assert.True(Host.RunUntil(() => Application.loadedLevelName == "_Adventure", 300));
-		// Placed, not yet started.
-		Object.DestroyImmediate(Object.FindObjectOfType<LevelManager>().gameObject);
-		publish = Object.FindObjectOfType<FileIOPublish>();
-		publish.gameObject.SetActive(false);
-		GameObject cam = new GameObject("CameraManager");
-		cam.SetActive(false);
-		CameraManager cm = cam.AddComponent<CameraManager>();
-		HubObjectsTests.Fill(cm);
-		// The per-camera values (the menu scene's table gives them as "field=1").
-		foreach (FieldInfo f in typeof(CameraManager).GetFields())
-		{
-			System.Type e = f.FieldType.IsArray ? f.FieldType.GetElementType() : f.FieldType.IsGenericType ? f.FieldType.GetGenericArguments()[0] : null;
-			if (e == null || !e.IsValueType || !(f.GetValue(cm) is System.Collections.IList l) || l.Count > 0) continue;
-			if (f.FieldType.IsArray) f.SetValue(cm, System.Array.CreateInstance(e, 2));
-			else { l.Add(System.Activator.CreateInstance(e)); l.Add(System.Activator.CreateInstance(e)); }
-		}
-		cam.SetActive(true);
-		foreach (System.Type t in new[] { typeof(UIEditorStats), typeof(UIAlertBox), typeof(UIEditorErrorPanel), typeof(UIACKError), typeof(GamepadManager), typeof(UICreatorDashboard) })
-			HubObjectsTests.Part(t);
-		for (int id = 0; id < 2; id++) HubObjectsTests.Part(typeof(UIControllerDisplay), id);
-		UIAlertBox.inst.buttonCancelLabel.transform.parent = UIAlertBox.inst.buttonCancel.transform;
-		UIAlertBox.inst.buttonOKLabel.transform.parent = UIAlertBox.inst.buttonConfirm.transform;
-		UIDashboardCampaign row = UICreatorDashboard.inst._campaigns[0];
-		for (int i = 0; i < row.adventures.Length; i++) row.adventures[i] = (UIDashboardCampaignAdventure)HubObjectsTests.Part(typeof(UIDashboardCampaignAdventure));
-		// The adventure's theme: two ground paints.
-		Theme theme = Engine.Place<Theme>("Theme");
-		for (int i = 0; i < 2; i++) theme.meshMaterials.Add(new MeshMaterial { id = i, blocks = { new Block() } });
-		theme.defaultDirt = theme.meshMaterials[0];
-		ThemeManager.inst.themes.Add(theme);
-		ThemeManager.inst.SetCurrentTheme(ThemeManager.inst.themes.Count - 1);
-		LevelManager lm = UiTests.Level();
-		lm.menuMain = (UITogglePanel)HubObjectsTests.Part(typeof(UITogglePanel));
-		UIManager.inst.editorStatusPanel = (UITogglePanel)HubObjectsTests.Part(typeof(UITogglePanel));
-		lm.tilePrefab = TilePrefab("Tile", TileType.Level);
-		lm.tileWaterPrefab = TilePrefab("TileWater", TileType.Water);
-		lm.tileLavaPrefab = TilePrefab("TileLava", TileType.Lava);
-		Engine.RunFrames(5);
-		return lm;
-	}
-
-	// The host's part: a tile prefab of a kind (the tile, its collider, its navpoint child).
-	static GameObject TilePrefab(string name, TileType type)
-	{
-		Tile t = (Tile)Resources.Load("Editor/" + name, typeof(Tile));
-		GameObject g = t.gameObject;
-		if (t._navpoint != null) return g;
-		g.AddComponent<BoxCollider>();
-		g.tag = "Tile";
-		t._Type = type;
-		t._mask = g.AddComponent<Renderer>();
-		t._meshMaterial = new MeshMaterial { blocks = { new Block() } };
-		t._block = t._meshMaterial.blocks[0];
-		t._navpoint = new GameObject("Navpoint").transform;
-		t._navpoint.parent = g.transform;
-		return g;
-	}
-
-	// A click of the select button released over this collider at this point, handed to an input handler.
-	static void Click(LevelManager lm, string handler, Collider over, Vector3 at)
-	{
-		Input.SetMouseButton(0, true); Engine.RunFrame();
-		Input.SetMouseButton(0, false);
-		lm.rayHitCollider = over;
-		lm.indicator.position = at;
-		MethodInfo m = typeof(LevelManager).GetMethod(handler, Any);
-		m.Invoke(lm, m.GetParameters().Length == 0 ? null : new object[] { at });
-		Engine.RunFrame();
-	}
-
-	static Collider Ground()
-	{
-		GameObject g = new GameObject("Ground", typeof(BoxCollider));
-		g.tag = "Ground";
-		return g.GetComponent<Collider>();
-	}
-
 	// What the user reads while a job's lines run from the start (Host.Run): the start's output.
 	internal static string Run(string job, string data = null)
 	{
@@ -228,84 +139,5 @@ public class EditorTests
 		string id = seen.Split("SAVED: ")[1].Split(' ')[0];
 		Assert.Equal(3, seen.Split("SAVED: " + id + " DEEP CAVE").Length);
 		Assert.True(File.Exists(Path.Combine(Engine.dataFolder, id + ".bytes")));
-	}
-
-	// A marker prop (spawn or exit) from the catalogue, placed on a tile as the marker tools place it.
-	static void PlaceMarker<T>(string name, Tile on) where T : Marker
-	{
-		Prop p = (Prop)Resources.Load("Props/" + name, typeof(Prop));
-		if (p.GetComponent<T>() == null) { p.gameObject.AddComponent<T>(); p.tileBlockArea = p.gameObject.AddComponent<Renderer>(); }
-		p.type = PropType.HIDDEN;
-		PropManager.inst._allPropObjects["HIDDEN"] = new List<Prop> { p };
-		Assert.NotNull(PropManager.inst.AddProp(name, "HIDDEN", on, false));
-	}
-
-	// The creator saves, opens the publish panel, types the names and picks a standalone adventure.
-	static void OpenPublish()
-	{
-		AdventureManager.inst.Save_Adventure();
-		publish.gameObject.SetActive(false);
-		publish.gameObject.SetActive(true);
-		Engine.RunFrames(3);
-		Type(publish.adventureNameField, InputValueType.AdventureName, "DEEP CAVE");
-		Type(publish.playerNameField, InputValueType.AdventureAuthor, "ARIA");
-		Type(publish.adventureDescField, InputValueType.AdventureDescription, "A DARK CAVE WITH A WAY OUT");
-		publish.OnSetAdventureAsStandalone();
-	}
-
-	// A text box of the panel's own (the scene loader hands every such field the one box it finds).
-	static UIInputData Box(string name)
-	{
-		GameObject g = new GameObject(name);
-		g.SetActive(false);
-		UIInputData box = g.AddComponent<UIInputData>();
-		Engine.FillSerializedFields(box);
-		g.SetActive(true);
-		return box;
-	}
-
-	static void Type(UIInputData field, InputValueType type, string text)
-	{
-		field.uiType = type;
-		field.uiInput.value = text;
-		field.OnInputChanged();
-	}
-
-	// Job 31: the publish panel refuses an adventure without spawn and exit; once it has them, is
-	// saved, typed, tagged and test-played, it offers Publish, and the upload reaches the server
-	// stand-in, which answers as with no internet.
-	[Fact]
-	public void Publishing_refuses_an_unready_adventure_and_uploads_a_ready_one()
-	{
-		LevelManager lm = EnterEditor();
-		Collider ground = Ground();
-		for (int i = 0; i < 3; i++) Click(lm, "Input_Sculpt", ground, new Vector3(i, 0f, 0f));
-		publish.publishButton = new GameObject("PublishButton").AddComponent<UIControllerKeys>();
-		publish.publishTestButton = new GameObject("PublishTestButton").AddComponent<UIControllerKeys>();
-		publish.adventureNameField = Box("AdventureName");
-		publish.playerNameField = Box("PlayerName");
-		publish.adventureDescField = Box("AdventureDescription");
-		HubObjectsTests.Fill(publish);
-		publish.difficultyColors = new Color[5];
-		Adventure a = AdventureManager.inst.currentAdventure;
-		a.rating = new AdventureRatings { id = a.id, tags = new List<string> { "DUNGEON", "PUZZLE", "SHORT" } };
-		OpenPublish();
-		Assert.False(publish.publishButton.gameObject.activeSelf || publish.publishTestButton.gameObject.activeSelf);
-		Assert.Equal("icon_Cross", publish.stateSpawnMarker.spriteName);
-		Assert.Equal("icon_Cross", publish.stateCompletionMarker.spriteName);
-
-		PlaceMarker<MarkerPlayerSpawn>("PlayerSpawn", MeshBuilder.inst._tiles[0]);
-		PlaceMarker<MarkerPlayerExit>("PlayerExit", MeshBuilder.inst._tiles[2]);
-		OpenPublish();
-		Assert.True(publish.publishTestButton.gameObject.activeSelf);
-		Assert.False(publish.publishButton.gameObject.activeSelf);
-
-		lm.canFinishAdventure = lm.minEnemyKills = true;
-		publish.ValidateSettingsNow();
-		Assert.True(publish.publishButton.gameObject.activeSelf);
-		Object.FindObjectOfType<FileIOManager>().PublishLevel();
-		Assert.True(Host.RunUntil(() => GM.inst.messageLabel.text.Contains("::"), 100));
-		Assert.Contains("FAILED", GM.inst.messageLabel.text);
-		Assert.DoesNotContain(a, AdventureManager.inst.adventuresShipping);
 	}
 }
