@@ -69,6 +69,9 @@ public static partial class Program
 		foreach (string entry in entries)
 		{
 			string[] w = entry.Split(' ');
+			// "+Name field=value...": more values for the object placed before under that name, set once the scene's other objects
+			// are placed (a part made then is no other script's first match for a link of its type).
+			if (w[0].StartsWith("+")) { GameObject o = placed[w[0].Substring(1)]; for (int i = 1; i < w.Length; i++) Set(Holder(o, w[i].Split('.', '=')[0]), w[i].Split('=')[0], w[i].Split('=')[1], o); continue; }
 			string[] path = w[0].Split('/');
 			List<Type> types = new List<Type>();
 			foreach (string name in path[path.Length - 1].Split('+'))
@@ -104,9 +107,10 @@ public static partial class Program
 		var prop = f == null ? o.GetType().GetProperty(p[0]) : null;
 		// "part.transform.localScale=x;y;z", "part.mesh.vertices=...": through a property to its value's own.
 		if (prop != null && p.Length > 1) { Set(prop.GetValue(o), p[1], value, g); return; }
-		// A field of another script on the same object (a button's own response type beside its keys).
-		GameObject own = o as GameObject ?? (o as Component)?.gameObject;
-		if (f == null && prop == null && own != null && Holder(own, p[0]) != null) { Set(Holder(own, p[0]), path, value, g); return; }
+		// A field of another script on the same object (a button's own response type beside its keys), or of a part's script
+		// ("panel.field=value" on a part "panel=:Script"; the part's own parts go under it).
+		GameObject og = o as GameObject ?? (o as Component)?.gameObject;
+		if (f == null && prop == null && og != null && Holder(og, p[0]) != null) { Set(Holder(og, p[0]), path, value, o is GameObject ? og : g); return; }
 		if (prop != null) prop.SetValue(o, value.StartsWith("@") ? Prefab(prop.PropertyType, p[0], value.Substring(1)) : prop.PropertyType.IsArray ? Values(prop.PropertyType, value) : Value(prop.PropertyType, value));
 		if (f == null) return;
 		if (p.Length > 1)
@@ -114,6 +118,7 @@ public static partial class Program
 			object v = f.GetValue(o);
 			if (v is System.Collections.IList && char.IsDigit(p[1][0])) Set(v, p[1], value, g);
 			else if (v is System.Collections.IList) foreach (object e in (System.Collections.IList)v) Set(e, p[1], value, g);
+			else if (v is Component && ((Component)v).transform.parent == g.transform) Set(v, p[1], value, ((Component)v).gameObject);
 			else if (v != null) Set(v, p[1], value, g);
 			return;
 		}
@@ -122,7 +127,7 @@ public static partial class Program
 		if (value.StartsWith(">"))
 		{
 			string[] m = value.Substring(1).TrimEnd(')').Split('.', '(', ',');
-			own = ((Component)o).gameObject;
+			GameObject own = ((Component)o).gameObject;
 			Component target = null;
 			for (Transform t = own.transform; target == null && t != null; t = t.parent) target = t.GetComponent(Script(m[0]));
 			var d = new EventDelegate((MonoBehaviour)(target ?? placed[m[0]].GetComponent(Script(m[0]))), m[1]);
@@ -255,12 +260,15 @@ public static partial class Program
 		return typeof(GM).Assembly.GetType(name) ?? typeof(Engine).Assembly.GetType("UnityEngine." + name) ?? typeof(Engine).Assembly.GetType(name) ?? typeof(PhotonView).Assembly.GetType(name);
 	}
 
-	// What the screen shows, as far as a user reads it: each active label's text under its object's name, where the
-	// players and the things one can walk into (triggers) stand, and the part of the screen a camera shows when split.
+	// What the screen shows, as far as a user reads it: each active label's text under its object's name (a text in the level
+	// also where it stands), where the players and the things one can walk into (triggers) stand, and the part of the screen a
+	// camera shows when split.
 	static void Screen()
 	{
 		foreach (UILabel l in UnityEngine.Object.FindObjectsOfType<UILabel>())
 			if (l.enabled && l.text != "") Console.WriteLine("screen " + l.name + ": " + l.text.Replace("\n", " | "));
+		foreach (TextMesh t in UnityEngine.Object.FindObjectsOfType<TextMesh>())
+			if (t.gameObject.activeInHierarchy && t.text != "") Console.WriteLine("screen " + t.name + " at " + t.transform.position + ": " + t.text.Replace("\n", " | "));
 		foreach (Collider c in UnityEngine.Object.FindObjectsOfType<Collider>())
 			if (c.enabled && (c.isTrigger || c.CompareTag("Player"))) Console.WriteLine("screen " + c.name + " at " + c.bounds.center);
 		foreach (Camera c in UnityEngine.Object.FindObjectsOfType<Camera>())

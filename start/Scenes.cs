@@ -74,7 +74,7 @@ public static partial class Program
 		} },
 		{ "_Adventure", new[] {
 			"LevelManager sculptInfoOption=3 marquee=:Renderer indicator=:Rigidbody,Renderer _groundMesh=:MeshFilter,Renderer,BoxCollider _groundMesh.tag=Ground _groundMesh.mesh.vertices=-0.5;0;-0.5,0.5;0;0.5 _groundMesh.transform.localScale=40;1;40 _groundMesh.size=1;0;1 _groundMesh.gameObject.layer=9 selectionMaskCraft=512 tilePrefab=@Tile tileWaterPrefab=@TileWater tileLavaPrefab=@TileLava _logicBlock=@LogicBlock _logicSwitch=@LogicSwitch _notificationNode=@NotificationNode _logicCameraShake=@LogicCameraShake _logicAudioClip=@LogicAudioClip _logicVFX=@LogicVFX pastePreview=-:MeshFilter pasteScaler=:MeshFilter^pastePreview pasteRenderer=:MeshFilter,Renderer^pasteScaler pasteRenderer.mesh.vertices=-0.5;-0.5;-0.5,0.5;0.5;0.5",
-			"UIManager editorStatusPanel=:UITogglePanel editorNameDisplayPrefab=@EditorNameDisplay playerDisplayPrefab=@UIPlayerDisplay enemyDisplayPrefab=@EnemyDisplay campaignManager=-:UIPanelLoadCampaignMenu,UIContainer campaignManager.focusSetsActive=false campaignManager.campaignButtons=1 campaignManager.campaignAdventureList=5 campaignManager.difficultyCheckmarks=4 campaignManager.adventurePicker=:UIAdventurePicker,UIContainer campaignManager.adventurePicker.rows=3 campaignManager.campaignAddName=:UIInput,UIInputData campaignManager.campaignAddName.uiType=CampaignName campaignManager.campaignAddName.uiInput.onChange=>UIInputData.OnInputChanged campaignManager.campaignDetailsName=:UIInput,UIInputData campaignManager.campaignDetailsName.uiType=CampaignName campaignManager.campaignDetailsName.uiInput.onChange=>UIInputData.OnInputChanged campaignManager.campaignDetailsAuthor=:UIInput,UIInputData campaignManager.campaignDetailsAuthor.uiType=AdventureAuthor campaignManager.campaignDetailsAuthor.uiInput.onChange=>UIInputData.OnInputChanged campaignManager.campaignDetailsDescription=:UIInput,UIInputData campaignManager.campaignDetailsDescription.uiType=CampaignDescription campaignManager.campaignDetailsDescription.uiInput.onChange=>UIInputData.OnInputChanged publishAdventurePanel=-:FileIOPublish,UIContainer publishAdventurePanel.difficultyColors=5 publishAdventurePanel.diffButtons=4 publishAdventurePanel.adventureNameField=:UIInput,UIInputData publishAdventurePanel.adventureNameField.uiType=AdventureName publishAdventurePanel.adventureNameField.uiInput.onChange=>UIInputData.OnInputChanged publishAdventurePanel.playerNameField=:UIInput,UIInputData publishAdventurePanel.playerNameField.uiType=AdventureAuthor publishAdventurePanel.playerNameField.uiInput.onChange=>UIInputData.OnInputChanged publishAdventurePanel.adventureDescField=:UIInput,UIInputData publishAdventurePanel.adventureDescField.uiType=AdventureDescription publishAdventurePanel.adventureDescField.uiInput.onChange=>UIInputData.OnInputChanged enemyDisplayPrefab=@EnemyDisplay timeOfDaySlider=:UISlider timeOfDaySlider.onChange=>UIManager.OnSetTimeOfDayFromSlider timeMoveSlider=:UISlider timeMoveSlider.onChange=>UIManager.OnSetTimeMoveSider",
+			"UIManager editorStatusPanel=:UITogglePanel editorNameDisplayPrefab=@EditorNameDisplay playerDisplayPrefab=@UIPlayerDisplay enemyDisplayPrefab=@EnemyDisplay campaignManager=-:UIPanelLoadCampaignMenu,UIContainer campaignManager.focusSetsActive=false campaignManager.campaignButtons=1 campaignManager.campaignAdventureList=5 campaignManager.difficultyCheckmarks=4 campaignManager.adventurePicker=:UIAdventurePicker,UIContainer campaignManager.adventurePicker.rows=3 campaignManager.campaignAddName=:UIInput,UIInputData campaignManager.campaignAddName.uiType=CampaignName campaignManager.campaignAddName.uiInput.onChange=>UIInputData.OnInputChanged campaignManager.campaignDetailsName=:UIInput,UIInputData campaignManager.campaignDetailsName.uiType=CampaignName campaignManager.campaignDetailsName.uiInput.onChange=>UIInputData.OnInputChanged campaignManager.campaignDetailsAuthor=:UIInput,UIInputData campaignManager.campaignDetailsAuthor.uiType=AdventureAuthor campaignManager.campaignDetailsAuthor.uiInput.onChange=>UIInputData.OnInputChanged campaignManager.campaignDetailsDescription=:UIInput,UIInputData campaignManager.campaignDetailsDescription.uiType=CampaignDescription campaignManager.campaignDetailsDescription.uiInput.onChange=>UIInputData.OnInputChanged enemyDisplayPrefab=@EnemyDisplay timeOfDaySlider=:UISlider timeOfDaySlider.onChange=>UIManager.OnSetTimeOfDayFromSlider timeMoveSlider=:UISlider timeMoveSlider.onChange=>UIManager.OnSetTimeMoveSider",
 			"LevelTriggerManager triggerPrefab=@Trigger blockerPrefab=@Blocker",
 			"MarkerManager",
 			"NPCManager _cachedMarkers=@NPC_Sign_Post,@NPC_Male_01",
@@ -162,6 +162,7 @@ public static partial class Program
 			"UIReportAdventure container=:UIContainer reportDescField=:UIInputData reportItems=4 reportDefinitions=4",
 			"UICheckpoint root=2 rootT=2 healthBars=2 healthAmount=2 healthRoot=2 healthMessage=2",
 			"UILevelupInfo",
+			"+UIManager" + PublishPanel,
 		} },
 		{ "_DragonLair", new[] {
 			"DragonController+UnityEngine.Animator+UnityEngine.SphereCollider roarClips=3 target=none isTrigger=true radius=4",
@@ -205,6 +206,7 @@ public static partial class Program
 		{ "Mannequins/Mannequin_Fighter_MALE", "CharMannequin" }, { "Mannequins/Mannequin_Fighter_FEMALE", "CharMannequin" }, { "Mannequins/Mannequin_FireLord_MALE", "CharMannequin" }, { "Mannequins/Mannequin_FireLord_FEMALE", "CharMannequin" },
 		{ "Mannequins/Mannequin_IceWizard_MALE", "CharMannequin" }, { "Mannequins/Mannequin_IceWizard_FEMALE", "CharMannequin" }, { "Mannequins/Mannequin_Rogue_MALE", "CharMannequin" }, { "Mannequins/Mannequin_Rogue_FEMALE", "CharMannequin" },
 		{ "TileWater", "Tile+BoxCollider tag=Tile layer=Tile center=0;0.5;0 _Type=Water" }, { "TileLava", "Tile+BoxCollider tag=Tile layer=Tile center=0;0.5;0 _Type=Lava" },
+		{ "AnalyticsPopup", "AnalyticsPopup" },
 		{ "EditorNameDisplay", "UIEditorNameDisplay" }, { "PlayerDisplay", "UIPlayerDisplay" },
 		{ "PlayerSpawn", "Prop+MarkerPlayerSpawn isPlayerSpawn=true arrows=2" + Marker }, { "PlayerExit", "Prop+MarkerPlayerExit+InteractiveObject+BoxCollider objectType=LevelExit isTrigger=true size=3;3;3" + Marker },
 		{ "Crate", "Prop+Breakable+BoxCollider type=CRATES category=Destructible" + Item }, { "DoorRed", "Prop+Door+BoxCollider type=DOOR category=Interactive isTrigger=true requiresKey=1 doorRoots=2 doorColliders=2" + Item },
@@ -216,7 +218,7 @@ public static partial class Program
 		{ "LogicBlock", "LogicBlock+EventReceiver_LogicBlock" }, { "LogicSwitch", "LogicSwitch+LogicGate" }, { "NotificationNode", "NotificationNode+EventReceiver_Notification" },
 		{ "LogicCameraShake", "LogicCameraShake+EventReceiver_LogicCameraShake" }, { "LogicAudioClip", "LogicAudioClip+EventReceiver_LogicAudioClip" }, { "LogicVFX", "LogicVFX+EventReceiver_LogicVFX" },
 		{ "UIEventActionButton", "UIEventActionButton+UIControllerKeys" }, { "AnalyticsPopup", "AnalyticsPopup" },
-		{ "Card_Rat", "EnemyMarker enemyType=MELEE enemyName=RAT enemyPrefab=@Rat card=:Renderer card.sharedMaterial.mainTexture=@RatCard" }, { "Rat", Enemy + "enemyName=RAT" },
+		{ "Card_Rat", "EnemyMarker enemyType=MELEE enemyName=RAT enemyPrefab=@Rat card=:Renderer card.sharedMaterial.mainTexture=@RatCard" }, { "Rat", Enemy + "enemyName=RAT awakeCollider=:SphereCollider awakeCollider.isTrigger=true awakeCollider.radius=3 _animator=:Animator,EnemyEventForwarder" },
 		{ "Ogre", "EnemyMarker enemyType=MINIBOSS enemyName=OGRE requiredPoints=4000 enemyPrefab=@OgreBody card=:Renderer card.sharedMaterial.mainTexture=@OgreCard" },
 		{ "Markers/PlayerExit", "MarkerPlayerExit" }, { "HealingPortal", "Prop+MarkerHealerSpawn+HealingPortal+BoxCollider isTrigger=true ringRenderers=2 arrows=2 arrowsT=2" + Marker },
 		{ "NPC_Sign_Post", "NPCMarker+BoxCollider isTrigger=true npcType=-1" }, { "NPC_Male_01", "NPCMarker+BoxCollider isTrigger=true npcPrefabs=@NPCStub animatorControllers=@Talk" }, { "NPCStub", "NPCStub+Animator" },
@@ -243,6 +245,20 @@ public static partial class Program
 
 	// A light attack of the chain: the blade's hit box is on while it swings, then the hero may attack again.
 	static string Swing(string a) { return "0 OnAttackStart " + a + ",0.1 ToggleWeaponTrail 1,0.3 ToggleWeaponTrail 0,0.35 OnAttackEnd " + a + ",0.4 EnableAttack"; }
+
+	// The editor's publish panel (UIManager's publishAdventurePanel, shown in the publish mode; made last): its text fields, the
+	// difficulty toggles and colours, the exploit warning, and its buttons with their captions: publish, test play, tags, cancel, the first-time
+	// notice's continue.
+	const string PublishPanel = " publishAdventurePanel=-:UIContainer,FileIOPublish publishAdventurePanel.difficultyColors=5 publishAdventurePanel.diffButtons=4"
+		+ " publishAdventurePanel.exploitUI=:UIWidget publishAdventurePanel.exploitMessage=:UILabel^exploitUI"
+		+ " publishAdventurePanel.publishButton=:UIControllerKeys,UILabel publishAdventurePanel.publishButton.text=PUBLISH publishAdventurePanel.publishButton.onClick=>FileIOManager.PublishLevel"
+		+ " publishAdventurePanel.publishTestButton=:UIControllerKeys,UILabel publishAdventurePanel.publishTestButton.text=TEST publishAdventurePanel.publishTestButton.onClick=>FileIOPublish.OnClickedTestPublish"
+		+ " publishAdventurePanel.tagsButton=:UIControllerKeys publishAdventurePanel.tagsButton.onClick=>UITagManager.Open"
+		+ " publishAdventurePanel.publishCancel=:UIControllerKeys,UILabel publishAdventurePanel.publishCancel.text=CANCEL publishAdventurePanel.publishCancel.onClick=>FileIOManager.Cancel"
+		+ " publishAdventurePanel.firstPlayKey=:UIControllerKeys publishAdventurePanel.firstPlayKey.onClick=>FileIOPublish.OnClickedContinue"
+		+ " publishAdventurePanel.adventureNameField=:UIInput,UIInputData publishAdventurePanel.adventureNameField.uiType=AdventureName publishAdventurePanel.adventureNameField.uiInput.onChange=>UIInputData.OnInputChanged"
+		+ " publishAdventurePanel.playerNameField=:UIInput,UIInputData publishAdventurePanel.playerNameField.uiType=AdventureAuthor publishAdventurePanel.playerNameField.uiInput.onChange=>UIInputData.OnInputChanged"
+		+ " publishAdventurePanel.adventureDescField=:UIInput,UIInputData publishAdventurePanel.adventureDescField.uiType=AdventureDescription publishAdventurePanel.adventureDescField.uiInput.onChange=>UIInputData.OnInputChanged";
 
 	// An editor mode key: its click switches the editor to the mode and sub-mode it is tagged with.
 	const string Mode = "UIControllerKeys+UIControllerEditMode onClick=>LevelManager.SetCurrentEditMode(editMode,subMode) ";

@@ -160,18 +160,18 @@ public class EditorTests
 		Assert.Equal((500, 500), ((png[16] << 24) | (png[17] << 16) | (png[18] << 8) | png[19], (png[20] << 24) | (png[21] << 16) | (png[22] << 8) | png[23]));
 	}
 
-	// Job 31: the publish panel refuses an adventure without spawn and exit and says why; once they are placed and the
-	// adventure saved, those checks pass; the Publish button waits for a publish test with ten kills, difficulty and tags.
+	// Job 31: the publish panel refuses the adventure while it has one enemy type (neither TEST nor PUBLISH offered); with an
+	// ogre it offers TEST, the test play's kills and exit earn PUBLISH, and the upload's failure leaves it unpublished.
 	[Fact]
-	public void Publishing_refuses_an_unready_adventure_with_the_reasons()
+	public void Publishing_refuses_an_unready_adventure_and_sends_a_ready_one()
 	{
 		string seen = Host.Printed(() => Host.Run("31-publish.txt"));
-		Assert.Contains("NO PLAYER SPAWN MARKER FOUND[ff4444]ERROR [ffffff]NO PLAYER EXIT MARKER FOUND", seen);
-		Assert.Contains("YOU CANNOT PUBLISH WITH ERRORS", seen);
-		FileIOPublish panel = Object.FindObjectOfType<FileIOPublish>();
-		Assert.Equal(("icon_Tick", "icon_Tick", "icon_Tick", "icon_Cross"), (panel.stateSpawnMarker.spriteName, panel.stateCompletionMarker.spriteName, panel.stateSaved.spriteName, panel.stateEnemyKills.spriteName));
-		Assert.True(panel.adventureNameField.isValid && panel.playerNameField.isValid && panel.adventureDescField.isValid);
-		Assert.False(panel.publishButton.gameObject.activeSelf);
+		string refused = seen.Split("screen publishTestButton: TEST")[0];
+		Assert.Contains("screen exploitMessage: YOU NEED TO HAVE MORE THAN 1 ENEMY TYPE", refused);
+		Assert.DoesNotContain("screen publishButton: PUBLISH", refused);
+		Assert.Contains("Publish test completed", seen);
+		Assert.Contains("screen messageLabel: PUBLISHING DEEP CAVE :: FAILED", seen);
+		Assert.Equal(0, AdventureManager.inst.currentAdventure.state);
 	}
 
 	// Job 32: a campaign (a two-letter name refused) takes both saved adventures, a description and EASY, is saved to

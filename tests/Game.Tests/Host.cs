@@ -17,6 +17,7 @@ public static class Host
 		GM.theCharacters.Clear();
 		GM.splitScreenChar.Clear();
 		GM.isQuitting = false;
+		AnalyticsManager.analytics = null;
 		GM.splitScreenChar.Clear();
 		Item.itemsLoaded = false;
 		for (int i = 0; i < 4; i++) XInputDotNetPure.GamePad.SetState((XInputDotNetPure.PlayerIndex)i, new XInputDotNetPure.GamePadState());
