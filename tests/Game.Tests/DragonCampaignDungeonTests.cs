@@ -24,8 +24,7 @@ public class DragonCampaignDungeonTests
 	{
 		Host.Run("14-dragon.txt", Host.Data("play-data"));
 		Assert.Equal("_Menu", Application.loadedLevelName);
-		User saved = new User(UserManager.master.identifier);
-		saved.LoadSettings();
+		User saved = Host.Saved();
 		Assert.Equal(0, saved.s.dragonTickets);
 		Assert.InRange(saved.dragon.health, 1u, User.DragonRecord.MAX_HEALTH - 1);
 		Assert.Equal(0, saved.dragon.kills);

@@ -18,7 +18,6 @@ public static class Host
 		GM.splitScreenChar.Clear();
 		GM.isQuitting = false;
 		AnalyticsManager.analytics = null;
-		GM.splitScreenChar.Clear();
 		Item.itemsLoaded = false;
 		for (int i = 0; i < 4; i++) XInputDotNetPure.GamePad.SetState((XInputDotNetPure.PlayerIndex)i, new XInputDotNetPure.GamePadState());
 		string data = Path.Combine(Path.GetTempPath(), "GameTests", Guid.NewGuid().ToString("N"));
@@ -53,6 +52,14 @@ public static class Host
 		Console.SetOut(seen);
 		try { run(); } finally { Console.SetOut(was); }
 		return seen.ToString();
+	}
+
+	// The master user as the data folder holds him (his settings, characters, stash and records read back).
+	public static User Saved()
+	{
+		User u = new User(UserManager.master.identifier);
+		u.LoadSettings();
+		return u;
 	}
 
 	// A copy of a folder under start/jobs or tests/Game.Tests (a data folder a user could have, copied as the README

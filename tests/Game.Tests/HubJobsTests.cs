@@ -1,21 +1,11 @@
-using System;
-using System.IO;
 using System.Linq;
+using System.IO;
 using UnityEngine;
 using Xunit;
-using XInputDotNetPure;
 
 // The player's hub jobs 2-5, each run from the start with its host-event file (start/jobs).
-public class HubJobsTests : IDisposable
+public class HubJobsTests
 {
-	public void Dispose()
-	{
-		for (int i = 0; i < 4; i++) GamePad.SetState((PlayerIndex)i, new GamePadState());
-	}
-
-	// The master user's characters as the game loads them from the data folder.
-	static User Saved() { User u = new User(UserManager.master.identifier); u.LoadSettings(); return u; }
-
 	// The upload folder UIFileImportPanel lists: <data>/Data/../FightTheDragon_Workshop/Upload (given start/jobs/upload).
 	static string Upload(string data) { return Path.Combine(data, "FightTheDragon_Workshop", "Upload"); }
 
@@ -33,7 +23,7 @@ public class HubJobsTests : IDisposable
 	public void Characters_are_made_switched_and_deleted_at_the_hut()
 	{
 		Host.Run("03-characters.txt");
-		Character saved = Assert.Single(Saved().characters);
+		Character saved = Assert.Single(Host.Saved().characters);
 		Assert.Equal("BRAVE BO", saved.name);
 		Assert.Equal(Classes.Fighter, saved.charClass);
 		Assert.Equal(Gender.FEMALE, saved.charGender);
@@ -52,14 +42,14 @@ public class HubJobsTests : IDisposable
 		Assert.True(Host.RunUntil(() => !UIInputErrorMessage.inst.root.activeSelf, 400));
 		Assert.False(IC.inst.BlockInput);
 		Assert.Equal(Classes.None, GM.theCharacter.charClass);
-		Assert.Empty(Saved().characters);
+		Assert.Empty(Host.Saved().characters);
 	}
 
 	[Fact]
 	public void Dressing_a_character_at_the_wardrobe_saves_her_looks_and_name_on_close()
 	{
 		Host.Run("04-customise.txt", Host.Run("03-characters.txt"));
-		Character saved = Assert.Single(Saved().characters);
+		Character saved = Assert.Single(Host.Saved().characters);
 		Assert.Equal("LADY BO", saved.name);
 		Assert.Equal("fighter-female-head-2", saved._headid);
 		Assert.Equal("fighter-female-hair-2", saved._hairid);

@@ -35,8 +35,7 @@ public class HubObjectsTests
 	{
 		string screen = Host.Printed(() => Host.Run("17-notice-board.txt", Host.Data("hub-data")));
 		Assert.Contains("screen completeLabel: UNLOCKED 1/56", screen);
-		User again = new User(UserManager.master.identifier);
-		again.LoadSettings();
+		User again = Host.Saved();
 		Assert.True(again.Awarded("TRAVELLED"));
 		Assert.False(again.Awarded("MTRTRAVELLER"));
 	}

@@ -9,8 +9,7 @@ public class InventoryTests
 	public void Shrine_takes_gold_and_an_item_stashes_one_prays_and_applies_a_gift_saved_on_close()
 	{
 		Host.Run("13-shrine.txt", Host.Data("hero-data"));
-		User saved = new User(UserManager.master.identifier);
-		saved.LoadSettings();
+		User saved = Host.Saved();
 		Character c = saved.characters[0];
 		Assert.Equal(new[] { 0u, 1u }, new[] { c.gold, c.shrine.rewardStage });
 		Assert.Equal(new[] { ItemType.Helmet }, c.backpack.items.ConvertAll(i => i.itemType));
@@ -23,8 +22,7 @@ public class InventoryTests
 	public void Loadout_puts_an_ability_in_a_slot_saved_and_its_key_fires_it_in_play()
 	{
 		Host.Run("12-loadout.txt", Host.Data("hero-data"));
-		User saved = new User(UserManager.master.identifier);
-		saved.LoadSettings();
+		User saved = Host.Saved();
 		Assert.Equal(new[] { AbilityType.None, AbilityType.ShieldPush }, saved.characters[0].currentLoadout.GetRange(0, 2));
 		Assert.Equal(1, GM.theCharacter.tempPlayerStats.specialAttacks);
 	}
@@ -35,8 +33,7 @@ public class InventoryTests
 	public void Chest_loot_goes_to_the_backpack_and_a_kill_gives_a_level_and_a_point()
 	{
 		Host.Run("11-loot.txt", Host.Data("play-data"));
-		User saved = new User(UserManager.master.identifier);
-		saved.LoadSettings();
+		User saved = Host.Saved();
 		Character c = saved.characters[0];
 		Assert.Equal(new[] { 2, 1 }, new[] { c.level, c.pointsToSpend });
 		Assert.Contains(c.backpack.items, i => i.itemType == ItemType.Sword);

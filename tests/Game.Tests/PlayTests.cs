@@ -28,8 +28,7 @@ public class PlayTests
 		AdventureRatings r = AdventureManager.inst.ratings.Find(p => p.id == Hut);
 		Assert.Equal(1, r.current_like);
 		Assert.Equal(new[] { "CASTLE" }, r.tags);
-		User saved = new User(UserManager.master.identifier);
-		saved.LoadSettings();
+		User saved = Host.Saved();
 		Assert.Contains("fern", saved.s.favouriteCreators);
 		Assert.Contains(Hut, saved.s.favouriteAdventures);
 	}
