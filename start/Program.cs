@@ -76,7 +76,7 @@ public static partial class Program
 			List<Type> types = new List<Type>();
 			foreach (string name in path[path.Length - 1].Split('+'))
 			{
-				Type t = typeof(GM).Assembly.GetType(name) ?? typeof(Engine).Assembly.GetType(name);
+				Type t = Script(name);
 				if (t == null) Console.WriteLine("no such script: " + name);
 				else types.Add(t);
 			}
@@ -150,14 +150,20 @@ public static partial class Program
 	// A list or array given as its entries "a,b,...": plain values or "@Prefab" entries of the prefab table.
 	static object Values(Type type, string value)
 	{
-		Type e = type.IsArray ? type.GetElementType() : type.GetGenericArguments()[0];
 		string[] w = value.Split(',');
-		var list = type.IsArray ? (System.Collections.IList)Array.CreateInstance(e, w.Length) : (System.Collections.IList)Activator.CreateInstance(type);
-		for (int i = 0; i < w.Length; i++)
-		{
-			object v = w[i].StartsWith("@") ? Prefab(e, w[i].Substring(1), w[i].Substring(1)) : Value(e, w[i]);
-			if (type.IsArray) list[i] = v; else list.Add(v);
-		}
+		Type e;
+		System.Collections.IList list = NewList(type, w.Length, out e);
+		for (int i = 0; i < w.Length; i++) list[i] = w[i].StartsWith("@") ? Prefab(e, w[i].Substring(1), w[i].Substring(1)) : Value(e, w[i]);
+		return list;
+	}
+
+	// An array, or a list, of n empty entries of the element type e.
+	static System.Collections.IList NewList(Type type, int n, out Type e)
+	{
+		e = type.IsArray ? type.GetElementType() : type.GetGenericArguments()[0];
+		if (type.IsArray) return Array.CreateInstance(e, n);
+		var list = (System.Collections.IList)Activator.CreateInstance(type);
+		for (int i = 0; i < n; i++) list.Add(e.IsValueType ? Activator.CreateInstance(e) : null);
 		return list;
 	}
 
@@ -200,7 +206,7 @@ public static partial class Program
 		object under = w.Length > 1 ? (w[1] == "" ? o : o.GetType().GetField(w[1]).GetValue(o)) : null;
 		var child = Engine.NewChild(name, under is Component ? ((Component)under).gameObject : under as GameObject ?? g);
 		var added = new List<Component>();
-		foreach (string s in w[0].Split(',')) added.Add(child.AddComponent(typeof(GM).Assembly.GetType(s) ?? typeof(Engine).Assembly.GetType("UnityEngine." + s) ?? typeof(Engine).Assembly.GetType(s)));
+		foreach (string s in w[0].Split(',')) added.Add(child.AddComponent(Script(s)));
 		// Filled once all are there, so the part's scripts find each other.
 		added.ForEach(Engine.FillSerializedFields);
 		return type == typeof(GameObject) ? child : type == typeof(Transform) ? child.transform : (object)child.GetComponent(type);
@@ -210,19 +216,18 @@ public static partial class Program
 	// a child of that list's entry of its index, as a camera rig's parts nest), assets (clips) blank.
 	static object Many(Type type, int n, GameObject g, System.Collections.IList under)
 	{
-		Type e = type.IsArray ? type.GetElementType() : type.GetGenericArguments()[0];
-		var list = type.IsArray ? (System.Collections.IList)Array.CreateInstance(e, n) : (System.Collections.IList)Activator.CreateInstance(type);
+		Type e;
+		System.Collections.IList list = NewList(type, n, out e);
 		for (int i = 0; i < n; i++)
 		{
-			object v = e.IsValueType ? Activator.CreateInstance(e) : null;
 			if (typeof(Component).IsAssignableFrom(e) || e == typeof(GameObject))
 			{
 				var child = Engine.NewChild(e.Name + i, under == null ? g : ((Component)under[Math.Min(i, under.Count - 1)]).gameObject);
-				v = e == typeof(GameObject) ? child : e == typeof(Transform) ? child.transform : (object)child.AddComponent(e);
+				object v = e == typeof(GameObject) ? child : e == typeof(Transform) ? child.transform : (object)child.AddComponent(e);
 				if (v is MonoBehaviour) Engine.FillSerializedFields((Component)v);
+				list[i] = v;
 			}
-			else if (!e.IsValueType) v = Activator.CreateInstance(e);
-			if (type.IsArray) list[i] = v; else list.Add(v);
+			else if (!e.IsValueType) list[i] = Activator.CreateInstance(e);
 		}
 		return list;
 	}
