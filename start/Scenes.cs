@@ -1,8 +1,24 @@
 // The start's scene table and prefabs: the host's part of each scene, in the plainest form (see README, "Start").
 using System.Collections.Generic;
+using System.Linq;
 
 public static partial class Program
 {
+	// The play screen's panels, which the adventure and the dragon's lair both hold.
+	static readonly string[] Hud = {
+		"UIPanelPlayerStatsDetails magicOverlays=4",
+		"UICharacterPanel",
+		"UIItemDisplay widgetInfo=2",
+		"UIItemPickupPanel",
+		"UIPlayerInfo",
+		"UICharacterDamageBorder",
+		"UISecondaryAttack _attackItems=4 _attackItems.infoIcons=2",
+		"UIHintManager",
+		"UIKeyManager _keys=5 keyColorsOff=5",
+		"UIDropInMessage",
+		"UIPlayerArrow id=0",
+	};
+
 	// A scene is only a table: scene name -> the game's scripts on its root objects, one entry a line.
 	public static readonly Dictionary<string, string[]> scenes = new Dictionary<string, string[]>
 	{
@@ -121,17 +137,7 @@ public static partial class Program
 			"DayNightManager",
 			"UIEditorStats",
 			"UIControllerDisplay id=0",
-			"UIPanelPlayerStatsDetails magicOverlays=4",
-			"UICharacterPanel",
-			"UIItemDisplay widgetInfo=2",
-			"UIItemPickupPanel",
-			"UIPlayerInfo",
-			"UICharacterDamageBorder",
-			"UISecondaryAttack _attackItems=4 _attackItems.infoIcons=2",
-			"UIHintManager",
-			"UIKeyManager _keys=5 keyColorsOff=5",
-			"UIDropInMessage",
-			"UIPlayerArrow id=0",
+		}.Concat(Hud).Concat(new[] {
 			"UIPlayerArrow id=1",
 			"UIAlertBox container=:UIContainer buttonCancel=:UIControllerKeys,UIAlertBoxOptions buttonConfirm=:UIControllerKeys,UIAlertBoxOptions buttonConfirm.alertResponseType=OK buttonCancelLabel=:UILabel^buttonCancel buttonOKLabel=:UILabel^buttonConfirm",
 			"UICreatorDashboard+UIContainer returnContainer=:UIContainer adventureDetails=:UIAdventureDetails adventureDetails.loadingResults=3 _campaigns=1 _campaigns.adventures=5 firstHelpKey=:UIControllerKeys firstHelpKey.onClick=>UICreatorDashboard.CloseFirstHelp",
@@ -163,7 +169,7 @@ public static partial class Program
 			"UICheckpoint root=2 rootT=2 healthBars=2 healthAmount=2 healthRoot=2 healthMessage=2",
 			"UILevelupInfo",
 			"+UIManager" + PublishPanel,
-		} },
+		}).ToArray() },
 		{ "_DragonLair", new[] {
 			"DragonController+UnityEngine.Animator+UnityEngine.SphereCollider roarClips=3 target=none isTrigger=true radius=4",
 			"LevelManager marquee=:Renderer indicator=:Rigidbody,Renderer _groundMesh=:MeshFilter,Renderer tilePrefab=@Tile",
@@ -175,22 +181,12 @@ public static partial class Program
 			"CameraManager _transform=1 targetTransform=1 playerTargets=2 cameraRotate=2 cameraPitch=2 cameraPosition=2 cameraPivot=2 cameraPivotXdelta=2 actualCamera=2 theCameras=2 theCameras.tag=MainCamera cameraAA=2 cameraV=2 ao=2 inventoryLight=2 maskCameras=2 rotationDelta=2 positionDelta=2 positionDeltaMenu=2 zoomPositionDelta=2 zoomRotationDelta=2 lastFocusTime=2",
 			"DayNightManager",
 			"UIControllerDisplay id=0",
-			"UIPanelPlayerStatsDetails magicOverlays=4",
-			"UICharacterPanel",
-			"UIItemDisplay widgetInfo=2",
-			"UIItemPickupPanel",
-			"UIPlayerInfo",
-			"UICharacterDamageBorder",
-			"UISecondaryAttack _attackItems=4 _attackItems.infoIcons=2",
-			"UIHintManager",
-			"UIKeyManager _keys=5 keyColorsOff=5",
-			"UIDropInMessage",
-			"UIPlayerArrow id=0",
+		}.Concat(Hud).Concat(new[] {
 			"UIAlertBox container=:UIContainer buttonCancel=:UIControllerKeys buttonConfirm=:UIControllerKeys buttonCancelLabel=:UILabel^buttonCancel buttonOKLabel=:UILabel^buttonConfirm",
 			"UIDragonDisplay",
 			"UIDragonGameOver",
 			"UIDragonComplete",
-		} },
+		}).ToArray() },
 		{ "_EndFrame", new string[0] },
 	};
 
