@@ -2285,11 +2285,14 @@ public partial class AdventureManager : MonoBehaviour {
                 List<Adventure> aH = new List<Adventure>();
                 Adventure dup = null;
                 // Sorting by name puts duplicates next to each other. A later entry with the same
-                // id and an equal or higher version replaces the earlier one. For example, A v1
-                // followed by A v2 keeps only v2.
+                // id and an equal or higher version replaces the earlier one, a lower one is dropped.
+                // For example, A v1 and A v2 keep only v2 in either order.
                 for (int j = 0; j < adventuresCampaign.Count; j++) {
-                    dup = aH.Find(prop => prop.id == adventuresCampaign[j].id && prop.version <= adventuresCampaign[j].version);
+                    dup = aH.Find(prop => prop.id == adventuresCampaign[j].id);
                     if (dup != null) {
+                        if (dup.version > adventuresCampaign[j].version) {
+                            continue;
+                        }
                         aH.RemoveAll(prop => prop.id == adventuresCampaign[j].id);
                     }
                     aH.Add(adventuresCampaign[j]);
