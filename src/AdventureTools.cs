@@ -715,7 +715,11 @@ public class AdventureTools : MonoBehaviour {
 
                 // Search order 0 sorts by difficulty and takes the first entry. Any other order
                 // sorts, then picks one at random.
-                if (UserManager.master.s.advSearchOrder == 0)
+                if (AdventureManager.inst.adventuresShipping.Count == 0)
+                {
+                    // grab stays null, so the no-levels message is shown below.
+                }
+                else if (UserManager.master.s.advSearchOrder == 0)
                 {
                     uTools.Log("EASIEST FIRST", Color.magenta);
                     AdventureManager.inst.adventuresShipping.Sort(AdventureManager.inst.SortOrderDifficulty);
