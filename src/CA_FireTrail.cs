@@ -38,9 +38,10 @@ public class CA_FireTrail : CharacterAbility
             // frame.
             if (c.currentTile != null && c.currentTile != lastSpawnedTile)
             {
-                // Network-instantiated, so this runs on every instance that executes the
-                // coroutine, including network copies.
-                PhotonNetwork.Instantiate(tileSpawnEffect.name, c.currentTile._centerTop, Quaternion.identity, 0);
+                // Network-instantiated, so only the local caster spawns it; network copies
+                // receive the replicated effect.
+                if (!network)
+                    PhotonNetwork.Instantiate(tileSpawnEffect.name, c.currentTile._centerTop, Quaternion.identity, 0);
 
                 lastSpawnedTile = c.currentTile;
                 SoundManager.inst.PlaySpecialAttack(_transform.position, c.rpgCharacter.charClass, c.rpgCharacter.charGender, 2);
