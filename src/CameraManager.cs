@@ -567,6 +567,8 @@ public class CameraManager : MonoBehaviour
             // Stopping every coroutine also ends any split/join, snap or MoveCameraTo in progress,
             // so the flags are reset here by hand.
             StopAllCoroutines();
+            isShaking[0] = false;
+            isShaking[1] = false;
             theCameras[0].rect = new Rect(0f, 0f, 1f, 1f);
             splitDivider.gameObject.SetActive(false);
             isSplitscreen = false;
@@ -1629,7 +1631,7 @@ public class CameraManager : MonoBehaviour
         canRotate = false;
         canZoom = false;
         
-        if (MarkerPlayerSpawn.inst != null && MarkerPlayerSpawn.inst.arrows.Length > 0)
+        if (MarkerPlayerSpawn.inst != null && MarkerPlayerSpawn.inst.arrows.Length > 1)
         {
             Vector3 rot = rotationDelta[cam];
             // With spawn arrows present, the camera turns to a 50° pitch and takes its yaw from
