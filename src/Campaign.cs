@@ -202,11 +202,11 @@ public class Campaign
 			}
 			else
 			{
-				// Any duplicate aborts the whole call and leaves the adventure list as it was.
-				throw new ApplicationException(string.Format("Found duplicate adventure id in campaign {0} : {1} by {2}", id, a, UserManager.master.identifier));
+				// A duplicate is reported and skipped; only its first occurrence is kept.
+				UnityEngine.Debug.LogWarning(string.Format("Found duplicate adventure id in campaign {0} : {1} by {2}", id, a, UserManager.master.identifier));
 			}
 		}
-		// Only reached when no duplicates exist, so the order is unchanged.
+		// First occurrences keep their original order.
 		adventures = new List<string> (check);
 	}
 	
