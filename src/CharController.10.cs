@@ -178,12 +178,13 @@ public partial class CharController : MonoBehaviour
 		if( rpgCharacter.dirtySlots.Contains( EquipmentSlot.Helmet ) || force )
 		{
 			var item = rpgCharacter.GetEquippedItem( EquipmentSlot.Helmet );
+			if(visibleHelmet != null)
+			{
+				Object.Destroy( visibleHelmet.gameObject );
+				visibleHelmet = null;
+			}
 			if( item != null )
 			{
-                if(visibleHelmet != null)
-                {
-                    Object.Destroy( visibleHelmet.gameObject );
-                }
                 // leftWeaponRoot only supplies the spawn position. The helmet is parented to the
                 // head mesh, so head offset and scale changes in UpdateCustomisation carry over to
                 // it.
@@ -282,19 +283,18 @@ public partial class CharController : MonoBehaviour
 		if( rpgCharacter.dirtySlots.Contains( EquipmentSlot.Shoulders ) || force )
 		{
 			var item = rpgCharacter.GetEquippedItem( EquipmentSlot.Shoulders );
+			if( visibleLeftShoulder != null )
+			{
+				Destroy( visibleLeftShoulder.gameObject );
+				visibleLeftShoulder = null;
+			}
+			if( visibleRightShoulder != null )
+			{
+				Destroy( visibleRightShoulder );
+				visibleRightShoulder = null;
+			}
 			if( item != null )
 			{
-				if( visibleLeftShoulder != null )
-				{
-					Destroy( visibleLeftShoulder.gameObject );
-				}
-				if( visibleRightShoulder != null )
-				{
-					Destroy( visibleRightShoulder );
-				}
-
-				// The old pieces are only removed when a new shoulder item exists. Unequipping
-				// leaves the previous visuals in place.
 				ItemVisual iv = item.CreateWorldItemVisual( leftShoulderRoot.position, null );
 				Transform trans = iv.transform;
 				trans.parent = leftShoulderRoot;
@@ -420,6 +420,10 @@ public partial class CharController : MonoBehaviour
 		if( currentRightWeapon != null )
 		{
 			currentAnimationSet = combatAnimationSets.Find( ( p ) => p.overrideType == currentRightWeapon.itemType );
+		}
+		else
+		{
+			currentAnimationSet = null;
 		}
 
 		if( fireSwordActive)
