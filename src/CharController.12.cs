@@ -300,8 +300,8 @@ public partial class CharController : MonoBehaviour {
 		
 		// Mitigation is subtracted before the shield. The floor is the enemy-level minimum, and
 		// the ceiling is the current amount, so mitigation can never raise damage. A dodge-roll
-		// zero becomes minimumDamage here; noDamage brings it back to 0 at the final clamp.
-		damageAmount = Mathf.Clamp(damageAmount - rpgCharacter.damageMitigation, minimumDamage, damageAmount);
+		// zero uses a floor of 0 here, so it stays 0.
+		damageAmount = Mathf.Clamp(damageAmount - rpgCharacter.damageMitigation, (noDamage) ? 0 : minimumDamage, damageAmount);
 		
 		float amountBlocked = 0;
 		
@@ -385,7 +385,7 @@ public partial class CharController : MonoBehaviour {
 			{
 				if(Random.Range(0,100) < rpgCharacter.activeModifiers[ModifierType.PassiveFreezeChance].mInt)
 				{					
-					by.AddEffect(new Effect( rpgCharacter.activeModifiers[ModifierType.PassiveFreezeChance].mFlt, EffectType.Poison, 0f, this));
+					by.AddEffect(new Effect( rpgCharacter.activeModifiers[ModifierType.PassiveFreezeChance].mFlt, EffectType.Ice, 0f, this));
 				}
 			}
 		}
