@@ -824,9 +824,9 @@ public partial class CharController : MonoBehaviour {
                 UIItemDisplay.inst(this.rpgCharacter.cameraID).AttachItem(this.nearestPickup, this.rpgCharacter);
             if (GM.inst.state != GameState.Menu && (UnityEngine.Object)CameraManager.inst != (UnityEngine.Object)null && CameraManager.inst.targetTransform.Contains(this._camTragetTransform))
                 CameraManager.inst.targetTransform.Remove(this._camTragetTransform);
-            // Assumes CameraManager.inst exists, even though the check a line above tests it for
-            // null.
-            CameraManager.inst.ao[this.rpgCharacter.cameraID].redshift = 0.0f;
+            // Only runs when CameraManager.inst exists, as the check a line above also requires.
+            if ((UnityEngine.Object)CameraManager.inst != (UnityEngine.Object)null)
+                CameraManager.inst.ao[this.rpgCharacter.cameraID].redshift = 0.0f;
         }
         // Runs even when rpgCharacter is null, so the networked object is always removed.
         PhotonNetwork.Destroy(this.gameObject);
