@@ -284,8 +284,8 @@ public partial class CharController : MonoBehaviour
         if(TimeSinceLastTomeAttack > 1f || currentLeftWeapon != null && currentLeftWeapon.itemType != ItemType.Tome)
         {
             if (currentRightWeapon != null) currentRightWeapon.AddKills(1);
-            // This reads currentRightWeapon.itemType outside the null check on the line above.
-            rpgCharacter.LogStat_EnemyKill(enemyController.analyticKey, currentRightWeapon.itemType);
+            // The kill stat is logged with the right weapon's type only when one is equipped.
+            if (currentRightWeapon != null) rpgCharacter.LogStat_EnemyKill(enemyController.analyticKey, currentRightWeapon.itemType);
             
 
         }
