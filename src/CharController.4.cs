@@ -78,7 +78,7 @@ public partial class CharController : MonoBehaviour {
 		}
 			
 			
-		if( _pview == null && !_pview.isMine )
+		if( _pview != null && !_pview.isMine )
 			return;
 		
 		if( rpgCharacter != null && DragonController.inst == null && MenuManager.inst == null)
