@@ -243,8 +243,8 @@ public partial class CharController : MonoBehaviour {
 
         if (t != null && heldObject != null) {
 
-            // Other clients are told of the drop before the character is moved. Every path below,
-            // even the early return, comes after this send.
+            // Other clients are told of the drop before the character is moved. Every path below
+            // comes after this send.
             if (NM.inst.isOnlineGame && _pview.isMine) {
                 _pview.RPC("Network_DropObject", PhotonTargets.Others, t._ID);
             }
@@ -298,11 +298,9 @@ public partial class CharController : MonoBehaviour {
                         if (checkTile != null && checkTile != t && checkTile._blockedByProp == null) {
                             _transform.position = checkTile._centerTop;
                             foundTile = true;
-                            // Third pass: the character goes to any free trail tile, but the
-                            // method returns false at once. The object is not released and no
-                            // sound or UI update happens, even though the network drop RPC has
-                            // already been sent.
-                            return false;
+                            // Third pass: the character goes to any free trail tile, then the
+                            // object is released as in the other passes.
+                            break;
                         }
                     }
                 }
