@@ -241,7 +241,7 @@ public partial class CharController : MonoBehaviour {
                 Vector3 tmpAngle = GetThumbstickRotation();
                 // A dodge needs the stick to be pushed; a centred stick normalizes to zero and
                 // gives no roll.
-                if(tmpAngle.magnitude == 1) {
+                if(tmpAngle != Vector3.zero) {
                     angle = tmpAngle;
                     return true;
                 } 
@@ -437,7 +437,7 @@ public partial class CharController : MonoBehaviour {
         if(this.fetchingPath) return;
         this.fetchingPath = true;
         this.path = FeatherPath.inst.FindPath(this._transform.position, pos, false);
-        if(this.path != null && this.path.Count > 0) {
+        if(this.path != null && this.path.Count > 1) {
             this.pathLength = this.path.Count;
             // Walking starts at path[1], skipping the first node.
             this.pathIndex = 0;
@@ -615,8 +615,8 @@ public partial class CharController : MonoBehaviour {
                 if(this.currentAnimationSet == null) {
                     int newAttack = Random.Range(0, heavyAttacks.Length);
                     // Picks again until the index differs from lastAttack, so the same heavy
-                    // attack never plays twice in a row.
-                    while(newAttack == lastAttack) {
+                    // attack never plays twice in a row when more than one exists.
+                    while(newAttack == lastAttack && heavyAttacks.Length > 1) {
                         newAttack = Random.Range(0, heavyAttacks.Length);
                     }
                     lastAttack = newAttack;
