@@ -90,9 +90,10 @@ public class CharMannequin : MonoBehaviour {
 		EquipRightWeapon();
 		// A two-handed right weapon leaves the left hand untouched, so a left visual from an
 		// earlier call stays in place.
-		if (!character.GetEquippedItem(character.primaryWeapon ? EquipmentSlot.RightHand : EquipmentSlot.RightHandAlt).isTwoHanded)
+		Item rightItem = character.GetEquippedItem(character.primaryWeapon ? EquipmentSlot.RightHand : EquipmentSlot.RightHandAlt);
+		if (rightItem == null || !rightItem.isTwoHanded)
 			EquipLeftHand();
-		SetPose(character.GetEquippedItem(character.primaryWeapon ? EquipmentSlot.RightHand : EquipmentSlot.RightHandAlt).itemType);
+		if (rightItem != null) SetPose(rightItem.itemType);
 			}
 		// UpdateCustomisation must run after EquipHead, because it rescales the helmet through
 		// visibleHelmet. ApplyPostProcessing must run last so hair visibility matches the final
