@@ -44,6 +44,7 @@ public class CharacterClassSelect : MonoBehaviour
     public RenderTexture thumbnailRT;
     public bool thumbnailsReady = false;
     private int cachedID = -1;
+    private int containerControllerID = -1;
 	private bool first = true;
 	private bool isOpen = false;
     public int currentId { get { return cachedID; } }
@@ -164,7 +165,7 @@ public class CharacterClassSelect : MonoBehaviour
         {
             // With no existing characters there is no list to go back to, so back does nothing
             // here.
-            if (currentUser.characters.Count > 0) 
+            if (currentUser.characters.Count > 1) 
             {
                 ShowExistingCharacters();
             }         
@@ -270,16 +271,17 @@ public class CharacterClassSelect : MonoBehaviour
             {
 				if (GM.inst.spawningLocalCoOpPlayer)
 				{
-					GamepadManager.inst.SetUIContainer(GM.inst.spawningLocalCoOpID, _container, false, true, true);                    
+					containerControllerID = GM.inst.spawningLocalCoOpID;
 				}
                 else if (cachedID < GM.theCharacters.Count && cachedID > -1)
                 {
-                    GamepadManager.inst.SetUIContainer(GM.theCharacters[cachedID].controllerID, _container, false, true, true); // Changing menus
+                    containerControllerID = GM.theCharacters[cachedID].controllerID;
                 }
                 else
                 {
-                    GamepadManager.inst.SetUIContainer(GM.theCharacter.controllerID, _container, false, true, true); // Changing menus
+                    containerControllerID = GM.theCharacter.controllerID;
                 }
+                GamepadManager.inst.SetUIContainer(containerControllerID, _container, false, true, true); // Changing menus
             }
 
             // A user whose only character has the None class has never made one, so the screen
@@ -438,7 +440,9 @@ public class CharacterClassSelect : MonoBehaviour
 
             if (cachedID > -1)
             {
-                GamepadManager.inst.SetUIContainer(cachedID, null, false, false, false); // Changing menus     
+                // Releases the controller the container was bound to when shown: the co-op flags
+                // are already cleared when a joiner picks or backs out.
+                GamepadManager.inst.SetUIContainer(containerControllerID, null, false, false, false); // Changing menus     
             }
             else
             {
@@ -1157,9 +1161,10 @@ public class CharacterClassSelect : MonoBehaviour
 		// change once the list and default id change.
 		bool cachedCharWasDeleted = GM.theCharacter == currentUser.characters[id];
         currentUser.characters.RemoveAt(id);
+        ShiftThumbnailsAfterDelete(id);
         // Keeps the default id inside the shortened list. If the list becomes empty, the clamp
         // gives 0.
-        currentUser.s.defaultCharacterID = Mathf.Clamp(currentUser.s.defaultCharacterID, 0, currentUser.characters.Count - 1);
+        currentUser.s.defaultCharacterID = Mathf.Clamp(currentUser.s.defaultCharacterID, 0, Mathf.Max(0, currentUser.characters.Count - 1));
         if (GM.inst.state == GameState.Menu)
         {
             PopulateSelectCharacter();
@@ -1180,6 +1185,16 @@ public class CharacterClassSelect : MonoBehaviour
 			GM.theCharacter.inputMode = cachedInput;
 		}
 		inputMode = cachedInput;
+    }
+
+    private void ShiftThumbnailsAfterDelete(int id)
+    {
+        currentUser.characterThumbs.Remove(id);
+        foreach (int key in currentUser.characterThumbs.Keys.Where(k => k > id).OrderBy(k => k).ToList())
+        {
+            currentUser.characterThumbs[key - 1] = currentUser.characterThumbs[key];
+            currentUser.characterThumbs.Remove(key);
+        }
     }
 
     /// <summary>
