@@ -307,7 +307,7 @@ public partial class CoroutineHandler : MonoBehaviour
 
 		if (GM.isQuitting == false)
 		{
-			if (www.isDone)
+			if (www.isDone && string.IsNullOrEmpty(www.error))
 			{
 				FileIO.SaveBytesPersistent_User(UserManager.master, fileName, www.bytes);
 			}
@@ -350,7 +350,7 @@ public partial class CoroutineHandler : MonoBehaviour
 
 		if (GM.isQuitting == false)
 		{
-			if (www.isDone)
+			if (www.isDone && string.IsNullOrEmpty(www.error))
 			{
 				FileIO.SaveBytesPersistent_User(UserManager.master, fileNameSave, www.bytes);
 			}
@@ -494,7 +494,7 @@ public partial class CoroutineHandler : MonoBehaviour
 
 		if (GM.isQuitting == false)
 		{
-			if (www.isDone)
+			if (www.isDone && string.IsNullOrEmpty(www.error))
 			{
 				FileIO.SaveBytesPersistent_User(UserManager.master, fileName, www.bytes);
 				callback(www.bytes, true);
@@ -815,18 +815,22 @@ public partial class CoroutineHandler : MonoBehaviour
 				if (connection.isDone == false)
 				{
 					callback(a, false);
+					yield break;
 				}
 				else if (connection.error != null)
 				{
 					callback(a, false);
+					yield break;
 				}
 				else if (connection.text.Contains("Not Found") || connection.text.Contains("FLYNN LIVES") || connection.text.Contains("Could not connect"))
 				{
 					callback(a, false);
+					yield break;
 				}
 				else if (!IsFileNameSegment(a.id))
 				{
 					callback(a, false);
+					yield break;
 				}
 				else
 				{
