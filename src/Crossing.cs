@@ -33,6 +33,7 @@ public class Crossing : MonoBehaviour
 			}
 		}
 
+		Go.killAllTweensWithTarget(root);
 		direction = 0;
 		root.localEulerAngles = Vector3.zero;
 		SetNodes(null);
