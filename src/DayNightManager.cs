@@ -444,6 +444,7 @@ public class DayNightManager : MonoBehaviour
             {
                 lerpToTarget = false;
                 changeFromTrigger = false;
+                ignoreTimeCycle = false;
                 currentHour = targetHour;
             }
         }
