@@ -61,10 +61,10 @@ public class Door : MonoBehaviour
 	
 	public void OnEnterGameplay()
 	{
-		// Only keyed doors that are not perma-locked start locked and unwalkable; a perma-locked
-		// door keeps its node walkable.
+		// Only keyed doors that are not perma-locked start locked; locked and perma-locked doors
+		// start with their node unwalkable.
 		isLocked = requiresKey > 0 && !permaLocked;
-		SetNode(!isLocked);
+		SetNode(!isLocked && !permaLocked);
 
 		ShowDoorKey(false, false);
 	}
