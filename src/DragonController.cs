@@ -1093,7 +1093,7 @@ public class DragonController : MonoBehaviour
 				{
 					if (component2.characterOwner._pview.isMine)
 					{
-						component.TriggerDragonDamage(0.8f);
+						component2.characterOwner.TriggerDragonDamage(0.8f);
 						this.particleDamageTick = Time.time + this.minParticleDamageFrequency;
 					}
 				}
