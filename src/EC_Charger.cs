@@ -148,8 +148,12 @@ public class EC_Charger : EC_Heavy
 				chargeState = ChargeState.Resetting;
 				if (targetController != null)
 				{
-					targetController.KnockbackCharacter(-collision.contacts[0].normal, 8f);
-					targetController.DamageCharacter(GetDamageAmount(), this, 0, true, true, true);
+					CharController hitController = collision.transform.GetComponentInParent<CharController>();
+					if (hitController != null)
+					{
+						hitController.KnockbackCharacter(-collision.contacts[0].normal, 8f);
+						hitController.DamageCharacter(GetDamageAmount(), this, 0, true, true, true);
+					}
 				}
 			}
 			else if (collision.transform.parent != null && collision.transform.parent.gameObject.layer == LayerMask.NameToLayer("Destruct"))
