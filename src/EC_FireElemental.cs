@@ -31,8 +31,8 @@ public class EC_FireElemental : EnemyController
 				p._rigidbody.velocity = p.transform.forward * projectileMoveSpeed;
 				p._rigidbody.useGravity = false;
 				PlayAttackSound(1);
-				// Destroys the Projectile component after 3 seconds, not its GameObject.
-				Destroy(p, 3f);
+				// Destroys the projectile GameObject after 3 seconds.
+				Destroy(p.gameObject, 3f);
 			}
 		}
 		else

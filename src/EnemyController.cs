@@ -3010,7 +3010,7 @@ public class EnemyController : MonoBehaviour
 							}
 							launchV = BallisticVelClassic(leadPos, throwAngle + Mathf.Abs(yDiff * 6f), 0f) * 1.1f;
 							newProjectile._rigidbody.velocity = launchV;
-							Destroy(newProjectile, 3f);
+							Destroy(newProjectile.gameObject, 3f);
 						}
 					}
 				}
