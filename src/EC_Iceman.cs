@@ -116,7 +116,7 @@ public class EC_Iceman : EnemyController {
 				clone._rigidbody.velocity = clone.transform.forward * projectileMoveSpeed;
 				clone._rigidbody.useGravity = false;
 				PlayAttackSound(1);
-				Destroy(clone, 3f);
+				Destroy(clone.gameObject, 3f);
 			}
 		}
 		else {
