@@ -37,7 +37,7 @@ public class EC_LightningElemental : EnemyController {
 				clone._rigidbody.velocity = clone.transform.forward * projectileMoveSpeed;
 				clone._rigidbody.useGravity = false;
 				PlayAttackSound(1);
-				Destroy(clone, 3f);
+				Destroy(clone.gameObject, 3f);
 			}
 		}
 		else {
