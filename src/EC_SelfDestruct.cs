@@ -16,6 +16,7 @@ public class EC_SelfDestruct : EnemyController {
 	Color[] startC;
 	bool stopFlash;
 	bool ticked;
+	bool armed;
 	
 	[RPC]
 	IEnumerator TickThenExplode () {
@@ -52,10 +53,12 @@ public class EC_SelfDestruct : EnemyController {
 	{
 		// The first kill only arms the bomb; the unit dies when the timer ends.
 		if (!ticked) {
+			if (armed)
+				return;
+			armed = true;
 			StartCoroutine(TickThenExplode());
 			StartCoroutine(FlashUnit(0.25f));
-			// Also speeds up by 20 percent while armed; repeated kills during the countdown stack
-			// this.
+			// Also speeds up by 20 percent while armed; repeated kills during the countdown are ignored.
 			hardy = true;				// Means the unit cannot do anything but their self dest action until they tick down
 			stunned = false;			// Cheeky trick to stop units stopping their self-destruct by nudging them
 			moveSpeed *= 1.2f;
