@@ -133,7 +133,7 @@ public class EC_StaticSpawner : EnemyController
         // death; onKilled fires only on the owner.
         if (!delayDeath || delayed)
         {
-            if (parentSpawner != null && _pview.isMine)
+            if (parentSpawner != null && _pview.isMine && !delayed)
             {
                 EventReceiver.FireEvents(parentSpawner.onKilled, parentSpawner.gameObject, parentSpawner._prop.tile._ID, false);
             }
@@ -159,8 +159,8 @@ public class EC_StaticSpawner : EnemyController
         yield return new WaitForSeconds(1f);
         if (parentSpawner != null && _pview.isMine)
         {
-            // This fires onKilled before the follow-up KillUnit, which fires it again on the
-            // owner.
+            // This fires onKilled before the follow-up KillUnit, which then does not fire it
+            // again.
             EventReceiver.FireEvents(parentSpawner.onKilled, parentSpawner.gameObject, parentSpawner._prop.tile._ID, false);
         }
         delayed = true;
