@@ -66,7 +66,6 @@ public class ElectricMine : MonoBehaviour
                     {
                         nearbyEnemies.Add(ec);
                     }
-                    return;
                 }else if (colliders[i].gameObject.CompareTag("Dragon"))
                 {
                     // Once a dragon is found, every pulse deals dragon damage instead of per-enemy
