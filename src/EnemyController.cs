@@ -725,7 +725,10 @@ public class EnemyController : MonoBehaviour
 		for (int i = 0; i < mutators.Length; i++)
 		{
 			int type = -1;
-			int.TryParse(mutators[i], out type);
+			if(!int.TryParse(mutators[i], out type))
+			{
+				continue;
+			}
 			if(type != -1)
 			{
 				MutatorType t = (MutatorType)type;
@@ -2689,7 +2692,7 @@ public class EnemyController : MonoBehaviour
 				if(!attacking)
 				{
 					string anim = combatIdles[Random.Range(0, combatIdles.Length)];
-					while(anim == last)
+					while(anim == last && combatIdles.Length > 1)
 					{
 						anim = combatIdles[Random.Range(0, combatIdles.Length)];
 					}
@@ -2702,7 +2705,7 @@ public class EnemyController : MonoBehaviour
 				}
 			}else{
 				string anim = idles[Random.Range(0, idles.Length)];
-				while(anim == last)
+				while(anim == last && idles.Length > 1)
 				{
 					anim = idles[Random.Range(0, idles.Length)];
 				}
@@ -3487,7 +3490,7 @@ public class EnemyController : MonoBehaviour
 	
 	protected void ClearEffects()
 	{
-		for (int i = 0; i < currentEffects.Count; i++)
+		for (int i = currentEffects.Count - 1; i >= 0; i--)
 		{
 			if(currentEffects[i] != null)
 			{
@@ -3985,10 +3988,13 @@ public class EnemyController : MonoBehaviour
 						EnemyManager.inst.DropPotion(_transform.position, false, false);
 					}else{
 						Coins coin = EnemyManager.inst.DropCoins(lootSpawnPoint.position, true);
-						Vector3 spread = _transform.position; // We don't want the coins to get kicked too hard
-						spread.x += Random.Range(-1f, 1f);
-						spread.z += Random.Range(-1f, 1f);
-						coin._rigidbody.AddExplosionForce(Random.Range(2f,5f), spread, 1f);
+						if(coin != null)
+						{
+							Vector3 spread = _transform.position; // We don't want the coins to get kicked too hard
+							spread.x += Random.Range(-1f, 1f);
+							spread.z += Random.Range(-1f, 1f);
+							coin._rigidbody.AddExplosionForce(Random.Range(2f,5f), spread, 1f);
+						}
 					}
 				}
 			}else{
