@@ -108,11 +108,11 @@ public class EnemyManager : MonoBehaviour {
     }
 
 	/// <summary>
-	/// KillFromManager may remove entries from enemyList while this loop runs, so some enemies can
-	/// be skipped; the list is cleared regardless.
+	/// KillFromManager may remove entries from enemyList while this loop runs, so the list is
+	/// walked from the end; the list is cleared regardless.
 	/// </summary>
 	public void KillAllEnemies() {
-        for (int i = 0; i < enemyList.Count; i++) {
+        for (int i = enemyList.Count - 1; i >= 0; i--) {
 			if (enemyList[i] != null) {
                 enemyList[i].KillFromManager();
             }
