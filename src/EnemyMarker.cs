@@ -524,7 +524,7 @@ public class EnemyMarker : Marker
             }
             else
             {
-                if (enemyPrefab != null)
+                if (enemyPrefab != null && enemyPrefab.awakeCollider != null)
                 {
                     wr = enemyPrefab.awakeCollider.radius;
                 }
