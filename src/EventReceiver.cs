@@ -117,6 +117,8 @@ public class EventReceiver : MonoBehaviour
 			{
 				for (int i = 0; i < events.Count; ++i)
 				{
+					if (events[i] == null)
+						continue;
 					if (EventReceiver.networkBackupList.ContainsKey(events[i].id))
 						EventReceiver.networkBackupList[events[i].id] = events[i];
 					else
