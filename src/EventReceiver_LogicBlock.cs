@@ -177,7 +177,7 @@ public class EventReceiver_LogicBlock : EventReceiver
 			}
 
 			// Logic Block is to ignore the source of the events, we aren't listening to who fires off the event. We are just waiting for any events that happen to fire. 
-			if(logicBlock.logicType == LogicBlockType.AnyInput || (firedBy.Contains(source) && firedByEventName.Contains(eventName)))
+			if(logicBlock.logicType == LogicBlockType.AnyInput || (firedBy.Contains(source) && firedByEventName.Contains(eventName)) || (firedBy.Count == 0 && backupFiredBy.Contains(source)))
 			{				
 				// In AllInput mode each arrival removes one expected input; the block fires when the
 				// list is empty.
@@ -198,6 +198,7 @@ public class EventReceiver_LogicBlock : EventReceiver
 						// into it.
 						if(!waiting) 
 						{
+							waiting = true;
 							StartCoroutine(Wait(eventName, source, tileID));
 						}
 					}
