@@ -49,6 +49,11 @@ public class EventReceiver_Trap : EventReceiver
 		base.ResetEvent ();
 		trap.ToggleTrap(false);
 		trap.eventDriven = false;
+
+		if(trap.distanceCollider != null && disableDistanceCollider)
+		{
+			trap.distanceCollider.enabled = true;
+		}
 	}
 
 	
