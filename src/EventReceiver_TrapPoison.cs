@@ -48,6 +48,10 @@ public class EventReceiver_TrapPoison : EventReceiver
 		base.ResetEvent ();
 		trap.ToggleTrap (false);
 		trap.eventDriven = false;
+		if(trap.distanceCollider != null)
+			trap.distanceCollider.enabled = true;
+		if(targetParticles != null)
+			targetParticles.Play();
 	}
 	
 	public override void InitialiseEvent (EventReference er, GameObject source)
