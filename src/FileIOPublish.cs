@@ -350,7 +350,7 @@ public class FileIOPublish : MonoBehaviour
 		// buttons are cleared and userdiff is stored as -1.
 		if (AdventureManager.inst.currentAdventure.userdiff > -1)
 			SetUserDiff (AdventureManager.inst.currentAdventure.userdiff);
-		else if (AdventureManager.inst.currentAdventure.diff > -1)
+		else if (AdventureManager.inst.currentAdventure.diff > -1 && AdventureManager.inst.currentAdventure.diff < diffButtons.Length)
 			SetUserDiff (AdventureManager.inst.currentAdventure.diff);
 		else
 			SetUserDiff (-1);
