@@ -70,6 +70,8 @@ public class Fire : MonoBehaviour
 
 	private bool isshadow;
 
+	private Coroutine shadowRamp;
+
 	private bool shouldCoroutineBeRunning;
 
 	private void Awake()
@@ -320,10 +322,12 @@ public class Fire : MonoBehaviour
 	private void RampShadow(bool state)
 	{
 		isshadow = state;
-		// Stops by name, but RampShadowNow is started from an IEnumerator, so an earlier ramp can
-		// keep running alongside the new one.
-		StopCoroutine("RampShadowNow");
-		StartCoroutine(RampShadowNow(state));
+		// Stops the earlier ramp by its handle so only one ramp runs at a time.
+		if (shadowRamp != null)
+		{
+			StopCoroutine(shadowRamp);
+		}
+		shadowRamp = StartCoroutine(RampShadowNow(state));
 	}
 
 	private IEnumerator RampShadowNow(bool state)
