@@ -778,7 +778,7 @@ public class Item {
 							}
 							else if (itemRarity == Rarity.Common)
 							{
-								newMod.mFlt = averageDamage * UnityEngine.Random.Range(0.5f, 0.12f);
+								newMod.mFlt = averageDamage * UnityEngine.Random.Range(0.05f, 0.12f);
 							}
 							else if (itemRarity == Rarity.Rare)
 							{
@@ -808,7 +808,7 @@ public class Item {
 							}
 							else if (itemRarity == Rarity.Common)
 							{
-								newMod.mFlt = averageDamage * UnityEngine.Random.Range(0.8f, 0.15f);
+								newMod.mFlt = averageDamage * UnityEngine.Random.Range(0.08f, 0.15f);
 							}
 							else if (itemRarity == Rarity.Rare)
 							{
@@ -912,7 +912,7 @@ public class Item {
 							}
 							else if (itemRarity == Rarity.Rare)
 							{
-								newMod.mFlt = UnityEngine.Random.Range(0.5f, 0.125f);
+								newMod.mFlt = UnityEngine.Random.Range(0.05f, 0.125f);
 							}
 							else if (itemRarity == Rarity.Extraordinary)
 							{
@@ -1291,7 +1291,7 @@ public class Item {
 							}
 							else if (itemRarity == Rarity.Extraordinary)
 							{
-								newMod.mFlt = totalHealth * UnityEngine.Random.Range(0.06f, 0.8f);
+								newMod.mFlt = totalHealth * UnityEngine.Random.Range(0.06f, 0.08f);
 							}
 							else if (itemRarity == Rarity.Legendary)
 							{
