@@ -412,11 +412,11 @@ public class ItemModifier {
                 myItemBasePrice += 8 * (int)modifier.mFlt;
                 break;
             case ModifierType.ActiveFire:
-                // These cases multiply the base by the whole part of mFlt.
+                // The fire and lightning cases multiply the base by the whole part of mFlt.
                 myItemBasePrice *= (int)modifier.mFlt;
                 break;
             case ModifierType.ActiveIce:
-                myItemBasePrice *= (int)modifier.mFlt;
+                myItemBasePrice += (int)(myItemBasePrice * modifier.mFlt);
                 break;
             case ModifierType.ActiveLightning:
                 myItemBasePrice *= (int)modifier.mFlt;
@@ -455,10 +455,10 @@ public class ItemModifier {
                 myItemBasePrice += 5 * (int)modifier.mFlt;
                 break;
             case ModifierType.PassiveSpeed:
-                myItemBasePrice *= (int)modifier.mFlt;
+                myItemBasePrice += (int)(myItemBasePrice * modifier.mFlt);
                 break;
             case ModifierType.PassiveSpeedInMud:
-                myItemBasePrice *= (int)modifier.mFlt;
+                myItemBasePrice += (int)(myItemBasePrice * modifier.mFlt);
                 break;
             case ModifierType.PassiveHealth:
                 myItemBasePrice += 5 * (int)modifier.mFlt;
@@ -473,16 +473,16 @@ public class ItemModifier {
                 myItemBasePrice += 10 * (int)modifier.mFlt;
                 break;
             case ModifierType.PassiveKnockback:
-                myItemBasePrice *= (int)modifier.mFlt;
+                myItemBasePrice += (int)(myItemBasePrice * modifier.mFlt);
                 break;
             case ModifierType.PassiveHeal:
                 myItemBasePrice += 5 * (int)modifier.mFlt;
                 break;
             case ModifierType.PassiveDodge:
-                myItemBasePrice *= (int)modifier.mFlt;
+                myItemBasePrice += (int)(myItemBasePrice * modifier.mFlt);
                 break;
             case ModifierType.PassiveDodgeCost:
-                myItemBasePrice *= (int)modifier.mFlt;
+                myItemBasePrice += (int)(myItemBasePrice * modifier.mFlt);
                 break;
             case ModifierType.PassiveHealthRestore:
             case ModifierType.PassiveHealthRegenOnShieldBlock:
