@@ -496,14 +496,14 @@ public class ItemProgressManager : MonoBehaviour
     }
 
     /// <summary>
-    /// This clamps to 99 rather than maxStatValue, and it returns (min + max) * 2. For example, min
-    /// 10 and max 14 give 48.
+    /// This clamps to 99 rather than maxStatValue, and it returns (min + max) / 2. For example, min
+    /// 10 and max 14 give 12.
     /// </summary>
     public float GetAverageDamageValue(int level, float randomRangeMin, float randomRangeMax)
     {
         int min = (int)Mathf.Clamp(damageCurve.Evaluate(level) + Random.Range(-randomRangeMin, 0f), 5f, 99f);
         int max = (int)Mathf.Clamp(damageCurve.Evaluate(level) + Random.Range(0f, randomRangeMax), 5f, 99f);
-        return (min + max) * 2f;
+        return (min + max) / 2f;
     }
 
     /// <summary>
