@@ -96,36 +96,36 @@ public partial class LevelManager : MonoBehaviour {
 		}
 		
 		// Each liquid sub-mode saves the current mesh in lastMeshID before switching, so plain
-		// Sculpt can restore it. Going from one liquid straight to another stores the first
-		// liquid's mesh as the one to restore.
+		// Sculpt can restore it. Going from one liquid straight to another keeps the saved
+		// non-liquid mesh as the one to restore.
 		if (smode == EditSubModes.SculptWater)
 		{
-			lastMeshID = currentMeshID;
+			if (!CurrentMeshIsLiquid()) lastMeshID = currentMeshID;
 			currentMeshID = MeshBuilder.inst.waterMeshID;
 		}
 		else if (smode == EditSubModes.SculptDarkWater)
 		{
-			lastMeshID = currentMeshID;
+			if (!CurrentMeshIsLiquid()) lastMeshID = currentMeshID;
 			currentMeshID = MeshBuilder.inst.darkWaterMeshID;
 		}
 		else if (smode == EditSubModes.SculptSwamp)
 		{
-			lastMeshID = currentMeshID;
+			if (!CurrentMeshIsLiquid()) lastMeshID = currentMeshID;
 			currentMeshID = MeshBuilder.inst.swampMeshID;
 		}
 		else if (smode == EditSubModes.SculptLava)
 		{
-			lastMeshID = currentMeshID;
+			if (!CurrentMeshIsLiquid()) lastMeshID = currentMeshID;
 			currentMeshID = MeshBuilder.inst.lavaMeshID;
 		}
 		else if (smode == EditSubModes.SculptToxic)
 		{
-			lastMeshID = currentMeshID;
+			if (!CurrentMeshIsLiquid()) lastMeshID = currentMeshID;
 			currentMeshID = MeshBuilder.inst.toxicMeshID;
 		}
 		else if (smode == EditSubModes.SculptMud)
 		{
-			lastMeshID = currentMeshID;
+			if (!CurrentMeshIsLiquid()) lastMeshID = currentMeshID;
 			currentMeshID = MeshBuilder.inst.mudMeshID;
 		}
 		else if (smode == EditSubModes.Sculpt)
@@ -243,6 +243,14 @@ public partial class LevelManager : MonoBehaviour {
 			UIEditorStats.inst.UpdateStats();
 			UIEditorStats.inst.SetTool(currentEditMode, currentEditSubMode);
 		}
+	}
+
+	private bool CurrentMeshIsLiquid()
+	{
+		MeshBuilder mb = MeshBuilder.inst;
+		return currentMeshID == mb.waterMeshID || currentMeshID == mb.darkWaterMeshID
+			|| currentMeshID == mb.swampMeshID || currentMeshID == mb.lavaMeshID
+			|| currentMeshID == mb.toxicMeshID || currentMeshID == mb.mudMeshID;
 	}
 
 	/// <summary>
