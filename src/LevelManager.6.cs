@@ -442,7 +442,7 @@ public partial class LevelManager : MonoBehaviour
 					{
 						// A tile that a prop relies on stops the whole delete, the selection
 						// included, before anything is removed.
-						if (oldTile._blockedByProp != null)
+						if (oldTile != null && oldTile._blockedByProp != null)
 						{
 							UIEditorErrorPanel.inst.AddError(string.Format("CAN'T DELETE TILE - REQUIRED BY PROP {0}", oldTile._blockedByProp.name.ToUpper()));
 							uTools.Log("Blocked tile deletion, relying on a prop", Color.yellow);
