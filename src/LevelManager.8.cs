@@ -23,7 +23,7 @@ public partial class LevelManager : MonoBehaviour
         {
             bool needType = tType != TileType.None;
             bool needMeshType = mType != MeshType.None;
-            int TileNum = 0;
+            int TileNum = -1;
             for (int i = 0; i < rayHitStack.Length; i++)
             {
                 if (rayHitStack[i].collider != null)
@@ -760,7 +760,7 @@ public partial class LevelManager : MonoBehaviour
 
         for (int i = 0; i < EnemyManager.inst.enemyMarkers.Count; i++)
         {
-            if (EnemyManager.inst.enemyMarkers[i].spawnedEnemy.analyticKey != EnemyAnalyticsKey.RatMelee && EnemyManager.inst.enemyMarkers[i].spawnedEnemy.analyticKey != EnemyAnalyticsKey.ScarabMelee)
+            if (EnemyManager.inst.enemyMarkers[i].spawnedEnemy != null && EnemyManager.inst.enemyMarkers[i].spawnedEnemy.analyticKey != EnemyAnalyticsKey.RatMelee && EnemyManager.inst.enemyMarkers[i].spawnedEnemy.analyticKey != EnemyAnalyticsKey.ScarabMelee)
                 value += EnemyManager.inst.enemyMarkers[i].spawnedEnemy.lootValue * 1.5f;
         }
 
