@@ -57,7 +57,7 @@ public partial class LevelManager : MonoBehaviour
 			// In Enemies mode a Bridge name no longer excludes a hit; only a Step name does.
 			if (currentEditMode == EditModes.Enemies)
 			{
-				flag = !flag2;
+				flag = false;
 			}
 			if (collider.CompareTag("Tile") && !flag && !flag2)
 			{
