@@ -322,7 +322,7 @@ public class LevelTrigger : MonoBehaviour
             intrigger.Remove(item);
             flag = true;
         }
-        if (!item._pview.isMine && flag)
+        if (!item._pview.isMine)
         {
             return;
         }
