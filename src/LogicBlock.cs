@@ -354,6 +354,7 @@ public class LogicBlock : MonoBehaviour
         if(spawnedLine != null)
 		{
 		    spawnedLine.StopDrawing3DAuto();
+		    Vectrosity.VectorLine.Destroy(ref spawnedLine);
 		}
         if(currentReferences.Count == 0) return;
         
@@ -444,12 +445,16 @@ public class LogicBlock : MonoBehaviour
     }
     
     /// <summary>
-    /// Stops the line and destroys the name label, which lives outside this object and would
+    /// Stops and destroys the line and destroys the name label, which lives outside this object and would
     /// otherwise stay in the scene.
     /// </summary>
     void OnDestroy()
     {
         HideConnections();
+        if(spawnedLine != null)
+        {
+            Vectrosity.VectorLine.Destroy(ref spawnedLine);
+        }
         
         if(editorNameDisplay != null)
 		{

@@ -181,8 +181,10 @@ public class Teleporter : MonoBehaviour {
                 else {
                     // Any earlier line is stopped before a new one is made, so redrawing after a
                     // tile change never leaves two lines on screen.
-                    if (spawnedLine != null)
+                    if (spawnedLine != null) {
                         spawnedLine.StopDrawing3DAuto();
+                        VectorLine.Destroy(ref spawnedLine);
+                    }
 
                     triggerConnector.SetActive(true);
 

@@ -693,6 +693,7 @@ public class UIEventActionPicker : MonoBehaviour {
 
 		if(spawnedLine != null) {
 			spawnedLine.StopDrawing3DAuto();
+			VectorLine.Destroy(ref spawnedLine);
 		}
 
 		EventReceiver eventReceiver = null;
