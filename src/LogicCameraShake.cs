@@ -281,9 +281,9 @@ public class LogicCameraShake : MonoBehaviour
 	    
 		if(currentRadius != -1)
 		{
-            // 25 segments around the circle need 26 points, so the circle closes at its start
-            // point.
-            Vector3[] points = new Vector3[26];
+            // 25 segments around the circle on a discrete line need two points each, so 50
+            // points.
+            Vector3[] points = new Vector3[50];
             shakeRadius = new Vectrosity.VectorLine("Radius",
                                                    points,
                                                    radiusColour,
