@@ -307,11 +307,12 @@ public class MapManager : MonoBehaviour
             homePosition = new Vector3(homeTile.px * multi, 0, homeTile.py * multi);
         else
         {
-            // Without a home the map is regenerated, but this coroutine still runs on over the new
-            // single-tile map.
+            // Without a home the map is regenerated and this coroutine ends, leaving the build of
+            // the new single-tile map to the coroutine that GenerateMap_Simple starts.
             yield return null;
             Debug.LogError("No home found, rebuilding map!");
             GenerateMap_Simple();
+            yield break;
         }
 
         if (AdventureManager.inst.adventuresLocal.Count > 0)
@@ -694,9 +695,11 @@ public class MapManager : MonoBehaviour
 
                 foreach (MapEntry mapee in _map)
                 {
-                    // Tiles with no adventure cannot be campaigns; both flags are cleared.
+                    // Tiles with no adventure cannot be campaigns; both flags are cleared, and a
+                    // missing id becomes empty, as the map's other readers expect.
                     if (string.IsNullOrEmpty(mapee.a) || mapee.a.Length == 0)
                     {
+                        mapee.a = string.Empty;
                         mapee.camp = false;
                         mapee.c = false;
                     }
