@@ -823,7 +823,7 @@ public class MenuManager : MonoBehaviour
 				UINetworkPlayerMenu.inst[count].UpdateData(entry.Key, entry.Value);
 				count++;
 			}
-			if(count < 2)
+			if(count < 3)
 			{
 				for(int i = count; i < 3; i++)
 				{
@@ -1580,8 +1580,8 @@ public class MenuManager : MonoBehaviour
 			}
 			cachedmarker = c;
 
-			// A campaign tile whose campaign object is null gets no prompt at all, but inMenu was
-			// already set above.
+			// A campaign tile whose campaign object is null gets no prompt at all, and inMenu is
+			// cleared again below.
 			if(cachedmarker.entry.camp)
 			{
 				if(cachedmarker._campaign != null)
@@ -1594,6 +1594,10 @@ public class MenuManager : MonoBehaviour
 						UIAlertBox.inst.Populate("SORRY, YOU CANNOT DELETE YOUR OWN CAMPAIGNS!", string.Empty, "OK", OnDeleteTileCancel);
 					else
 						UIAlertBox.inst.Populate("ARE YOU SURE YOU WISH TO DELETE THIS CAMPAIGN? YOU MAY NEVER BE ABLE TO PLAY IT AGAIN!", "CANCEL", "DELETE", OnDeleteTileCampaignConfirmation);
+				}
+				else
+				{
+					OnDeleteTileCancel(false);
 				}
 			}
 			else
@@ -1610,6 +1614,10 @@ public class MenuManager : MonoBehaviour
 						UIAlertBox.inst.Populate("SORRY, YOU CANNOT DELETE YOUR OWN ADVENTURES!", string.Empty, "OK", OnDeleteTileCancel);
 					else
 						UIAlertBox.inst.Populate("ARE YOU SURE YOU WISH TO DELETE THIS ADVENTURE? YOU MAY NEVER BE ABLE TO PLAY IT AGAIN!", "CANCEL", "DELETE", OnDeleteTileConfirmation);
+				}
+				else
+				{
+					OnDeleteTileCancel(false);
 				}
 			}
 		}
@@ -2598,6 +2606,10 @@ public class MenuManager : MonoBehaviour
 
 						waterLayers[layer].Add(pWB);
 					}
+				}
+				if(!waterLayers.ContainsKey(layer))
+				{
+					waterLayers.Add(layer, new List<Tile>());
 				}
 				// Assigned tiles are removed after the scan, not during it, so the index loop
 				// above never skips an entry.
