@@ -22,7 +22,7 @@ public class Multiplier : MonoBehaviour
 		Vector3 finalPosition = _transform.position;  
 		float finalYPos;
 		finalPosition.y += 0.5f;
-		gameObject.layer = (cam == 0 ? EnemyManager.inst.player1Mask : EnemyManager.inst.player1Mask);		
+		gameObject.layer = (cam == 0 ? EnemyManager.inst.player1Mask : LayerMask.NameToLayer("Player2Only"));		
  		// Facing the chosen camera keeps the text readable for that player.
  		_transform.LookAt(CameraManager.inst.actualCamera[cam]);
 		textMesh.color = Color.yellow;
@@ -70,7 +70,7 @@ public class Multiplier : MonoBehaviour
 		float finalYPos;
 		finalPosition.y += 0.5f;
 		_transform.LookAt(CameraManager.inst.actualCamera[cam]);
-		gameObject.layer = (cam == 0 ? EnemyManager.inst.player1Mask : EnemyManager.inst.player1Mask);
+		gameObject.layer = (cam == 0 ? EnemyManager.inst.player1Mask : LayerMask.NameToLayer("Player2Only"));
 		if(amMultiplier)
 		{
 			textMesh.color = Color.yellow;
