@@ -99,9 +99,9 @@ public class Mutator_Grab : Mutator
                 // player is not locked in place
                 if (!lockPos)
                 {
-                    // Horizontal velocity toward the enemy, scaled by deltaTime; the player's own
+                    // Horizontal velocity toward the enemy, scaled by pullForce; the player's own
                     // vertical velocity is kept.
-                    Vector3 vel = ( owner._transform.position - target._transform.position ).normalized * Time.deltaTime * pullForce;
+                    Vector3 vel = ( owner._transform.position - target._transform.position ).normalized * pullForce;
                     vel.y = target._rigidbody.velocity.y;
                     target._rigidbody.velocity = vel;
                     playerPos = target._transform.position;
