@@ -1898,7 +1898,7 @@ public class NM : MonoBehaviour
 			{
 				Hashtable data = new Hashtable();
 				
-				int count = 0;
+				int count = 1;
 				foreach(PhotonPlayer pp in PhotonNetwork.playerList)
 				{
 					if(!pp.isMasterClient)
@@ -1916,9 +1916,9 @@ public class NM : MonoBehaviour
 				if(count == 0)
 					count = 1;
 				
-				if(count < 3)
+				if(count < 4)
 				{
-					for(; count < 3; count++)
+					for(; count < 4; count++)
 					{
 						data.Add(string.Format("N{0}", count), string.Empty);
 						data.Add(string.Format("L{0}", count), 0);
