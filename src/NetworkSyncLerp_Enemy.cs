@@ -113,7 +113,7 @@ public class NetworkSyncLerp_Enemy : Photon.MonoBehaviour
         _controller.networkMoveto = Vector3.Lerp(onUpdatePos, latestCorrectPos, fraction);
         _controller.networkRotateTo = Quaternion.Slerp(onUpdateRot, latestCorrectRot, fraction);
         _transform.localRotation = Quaternion.Slerp(onUpdateRot, latestCorrectRot, fraction);
-        Vector3 dif = onUpdatePos - _controller.networkMoveto;
+        Vector3 dif = _controller.networkMoveto - onUpdatePos;
         // The jump is measured against the previous position; below a squared distance of 3 (about
         // 1.73 units) the unit snaps along the lerp, and beyond that it drifts at 2 units per
         // second in local space.
