@@ -37,11 +37,11 @@ public class PoolManager : MonoBehaviour
 
 	public void KillTheQueues()
 	{
-		for(int i=0; i<bloodQueue.Count; i++)
+		foreach (KeyValuePair<int, Queue<Blood>> entry in bloodQueue)
 		{
-			if(bloodQueue.ContainsKey(i))
+			if(bloodQueue.ContainsKey(entry.Key))
 			{
-				foreach (Blood blood in bloodQueue[i])
+				foreach (Blood blood in entry.Value)
 				{
 					if(blood != null)
 					{
