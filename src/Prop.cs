@@ -666,7 +666,7 @@ public class Prop : MonoBehaviour
 
             if (lightToColor != null)
             {
-                lightToColor.color = PropManager.inst.propColors[colorLookup];
+                if (colorLookup > -1) lightToColor.color = PropManager.inst.propColors[colorLookup];
 
                 // Temp fix for selection aura's
                 lightToColor.range = itemToScale.localScale.x;
