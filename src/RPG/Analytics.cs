@@ -73,13 +73,9 @@ namespace RPG
 			{
 				string content = ZipHelper.UncompressString (bytes);
 
-				// some legacy data had an extra list around the data.
-				if(content.Contains ("[[{\"date\":"))
-				{
-					// Strips the outer wrapping list; assumes the legacy form is exactly one extra
-					// bracket at each end.
-					content = content.Substring(1, content.Length-2);
-				}
+				// Save writes a list of lists, one per adventure id, and each list is read; a flat
+				// list is read as one.
+				bool nested = content.Contains ("[[{\"date\":");
 
 				// Content without any "date" field is treated as corrupt; existing playthroughs
 				// are then left untouched.
@@ -89,7 +85,11 @@ namespace RPG
 					settings.AddTypeConverter(new IntKeyDictionaryConverter());
 
 					JsonReader jsonReader = new JsonReader(content, settings);
-					var data = jsonReader.Deserialize (typeof(List<Playthrough>)) as IList<Playthrough>;
+					List<Playthrough> data = new List<Playthrough>();
+					if (nested)
+						foreach (List<Playthrough> list in (List<List<Playthrough>>)jsonReader.Deserialize (typeof(List<List<Playthrough>>))) data.AddRange(list);
+					else
+						data.AddRange((IList<Playthrough>)jsonReader.Deserialize (typeof(List<Playthrough>)));
 
 
 					int count = data.Count;
@@ -121,8 +121,7 @@ namespace RPG
 			
 			StringBuilder sb = new StringBuilder();
 
-			// Writes a list of lists, one per adventure id; Load reads it back as a flat list,
-			// which is why legacy wrapping is handled there.
+			// Writes a list of lists, one per adventure id; Load joins them back.
 			new JsonWriter (sb).Write (playthroughs.Values);
 			byte[] bytes = ZipHelper.CompressString (sb.ToString());
 
