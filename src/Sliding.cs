@@ -185,8 +185,8 @@ public class Sliding : MonoBehaviour
     {
         if(_tile != null)
         {
-            // This is the tile's height, top minus bottom, not a world Y position.
-            originalTileY = _tile._centerTop.y - _tile._centerBottom.y;
+            // This is the world Y of the tile's top, compared against the top again on close.
+            originalTileY = _tile._centerTop.y;
             SetNode();
         }
     }
