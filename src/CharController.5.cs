@@ -93,8 +93,7 @@ public partial class CharController : MonoBehaviour {
 	void Process_Teleporter(){
 		// Needs both a linked destination and permission to use it; otherwise the press does
 		// nothing. Input is blocked only after a successful teleport.
-		if (nearestPickup.linkedTeleporter.connection != null && nearestPickup.linkedTeleporter.canBeUsedByPlayer) {
-			nearestPickup.linkedTeleporter.Teleport(_rigidbody);
+		if (nearestPickup.linkedTeleporter.connection != null && nearestPickup.linkedTeleporter.canBeUsedByPlayer && nearestPickup.linkedTeleporter.Teleport(_rigidbody)) {
 			blockInput = true;
 			// Kept in a local so the list check and removal act on the same object the handler
 			// started with.

@@ -1981,27 +1981,25 @@ public class EnemyController : MonoBehaviour
 				moved = true;
 				distMag = (seekPos - _transform.position).sqrMagnitude;
 				
-				if(currentTeleporter != null && distMag > 3f)
+				if(currentTeleporter != null && distMag > 3f && currentTeleporter.Teleport(_rigidbody))
 				{
 					pathIndex++;
 					if(pathIndex < pathLength - 1)
 					{
 						seekPos = path[pathIndex];
 					}
-					currentTeleporter.Teleport(_rigidbody);
 					blockInput = true;
 				}
 			}
 		}else{
 			moved = true;
-			if(currentTeleporter != null && distMag > 3f)
+			if(currentTeleporter != null && distMag > 3f && currentTeleporter.Teleport(_rigidbody))
 			{
 				pathIndex++;
 				if(pathIndex < pathLength - 1)
 				{
 					seekPos = path[pathIndex];
 				}
-				currentTeleporter.Teleport(_rigidbody);
 				blockInput = true;
 			}
 		}

@@ -300,12 +300,16 @@ public class Teleporter : MonoBehaviour {
     }
 
     /// <summary>
-    /// Ignored while either end is busy, so the same pair never runs two transfers at once.
+    /// Ignored while either end is busy, so the same pair never runs two transfers at once;
+    /// returns whether the transfer started.
     /// </summary>
-    public void Teleport(Rigidbody entity) {
+    public bool Teleport(Rigidbody entity) {
         if (!isTeleporting && connection!=null && !connection.isTeleporting) {
+            isTeleporting = true;
             StartCoroutine(TeleportNow(entity));
+            return true;
         }
+        return false;
     }
 
     IEnumerator TeleportNow(Rigidbody entity) {
@@ -391,6 +395,7 @@ public class Teleporter : MonoBehaviour {
 
         trigger.enabled = true;
         connection.trigger.enabled = true;
+        isTeleporting = false;
 
         //Fire events
         EventReceiver.FireEvents(onTeleported, gameObject, _prop.tile._ID);
