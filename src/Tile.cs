@@ -1287,15 +1287,15 @@ public class Tile : MonoBehaviour
             delta -= (_centerTop.y + delta) - 5f;
         }
 
-        // When shrinking would leave less than 0.5, check is the thickness that would remain. A
-        // positive remainder is added back, which cuts the shrink down, and a remainder of zero or
-        // less replaces delta.
+        // When shrinking would leave less than 0.5, check is the thickness that would remain. For a
+        // positive remainder its shortfall from 0.5 is added back, which stops the shrink at 0.5,
+        // and a remainder of zero or less replaces delta.
         if (delta<0f && (_centerTop.y-_centerBottom.y + delta) < 0.5f)
         {
             float check = (_centerTop.y - _centerBottom.y + delta);
             if (check > 0)
             {
-                delta += check;
+                delta += 0.5f - check;
             }
             else delta = check;
         }
