@@ -26,7 +26,9 @@ public class TrailManager : MonoBehaviour
 		{
  			if(renderers[i] != null)
 			{
-				renderers[i].TrailData.SizeOverLife.keys[0].value = size;
+				Keyframe[] keys = renderers[i].TrailData.SizeOverLife.keys;
+				keys[0].value = size;
+				renderers[i].TrailData.SizeOverLife.keys = keys;
  			}
 		}
 	}
