@@ -191,6 +191,10 @@ public class UIAddCustomItem : MonoBehaviour
         itemColorPicker.SetColor( newItem.defaultColor );
 
 
+        cachedRGB = null;
+        cachedAlpha = null;
+        cachedRGBFile = string.Empty;
+
         firstCheck = true;
         SetDefaults();
 
@@ -664,7 +668,7 @@ public class UIAddCustomItem : MonoBehaviour
 #if !UNITY_PS4
 
         // gotta have the rgb image loaded...
-        if ( newItem.texture != null )
+        if ( newItem.texture != null && System.IO.File.Exists( filename ) )
         {
             byte[] raw = System.IO.File.ReadAllBytes(filename);
             textureNameAlpha.text = System.IO.Path.GetFileName(filename).ToUpper();
@@ -718,6 +722,10 @@ public class UIAddCustomItem : MonoBehaviour
             }
 
 
+        }
+        else if ( newItem.texture != null )
+        {
+            textureNameAlpha.text = string.Format("[ff0000]MISSING: {0}", System.IO.Path.GetFileName(filename).ToUpper());
         }
         else
         {
