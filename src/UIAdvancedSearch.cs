@@ -76,6 +76,7 @@ public class UIAdvancedSearch : MonoBehaviour
 				MapManager.inst.mapInfo.ContextmenuClose();
 			}
 			GamepadManager.inst.SetUIContainer(this.container, false);
+			Go.killAllTweensWithTarget(this.root.transform);
 			this.root.SetActive(true);
 			Go.to(this.root.transform, 0.5f, new GoTweenConfig().localPosition(this.panelOpen, false).setEaseType(GoEaseType.QuadOut));
 		}
