@@ -129,14 +129,14 @@ public class UIAlwaysVisibleDragItemRect : MonoBehaviour
 
         if (checkX)
         {
-            // The horizontal check moves the vertical scroll bar, and its value is not clamped.
+            // The horizontal check moves the horizontal scroll bar, and its value is clamped between 0 and 1.
             if (widget.worldCorners[0].x < draggablePanel.panel.worldCorners[0].x)
             {
-                draggablePanel.verticalScrollBar.value += (-Time.deltaTime * 2f);
+                draggablePanel.horizontalScrollBar.value = Mathf.Clamp01(draggablePanel.horizontalScrollBar.value + (-Time.deltaTime * 2f));
             }
             else if (widget.worldCorners[2].x > draggablePanel.panel.worldCorners[2].x)
             {
-                draggablePanel.verticalScrollBar.value += (Time.deltaTime * 2f);
+                draggablePanel.horizontalScrollBar.value = Mathf.Clamp01(draggablePanel.horizontalScrollBar.value + (Time.deltaTime * 2f));
             }
         }
     }
