@@ -113,9 +113,9 @@ public class UIControlPosition : MonoBehaviour {
 					offset.localPosition = local;
 					lerpVal = Mathf.Clamp(lerpVal - 1f, 2, lerpAmount);
 				} else if(back.worldCorners[1].y > .95f) {
-					float diff = Mathf.Abs(back.worldCorners[0].y) - .95f;
+					float diff = back.worldCorners[1].y - .95f;
 					Vector3 local = offset.localPosition;
-					local.y += lerpAmount * diff;
+					local.y -= lerpAmount * diff;
 					local.y = Mathf.Clamp(local.y, clampMin, clampMax);
 					offset.localPosition = local;
 					lerpVal = Mathf.Clamp(lerpVal - 1f, 2, lerpAmount);
