@@ -300,6 +300,7 @@ public class UICreatorDashboard : MonoBehaviour
 		int index = 0;
 		int localCampaignCount = 0;
 		Campaign camp = null;
+		Campaign prevCamp = null;
 		UIControllerKeys lastKey = this._campaigns[0].adventures[4].key;
 		for (int i = 0; i < this._campaigns.Count; i++)
 		{
@@ -324,9 +325,9 @@ public class UICreatorDashboard : MonoBehaviour
 					uiline._transform.parent = this._parentCampaigns;
 					uiline._transform.localScale = Vector3.one;
 					// A clone is stacked under the row before it. Offset = 105 + 24 per adventure
-					// of the previous campaign. For example, y=0 with 3 adventures gives -177. j-1
-					// is the previous local campaign, which may not be a published one.
-					float num = this._campaigns[index - 1]._transform.localPosition.y - 105f - (float)(24 * CampaignManager.inst.localCampaigns[j - 1].adventures.Count);
+					// of the previous campaign. For example, y=0 with 3 adventures gives -177.
+					// prevCamp is the previous published campaign.
+					float num = this._campaigns[index - 1]._transform.localPosition.y - 105f - (float)(24 * prevCamp.adventures.Count);
 					uiline._transform.localPosition = new Vector3(0f, num, 0f);
 					this._campaigns.Add(uiline);
 					uiline.Populate(camp);
@@ -341,6 +342,7 @@ public class UICreatorDashboard : MonoBehaviour
 				}
 				index++;
 				localCampaignCount++;
+				prevCamp = camp;
 			}
 		}
 		if (index < this._campaigns.Count)
