@@ -248,7 +248,7 @@ public class UICustomiseCharacter : MonoBehaviour
 				{
 					// Rotation applies only while the selected UI object is tagged CanRotate;
 					// Populate sets that tag on the mannequin.
-					if (UICamera.selectedObject.tag == "CanRotate")
+					if (UICamera.selectedObject != null && UICamera.selectedObject.tag == "CanRotate")
 					{
 						if (UIAddCustomItem.inst != null && UIAddCustomItem.inst.root.activeInHierarchy)
 						{
