@@ -57,9 +57,8 @@ public class UIDashboardCampaign : MonoBehaviour
 					num++;
 				}
 			}
-			// Rows are only cleared when fewer than 4 stats were shown. With exactly 4, slot 4
-			// keeps its old content.
-			if (num < this.adventures.Length - 1)
+			// Rows past the last shown stat are cleared.
+			if (num < this.adventures.Length)
 			{
 				for (int i = num; i < this.adventures.Length; i++)
 				{
