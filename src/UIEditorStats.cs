@@ -278,9 +278,9 @@ public class UIEditorStats : UnityEngine.MonoBehaviour
         // example, 10 solitary tiles out of 80 gives 0.125, then 0.25, then -50. The int cast
         // truncates toward zero, so -49.6 becomes -49.
         this.tileCount0cost = (int)(-200f * (UnityEngine.Mathf.Clamp(this.tileCount0p, 0.0f, 0.5f) * 2f));
-        this.tileCount1cost = (int)(-100f * (UnityEngine.Mathf.Clamp(this.tileCount0p, 0.0f, 0.5f) * 2f));
-        this.tileCount2cost = (int)(-50f * (UnityEngine.Mathf.Clamp(this.tileCount0p, 0.0f, 0.5f) * 2f));
-        this.tileCount3cost = (int)(-25f * (UnityEngine.Mathf.Clamp(this.tileCount0p, 0.0f, 0.5f) * 2f));
+        this.tileCount1cost = (int)(-100f * (UnityEngine.Mathf.Clamp(this.tileCount1p, 0.0f, 0.5f) * 2f));
+        this.tileCount2cost = (int)(-50f * (UnityEngine.Mathf.Clamp(this.tileCount2p, 0.0f, 0.5f) * 2f));
+        this.tileCount3cost = (int)(-25f * (UnityEngine.Mathf.Clamp(this.tileCount3p, 0.0f, 0.5f) * 2f));
     }
 
     private void CheckLevelForExploit()
