@@ -151,11 +151,8 @@ public class UIEnemyControlManager : MonoBehaviour
 			{
 				Show(true);
 			}
-			else
-			{
-				//Update path blocker
-				pathingBlocker.SetActive(EnemyMarker.current.enemyData.behaviourType != BehaviourType.Patrol);
-			}
+			//Update path blocker
+			pathingBlocker.SetActive(EnemyMarker.current.enemyData.behaviourType != BehaviourType.Patrol);
 			for(int i = 0; i < pathingKeys.Length; i++)
 			{
 				pathingKeys[i].SetDisabled(EnemyMarker.current.enemyData.behaviourType != BehaviourType.Patrol);
