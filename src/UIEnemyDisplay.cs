@@ -141,7 +141,7 @@ public class UIEnemyDisplay : MonoBehaviour {
     }
 
     // Positioning runs after visibility is decided, and in split-screen PositionEnemy also turns
-    // the second root back on.
+    // the second root back on while no second character controller exists.
     PositionEnemy(attachedEnemy.uiTarget.position);
 
 		// fade the bars if too close
@@ -237,7 +237,7 @@ public class UIEnemyDisplay : MonoBehaviour {
         enemyCamera[1] = CameraManager.inst.theCameras[1];
       }
 
-      if(!moveRoot[1].gameObject.activeSelf) {
+      if(!(GM.theCharacters.Count > 1 && GM.theCharacters[1].controller != null) && !moveRoot[1].gameObject.activeSelf) {
         NGUITools.SetActive(moveRoot[1].gameObject, true);
       }
 
