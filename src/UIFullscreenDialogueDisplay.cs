@@ -19,7 +19,7 @@ public class UIFullscreenDialogueDisplay : MonoBehaviour {
 	/// </summary>
 	public void ShowMessage(string txt, Color backColor, float time = 3f) {
 		// Stop all current execution and display the dialogue box
-		if(open) {
+		if(open && txt.Length > 0) {
 			StopAllCoroutines();
 		}
 		timer = time;
