@@ -605,8 +605,8 @@ public class UIGameOverPanel : MonoBehaviour {
 				LevelManager.inst.ClearPlayers(true);
 
 			// Leaving to the menu from a campaign also advances progress on the master. The next
-			// visit then starts at the following adventure, even if this run failed.
-			if (PhotonNetwork.isMasterClient && CampaignManager.inst.currentCampaign != null && CampaignManager.inst.currentCampaign.progress != null && CampaignManager.inst.currentCampaign.progress.adventureIndex < CampaignManager.inst.currentCampaign.adventures.Count-1) {
+			// visit then starts at the following adventure, but only if this run succeeded.
+			if (LevelManager.inst.completedSuccessfully && PhotonNetwork.isMasterClient && CampaignManager.inst.currentCampaign != null && CampaignManager.inst.currentCampaign.progress != null && CampaignManager.inst.currentCampaign.progress.adventureIndex < CampaignManager.inst.currentCampaign.adventures.Count-1) {
 				CampaignManager.inst.currentCampaign.progress.adventureIndex++;
 				CampaignManager.inst.currentCampaign.progress.adventureBest = Mathf.Max(CampaignManager.inst.currentCampaign.progress.adventureIndex, CampaignManager.inst.currentCampaign.progress.adventureBest);
 				CampaignManager.inst.SaveCampaigns_Progress();
