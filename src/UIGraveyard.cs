@@ -86,16 +86,19 @@ public class UIGraveyard : MonoBehaviour {
         _root.SetActive(false);
 
         if (GM.splitScreenChar.Count == 1) {
-            // Unlike Show, these calls do not check for null displays.
-            UIItemDisplay.inst(0).RePosition(0f);
-            UIItemDisplay.inst(1).RePosition(0f);
+            // As in Show, these calls check for null displays.
+            if (UIItemDisplay.inst(0) != null)
+                UIItemDisplay.inst(0).RePosition(0f);
+            if (UIItemDisplay.inst(1) != null)
+                UIItemDisplay.inst(1).RePosition(0f);
             // toggle on the character stats
             UICharacterPanelMenu.characterPanelsMenu[0].TogglePanel(true);
             UICharacterPanelMenu.characterPanelsMenu[1].TogglePanel(true);
         } else {
             // toggle on the character stats
             UICharacterPanelMenu.characterPanelsMenu[0].TogglePanel(true);
-            UIItemDisplay.inst(cachedCharID).RePosition(0f);
+            if (UIItemDisplay.inst(cachedCharID) != null)
+                UIItemDisplay.inst(cachedCharID).RePosition(0f);
         }
     }
 
