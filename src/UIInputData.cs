@@ -22,6 +22,7 @@ public class UIInputData : MonoBehaviour
     public bool isMultiline;
 
     protected Callback<GamepadTextInputDismissed_t> m_GamepadTextInputDismissed;
+    private bool m_AwaitingGamepadText;
 
     void Start()
     {
@@ -214,19 +215,12 @@ public class UIInputData : MonoBehaviour
                 break;
             case InputValueType.Chat:
 
-                // Chat and Vanilla do not recompute isValid; they only narrow its earlier value by
-                // length.
-                if (isValid)
-                {
-                    isValid = uiInput.value.Length < 141;
-                }
+                // Chat and Vanilla are validated by length only.
+                isValid = uiInput.value.Length < 141;
                 break;
             case InputValueType.Vanilla: //e.g. comments
                 {
-                    if (isValid)
-                    {
-                        isValid = uiInput.value.Length > 0;
-                    }
+                    isValid = uiInput.value.Length > 0;
                 }
                 break;
             case InputValueType.SearchTerm:
@@ -266,6 +260,7 @@ public class UIInputData : MonoBehaviour
         if (uiInput == null) return;
         uiInput.isSelected = true;
         SteamUtils.ShowGamepadTextInput(EGamepadTextInputMode.k_EGamepadTextInputModeNormal, isMultiline ? EGamepadTextInputLineMode.k_EGamepadTextInputLineModeMultipleLines : EGamepadTextInputLineMode.k_EGamepadTextInputLineModeSingleLine, onScreenDescription, maxLength, uiInput.value);
+        m_AwaitingGamepadText = true;
         if (GM.theCharacter != null && GM.theCharacter.inputMode == InputMode.Controller)
         {
             // With a controller the NGUI input is deselected again so Steam's on-screen keyboard
@@ -276,10 +271,12 @@ public class UIInputData : MonoBehaviour
 
     private void OnGamepadTextInputDismissed(GamepadTextInputDismissed_t pCallback)
     {
+        if (!m_AwaitingGamepadText) return;
+        m_AwaitingGamepadText = false;
         string input = "";
-        // Reads at most 32 characters back from the keyboard, whatever maxLength is set to.
-        bool success = SteamUtils.GetEnteredGamepadTextInput(out input, 32);
-        if (success)
+        // Reads the whole entered text back from the keyboard.
+        bool success = SteamUtils.GetEnteredGamepadTextInput(out input, SteamUtils.GetEnteredGamepadTextLength());
+        if (success && pCallback.m_bSubmitted)
         {
             uiInput.value = input.Trim();
         }

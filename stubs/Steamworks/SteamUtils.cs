@@ -13,5 +13,10 @@ namespace Steamworks
 			pchText = "";
 			return false;
 		}
+
+		public static uint GetEnteredGamepadTextLength()
+		{
+			return 0;
+		}
 	}
 }
