@@ -57,6 +57,11 @@ public class UIInputErrorMessage : MonoBehaviour {
         // Error codes with no text here show nothing.
         if(textError.Length > 0)
             StartCoroutine("ShowMessage", textError);
+        else if(open) {
+            open = false;
+            root.SetActive(false);
+            IC.inst.BlockInput = false;
+        }
     }
 
     IEnumerator ShowMessage(string m) {
