@@ -328,6 +328,7 @@ public class UIInventoryCard : MonoBehaviour
 					{
 						for (int i = 0; i < item.modifiers.Count; i++)
 						{
+							if (item.modifiers[i] == null) continue;
 							int c = item.CompareAModifierAgainst(item.modifiers[i].type, compare);
 
 							modifiers[r2++].Populate(item.modifiers[i].GetDescription(character.charClass), c, item.modifiers[i].rClass, item.modifiers[i].ClassContains(character.charClass));
