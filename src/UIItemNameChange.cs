@@ -35,8 +35,7 @@ public class UIItemNameChange : MonoBehaviour {
 	{
 		root.SetActive(state);
 
-		// Closing clears every target so the next open cannot rename a stale object. editingProp
-		// is not cleared here.
+		// Closing clears every target so the next open cannot rename a stale object.
 		if (state)
 		{
 			GamepadManager.inst.SetUIContainer(container, false);
@@ -47,6 +46,7 @@ public class UIItemNameChange : MonoBehaviour {
 			editingLogicBlock = null;
 			editingLogicSwitch = null;
 			editingNotificationNode = null;
+			editingProp = null;
 			editingRandom = null;
 			editingCameraShake = null;
 			editingLogicVFX = null;
