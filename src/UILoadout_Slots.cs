@@ -88,6 +88,7 @@ public class UILoadout_Slots : MonoBehaviour
 			UILoadout.inst.SetCharacterAbilityInSlot(slotID, ab.abilityType);
 			ability = ab;
 			_icon.spriteName = ab.uiSpriteName;
+			_icon.cachedGameObject.SetActive(true);
 			type = ab.abilityType;
 		}
 		else
