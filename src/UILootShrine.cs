@@ -1725,13 +1725,15 @@ public class UILootShrine : MonoBehaviour
 	}
 
 	/// <summary>
-	/// These three lists are parallel queues with one entry per in-flight icon animation. They are
+	/// These four lists are parallel queues with one entry per in-flight icon animation. They are
 	/// only appended together in PlayIconMoveAnimation and only removed together in
 	/// OnCompleteTween, so index 0 of each always refers to the same move.
 	/// </summary>
 	private List<Action<Item>> actionQueue = new List<Action<Item>>();
 	private List<Item> itemQueue = new List<Item>();
 	private List<UISprite> spawnedSprites = new List<UISprite>();
+	private List<Character> characterQueue = new List<Character>();
+	private Character queuedCharacter;
 
 	public void PlayIconMoveAnimation (UISprite sourceSprite, Vector3 endPos, float duration, Action<Item> callback, Item callbackItem)
 	{
@@ -1747,6 +1749,7 @@ public class UILootShrine : MonoBehaviour
 		actionQueue.Add(callback);
 		itemQueue.Add(callbackItem);
 		spawnedSprites.Add(icon);
+		characterQueue.Add(selectedCharacter);
 
 		Go.to(tran, duration, new GoTweenConfig()
 			.onComplete(OnCompleteTween)
@@ -1766,6 +1769,8 @@ public class UILootShrine : MonoBehaviour
 		{
 			Destroy(spawnedSprites[0].cachedGameObject);
 			spawnedSprites.RemoveAt(0);
+			queuedCharacter = characterQueue[0];
+			characterQueue.RemoveAt(0);
 
 			actionQueue[0].Invoke(itemQueue[0]);
 			actionQueue.RemoveAt(0);
@@ -1779,8 +1784,8 @@ public class UILootShrine : MonoBehaviour
 	/// </summary>
 	private void OnCompletedDonate (Item itemToDonate)
 	{
-		selectedCharacter.shrine.goldProgress += (uint)itemToDonate.itemValue;
-		selectedCharacter.playerStats.itemsSold++;
+		queuedCharacter.shrine.goldProgress += (uint)itemToDonate.itemValue;
+		queuedCharacter.playerStats.itemsSold++;
 		currentUser.s.globalStats.itemsSold++;
 		currentUser.s.globalStats.SyncStats();
 
@@ -1808,7 +1813,7 @@ public class UILootShrine : MonoBehaviour
 
 	private void OnCompletedMoveToInventory (Item itemToMove)
 	{
-		selectedCharacter.AddItemToBackpack(itemToMove);
+		queuedCharacter.AddItemToBackpack(itemToMove);
 		PopulateCharacterInventory();
 	}
 
