@@ -36,6 +36,7 @@ public class UIModeratorPanel : MonoBehaviour {
 	public UIControllerKeys cancelKey;
 	public GameObject buttonVote, buttonClear;
 	int currentVoteType;
+	bool lastVoteCleared;
 
 
 	AdventureModeration mod;
@@ -210,6 +211,7 @@ public class UIModeratorPanel : MonoBehaviour {
 	public void VoteNow() {
 		frontBlocker.SetActive(true);
 		WWWForm form = new WWWForm();
+		lastVoteCleared = false;
 		form.AddField(" action", "report");
 		form.AddField("moderatorid", UserManager.master.identifier);
 		form.AddField("id", mod.id);
@@ -240,6 +242,7 @@ public class UIModeratorPanel : MonoBehaviour {
 	public void ClearVoteNow() {
 		frontBlocker.SetActive(true);
 		WWWForm form = new WWWForm();
+		lastVoteCleared = true;
 		form.AddField(" action", "removereport");
 		form.AddField("moderatorid", UserManager.master.identifier);
 		form.AddField("id", mod.id);
@@ -268,9 +271,18 @@ public class UIModeratorPanel : MonoBehaviour {
 
 	public void VoteNow_Complete(string data, bool success) {
 		Debug.Log("result : " + data);
+		frontBlocker.SetActive(false);
 		if(success) {
-			frontBlocker.SetActive(false);
 			CloseVote();
+		} else {
+			switch(currentVoteType) {
+			case 0: mod.vote0 = lastVoteCleared; break;
+			case 1: mod.vote1 = lastVoteCleared; break;
+			case 2: mod.vote2 = lastVoteCleared; break;
+			case 3: mod.vote3 = lastVoteCleared; break;
+			case 10: mod.voteOK = lastVoteCleared; break;
+			}
+			UpdateButtonVisuals();
 		}
 	}
 
