@@ -100,7 +100,7 @@ public class UIPanelLoadCampaignMenu : MonoBehaviour
 
             // Diff
             bool diffOk = CampaignManager.inst.currentCampaign.diff > -1;
-            checkListMinAdventures.spriteName = diffOk ? "icon_Tick" : "icon_Cross";
+            checkListDiff.spriteName = diffOk ? "icon_Tick" : "icon_Cross";
 
             // Min Adventures
             bool adventuresOk = CampaignManager.inst.currentCampaign.adventures.Count > 1 && okToPublish;
@@ -272,11 +272,11 @@ public class UIPanelLoadCampaignMenu : MonoBehaviour
         }
         else
         {
-            // Cleared before CloseCampaignDetails, so UpdateCurrentCampaign finds no campaign and
-            // skips writing the fields back.
-            CampaignManager.inst.currentCampaign = null;
-
+            // Cleared after CloseCampaignDetails, so UpdateCurrentCampaign writes the fields back
+            // before the campaign is deselected.
             CloseCampaignDetails();
+
+            CampaignManager.inst.currentCampaign = null;
         }
 
         isOpen = state;
