@@ -122,42 +122,49 @@ public class UIPanelLoadLevelModerator : MonoBehaviour
     public void Populate_Newest()
     {
         currentType = ModType.Newest;
+        currentPage = 0;
         Populate_List();
     }
 
     public void Populate_ModVotes_Offensive()
     {
         currentType = ModType.VoteOC;
+        currentPage = 0;
         Populate_List();
     }
 
     public void Populate_ModVotes_Exploit()
     {
         currentType = ModType.VoteEX;
+        currentPage = 0;
         Populate_List();
     }
 
     public void Populate_ModVotes_Complete()
     {
         currentType = ModType.VoteCO;
+        currentPage = 0;
         Populate_List();
     }
 
     public void Populate_ModVotes_Pointless()
     {
         currentType = ModType.VotePT;
+        currentPage = 0;
         Populate_List();
     }
 
     public void Populate_ModVotes_OK()
     {
         currentType = ModType.VoteOK;
+        currentPage = 0;
         Populate_List();
     }
 
     public void Populate_ModVotes_MINE()
     {
         currentType = ModType.VoteMine;
+        currentPage = 0;
         Populate_List();
     }
 
@@ -165,18 +172,21 @@ public class UIPanelLoadLevelModerator : MonoBehaviour
     public void Populate_Reported_Offensive()
     {
         currentType = ModType.RepOC;
+        currentPage = 0;
         Populate_List();
     }
 
     public void Populate_Reported_Exploit()
     {
         currentType = ModType.RepEX;
+        currentPage = 0;
         Populate_List();
     }
 
     public void Populate_Reported_Complete()
     {
         currentType = ModType.RepCP;
+        currentPage = 0;
         Populate_List();
     }
 
@@ -184,6 +194,7 @@ public class UIPanelLoadLevelModerator : MonoBehaviour
     public void Populate_Review()
     {
         currentType = ModType.Review;
+        currentPage = 0;
         Populate_List();
     }
 
@@ -231,6 +242,10 @@ public class UIPanelLoadLevelModerator : MonoBehaviour
 
         WWWForm wwwForm = new WWWForm();
         wwwForm.AddField("action", "retrievelist");
+        if (currentType == ModType.Creator)
+            wwwForm.AddField("search", creatorName.uiInput.value);
+        else if (currentType == ModType.Adventure)
+            wwwForm.AddField("search", adventureName.uiInput.value);
         wwwForm.AddField("type", (int)currentType);
         wwwForm.AddField("page", currentPage);
         wwwForm.AddField("qty", 25);
@@ -248,6 +263,7 @@ public class UIPanelLoadLevelModerator : MonoBehaviour
             // Type is set before UpdateCheckBoxes so no category checkbox stays ticked for a name
             // search.
             currentType = ModType.Creator;
+            currentPage = 0;
             UpdateButtons();
             UpdateCheckBoxes();
             currentType = ModType.Creator;
@@ -270,6 +286,7 @@ public class UIPanelLoadLevelModerator : MonoBehaviour
             GM.inst.ShowMessage("PLEASE WAIT...");
             ClearList();
             currentType = ModType.Adventure;
+            currentPage = 0;
             UpdateButtons();
             UpdateCheckBoxes();
             currentType = ModType.Adventure;
@@ -292,6 +309,7 @@ public class UIPanelLoadLevelModerator : MonoBehaviour
     public void PopulateList_Complete(string data, bool success)
     {
         int i = 0;
+        currentQuantity = 0;
         // Replies of 30 characters or fewer are treated as having no list. A reply of exactly 30
         // characters matches neither test and falls to the error message.
         if (success && data.Length > 30)
@@ -300,8 +318,8 @@ public class UIPanelLoadLevelModerator : MonoBehaviour
                 .Deserialize(typeof(IList<AdventureModStub>));
             if (deserializedList.Count > 0)
             {
-                // currentQuantity is only updated for a non-empty list, so an empty or failed
-                // reply keeps the previous count for paging.
+                // currentQuantity was reset to 0 above, so an empty or failed reply disables
+                // paging forward.
                 currentQuantity = deserializedList.Count;
 
                 for (int j = 0; j < deserializedList.Count; j++)
