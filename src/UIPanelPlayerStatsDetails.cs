@@ -236,7 +236,7 @@ public class UIPanelPlayerStatsDetails : MonoBehaviour
                     }
                     if (!attachedCharacter.defending)
                     {
-                        if (cachedDefending || shieldHeading.text == "DEPLETED")
+                        if (cachedDefending || shieldHeading.text != "PASSIVE")
                         {
                             cachedDefending = false;
                             shieldHeading.text = "PASSIVE";
@@ -307,10 +307,9 @@ public class UIPanelPlayerStatsDetails : MonoBehaviour
                 // The inactive weapon slot is dimmed to 33% alpha.
                 currentWeaponPanel.alpha = (attachedCharacter.rpgCharacter.primaryWeapon == true) ? 1 : 0.33f;
 
-                // Because of the cache check, the offset only shifts in refreshes where the item
-                // changed, so later panels are moved only then.
-                newY = -64 - 48;
             }
+            // The offset shifts on every refresh, so later panels are placed correctly.
+            newY = -64 - 48;
         }
 				
 		if (attachedCharacter.currentRightWeaponAlt != null)
@@ -329,8 +328,8 @@ public class UIPanelPlayerStatsDetails : MonoBehaviour
 
 				currentWeaponAltPanel.alpha = (attachedCharacter.rpgCharacter.primaryWeapon == false) ? 1 : 0.33f;
 
-                newY -= 48; 
 			}
+			newY -= 48;
 		}
 		else if(currentWeaponAltPanel.cachedGameObject.activeSelf)
 		{
@@ -366,9 +365,9 @@ public class UIPanelPlayerStatsDetails : MonoBehaviour
                     }
                 }
 
-                if (currentShieldPanel.cachedGameObject.activeSelf)
-                    newY -= 85; 
 			}
+			if (currentShieldPanel.cachedGameObject.activeSelf)
+				newY -= 85;
 		}
 		else if(currentShieldPanel.cachedGameObject.activeSelf)
 		{
