@@ -36,11 +36,19 @@ public class UIRootBetter : UIRoot
 		SetResolution();
 	}
 
+	protected override void OnEnable()
+	{
+		base.OnEnable();
+		if (instances.Contains(this))
+			instances.Remove(this);
+		instances.Add(this);
+	}
+
 	protected override void OnDisable()
 	{
 		base.OnDisable();
-		// The root deregisters on disable but registers only in Awake, so a root that is
-		// re-enabled does not rejoin the list.
+		// The root deregisters on disable and registers again in OnEnable, so a root that is
+		// re-enabled rejoins the list.
 		if (instances.Contains(this))
 			instances.Remove(this);
 	}

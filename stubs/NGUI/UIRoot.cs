@@ -7,5 +7,7 @@ public class UIRoot : MonoBehaviour
 
 	protected virtual void Awake() { }
 
+	protected virtual void OnEnable() { }
+
 	protected virtual void OnDisable() { }
 }
