@@ -89,11 +89,11 @@ public class UISettingsDisplay : MonoBehaviour
 
 		sfxVolume.value = UserManager.master.s.volumeSound;
 		musicVolume.value = UserManager.master.s.volumeMusic;
-		// Sliders hold speed minus 0.5, the inverse of the 0.5 offset added in the change
+		// Sliders hold the inverse of the mapping applied in the change
 		// handlers; only index 0 is read here.
 		moveSensitivity.value = UserManager.master.s.cameraMoveSpeed[0] - 0.5f;
 		rotateSensitivity.value = UserManager.master.s.cameraRotSpeed[0] - 0.5f;
-		zoomSensitivity.value = UserManager.master.s.cameraZoomSpeed[0] - 0.5f;
+		zoomSensitivity.value = (UserManager.master.s.cameraZoomSpeed[0] - 0.5f) / 3f;
 
 		if (gammaRange != null)
 			gammaRange.value = UserManager.master.s.gamma;
