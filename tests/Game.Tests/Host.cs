@@ -32,14 +32,16 @@ public static class Host
 	}
 
 	// A job's host-event file under start/jobs, run from the start as the README runs it (one event a line, to its
-	// quit or its end), over a new data folder or the one an earlier job left; gives the data folder.
-	public static string Run(string job, string data = null)
+	// quit or its end), over a new data folder or the one an earlier job left; after each line, the check given sees it;
+	// gives the data folder.
+	public static string Run(string job, string data = null, Action<string> after = null)
 	{
 		if (data == null) Boot(); else { NewWorld(); Program.Boot(data); }
 		foreach (string line in File.ReadAllLines(Find(job)))
 		{
 			if (Engine.quitRequested) break;
 			Program.Handle(line);
+			after?.Invoke(line);
 		}
 		return Engine.dataFolder;
 	}

@@ -17,11 +17,13 @@ public class InventoryTests
 	}
 
 	// Job 12 from the start (start/jobs/12-loadout.txt over a copy of start/jobs/hero-data): the characters file holds
-	// Shield Push in slot 2, and in play only the 2 key fired it (3, a slot above level 5, fired nothing).
+	// Shield Push in slot 2 (its icon shown once put there), and in play only the 2 key fired it (3, a slot above level 5, fired nothing).
 	[Fact]
 	public void Loadout_puts_an_ability_in_a_slot_saved_and_its_key_fires_it_in_play()
 	{
-		Host.Run("12-loadout.txt", Host.Data("hero-data"));
+		bool iconShown = false;
+		Host.Run("12-loadout.txt", Host.Data("hero-data"), line => { if (line == "send UILoadout_Attacks0 OnClick") iconShown = UILoadout.inst._slots[1]._icon.cachedGameObject.activeSelf; });
+		Assert.True(iconShown);
 		User saved = Host.Saved();
 		Assert.Equal(new[] { AbilityType.None, AbilityType.ShieldPush }, saved.characters[0].currentLoadout.GetRange(0, 2));
 		Assert.Equal(1, GM.theCharacter.tempPlayerStats.specialAttacks);
