@@ -45,6 +45,17 @@ public class HubJobsTests
 		Assert.Empty(Host.Saved().characters);
 	}
 
+	// Back (a pad's B) at the first class select: there is no list to go back to, so the new hero is still made.
+	[Fact]
+	public void Back_at_the_first_class_select_keeps_the_screen_and_the_hero_is_made()
+	{
+		Host.Boot();
+		foreach (string line in new[] { "frames 600", "key Space", "frames 120", "send CharacterClassSelect OnB", "frames 30", "send CharacterClassSelect Select_Fighter", "send CharacterClassSelect Select_Female", "type nameInput brave bo", "send CharacterClassSelect Begin", "frames 300" })
+			Program.Handle(line);
+		Assert.Equal("BRAVE BO", GM.theCharacter.name);
+		Assert.Equal(Classes.Fighter, GM.theCharacter.charClass);
+	}
+
 	[Fact]
 	public void Dressing_a_character_at_the_wardrobe_saves_her_looks_and_name_on_close()
 	{
