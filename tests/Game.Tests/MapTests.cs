@@ -19,7 +19,8 @@ public class MapTests
 	[Fact]
 	public void World_map_refuses_deleting_her_own_then_favours_swaps_deletes_filters_and_starts_a_stocked_adventure()
 	{
-		string log = Host.Printed(() => Host.Run("07-map.txt", Host.Data("MapData")));
+		string data = null;
+		string log = Host.Printed(() => data = Host.Run("07-map.txt", Host.Data("MapData")));
 		Assert.Contains("screen message: SORRY, YOU CANNOT DELETE YOUR OWN ADVENTURES!", log);
 		Assert.Contains("screen totalLabel: XP MULTIPLIER: 115%", log);
 		List<MapEntry> map = Saved();
@@ -34,6 +35,8 @@ public class MapTests
 		Assert.Equal(new[] { "oldmill" }, UserManager.master.s.favouriteAdventures);
 		Assert.Equal(3, UserManager.master.s.advSearchOrder);
 		Assert.Equal(1, UserManager.master.s.difficultySettings.diff_startingLives);
+		// The map images the tiles ask for cannot be downloaded (no server): the failed reply's body is not saved as an image.
+		Assert.Empty(System.IO.Directory.GetFiles(data, "m_*.png"));
 	}
 
 	[Fact]
