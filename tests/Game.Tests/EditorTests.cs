@@ -201,6 +201,23 @@ public class EditorTests
 		Assert.Equal((int)RPG.Key.Checkpoint, AnalyticsManager.inst.playthrough.bits[0].k);
 	}
 
+	// Job 33 over a data folder whose analytics file holds two adventures' playthroughs (a list for each, as the game
+	// saves them): both load back at the start and stay beside the new test play's on the next save.
+	[Fact]
+	public void Playthroughs_of_two_adventures_load_back_and_are_kept_on_the_next_save()
+	{
+		string data = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "GameTests", System.Guid.NewGuid().ToString("N"))).FullName;
+		File.WriteAllBytes(Path.Combine(data, "76561197960265729_Analytics.bytes"), ZipHelper.CompressString(
+			"[[{\"date\":\"12/14/2026 11:32:13\",\"datenum\":1,\"pid\":0,\"aid\":\"first-cave\",\"bits\":[{\"p\":0,\"t\":354,\"k\":9,\"tid\":8}]}]," +
+			"[{\"date\":\"12/14/2026 11:40:02\",\"datenum\":2,\"pid\":0,\"aid\":\"second-cave\",\"bits\":[{\"p\":0,\"t\":120,\"k\":9,\"tid\":3}]}]]"));
+		string seen = Host.Printed(() => Host.Run("33-analytics.txt", data));
+		Assert.Contains("ANALYTICS Loaded 2 Playthroughs", seen);
+		string saved = ZipHelper.UncompressString(File.ReadAllBytes(Path.Combine(data, "76561197960265729_Analytics.bytes")));
+		Assert.Contains("\"aid\":\"first-cave\"", saved);
+		Assert.Contains("\"aid\":\"second-cave\"", saved);
+		Assert.Contains("\"aid\":\"" + AdventureManager.inst.currentAdventure.id + "\"", saved);
+	}
+
 	// Job 36: a generated dungeon stands in the editor's level; saved (first without a name, refused) and test-played
 	// from its spawn.
 	[Fact]
