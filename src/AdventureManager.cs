@@ -688,10 +688,10 @@ public partial class AdventureManager : MonoBehaviour {
                 // Wind strength grows with the effect amount, clamped to 0..1. For example, 0.5
                 // gives 0.6, so wind is (0.3, 0.18). With envEffect 3 the same amount gives
                 // (-0.45, 0), a purely horizontal wind the other way.
-                float woo = Mathf.Clamp(effectAmount + 0.1f, 0f, 1f);
-                Vector2 wind = new Vector2(0.5f * woo, 0.3f * woo);
+                float windStrength = Mathf.Clamp(effectAmount + 0.1f, 0f, 1f);
+                Vector2 wind = new Vector2(0.5f * windStrength, 0.3f * windStrength);
                 if (inst.currentAdventure.envEffect == 3) {
-                    wind = new Vector2(-0.75f * woo, 0);
+                    wind = new Vector2(-0.75f * windStrength, 0);
                 }
                 float windSpeed = 0.2f;
                 for (int i = 0; i < WindController.staticList.Count; i++) {
@@ -712,10 +712,10 @@ public partial class AdventureManager : MonoBehaviour {
             CameraManager.inst.SetEvnEffects(true, 0);
 
             if (WindController.staticList != null && WindController.staticList.Count > 0) {
-                float woo = Mathf.Clamp(effectAmount + 0.1f, 0f, 1f);
-                Vector2 wind = new Vector2(0.5f * woo, 0.3f * woo);
+                float windStrength = Mathf.Clamp(effectAmount + 0.1f, 0f, 1f);
+                Vector2 wind = new Vector2(0.5f * windStrength, 0.3f * windStrength);
                 if (inst.currentAdventure.envEffect == 3) {
-                    wind = new Vector2(-0.75f * woo, 0);
+                    wind = new Vector2(-0.75f * windStrength, 0);
                 }
                 float windSpeed = 0.2f;
                 for (int i = 0; i < WindController.staticList.Count; i++) {
@@ -1352,9 +1352,9 @@ public partial class AdventureManager : MonoBehaviour {
         try {
             foreach (LogicGate g in LogicGate.activeGates) {
                 if (g != null && g.linkedProp != null && g.linkedProp.tile != null) {
-                    LogicGateData gg = new LogicGateData(g);
-                    if (gg != null) {
-                        gates.Add(gg);
+                    LogicGateData gateData = new LogicGateData(g);
+                    if (gateData != null) {
+                        gates.Add(gateData);
                     }
                 }
             }
@@ -1734,9 +1734,9 @@ public partial class AdventureManager : MonoBehaviour {
         try {
             foreach (LogicGate g in LogicGate.activeGates) {
                 if (g != null && g.linkedProp != null && g.linkedProp.tile != null) {
-                    LogicGateData gg = new LogicGateData(g);
-                    if (gg != null) {
-                        gates.Add(gg);
+                    LogicGateData gateData = new LogicGateData(g);
+                    if (gateData != null) {
+                        gates.Add(gateData);
                     }
                 }
             }
@@ -1906,9 +1906,9 @@ public partial class AdventureManager : MonoBehaviour {
             uTools.Log("SERIALISING LOGIC GATES");
             foreach (LogicGate g in LogicGate.activeGates) {
                 if (g != null && g.linkedProp != null && g.linkedProp.tile != null) {
-                    LogicGateData gg = new LogicGateData(g);
-                    if (gg != null) {
-                        gates.Add(gg);
+                    LogicGateData gateData = new LogicGateData(g);
+                    if (gateData != null) {
+                        gates.Add(gateData);
                     }
                 }
             }

@@ -574,11 +574,11 @@ public partial class CharController : MonoBehaviour
 	/// </summary>
 	public float GetDamageAmount()
 	{
-		float d3me = currentRightWeapon.GetAttackDamage(this);
+		float weaponDamage = currentRightWeapon.GetAttackDamage(this);
 		float addDmg = rpgCharacter.characterAdditionalDamage;
 		float weaponStr = 0;
 
-		float f = d3me + addDmg + weaponStr;
+		float f = weaponDamage + addDmg + weaponStr;
 		if(beserking)
 		{
 			// Berserkers do 3x damage on attack

@@ -107,14 +107,14 @@ public partial class CharController : MonoBehaviour {
 
 					Tile maybe = null;
 					float _dist = Vector3.Distance (_transform.position, fromTile._centerTop);
-					// _w1 probes ahead by the distance still left to 2.3 from the tile center.
+					// shortWallCast probes ahead by the distance still left to 2.3 from the tile center.
 					// Standing 0.5 off center, it probes 1.8 ahead.
-					Vector3 _w1 = _transform.position + _transform.forward * (2.3f - _dist);	//the shorter wallcast
-					Vector3 _w2 = _transform.position + _transform.forward * (2.3f); 			//the longer wallcast
+					Vector3 shortWallCast = _transform.position + _transform.forward * (2.3f - _dist);	//the shorter wallcast
+					Vector3 longWallCast = _transform.position + _transform.forward * (2.3f); 			//the longer wallcast
 
-					Debug.DrawRay (_w1 + Vector3.up * 0.7f, -Vector3.up * 2, Color.blue, TURTLE_DAMAGE_MODIFIER, false);
-					Debug.DrawRay (_w2 + Vector3.up * 0.5f, -Vector3.up * 2, Color.green, TURTLE_DAMAGE_MODIFIER, false);
-					RaycastHit[] hits = Physics.SphereCastAll (_w1 + Vector3.up * 0.7f, 0.2f, -Vector3.up, 2, jumpRaycastLayerMask);
+					Debug.DrawRay (shortWallCast + Vector3.up * 0.7f, -Vector3.up * 2, Color.blue, TURTLE_DAMAGE_MODIFIER, false);
+					Debug.DrawRay (longWallCast + Vector3.up * 0.5f, -Vector3.up * 2, Color.green, TURTLE_DAMAGE_MODIFIER, false);
+					RaycastHit[] hits = Physics.SphereCastAll (shortWallCast + Vector3.up * 0.7f, 0.2f, -Vector3.up, 2, jumpRaycastLayerMask);
 					if (hits.Length > 0) {
 						float _cur = 999;
 						Tile t = null;
@@ -144,7 +144,7 @@ public partial class CharController : MonoBehaviour {
 					if (maybe != null) {
 						targetNull.LookAt (maybe._centerTop);
 					} else {
-						targetNull.LookAt (_w1);
+						targetNull.LookAt (shortWallCast);
 					}
 
 					hits = Physics.SphereCastAll (targetNull.position + targetNull.forward * 1.2f + Vector3.up * XP_BOOST_MULTIPLIER, TURTLE_DAMAGE_MODIFIER, -Vector3.up, 2, jumpRaycastLayerMask);

@@ -67,10 +67,10 @@ public class EC_SelfDestruct : EnemyController {
 		}
 		else {
 			if ( explodePrefab != null) {
-				GameObject bik = Instantiate(explodePrefab, _transform.position, _transform.rotation) as GameObject;
+				GameObject explosion = Instantiate(explodePrefab, _transform.position, _transform.rotation) as GameObject;
 				// Add this object to the play only objects list so the PlayerSetup doesn't try to re-setup the FX!!
 				if (LevelManager.inst != null)
-					LevelManager.inst.AddPlayOnlyGameObject(bik);
+					LevelManager.inst.AddPlayOnlyGameObject(explosion);
 
 				if ( explodeClip != null)
 					SoundManager.inst.PlayProximityClipAtPos (explodeClip, _transform.position, 1f, 1f);
