@@ -321,7 +321,8 @@ namespace UnityEngine
 			foreach (GameObject g in list) g.SetActive(true);
 		}
 
-		// What Unity's scene loader gives a null serialized field (see PLAN.md, "Scene loading by the host").
+		// What Unity's scene loader gives a null serialized field: arrays and lists empty, [Serializable] classes new, engine
+		// and NGUI references a blank placeholder, a game script the scene holds that instance; otherwise null.
 		public static void FillSerializedFields(Component c) { Fill(c, c.go, 0); }
 
 		static void Fill(object o, GameObject owner, int depth)
