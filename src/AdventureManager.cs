@@ -2401,8 +2401,7 @@ public partial class AdventureManager : MonoBehaviour {
         TextAsset ta;
         ta = (TextAsset)Resources.Load(levelname, typeof(TextAsset));
         if (ta != null && ta.text.Contains("tiledata")) {
-            AdventureData aa = (AdventureData)new JsonReader(ta.text, readerSettings).Deserialize(typeof(AdventureData));
-            return aa;
+            return (AdventureData)new JsonReader(ta.text, readerSettings).Deserialize(typeof(AdventureData));
         }
 
         return null;
@@ -2414,8 +2413,7 @@ public partial class AdventureManager : MonoBehaviour {
         if (ta != null) {
             string text = ZipHelper.UncompressString(ta.bytes);
             if (text.Contains("tiledata")) {
-                AdventureData aa = (AdventureData)new JsonReader(text, readerSettings).Deserialize(typeof(AdventureData));
-                return aa;
+                return (AdventureData)new JsonReader(text, readerSettings).Deserialize(typeof(AdventureData));
             }
         }
 
@@ -2469,8 +2467,7 @@ public partial class AdventureManager : MonoBehaviour {
         return x.name.CompareTo(y.name);
     }
     public int SortNameInternal(Adventure x, Adventure y) {
-        int v = x.demo.CompareTo(y.demo);
-        return v;
+        return x.demo.CompareTo(y.demo);
     }
 
     /// <summary>

@@ -936,7 +936,7 @@ public class DragonController : MonoBehaviour
 		float y = vector.y;
 		vector.y = 0f;
 		float num = vector.magnitude;
-		float f = angle * 0.017453292f;
+		float f = angle * Mathf.Deg2Rad;
 		// Angle is in degrees and is converted to radians above. The aim vector's height is set to
 		// the horizontal range times tan(angle), plus an offset, so the returned velocity carries
 		// the launch angle.

@@ -331,8 +331,7 @@ public class EnemyController : MonoBehaviour
 	{
 		get
 		{
-			float amount = damageAmounts[Mathf.Clamp(LevelManager.inst._characters.Count - 1, 0, damageAmounts.Length)];
-			return amount;
+			return damageAmounts[Mathf.Clamp(LevelManager.inst._characters.Count - 1, 0, damageAmounts.Length)];
 		}
 	}
 
@@ -375,8 +374,7 @@ public class EnemyController : MonoBehaviour
 	{
 		get
 		{
-			int max = maxSpawnedEnemiesDistribution[Mathf.Clamp(LevelManager.inst._characters.Count - 1, 0, maxSpawnedEnemiesDistribution.Length)];
-			return max;
+			return maxSpawnedEnemiesDistribution[Mathf.Clamp(LevelManager.inst._characters.Count - 1, 0, maxSpawnedEnemiesDistribution.Length)];
 		}
 	}
 

@@ -1738,15 +1738,15 @@ public class Item {
 		switch (r)
 		{
 			case Rarity.Junk:
-				return (int)-1;
+				return -1;
 			case Rarity.Common:
-				return (int)0;
+				return 0;
 			case Rarity.Rare:
-				return (int)1;
+				return 1;
 			case Rarity.Extraordinary:
-				return (int)2;
+				return 2;
 			case Rarity.Legendary:
-				return (int)3;
+				return 3;
 		}
 		return 0;
 	}

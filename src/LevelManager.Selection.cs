@@ -613,8 +613,7 @@ public partial class LevelManager : MonoBehaviour
 	{
 		if (GM.theCharacter.inputMode == InputMode.Controller)
 		{
-			bool inputDown = IC.inst.GetInputDown(GamePadInput.RB);
-			return inputDown;
+			return IC.inst.GetInputDown(GamePadInput.RB);
 		}
 		if (GM.theCharacter.inputMode == InputMode.Mouse)
 		{

@@ -1091,7 +1091,7 @@ public class MenuManager : MonoBehaviour
 			UpdateMapStats();
 		}
 		// The map camera only receives events from objects on the MapOnly layer.
-		mapCamera.eventReceiverMask = (int)1 << LayerMask.NameToLayer("MapOnly");
+		mapCamera.eventReceiverMask = 1 << LayerMask.NameToLayer("MapOnly");
 		Go.to(MapManager.inst.mapLight, 0.5f, new GoTweenConfig().floatProp("intensity", (state ? 1.5f : 0.0f), false));
 		// OnCompleteMapZoom deactivates the map once the close tween ends. Deactivating it earlier
 		// would hide the slide-out.

@@ -379,7 +379,7 @@ public class UIEditorStats : UnityEngine.MonoBehaviour
 
     public void UpdatePoints()
     {
-        this.pointsLabel.text = string.Format("{0}/{1}", (object)LevelManager.inst.currentLevelPoints, (object)10000);
+        this.pointsLabel.text = string.Format("{0}/{1}", LevelManager.inst.currentLevelPoints, LevelManager.MAXLEVELPOINTS);
     }
 
     public void Toggle(bool state)

@@ -12,7 +12,7 @@ namespace PigeonCoopToolkit.Effects.Trails
         {
             base.Update(deltaTime);
             // Drifts RandomVec per second; with (0,2,0) and deltaTime 0.5 it moves up 1.
-            Position += RandomVec * (float)deltaTime;
+            Position += RandomVec * deltaTime;
 
         }
 
