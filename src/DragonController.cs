@@ -712,24 +712,24 @@ public class DragonController : MonoBehaviour
 		}
 		if (this.targetController != null)
 		{
-			float num = Vector3.Distance(position, this.targetController._transform.position);
+			float distance = Vector3.Distance(position, this.targetController._transform.position);
 			// Damage and knockback fall off linearly. At 0 distance the factor is 1, and at half
 			// of footSlamSplashRange it is 0.5, which gives 15% of the target's start health.
-			float num2 = 1f - num / this.footSlamSplashRange;
-			if (num < this.footSlamSplashRange)
+			float falloff = 1f - distance / this.footSlamSplashRange;
+			if (distance < this.footSlamSplashRange)
 			{
-				this.targetController.DamageCharacter((float)this.targetController.startHealth * 0.3f * num2, null, 0, true, true, true);
+				this.targetController.DamageCharacter((float)this.targetController.startHealth * 0.3f * falloff, null, 0, true, true, true);
 				// DamageCharacter may kill the player and trigger OnPlayerKilled, which clears
 				// targetController, so it is checked again before knockback.
 				if (this.targetController != null)
 				{
-					this.targetController.KnockbackCharacter(this.targetController._transform.position - this._transform.position, 2f * num2);
+					this.targetController.KnockbackCharacter(this.targetController._transform.position - this._transform.position, 2f * falloff);
 				}
 			}
 			CameraManager.inst.ShakeCamera(0, 0f, 0.4f, 0.3f);
 			if (GM.theCharacter.inputMode == InputMode.Controller && UserManager.master.s.useVibration)
 			{
-				IC.inst.VibrateController(GM.theCharacter.controllerID, 0.3f * num2, 0.3f, GM.theCharacter._user);
+				IC.inst.VibrateController(GM.theCharacter.controllerID, 0.3f * falloff, 0.3f, GM.theCharacter._user);
 			}
 			SoundManager.inst.PlayDragonSFXat(DragonSFX.Stomp, position);
 		}
@@ -1155,42 +1155,42 @@ public class DragonController : MonoBehaviour
 				Vector3 rhs = this.flattenedTargetPos - this._transform.position;
 				// The dot product is against an unnormalised offset, so "in front" here requires
 				// more than 1 unit of forward projection.
-				bool flag = Vector3.Dot(vector, rhs) > 1f;
+				bool targetInFront = Vector3.Dot(vector, rhs) > 1f;
 				if (this.hasTailSwept)
 				{
-					flag = true;
+					targetInFront = true;
 					this.hasTailSwept = false;
 				}
 				Vector3 vector2 = this._transform.TransformDirection(Vector3.right);
 				rhs = this.target.position - this._transform.position;
-				float num = Vector3.Dot(vector2, rhs);
+				float rightDot = Vector3.Dot(vector2, rhs);
 				// The turn side flips when the target is behind, because the later pointer flip
 				// turns the dragon's back toward the player.
-				bool flag2 = (!flag) ? (num > 0f) : (num < 0f);
-				bool flag3 = num < 0f;
-				float num2 = (float)((!flag) ? 25 : 45);
-				bool flag4 = UnityEngine.Random.Range(0, 10) > 5;
-				flag4 = true;
+				bool turnLeft = (!targetInFront) ? (rightDot > 0f) : (rightDot < 0f);
+				bool targetOnLeft = rightDot < 0f;
+				float overshootAngle = (float)((!targetInFront) ? 25 : 45);
+				bool sideAttack = UnityEngine.Random.Range(0, 10) > 5;
+				sideAttack = true;
 				// Wing or stomp side attacks alternate with turning. After one is used, the next
 				// decision turns instead.
 				if (this.usedWingSlam)
 				{
-					flag4 = false;
+					sideAttack = false;
 					this.usedWingSlam = false;
 				}
 				// Past 120 degrees the target is too far behind for a side attack, so the dragon
 				// turns.
 				if (this.angleToTarget > 120f)
 				{
-					flag4 = false;
+					sideAttack = false;
 				}
-				if (flag4)
+				if (sideAttack)
 				{
 					this.usedWingSlam = true;
-					bool flag5 = this.angleToTarget < 65f;
-					if (flag3)
+					bool withinSideAngle = this.angleToTarget < 65f;
+					if (targetOnLeft)
 					{
-						if (flag5)
+						if (withinSideAngle)
 						{
 							this._animator.CrossFade((UnityEngine.Random.Range(0, 10) <= 5) ? this.StompLeft : this.WingPushFront_L, 0.2f);
 						}
@@ -1199,7 +1199,7 @@ public class DragonController : MonoBehaviour
 							this._animator.CrossFade(this.WingPush_L, 0.2f);
 						}
 					}
-					else if (flag5)
+					else if (withinSideAngle)
 					{
 						this._animator.CrossFade((UnityEngine.Random.Range(0, 10) <= 5) ? this.StompRight : this.WingPushFront_R, 0.2f);
 					}
@@ -1210,13 +1210,13 @@ public class DragonController : MonoBehaviour
 				}
 				else
 				{
-					if (flag2)
+					if (turnLeft)
 					{
 						if (this.targetController.moving)
 						{
 							// When the target is moving, the turn is overshot by 25 degrees, or 45
 							// when the target is in front, to anticipate its path.
-							this.pointer.Rotate(Vector3.up, -num2);
+							this.pointer.Rotate(Vector3.up, -overshootAngle);
 						}
 						this._animator.CrossFade(this.Turn90_Left, 0.2f);
 					}
@@ -1224,11 +1224,11 @@ public class DragonController : MonoBehaviour
 					{
 						if (this.targetController.moving)
 						{
-							this.pointer.Rotate(Vector3.up, num2);
+							this.pointer.Rotate(Vector3.up, overshootAngle);
 						}
 						this._animator.CrossFade(this.Turn90_Right, 0.2f);
 					}
-					if (!flag)
+					if (!targetInFront)
 					{
 						// When the target is behind, the pointer is reversed so that the dragon
 						// turns its back to the player for tail and back attacks.
@@ -1239,11 +1239,11 @@ public class DragonController : MonoBehaviour
 					this.targetRotation.z = 0f;
 					this.pointer.eulerAngles = this.targetRotation;
 					this.targetRotationQ = this.pointer.rotation;
-					if (!flag)
+					if (!targetInFront)
 					{
 						if (UnityEngine.Random.Range(0, 100) > 50)
 						{
-							if (flag3)
+							if (targetOnLeft)
 							{
 								this._animator.CrossFade((UnityEngine.Random.Range(0, 100) > 50) ? this.BackStompLeft : this.BackStompTriple, 0.2f);
 							}
@@ -1290,21 +1290,21 @@ public class DragonController : MonoBehaviour
 				DragonAttackType dragonAttackType = DragonAttackType.ShortAimedBreath;
 				// The search starts one past a random index and wraps around. If all four attacks
 				// appear twice in the history, the fallback is ShortAimedBreath.
-				int num4 = UnityEngine.Random.Range(0, this.closeRangeFrontalAttacks.Count);
-				int num3 = 0;
-				while (num3 < this.closeRangeFrontalAttacks.Count)
+				int attackIndex = UnityEngine.Random.Range(0, this.closeRangeFrontalAttacks.Count);
+				int tried = 0;
+				while (tried < this.closeRangeFrontalAttacks.Count)
 				{
-					num4++;
-					if (num4 >= this.closeRangeFrontalAttacks.Count)
+					attackIndex++;
+					if (attackIndex >= this.closeRangeFrontalAttacks.Count)
 					{
-						num4 = 0;
+						attackIndex = 0;
 					}
-					if (this.InstancesOfAttackInHistory(this.closeRangeFrontalAttacks[num4]) < 2)
+					if (this.InstancesOfAttackInHistory(this.closeRangeFrontalAttacks[attackIndex]) < 2)
 					{
-						dragonAttackType = this.closeRangeFrontalAttacks[num4];
+						dragonAttackType = this.closeRangeFrontalAttacks[attackIndex];
 						break;
 					}
-					num3++;
+					tried++;
 				}
 				if (dragonAttackType == DragonAttackType.WingGust)
 				{
