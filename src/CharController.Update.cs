@@ -878,8 +878,8 @@ public partial class CharController : MonoBehaviour
 				// Apply any potential move speed reductions, depending on terrain.
 				if (currentTile != null && currentTile._Type == TileType.Mud)
 				{
-					// An Immunity ring halves the mud slowdown, so speed drops to 0.66 instead of
-					// 0.33 of its value.
+					// An Immunity ring's drawback is "SLOWER IN MUD", so speed drops to 0.33 instead of
+					// 0.66 of its value.
 					moveMultiplier *= (HasActiveRing(RingPerk.Immunity) ? 0.33f : 0.66f);
 				}
 
