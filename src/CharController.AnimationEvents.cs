@@ -427,8 +427,8 @@ public partial class CharController : MonoBehaviour {
                 EnemyController eController = this.nearbyHostiles[i];
                 if ((UnityEngine.Object)eController != (UnityEngine.Object)null) {
                     float dist = Vector3.Distance(this._transform.position, eController._transform.position);
-                    Vector3 vector3 = (eController._transform.position - this._transform.position).normalized;
-                    float angle = Vector3.Angle(vector3, this._transform.forward);
+                    Vector3 toEnemy = (eController._transform.position - this._transform.position).normalized;
+                    float angle = Vector3.Angle(toEnemy, this._transform.forward);
                     // Takes the nearest hostile within 45 degrees of facing and within weapon
                     // range. The running angle check also makes each later pick lie at a smaller
                     // angle than the previous pick.
