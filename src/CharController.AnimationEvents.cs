@@ -639,9 +639,9 @@ public partial class CharController : MonoBehaviour {
                 if (!this.aiming && !this.defending && !this.GetPrimaryAttackButtonRaw())
                 {
                     if (this.inCombat)
-                        this._animator.CrossFade(this.anim_WalkCombat, TURTLE_DAMAGE_MODIFIER);
+                        this._animator.CrossFade(this.anim_WalkCombat, 0.1f);
                     else
-                        this._animator.CrossFade(this.anim_WalkBase, TURTLE_DAMAGE_MODIFIER);
+                        this._animator.CrossFade(this.anim_WalkBase, 0.1f);
                 }
             }
         }
@@ -687,23 +687,23 @@ public partial class CharController : MonoBehaviour {
             switch (this.currentRightWeapon.itemType) {
                 case ItemType.Spear:
                     // The spear alone passes a minimum angle. The other radial effects pass -1.
-                    this.DeployMeleeRadialDamage(this._pview.isMine, this.spearSecondaryEffect, this.minSpearSecondaryAngle, this._transform.position + this._transform.forward * 0.5f + this._transform.right * TURTLE_DAMAGE_MODIFIER, this._collider.bounds.center, 0f, XP_BOOST_MULTIPLIER);
+                    this.DeployMeleeRadialDamage(this._pview.isMine, this.spearSecondaryEffect, this.minSpearSecondaryAngle, this._transform.position + this._transform.forward * 0.5f + this._transform.right * 0.1f, this._collider.bounds.center, 0f, XP_BOOST_MULTIPLIER);
                     break;
                 case ItemType.FireStaff:
-                    this.DeployMeleeRadialDamage(this._pview.isMine, this.staffSecondaryEffect, -1f, this._transform.position + this._transform.forward * 0.5f + this._transform.right * TURTLE_DAMAGE_MODIFIER, this._collider.bounds.center, 0f, XP_BOOST_MULTIPLIER);
+                    this.DeployMeleeRadialDamage(this._pview.isMine, this.staffSecondaryEffect, -1f, this._transform.position + this._transform.forward * 0.5f + this._transform.right * 0.1f, this._collider.bounds.center, 0f, XP_BOOST_MULTIPLIER);
                     break;
                 case ItemType.FrostStaff:
-                    this.DeployMeleeRadialDamage(this._pview.isMine, this.frostStaffSecondaryEffect, -1f, this._transform.position + this._transform.forward * 0.5f + this._transform.right * TURTLE_DAMAGE_MODIFIER, this._collider.bounds.center, 0f, XP_BOOST_MULTIPLIER);
+                    this.DeployMeleeRadialDamage(this._pview.isMine, this.frostStaffSecondaryEffect, -1f, this._transform.position + this._transform.forward * 0.5f + this._transform.right * 0.1f, this._collider.bounds.center, 0f, XP_BOOST_MULTIPLIER);
                     break;
                 case ItemType.Crossbow:
                     if (this._pview.isMine)
                         this.StartCoroutine(this.AngleSpreadShot());
                     break;
                 case ItemType.Greatsword:
-                    this.DeployMeleeRadialDamage(this._pview.isMine, this.greatswordSecondaryEffect, -1f, this._transform.position + this._transform.forward * 0.5f + this._transform.right * TURTLE_DAMAGE_MODIFIER, this._collider.bounds.center, 0f, XP_BOOST_MULTIPLIER);
+                    this.DeployMeleeRadialDamage(this._pview.isMine, this.greatswordSecondaryEffect, -1f, this._transform.position + this._transform.forward * 0.5f + this._transform.right * 0.1f, this._collider.bounds.center, 0f, XP_BOOST_MULTIPLIER);
                     break;
                 case ItemType.Hammer:
-                    this.DeployMeleeRadialDamage(this._pview.isMine, this.hammerSecondaryEffect, -1f, this._transform.position + this._transform.forward * 0.5f + this._transform.right * TURTLE_DAMAGE_MODIFIER, this._collider.bounds.center, 0f, XP_BOOST_MULTIPLIER);
+                    this.DeployMeleeRadialDamage(this._pview.isMine, this.hammerSecondaryEffect, -1f, this._transform.position + this._transform.forward * 0.5f + this._transform.right * 0.1f, this._collider.bounds.center, 0f, XP_BOOST_MULTIPLIER);
                     break;
                 case ItemType.Daggers:
                     this.DeployMeleeRadialDamage(this._pview.isMine, this.daggerSecondaryEffect, -1f, this._transform.position, this._collider.bounds.center, 0f, XP_BOOST_MULTIPLIER);

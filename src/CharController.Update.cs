@@ -767,10 +767,10 @@ public partial class CharController : MonoBehaviour
 						{
 							_rigidbody.constraints = RigidbodyConstraints.FreezeRotation;
 						}
-						DelayCrossfade(anim_Idle, TURTLE_DAMAGE_MODIFIER);
+						DelayCrossfade(anim_Idle, 0.1f);
 						if (NM.inst.isOnlineGame && !NM.inst.inTransition && _pview.isMine)
 						{
-							_pview.RPC("Network_CrossfadeAnimation", PhotonTargets.Others, anim_Idle, TURTLE_DAMAGE_MODIFIER, 0, 0f);
+							_pview.RPC("Network_CrossfadeAnimation", PhotonTargets.Others, anim_Idle, 0.1f, 0, 0f);
 						}
 					}
 					BlockInputForTime(0.2f);
@@ -1265,7 +1265,7 @@ public partial class CharController : MonoBehaviour
 		if (moved)
 		{
 			// Lerp the current move speed value, to help manage multiple direction movement speed smoothing.
-			actualMoveSpeed = Mathf.Lerp(actualMoveSpeed, actualMaxMoveSpeed * (currentTile != null && currentTile._Type == TileType.Mud ? rpgCharacter.mudMoveMultiplier : 1f), Time.deltaTime * XP_BOOST_MULTIPLIER);
+			actualMoveSpeed = Mathf.Lerp(actualMoveSpeed, actualMaxMoveSpeed * (currentTile != null && currentTile._Type == TileType.Mud ? rpgCharacter.mudMoveMultiplier : 1f), Time.deltaTime * 1.5f);
 		} else
 		{
 			actualMoveSpeed = minMoveSpeed;
