@@ -198,9 +198,8 @@ public partial class CharController : MonoBehaviour
 				kp.Key.material.SetColor("_Color", Color.white);
 		}
 
-		// The white hold time reuses TURTLE_DAMAGE_MODIFIER, so changing that constant also
-		// changes flash length.
-		yield return new WaitForSeconds(TURTLE_DAMAGE_MODIFIER);
+		// The white is held for 0.1 seconds.
+		yield return new WaitForSeconds(0.1f);
 
 		// StopFlash may have cleared flashing during the wait; in that case colours are already
 		// restored and no fade-back runs.

@@ -228,7 +228,7 @@ public partial class CharController : MonoBehaviour {
 	
 		if( rpgCharacter.inputMode == InputMode.Controller )
 		{
-			IC.inst.VibrateController( rpgCharacter.controllerID, 0.5f, TURTLE_DAMAGE_MODIFIER, rpgCharacter._user );
+			IC.inst.VibrateController( rpgCharacter.controllerID, 0.5f, 0.1f, rpgCharacter._user );
 		}
 	}
 	
@@ -416,7 +416,7 @@ public partial class CharController : MonoBehaviour {
 	
 			if(rpgCharacter.inputMode == InputMode.Controller )
 			{
-				IC.inst.VibrateController( rpgCharacter.controllerID, 0.5f, TURTLE_DAMAGE_MODIFIER, rpgCharacter._user );
+				IC.inst.VibrateController( rpgCharacter.controllerID, 0.5f, 0.1f, rpgCharacter._user );
 			}
 			
 			FlashUnit();
@@ -479,7 +479,7 @@ public partial class CharController : MonoBehaviour {
 			
 		if(rpgCharacter.inputMode == InputMode.Controller )
 		{
-			IC.inst.VibrateController( rpgCharacter.controllerID, 0.5f, TURTLE_DAMAGE_MODIFIER, rpgCharacter._user );
+			IC.inst.VibrateController( rpgCharacter.controllerID, 0.5f, 0.1f, rpgCharacter._user );
 		}
 		
 		FlashUnit();
