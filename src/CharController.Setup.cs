@@ -602,9 +602,9 @@ public partial class CharController : MonoBehaviour
 
 	IEnumerator ShowPlayer()
 	{
-		// Rises by XP_BOOST_MULTIPLIER units over one second. The checkpoint is moved to the end
+		// Rises by 1.5 units over one second. The checkpoint is moved to the end
 		// point so respawns use the raised position.
-		Vector3 dest = _transform.position + (Vector3.up * XP_BOOST_MULTIPLIER);
+		Vector3 dest = _transform.position + (Vector3.up * 1.5f);
 
 		lastCheckpointPos = dest;
 
@@ -628,8 +628,8 @@ public partial class CharController : MonoBehaviour
 			yield return new WaitForSeconds(1f);
 			Vector3 newPos = _transform.position;
 			newPos.z -= 3f;
-			// The end point is 3 units back on z and TURTLE_DAMAGE_MODIFIER lower on y.
-			newPos.y -= TURTLE_DAMAGE_MODIFIER;   // Set so menu forward movement always has the same ending position
+			// The end point is 3 units back on z and 0.1 lower on y.
+			newPos.y -= 0.1f;   // Set so menu forward movement always has the same ending position
 
 			GM.inst.cachedPlayerSpawnPos = newPos; // Store whilst working on the main menu for use when exiting online services
 
@@ -823,8 +823,8 @@ public partial class CharController : MonoBehaviour
 
 	IEnumerator PauseBeforeWave()
 	{
-		// Waits XP_BOOST_MULTIPLIER seconds after the gesture before returning to idle.
-		yield return new WaitForSeconds(XP_BOOST_MULTIPLIER);
+		// Waits 1.5 seconds after the gesture before returning to idle.
+		yield return new WaitForSeconds(1.5f);
 		_animator.CrossFade(anim_Idle, .15f);
 		yield return new WaitForSeconds(.15f);
 		// The player gets control only after the gesture and the crossfade to idle.
