@@ -407,9 +407,9 @@ public partial class CharController : MonoBehaviour {
 
     public bool CheckClimb() {
         Vector3 fwd = _collider.bounds.center;
-        // When neither grounded nor climbing, the ray starts TURTLE_DAMAGE_MODIFIER above the
+        // When neither grounded nor climbing, the ray starts 0.1 above the
         // collider's bottom instead of 0.2.
-        fwd.y = _collider.bounds.min.y + ((isGrounded || climbing) ? 0.2f : TURTLE_DAMAGE_MODIFIER);
+        fwd.y = _collider.bounds.min.y + ((isGrounded || climbing) ? 0.2f : 0.1f);
         RaycastHit hit;
         if (Physics.Raycast(fwd, _transform.forward, out hit, climbRaycastLength, jumpRaycastLayerMask)) {
             Tile t = hit.collider.GetComponent<Tile>();

@@ -112,8 +112,8 @@ public partial class CharController : MonoBehaviour {
 					Vector3 shortWallCast = _transform.position + _transform.forward * (2.3f - _dist);	//the shorter wallcast
 					Vector3 longWallCast = _transform.position + _transform.forward * (2.3f); 			//the longer wallcast
 
-					Debug.DrawRay (shortWallCast + Vector3.up * 0.7f, -Vector3.up * 2, Color.blue, TURTLE_DAMAGE_MODIFIER, false);
-					Debug.DrawRay (longWallCast + Vector3.up * 0.5f, -Vector3.up * 2, Color.green, TURTLE_DAMAGE_MODIFIER, false);
+					Debug.DrawRay (shortWallCast + Vector3.up * 0.7f, -Vector3.up * 2, Color.blue, 0.1f, false);
+					Debug.DrawRay (longWallCast + Vector3.up * 0.5f, -Vector3.up * 2, Color.green, 0.1f, false);
 					RaycastHit[] hits = Physics.SphereCastAll (shortWallCast + Vector3.up * 0.7f, 0.2f, -Vector3.up, 2, jumpRaycastLayerMask);
 					if (hits.Length > 0) {
 						float _cur = 999;
@@ -147,9 +147,9 @@ public partial class CharController : MonoBehaviour {
 						targetNull.LookAt (shortWallCast);
 					}
 
-					hits = Physics.SphereCastAll (targetNull.position + targetNull.forward * 1.2f + Vector3.up * XP_BOOST_MULTIPLIER, TURTLE_DAMAGE_MODIFIER, -Vector3.up, 2, jumpRaycastLayerMask);
+					hits = Physics.SphereCastAll (targetNull.position + targetNull.forward * 1.2f + Vector3.up * 1.5f, 0.1f, -Vector3.up, 2, jumpRaycastLayerMask);
 
-					Debug.DrawLine (targetNull.position + targetNull.forward*1.2f + Vector3.up * 1, targetNull.position + targetNull.forward*1.2f + Vector3.up * -1, Color.red, TURTLE_DAMAGE_MODIFIER, false);
+					Debug.DrawLine (targetNull.position + targetNull.forward*1.2f + Vector3.up * 1, targetNull.position + targetNull.forward*1.2f + Vector3.up * -1, Color.red, 0.1f, false);
 
 					//do additional checks on every hit object to see what it is - if its a "wall" or a "cliff" then we hit something and cancel the jump
 					bool canJump = true;
@@ -198,7 +198,7 @@ public partial class CharController : MonoBehaviour {
 							//essentially this lets us push ourself while we are in the air - we get 2 different jump heights out of this logic, and then when we are being pushed the push is doubled
 							if (jumpTargetPos.y < this.jumpTargetPos.y) {
 								jumpBoost = diagonal ? 4.25f : 4.0f;
-								farJump = XP_BOOST_MULTIPLIER;
+								farJump = 1.5f;
 								guidedJump = false;
 								pushed = true;
 							}
@@ -250,9 +250,9 @@ public partial class CharController : MonoBehaviour {
 	private void FinishJump () {
 		float timeSinceStart = Time.time - jumpStartTime;
 
-		// Landing is ignored until TURTLE_DAMAGE_MODIFIER seconds after the jump starts, so
+		// Landing is ignored until 0.1 seconds after the jump starts, so
 		// contacts during take-off don't end the jump.
-		if (timeSinceStart < TURTLE_DAMAGE_MODIFIER) {
+		if (timeSinceStart < 0.1f) {
 			return;
 		}
 
@@ -282,7 +282,7 @@ public partial class CharController : MonoBehaviour {
 
 		_rigidbody.velocity = Vector3.zero;
 
-		actualMoveSpeed = minMoveSpeed * TURTLE_DAMAGE_MODIFIER;
+		actualMoveSpeed = minMoveSpeed * 0.1f;
 
 		SoundManager.inst.PlaySFXat (SFX.Land, _transform.position);
 	}
