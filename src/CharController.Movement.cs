@@ -24,15 +24,15 @@ public partial class CharController : MonoBehaviour {
 						if (!Mathf.Approximately(yRot, 0)) {
 							Vector3 cPivot = CameraManager.inst.cameraPitch[rpgCharacter.cameraID].localEulerAngles;
 							// Pitch is held between 0 and 35 degrees. Sprinting multiplies the
-							// turn rate by XP_BOOST_MULTIPLIER.
-							cPivot.x = Mathf.Clamp(cPivot.x + (yRot * CameraManager.inst.rotationMultiplier * Time.deltaTime * (sprinting ? XP_BOOST_MULTIPLIER : 1)), 0, 35);
+							// turn rate by 1.5.
+							cPivot.x = Mathf.Clamp(cPivot.x + (yRot * CameraManager.inst.rotationMultiplier * Time.deltaTime * (sprinting ? 1.5f : 1)), 0, 35);
 							CameraManager.inst.cameraPitch[rpgCharacter.cameraID].localEulerAngles = Vector3.Slerp(CameraManager.inst.cameraPitch[rpgCharacter.cameraID].localEulerAngles, cPivot, Time.deltaTime * 25);
 						}
 					}
 				}
 
 				if (!Mathf.Approximately(xRot, 0)) {
-					CameraManager.inst.cameraRotate[rpgCharacter.cameraID].Rotate(new Vector3(0, -xRot * Time.deltaTime * rpgCharacter._user.s.cameraRotSpeed[0] * CameraManager.inst.rotationMultiplier * (sprinting ? XP_BOOST_MULTIPLIER : 1), 0), Space.World);
+					CameraManager.inst.cameraRotate[rpgCharacter.cameraID].Rotate(new Vector3(0, -xRot * Time.deltaTime * rpgCharacter._user.s.cameraRotSpeed[0] * CameraManager.inst.rotationMultiplier * (sprinting ? 1.5f : 1), 0), Space.World);
 				}
 
 			} else if (rpgCharacter.inputMode == InputMode.Mouse) {
@@ -110,7 +110,7 @@ public partial class CharController : MonoBehaviour {
 					// Limiting to ±8 keeps a fast mouse flick from spinning the camera in a single
 					// frame.
 					xRot = Mathf.Clamp(xRot, -8, 8);
-					CameraManager.inst.cameraRotate[rpgCharacter.cameraID].Rotate(new Vector3(0, -xRot * Time.deltaTime  * CameraManager.inst.rotationMultiplier * (sprinting ? XP_BOOST_MULTIPLIER : 1), 0), Space.World);
+					CameraManager.inst.cameraRotate[rpgCharacter.cameraID].Rotate(new Vector3(0, -xRot * Time.deltaTime  * CameraManager.inst.rotationMultiplier * (sprinting ? 1.5f : 1), 0), Space.World);
 				}
 
 				if(!rpgCharacter._user.s.autoCameraPitch && DragonController.inst == null){
@@ -123,7 +123,7 @@ public partial class CharController : MonoBehaviour {
 
 						if (!Mathf.Approximately(yRot, 0)) {
 							Vector3 cPivot = CameraManager.inst.cameraPitch[rpgCharacter.cameraID].localEulerAngles;
-							cPivot.x = Mathf.Clamp(cPivot.x + (yRot * CameraManager.inst.rotationMultiplier * Time.deltaTime * (sprinting ? XP_BOOST_MULTIPLIER : 1)), 0, 35);
+							cPivot.x = Mathf.Clamp(cPivot.x + (yRot * CameraManager.inst.rotationMultiplier * Time.deltaTime * (sprinting ? 1.5f : 1)), 0, 35);
 							CameraManager.inst.cameraPitch[rpgCharacter.cameraID].localEulerAngles = Vector3.Slerp(CameraManager.inst.cameraPitch[rpgCharacter.cameraID].localEulerAngles, cPivot, Time.deltaTime * 15);
 						}
 					}
@@ -207,9 +207,9 @@ public partial class CharController : MonoBehaviour {
 				if (attacking) {
 					rotationSpeed = 0;
 				} else 	if (!isGrounded) {
-					// Turning is slowed by TURTLE_DAMAGE_MODIFIER while airborne, so steering mid
+					// Turning is slowed to 0.1 of its rate while airborne, so steering mid
 					// jump is limited.
-					rotationSpeed *= TURTLE_DAMAGE_MODIFIER;
+					rotationSpeed *= 0.1f;
 				}
 
 				headLook.localRotation = Quaternion.Lerp(headLook.localRotation, Quaternion.identity, Time.deltaTime * rotationSpeed * 2);
@@ -232,8 +232,8 @@ public partial class CharController : MonoBehaviour {
 				headLook.localRotation = Quaternion.Lerp(headLook.localRotation, Quaternion.identity, Time.deltaTime * playerRotSpeed);
 			}
 
-			// Both sticks use TURTLE_DAMAGE_MODIFIER as the dead zone for movement.
-			if (Mathf.Abs (horiz) > TURTLE_DAMAGE_MODIFIER || Mathf.Abs (vert) > TURTLE_DAMAGE_MODIFIER) {
+			// Both sticks use 0.1 as the dead zone for movement.
+			if (Mathf.Abs (horiz) > 0.1f || Mathf.Abs (vert) > 0.1f) {
 				if (moveMulti != 0) {
 					if (physicsMove) {
 						// The physics move doubles the step, so moveMulti does not give the same
@@ -284,7 +284,7 @@ public partial class CharController : MonoBehaviour {
 					rotationSpeed = 0;
 				} 
 				else if (!isGrounded) {
-					rotationSpeed *= TURTLE_DAMAGE_MODIFIER;
+					rotationSpeed *= 0.1f;
 				}
 				//mouse is held so lock rotation
 				if(GetPrimaryAttackButtonRaw()) {
