@@ -1475,8 +1475,8 @@ public class Character {
       }
     }
 
-    // This threshold reuses MAX_BACKPACK_SIZE, so it means level 30.
-    if(level >= Character.MAX_BACKPACK_SIZE) {
+    // Reaching level 30 earns PERSISTENT.
+    if(level >= 30) {
       if(!_user.Awarded("PERSISTENT")) {
         _user.Award("PERSISTENT");
       }
