@@ -110,7 +110,7 @@ public class UIEditorStats : UnityEngine.MonoBehaviour
         if (GM.inst.state != GameState.Editor || !string.IsNullOrEmpty(GM.inst.adventureToLoad) || (GM.isQuitting || AdventureManager.inst.isLoading) || (UnityEngine.Application.loadedLevelName == "_DragonLair" || NM.inst.isOnlineGame))
             return;
         float enemyMarkerCount = (float)EnemyMarker.numberEnemies;
-        float count = (float)EnemySpawner.spawners.Count;
+        float spawnerCount = (float)EnemySpawner.spawners.Count;
         this.enemySpawnerCost = EnemySpawner.GetCombinedDifficultyOfSpawners();
         this.enemyCost = 0.0f;
         this.trapCost = 0.0f;
@@ -118,54 +118,54 @@ public class UIEditorStats : UnityEngine.MonoBehaviour
         // enemySpawnerCost and would otherwise read the values from the previous call.
         this.SetTileCost_Base(out this.enemyCost, out this.trapCost);
         this.CheckLevelForExploit();
-        int num2 = PropManager.inst.CheckpointCount();
+        int checkpointCount = PropManager.inst.CheckpointCount();
         // Net adventure score before tile terms: checkpoints earn 15 each and potion chests 6
         // each, while enemy, doubled spawner and trap costs subtract. For example, 2 checkpoints,
         // 3 potion chests, enemy cost 40, spawner cost 10 and trap cost 6 give 30 + 18 - 40 - 20 -
         // 6 = -18.
-        float num4 = (float)((double)num2 * 15.0 + (double)this.chestCountPotions * 6.0) - this.enemyCost - this.enemySpawnerCost * 2f - this.trapCost;
+        float itemTotal = (float)((double)checkpointCount * 15.0 + (double)this.chestCountPotions * 6.0) - this.enemyCost - this.enemySpawnerCost * 2f - this.trapCost;
         this.DoTileCount(force);
-        int num5 = this.tileCount0cost + this.tileCount1cost + this.tileCount2cost + this.tileCount3cost;
-        this.difficultyNames.text = string.Format("[ffffff]{0} [aaaaaa]ENEMIES\n[ffffff]{1} [aaaaaa]ENEMY SPAWNERS\n[ffffff]{2} [aaaaaa]TRAPS\n[ffffff]{3} [aaaaaa]CHECKPOINTS\n[ffffff]{4} [aaaaaa]LOOT CHESTS\n[ffffff]{5} [aaaaaa]POTION CHESTS\n[ffc000]ITEM TOTAL\n[ffffff]{6} [aaaaaa]SOLITARY TILES\n[ffffff]{7} [aaaaaa]TWIN TILES\n[ffffff]{8} [aaaaaa]TRIPLE TILES\n[ffffff]{9} [aaaaaa]QUAD TILES\n[ffc000]FINAL TOTAL", (object)enemyMarkerCount, (object)count, (object)this.trapCount, (object)num2, (object)this.chestCountLoot, (object)this.chestCountPotions, (object)this.tileCount0, (object)this.tileCount1, (object)this.tileCount2, (object)this.tileCount3);
+        int tileCostTotal = this.tileCount0cost + this.tileCount1cost + this.tileCount2cost + this.tileCount3cost;
+        this.difficultyNames.text = string.Format("[ffffff]{0} [aaaaaa]ENEMIES\n[ffffff]{1} [aaaaaa]ENEMY SPAWNERS\n[ffffff]{2} [aaaaaa]TRAPS\n[ffffff]{3} [aaaaaa]CHECKPOINTS\n[ffffff]{4} [aaaaaa]LOOT CHESTS\n[ffffff]{5} [aaaaaa]POTION CHESTS\n[ffc000]ITEM TOTAL\n[ffffff]{6} [aaaaaa]SOLITARY TILES\n[ffffff]{7} [aaaaaa]TWIN TILES\n[ffffff]{8} [aaaaaa]TRIPLE TILES\n[ffffff]{9} [aaaaaa]QUAD TILES\n[ffc000]FINAL TOTAL", (object)enemyMarkerCount, (object)spawnerCount, (object)this.trapCount, (object)checkpointCount, (object)this.chestCountLoot, (object)this.chestCountPotions, (object)this.tileCount0, (object)this.tileCount1, (object)this.tileCount2, (object)this.tileCount3);
         // The tally lines must stay aligned with difficultyNames. The loot chest line shows only
-        // "-" because loot chests add nothing to num4.
-        this.difficultyTally.text = string.Format("[cccccc]-{0}\n-{1}\n-{2}\n+{3}\n-\n+{4}\n[ffffff]{5}\n[cccccc]{6}\n{7}\n{8}\n{9}\n[ffffff]{10}", (object)this.enemyCost, (object)(this.enemySpawnerCost * 2f), (object)this.trapCost, (object)(num2 * 15), (object)(this.chestCountPotions * 6), (object)num4, (object)this.tileCount0cost, (object)this.tileCount1cost, (object)this.tileCount2cost, (object)this.tileCount3cost, (object)(num4 + (float)num5));
-        float num6 = num4 + (float)num5;
+        // "-" because loot chests add nothing to itemTotal.
+        this.difficultyTally.text = string.Format("[cccccc]-{0}\n-{1}\n-{2}\n+{3}\n-\n+{4}\n[ffffff]{5}\n[cccccc]{6}\n{7}\n{8}\n{9}\n[ffffff]{10}", (object)this.enemyCost, (object)(this.enemySpawnerCost * 2f), (object)this.trapCost, (object)(checkpointCount * 15), (object)(this.chestCountPotions * 6), (object)itemTotal, (object)this.tileCount0cost, (object)this.tileCount1cost, (object)this.tileCount2cost, (object)this.tileCount3cost, (object)(itemTotal + (float)tileCostTotal));
+        float finalTotal = itemTotal + (float)tileCostTotal;
         // Only an exact total of zero counts as N/A. Below -500 is UNBALANCED, -500 up to -175 is
         // EXTREME, -175 up to -75 is HARD, -75 up to 0 is MEDIUM, 0 up to 50 is EASY, and 50 or
         // more is UNBALANCED again. The bands are checked in this order, so each lower bound is
         // inclusive. The -18 example above, with no tile cost, lands in MEDIUM.
-        if ((double)num6 == 0.0)
+        if ((double)finalTotal == 0.0)
         {
             AdventureManager.inst.currentAdventure.diff = -1;
             this.difficultyBack.color = new UnityEngine.Color(0.15f, 0.15f, 0.15f, 0.8f);
             this.difficulty.text = "N/A";
         }
-        else if ((double)num6 < -500.0)
+        else if ((double)finalTotal < -500.0)
         {
             this.difficultyBack.color = this.ratioBad;
             this.difficulty.text = "UNBALANCED";
             AdventureManager.inst.currentAdventure.diff = -1;
         }
-        else if ((double)num6 < -175.0)
+        else if ((double)finalTotal < -175.0)
         {
             this.difficultyBack.color = this.ratioExtreme;
             this.difficulty.text = "EXTREME";
             AdventureManager.inst.currentAdventure.diff = 3;
         }
-        else if ((double)num6 < -75.0)
+        else if ((double)finalTotal < -75.0)
         {
             this.difficultyBack.color = this.ratioHard;
             this.difficulty.text = "HARD";
             AdventureManager.inst.currentAdventure.diff = 2;
         }
-        else if ((double)num6 < 0.0)
+        else if ((double)finalTotal < 0.0)
         {
             this.difficultyBack.color = this.ratioMedium;
             this.difficulty.text = "MEDIUM";
             AdventureManager.inst.currentAdventure.diff = 1;
         }
-        else if ((double)num6 < 50.0)
+        else if ((double)finalTotal < 50.0)
         {
             this.difficultyBack.color = this.ratioEasy;
             this.difficulty.text = "EASY";
@@ -185,46 +185,46 @@ public class UIEditorStats : UnityEngine.MonoBehaviour
             return;
         float baseEnemyCost = 0.0f;
         float enemyMarkerCount = (float)EnemyMarker.numberEnemies;
-        float count = (float)EnemySpawner.spawners.Count;
+        float spawnerCount = (float)EnemySpawner.spawners.Count;
         float combinedDifficultyOfSpawners = EnemySpawner.GetCombinedDifficultyOfSpawners();
-        int num1 = PropManager.inst.CheckpointCount();
-        float num2 = (float)((double)num1 * 20.0 + (double)this.chestCountPotions * 5.0 + (double)this.chestCountLoot * 3.0) - baseEnemyCost * 2f - combinedDifficultyOfSpawners * 2f - (float)this.trapCount * 3f;
+        int checkpointCount = PropManager.inst.CheckpointCount();
+        float itemTotal = (float)((double)checkpointCount * 20.0 + (double)this.chestCountPotions * 5.0 + (double)this.chestCountLoot * 3.0) - baseEnemyCost * 2f - combinedDifficultyOfSpawners * 2f - (float)this.trapCount * 3f;
         this.DoTileCount(force);
-        int num3 = this.tileCount0cost + this.tileCount1cost + this.tileCount2cost + this.tileCount3cost;
-        this.difficultyNames.text = string.Format("[ffffff]{0} [aaaaaa]ENEMIES\n[ffffff]{1} [aaaaaa]ENEMY SPAWNERS\n[ffffff]{2} [aaaaaa]TRAPS\n[ffffff]{3} [aaaaaa]CHECKPOINTS\n[ffffff]{4} [aaaaaa]POTION CHESTS\n[ffffff]{5} [aaaaaa]LOOT CHESTS\n[ffc000]ITEM TOTAL\n[ffffff]{6} [aaaaaa]SOLITARY TILES\n[ffffff]{7} [aaaaaa]TWIN TILES\n[ffffff]{8} [aaaaaa]TRIPLE TILES\n[ffffff]{9} [aaaaaa]QUAD TILES\n[ffc000]FINAL TOTAL", (object)enemyMarkerCount, (object)count, (object)this.trapCount, (object)num1, (object)this.chestCountPotions, (object)this.chestCountLoot, (object)this.tileCount0, (object)this.tileCount1, (object)this.tileCount2, (object)this.tileCount3);
-        this.difficultyTally.text = string.Format("[cccccc]-{0}\n-{1}\n-{2}\n+{3}\n+{4}\n+{5}\n[ffffff]{6}\n[cccccc]{7}\n{8}\n{9}\n{10}\n[ffffff]{11}", (object)(baseEnemyCost * 2f), (object)(combinedDifficultyOfSpawners * 2f), (object)(this.trapCount * 3), (object)(num1 * 20), (object)(this.chestCountPotions * 5), (object)(this.chestCountLoot * 3), (object)num2, (object)this.tileCount0cost, (object)this.tileCount1cost, (object)this.tileCount2cost, (object)this.tileCount3cost, (object)(num2 + (float)num3));
-        float num4 = num2 + (float)num3;
-        if ((double)num4 == 0.0)
+        int tileCostTotal = this.tileCount0cost + this.tileCount1cost + this.tileCount2cost + this.tileCount3cost;
+        this.difficultyNames.text = string.Format("[ffffff]{0} [aaaaaa]ENEMIES\n[ffffff]{1} [aaaaaa]ENEMY SPAWNERS\n[ffffff]{2} [aaaaaa]TRAPS\n[ffffff]{3} [aaaaaa]CHECKPOINTS\n[ffffff]{4} [aaaaaa]POTION CHESTS\n[ffffff]{5} [aaaaaa]LOOT CHESTS\n[ffc000]ITEM TOTAL\n[ffffff]{6} [aaaaaa]SOLITARY TILES\n[ffffff]{7} [aaaaaa]TWIN TILES\n[ffffff]{8} [aaaaaa]TRIPLE TILES\n[ffffff]{9} [aaaaaa]QUAD TILES\n[ffc000]FINAL TOTAL", (object)enemyMarkerCount, (object)spawnerCount, (object)this.trapCount, (object)checkpointCount, (object)this.chestCountPotions, (object)this.chestCountLoot, (object)this.tileCount0, (object)this.tileCount1, (object)this.tileCount2, (object)this.tileCount3);
+        this.difficultyTally.text = string.Format("[cccccc]-{0}\n-{1}\n-{2}\n+{3}\n+{4}\n+{5}\n[ffffff]{6}\n[cccccc]{7}\n{8}\n{9}\n{10}\n[ffffff]{11}", (object)(baseEnemyCost * 2f), (object)(combinedDifficultyOfSpawners * 2f), (object)(this.trapCount * 3), (object)(checkpointCount * 20), (object)(this.chestCountPotions * 5), (object)(this.chestCountLoot * 3), (object)itemTotal, (object)this.tileCount0cost, (object)this.tileCount1cost, (object)this.tileCount2cost, (object)this.tileCount3cost, (object)(itemTotal + (float)tileCostTotal));
+        float finalTotal = itemTotal + (float)tileCostTotal;
+        if ((double)finalTotal == 0.0)
         {
             AdventureManager.inst.currentAdventure.diff = -1;
             this.difficultyBack.color = new UnityEngine.Color(0.15f, 0.15f, 0.15f, 0.5f);
             this.difficulty.text = "N/A";
         }
-        else if ((double)num4 < -200.0)
+        else if ((double)finalTotal < -200.0)
         {
             this.difficultyBack.color = this.ratioBad;
             this.difficulty.text = "UNBALANCED";
             AdventureManager.inst.currentAdventure.diff = -1;
         }
-        else if ((double)num4 < -110.0)
+        else if ((double)finalTotal < -110.0)
         {
             this.difficultyBack.color = this.ratioExtreme;
             this.difficulty.text = "EXTREME";
             AdventureManager.inst.currentAdventure.diff = 3;
         }
-        else if ((double)num4 < -60.0)
+        else if ((double)finalTotal < -60.0)
         {
             this.difficultyBack.color = this.ratioHard;
             this.difficulty.text = "HARD";
             AdventureManager.inst.currentAdventure.diff = 2;
         }
-        else if ((double)num4 < -10.0)
+        else if ((double)finalTotal < -10.0)
         {
             this.difficultyBack.color = this.ratioMedium;
             this.difficulty.text = "MEDIUM";
             AdventureManager.inst.currentAdventure.diff = 1;
         }
-        else if ((double)num4 < 20.0)
+        else if ((double)finalTotal < 20.0)
         {
             this.difficultyBack.color = this.ratioEasy;
             this.difficulty.text = "EASY";
@@ -269,11 +269,11 @@ public class UIEditorStats : UnityEngine.MonoBehaviour
         }
         // Percentages divide by every tile in the list, not only floor tiles, so non-floor tiles
         // dilute them. The count is never zero here because of the guard above.
-        float count = (float)MeshBuilder.inst._tiles.Count;
-        this.tileCount0p = (float)this.tileCount0 / count;
-        this.tileCount1p = (float)this.tileCount1 / count;
-        this.tileCount2p = (float)this.tileCount2 / count;
-        this.tileCount3p = (float)this.tileCount3 / count;
+        float tileListCount = (float)MeshBuilder.inst._tiles.Count;
+        this.tileCount0p = (float)this.tileCount0 / tileListCount;
+        this.tileCount1p = (float)this.tileCount1 / tileListCount;
+        this.tileCount2p = (float)this.tileCount2 / tileListCount;
+        this.tileCount3p = (float)this.tileCount3 / tileListCount;
         // The solitary-tile fraction is clamped to 0..0.5 and doubled to give a 0..1 scale. For
         // example, 10 solitary tiles out of 80 gives 0.125, then 0.25, then -50. The int cast
         // truncates toward zero, so -49.6 becomes -49.
@@ -287,18 +287,18 @@ public class UIEditorStats : UnityEngine.MonoBehaviour
     {
         int chestCountLoot = UIEditorStats.inst.chestCountLoot;
         int chestCountPotions = UIEditorStats.inst.chestCountPotions;
-        int num = PropManager.inst.CheckpointCount();
-        System.Collections.Generic.Dictionary<string, int> dictionary = new System.Collections.Generic.Dictionary<string, int>();
-        bool flag = false;
+        int checkpointCount = PropManager.inst.CheckpointCount();
+        System.Collections.Generic.Dictionary<string, int> enemyCountByName = new System.Collections.Generic.Dictionary<string, int>();
+        bool hasRandomEnemy = false;
         for (int index = 0; index < EnemyManager.inst.enemyMarkers.Count; ++index)
         {
             string enemyName = EnemyManager.inst.enemyMarkers[index].enemyName;
-            if (!dictionary.ContainsKey(enemyName))
-                dictionary.Add(enemyName, 1);
+            if (!enemyCountByName.ContainsKey(enemyName))
+                enemyCountByName.Add(enemyName, 1);
             else
-                ++dictionary[enemyName];
+                ++enemyCountByName[enemyName];
             if (enemyName.Contains("RANDOM"))
-                flag = true;
+                hasRandomEnemy = true;
         }
         // The flag is reset on every call, but the publish message text is never cleared when no
         // rule matches.
@@ -311,13 +311,13 @@ public class UIEditorStats : UnityEngine.MonoBehaviour
             if ((UnityEngine.Object)FileIOPublish.inst != (UnityEngine.Object)null)
                 FileIOPublish.inst.exploitMessage.text = "YOUR LOOT CHEST TO ENEMY RATIO IS TOO HIGH ";
         }
-        else if (dictionary.Count == 1 && !flag)
+        else if (enemyCountByName.Count == 1 && !hasRandomEnemy)
         {
             this.isExploit = true;
             if ((UnityEngine.Object)FileIOPublish.inst != (UnityEngine.Object)null)
                 FileIOPublish.inst.exploitMessage.text = "YOU NEED TO HAVE MORE THAN 1 ENEMY TYPE";
         }
-        else if ((float)num / UnityEngine.Mathf.Abs(this.enemyCost + this.enemySpawnerCost) > 0.025f)
+        else if ((float)checkpointCount / UnityEngine.Mathf.Abs(this.enemyCost + this.enemySpawnerCost) > 0.025f)
         {
             this.isExploit = true;
             if ((UnityEngine.Object)FileIOPublish.inst != (UnityEngine.Object)null)
@@ -344,15 +344,15 @@ public class UIEditorStats : UnityEngine.MonoBehaviour
     public void UpdateStats(string stats)
     {
         // The clipboard shows NO whenever no tiles are buffered, even when props are buffered.
-        string str = string.Format("[aaaaaa]{0} [66FF77]ITEMS IN CLIPBOARD", LevelTools.tilesInBuffer <= 0 ? (object)"NO" : (object)(LevelTools.tilesInBuffer + LevelTools.propsInBuffer).ToString());
-        string empty = string.Empty;
+        string clipboardLine = string.Format("[aaaaaa]{0} [66FF77]ITEMS IN CLIPBOARD", LevelTools.tilesInBuffer <= 0 ? (object)"NO" : (object)(LevelTools.tilesInBuffer + LevelTools.propsInBuffer).ToString());
+        string paintLine = string.Empty;
         // The paint line is left empty when the current mesh has no tile-count entry.
         if (MeshBuilder.inst.tileCount.ContainsKey(LevelManager.inst.currentMeshID))
         {
-            int num = MeshBuilder.inst.tileCount[LevelManager.inst.currentMeshID];
-            empty = string.Format("[6699FF]CURRENT PAINT\nTILES [aaaaaa]{0} [6699FF]OF [aaaaaa]{1} [6699FF]MAX", (object)num, (object)LevelManager.inst.GetTileCap());
+            int paintTileCount = MeshBuilder.inst.tileCount[LevelManager.inst.currentMeshID];
+            paintLine = string.Format("[6699FF]CURRENT PAINT\nTILES [aaaaaa]{0} [6699FF]OF [aaaaaa]{1} [6699FF]MAX", (object)paintTileCount, (object)LevelManager.inst.GetTileCap());
         }
-        this.statsLabel.text = string.Format("{0}{1}\n{2}", (object)stats, (object)str, (object)empty);
+        this.statsLabel.text = string.Format("{0}{1}\n{2}", (object)stats, (object)clipboardLine, (object)paintLine);
     }
 
     public void UpdateStats()
@@ -442,39 +442,39 @@ public class UIEditorStats : UnityEngine.MonoBehaviour
                 break;
             default:
                 this.Toggle(true);
-                bool flag = false;
+                bool hintShown = false;
                 switch (toolSubMode)
                 {
                     case EditSubModes.MarkerPlayer:
                         UIEditorStats.inst.UpdateInfo("CLICK ON A FREE TILE TO MOVE THE PLAYER SPAWN MARKER\n\nREQUIRES A 3x3 CLEAR FLAT TILE AREA");
-                        flag = true;
+                        hintShown = true;
                         break;
                     case EditSubModes.MarkerEnd:
                         UIEditorStats.inst.UpdateInfo("CLICK ON A FREE TILE TO MOVE THE ADVENTURE FINISH MARKER\n\nREQUIRES A 3x3 CLEAR FLAT TILE AREA");
-                        flag = true;
+                        hintShown = true;
                         break;
                     case EditSubModes.Enemies:
                         UIEditorStats.inst.UpdateInfo("CLICK ON A FREE TILE TO PLACE AN ENEMY MARKER\n\nCHOOSE ENEMIES FROM THE PALETTE");
-                        flag = true;
+                        hintShown = true;
                         break;
                 }
                 // Sub-mode hints take priority, so mode hints are shown only when no sub-mode hint
                 // applied.
-                if (!flag)
+                if (!hintShown)
                 {
                     switch (toolMode)
                     {
                         case EditModes.TimeOfDay:
                             UIEditorStats.inst.UpdateInfo("SET THE TME OF DAY FOR THE ADVENTURE TO BE PLAYED IN");
-                            flag = true;
+                            hintShown = true;
                             break;
                         case EditModes.EnvFX:
                             UIEditorStats.inst.UpdateInfo("SELECT WHICH ENVIRONMENTAL EFFECT WILL BE ON IN THIS ADVENTURE\n\nUSE THE SLIDER TO SET THE INTENSITY");
-                            flag = true;
+                            hintShown = true;
                             break;
                     }
                 }
-                if (flag)
+                if (hintShown)
                     break;
                 // Any other tool slides the info panel closed.
                 UIEditorStats.inst.Clearinfo();
@@ -508,26 +508,26 @@ public class UIEditorStats : UnityEngine.MonoBehaviour
         // This pass must start only after every base cost has been written, because each tile sums
         // its neighbours' bases. If two markers share a tile, the later base overwrites the
         // earlier one, yet the tile is still summed once per marker.
-        float num1 = 0.0f;
+        float enemyCostSum = 0.0f;
         for (int index = 0; index < EnemyManager.inst.enemyMarkers.Count; ++index)
         {
             Tile tile = EnemyManager.inst.enemyMarkers[index].tile;
             if ((UnityEngine.Object)tile != (UnityEngine.Object)null)
             {
-                float num2 = 0.0f;
+                float neighbourBaseSum = 0.0f;
                 for (int index1 = 0; index1 < 8; ++index1)
                 {
                     if ((UnityEngine.Object)tile._neighbours[index1] != (UnityEngine.Object)null)
-                        num2 += tile._neighbours[index1]._diffCostBase_Enemy;
+                        neighbourBaseSum += tile._neighbours[index1]._diffCostBase_Enemy;
                 }
                 // The extra cost is half the sum of the 8 neighbours' bases. For example, a -14
                 // tile next to two -10 tiles gets an extra of -10 and adds |-24| = 24 to the
                 // total.
-                tile._diffCostExtra_Enemy = num2 * 0.5f;
-                num1 += UnityEngine.Mathf.Abs(tile._diffCostBase_Enemy + tile._diffCostExtra_Enemy);
+                tile._diffCostExtra_Enemy = neighbourBaseSum * 0.5f;
+                enemyCostSum += UnityEngine.Mathf.Abs(tile._diffCostBase_Enemy + tile._diffCostExtra_Enemy);
             }
         }
-        System.Collections.Generic.List<Tile> tileList = new System.Collections.Generic.List<Tile>();
+        System.Collections.Generic.List<Tile> trapTiles = new System.Collections.Generic.List<Tile>();
         for (int index = 0; index < PropManager.inst._props.Count; ++index)
         {
             if (PropManager.inst._props[index].type == PropType.TRAP)
@@ -541,32 +541,32 @@ public class UIEditorStats : UnityEngine.MonoBehaviour
                         tile._diffCostBase_Trap = -2f;
                     else
                         tile._diffCostBase_Trap = -3f;
-                    tileList.Add(tile);
+                    trapTiles.Add(tile);
                 }
             }
         }
         // Rounding is applied once to the summed total, not to each tile.
-        eCost = UnityEngine.Mathf.Round(num1);
-        float num3 = 0.0f;
-        for (int index = 0; index < tileList.Count; ++index)
+        eCost = UnityEngine.Mathf.Round(enemyCostSum);
+        float trapCostSum = 0.0f;
+        for (int index = 0; index < trapTiles.Count; ++index)
         {
-            Tile tile = tileList[index];
+            Tile tile = trapTiles[index];
             if ((UnityEngine.Object)tile != (UnityEngine.Object)null)
             {
-                float num2 = 0.0f;
+                float neighbourBaseSum = 0.0f;
                 for (int index1 = 0; index1 < 8; ++index1)
                 {
                     if ((UnityEngine.Object)tile._neighbours[index1] != (UnityEngine.Object)null)
-                        num2 += tile._neighbours[index1]._diffCostBase_Trap;
+                        neighbourBaseSum += tile._neighbours[index1]._diffCostBase_Trap;
                 }
                 // This uses the same neighbour rule as enemies, reading only trap bases, so
                 // enemies and traps never add to each other's cost.
-                tile._diffCostExtra_Trap = num2 * 0.5f;
-                num3 += UnityEngine.Mathf.Abs(tile._diffCostBase_Trap + tile._diffCostExtra_Trap);
+                tile._diffCostExtra_Trap = neighbourBaseSum * 0.5f;
+                trapCostSum += UnityEngine.Mathf.Abs(tile._diffCostBase_Trap + tile._diffCostExtra_Trap);
             }
         }
-        tCost = UnityEngine.Mathf.Round(num3);
-        tileList.Clear();
+        tCost = UnityEngine.Mathf.Round(trapCostSum);
+        trapTiles.Clear();
     }
 
     [UnityEngine.ContextMenu("ShowTileCosts")]
@@ -576,9 +576,9 @@ public class UIEditorStats : UnityEngine.MonoBehaviour
         {
             // A particle system is created on first use. Later calls clear the particles it
             // already has.
-            UnityEngine.GameObject gameObject = new UnityEngine.GameObject();
-            gameObject.transform.position = UnityEngine.Vector3.zero;
-            this.diffParticles = gameObject.AddComponent<UnityEngine.ParticleSystem>();
+            UnityEngine.GameObject particleObject = new UnityEngine.GameObject();
+            particleObject.transform.position = UnityEngine.Vector3.zero;
+            this.diffParticles = particleObject.AddComponent<UnityEngine.ParticleSystem>();
         }
         else
             this.diffParticles.Clear();
@@ -588,10 +588,10 @@ public class UIEditorStats : UnityEngine.MonoBehaviour
             Tile tile = MeshBuilder.inst._tiles[index1];
             // One particle is emitted per rounded cost point on each tile. The values come from
             // the last SetTileCost_Base call and are not recomputed here.
-            int num = UnityEngine.Mathf.RoundToInt(UnityEngine.Mathf.Abs(tile._diffCostBase_Enemy + tile._diffCostExtra_Enemy + tile._diffCostBase_Trap + tile._diffCostExtra_Trap));
-            if (num > 0)
+            int particleCount = UnityEngine.Mathf.RoundToInt(UnityEngine.Mathf.Abs(tile._diffCostBase_Enemy + tile._diffCostExtra_Enemy + tile._diffCostBase_Trap + tile._diffCostExtra_Trap));
+            if (particleCount > 0)
             {
-                while (num-- > 0)
+                while (particleCount-- > 0)
                     this.diffParticles.Emit(tile._centerTop + UnityEngine.Vector3.up * 2f, UnityEngine.Vector3.zero, 4f, 10f, (UnityEngine.Color32)color);
             }
         }
