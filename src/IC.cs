@@ -340,12 +340,12 @@ public class IC : MonoBehaviour
 		{
 			return false;
 		}
-		int num = KB_Input[action];
-		if (num < 0)
+		int keyCode = KB_Input[action];
+		if (keyCode < 0)
 		{
 			return false;
 		}
-		return Input.GetKeyDown((KeyCode)num);
+		return Input.GetKeyDown((KeyCode)keyCode);
 	}
 
 	public bool GetKeyUp(KBAction action)
@@ -358,12 +358,12 @@ public class IC : MonoBehaviour
 		{
 			return false;
 		}
-		int num = KB_Input[action];
-		if (num < 0)
+		int keyCode = KB_Input[action];
+		if (keyCode < 0)
 		{
 			return false;
 		}
-		return Input.GetKeyUp((KeyCode)num);
+		return Input.GetKeyUp((KeyCode)keyCode);
 	}
 
 	public bool GetKey(KBAction action)
@@ -376,12 +376,12 @@ public class IC : MonoBehaviour
 		{
 			return false;
 		}
-		int num = KB_Input[action];
-		if (num < 0)
+		int keyCode = KB_Input[action];
+		if (keyCode < 0)
 		{
 			return false;
 		}
-		return Input.GetKey((KeyCode)num);
+		return Input.GetKey((KeyCode)keyCode);
 	}
 
 	/// <summary>
@@ -879,33 +879,33 @@ public class IC : MonoBehaviour
 		{
 			return false;
 		}
-		bool flag = false;
+		bool dpadPressed = false;
 		if (nextNavigation[joystick] < RealTime.time)
 		{
 			switch (tag)
 			{
 			case GamePadInput.DPAD_L:
-				flag = GetAxisButton(joystick, Sticks.DPadLeft);
+				dpadPressed = GetAxisButton(joystick, Sticks.DPadLeft);
 				break;
 			case GamePadInput.DPAD_R:
-				flag = GetAxisButton(joystick, Sticks.DPadRight);
+				dpadPressed = GetAxisButton(joystick, Sticks.DPadRight);
 				break;
 			case GamePadInput.DPAD_U:
-				flag = GetAxisButton(joystick, Sticks.DPadUp);
+				dpadPressed = GetAxisButton(joystick, Sticks.DPadUp);
 				break;
 			case GamePadInput.DPAD_D:
-				flag = GetAxisButton(joystick, Sticks.DPadDown);
+				dpadPressed = GetAxisButton(joystick, Sticks.DPadDown);
 				break;
 			default:
-				flag = false;
+				dpadPressed = false;
 				break;
 			}
 		}
-		if (flag)
+		if (dpadPressed)
 		{
 			nextNavigation[joystick] = RealTime.time + 0.2f;
 		}
-		return flag;
+		return dpadPressed;
 	}
 
 	public bool GetAxisButton(Sticks stick)
@@ -1277,12 +1277,12 @@ public class IC : MonoBehaviour
 		{
 			return false;
 		}
-		bool flag = GetInputStart(joystick, GamePadInput.A) || GetInputStart(joystick, GamePadInput.START);
-		if (flag)
+		bool confirmPressed = GetInputStart(joystick, GamePadInput.A) || GetInputStart(joystick, GamePadInput.START);
+		if (confirmPressed)
 		{
 			SetPlatformForController(joystick);
 		}
-		return flag;
+		return confirmPressed;
 	}
 
 	/// <summary>
@@ -1290,9 +1290,9 @@ public class IC : MonoBehaviour
 	/// </summary>
 	private void SetPlatformForController(int joystick)
 	{
-		string text = string.Empty;
+		string padName = string.Empty;
 		UnityEngine.Debug.LogError("IC: Bypassing Joystick Name");
-		if (text.Contains("Wireless Controller"))
+		if (padName.Contains("Wireless Controller"))
 		{
 			controllers[joystick] = new ControllerProfile(joystick, controllerProfiles[GamePadTypes.DS4_WIN]);
 		}
@@ -1307,15 +1307,15 @@ public class IC : MonoBehaviour
 	/// </summary>
 	public int GetNumberOfJoysticks()
 	{
-		int num = 0;
+		int connectedCount = 0;
 		for (int i = 1; i < states.Length; i++)
 		{
 			if (states[i].IsConnected)
 			{
-				num++;
+				connectedCount++;
 			}
 		}
-		return num;
+		return connectedCount;
 	}
 
 	/// <summary>
@@ -1323,12 +1323,12 @@ public class IC : MonoBehaviour
 	/// </summary>
 	public string[] GetJoystickNames()
 	{
-		string[] array = new string[GetNumberOfJoysticks()];
-		for (int i = 0; i < array.Length; i++)
+		string[] names = new string[GetNumberOfJoysticks()];
+		for (int i = 0; i < names.Length; i++)
 		{
-			array[i] = "XInput Device";
+			names[i] = "XInput Device";
 		}
-		return array;
+		return names;
 	}
 
 	/// <summary>
