@@ -259,12 +259,12 @@ public class PropManager : MonoBehaviour
 		}
 		if (this._allPropObjects.ContainsKey(cat))
 		{
-			Prop transform = this._allPropObjects[cat].Find((Prop x) => x.name == propname);
-			if (transform != null)
+			Prop template = this._allPropObjects[cat].Find((Prop x) => x.name == propname);
+			if (template != null)
 			{
 				// On non-flat tiles the prop stays at the tile's transform position. The preview
 				// instead adds a 0.175 drop on those tiles.
-				Prop prop = UnityEngine.Object.Instantiate(transform, theTile._transform.position, Quaternion.identity) as Prop;
+				Prop prop = UnityEngine.Object.Instantiate(template, theTile._transform.position, Quaternion.identity) as Prop;
 				if (prop != null)
 				{
 					if (isNew)
@@ -274,7 +274,7 @@ public class PropManager : MonoBehaviour
 					prop.AssignTile(theTile);
 					// The copy's type and name are reset from the template, so lookups by name and
 					// type still match (Instantiate adds "(Clone)" to the name).
-					prop.type = transform.type;
+					prop.type = template.type;
 					if (theTile._Type == TileType.Level)
 					{
 						if (prop.forceGrounded)
@@ -286,7 +286,7 @@ public class PropManager : MonoBehaviour
 							prop.transform.position = theTile._centerTop - new Vector3(0f, prop.idealPosYFromTop, 0f);
 						}
 					}
-					prop.name = transform.name;
+					prop.name = template.name;
 					this._props.Add(prop);
 					theTile.AttatchProp(prop, isNew);
 					if (prop.onTileChange != null)
@@ -423,11 +423,11 @@ public class PropManager : MonoBehaviour
 
 	public void DestroyAllProps()
 	{
-		foreach (Prop list in this._props)
+		foreach (Prop prop in this._props)
 		{
-			if (list != null)
+			if (prop != null)
 			{
-				UnityEngine.Object.Destroy(list.gameObject);
+				UnityEngine.Object.Destroy(prop.gameObject);
 			}
 		}
 		this._props.Clear();
@@ -444,22 +444,22 @@ public class PropManager : MonoBehaviour
 
 	public void NotifyPropsCraftModeStart()
 	{
-		foreach (Prop list in this._props)
+		foreach (Prop prop in this._props)
 		{
-			if (list != null)
+			if (prop != null)
 			{
-				list.BroadcastMessage("OnEnterCraft", SendMessageOptions.DontRequireReceiver);
+				prop.BroadcastMessage("OnEnterCraft", SendMessageOptions.DontRequireReceiver);
 			}
 		}
 	}
 
 	public void NotifyPropsGameModeStart()
 	{
-		foreach (Prop list in this._props)
+		foreach (Prop prop in this._props)
 		{
-			if (list != null)
+			if (prop != null)
 			{
-				list.BroadcastMessage("OnEnterGameplay", SendMessageOptions.DontRequireReceiver);
+				prop.BroadcastMessage("OnEnterGameplay", SendMessageOptions.DontRequireReceiver);
 			}
 		}
 	}
@@ -470,46 +470,46 @@ public class PropManager : MonoBehaviour
 	/// </summary>
 	public int ChestCount()
 	{
-		int num = 0;
+		int chestCount = 0;
 		for (int i = 0; i < this._props.Count; i++)
 		{
 			if (this._props[i].category == PropCategory.Chests)
 			{
-				num++;
+				chestCount++;
 			}
 		}
-		return num;
+		return chestCount;
 	}
 
 	public int ChestCount(ChestType type)
 	{
-		int num = 0;
-		Chest component = null;
+		int chestCount = 0;
+		Chest chest = null;
 		for (int i = 0; i < this._props.Count; i++)
 		{
 			if (this._props[i].category == PropCategory.Chests)
 			{
-				component = this._props[i].GetComponent<Chest>();
-				if (component != null && component.chestType == type)
+				chest = this._props[i].GetComponent<Chest>();
+				if (chest != null && chest.chestType == type)
 				{
-					num++;
+					chestCount++;
 				}
 			}
 		}
-		return num;
+		return chestCount;
 	}
 
 	public int CheckpointCount()
 	{
-		int num = 0;
+		int checkpointCount = 0;
 		for (int i = 0; i < this._props.Count; i++)
 		{
 			if (this._props[i] != null && this._props[i].category == PropCategory.Hidden && this._props[i].name == "HealingPortal")
 			{
-				num++;
+				checkpointCount++;
 			}
 		}
-		return num;
+		return checkpointCount;
 	}
 
 	public void UpdatePreviewProp()
@@ -546,10 +546,10 @@ public class PropManager : MonoBehaviour
 	{
 		if (this._allPropObjects.ContainsKey(cat))
 		{
-			Prop transform = this._allPropObjects[cat].Find((Prop x) => x.name == propname);
-			if (transform != null)
+			Prop template = this._allPropObjects[cat].Find((Prop x) => x.name == propname);
+			if (template != null)
 			{
-				this.UpdatePreviewProp(transform);
+				this.UpdatePreviewProp(template);
 				return;
 			}
 			else
@@ -572,17 +572,17 @@ public class PropManager : MonoBehaviour
 	/// </summary>
 	public void UpdatePreviewProp(Prop resource)
 	{
-		bool flag = false;
+		bool needsNewPreview = false;
 		if (this.spawnedPropPreview == null || resource.name != this.spawnedPropPreview.name)
 		{
-			flag = true;
+			needsNewPreview = true;
 		}
 		if (LevelManager.inst.OldTile == null)
 		{
-			flag = false;
+			needsNewPreview = false;
 		}
 		Tile oldTile = LevelManager.inst.OldTile;
-		if (flag)
+		if (needsNewPreview)
 		{
 			Tile tile = LevelManager.inst.OldTile;
 			if (resource != null)
@@ -646,35 +646,35 @@ public class PropManager : MonoBehaviour
 			// and no connection being made. Ground decals and wall glyphs also need an open tile.
 			// It is always hidden while the camera is dragged with the right or middle mouse
 			// button.
-			bool flag1 = false;
+			bool showPreview = false;
 			if (oldTile == null)
 			{
-				flag1 = false;
+				showPreview = false;
 			}
 			else if (oldTile != null && oldTile.AttachedProp != null)
 			{
-				flag1 = false;
+				showPreview = false;
 			}
 			else if ((LevelManager.inst.currentEditMode == EditModes.Props || LevelManager.inst.currentEditSubMode == EditSubModes.MarkerPlayer || LevelManager.inst.currentEditSubMode == EditSubModes.MarkerSave || LevelManager.inst.currentEditSubMode == EditSubModes.MarkerEnd) && (!LevelManager.inst.uiOpen && LevelManager.inst.currentEditSubMode != EditSubModes.PropInteractiveConnection && LevelManager.inst.currentEditSubMode != EditSubModes.TeleporterConnection))
 			{
 				if ((this.spawnedPropPreview.type == PropType.GROUNDDECAL || this.spawnedPropPreview.type == PropType.WALLGLYPH) && oldTile != null && !oldTile.IsOpen)
 				{
-					flag1 = false;
+					showPreview = false;
 				}
 				else
 				{
-					flag1 = true;
+					showPreview = true;
 				}
 			}
 			if (GM.theCharacter.inputMode == InputMode.Mouse && (CameraManager.inst.isRightMouseDragging || CameraManager.inst.isMiddleMouseDragging))
 			{
-				flag1 = false;
+				showPreview = false;
 			}
 			if (this.spawnedPropPreview.onTileChange != null)
 			{
 				EventDelegate.Execute(this.spawnedPropPreview.onTileChange);
 			}
-			this.spawnedPropPreview.gameObject.SetActive(flag1);
+			this.spawnedPropPreview.gameObject.SetActive(showPreview);
 			if (this.spawnedPropPreview.gameObject.activeSelf)
 			{
 				this.UpdatePreviewMaterials(this.spawnedPropPreview, oldTile);
@@ -691,14 +691,14 @@ public class PropManager : MonoBehaviour
 	{
 		if (PropManager.inst.spawnedPropPreview != null && PropManager.inst.spawnedPropPreview.CheckTileExtents(t, true))
 		{
-			Prop transform = this.AddProp(this.spawnedPropPreview.gameObject.name, this.spawnedPropPreview.type.ToString(), t, true, false);
-			if (transform != null)
+			Prop placedProp = this.AddProp(this.spawnedPropPreview.gameObject.name, this.spawnedPropPreview.type.ToString(), t, true, false);
+			if (placedProp != null)
 			{
-				transform.transform.rotation = this.spawnedPropPreview.transform.rotation;
-				transform.transform.position = this.spawnedPropPreview.transform.position;
+				placedProp.transform.rotation = this.spawnedPropPreview.transform.rotation;
+				placedProp.transform.position = this.spawnedPropPreview.transform.position;
 				this.spawnedPropPreview.gameObject.SetActive(false);
-				transform.SetupTileExtents();
-				transform.gameObject.SendMessage("OnPlaced", SendMessageOptions.DontRequireReceiver);
+				placedProp.SetupTileExtents();
+				placedProp.gameObject.SendMessage("OnPlaced", SendMessageOptions.DontRequireReceiver);
 				if (this.spawnedPropPreview.type == PropType.HIDDEN && this.spawnedPropPreview.gameObject.name == "HealingPortal" && UIEditorStats.inst != null)
 				{
 					UIEditorStats.inst.UpdateRatio(false);
@@ -708,7 +708,7 @@ public class PropManager : MonoBehaviour
 			{
 				Debug.LogError("CAN'T PLACE PROP");
 			}
-			return transform;
+			return placedProp;
 		}
 		PropManager.inst.FlashMaterial(PropManager.inst._invalidMaterial);
 		if (LevelManager.inst.CanAdd(PropManager.inst.spawnedPropPreview.requiredPoints))
@@ -784,16 +784,16 @@ public class PropManager : MonoBehaviour
 		}
 		// Chooses the invalid tint when the extents fail or the tile is closed. A null tile leaves
 		// the result of the extents check unchanged.
-		bool flag = this.spawnedPropPreview.CheckTileExtents(tile, true);
-		if (flag && tile != null && !tile.IsOpen)
+		bool placementValid = this.spawnedPropPreview.CheckTileExtents(tile, true);
+		if (placementValid && tile != null && !tile.IsOpen)
 		{
-			flag = false;
+			placementValid = false;
 		}
 		if (this._tempMaterials.Count > 0)
 		{
 			foreach (Renderer key in this._tempMaterials.Keys)
 			{
-				if (!flag)
+				if (!placementValid)
 				{
 					key.material = this._invalidMaterial;
 				}
