@@ -52,14 +52,14 @@ public partial class LevelManager : MonoBehaviour
 		{
 			// Reads rayHitStack[index], not [i]; i only bounds the walk to one full lap.
 			collider = rayHitStack[index].collider;
-			bool flag = collider.name.Contains("Bridge");
-			bool flag2 = collider.name.Contains("Step");
+			bool isBridge = collider.name.Contains("Bridge");
+			bool isStep = collider.name.Contains("Step");
 			// In Enemies mode a Bridge name no longer excludes a hit; only a Step name does.
 			if (currentEditMode == EditModes.Enemies)
 			{
-				flag = false;
+				isBridge = false;
 			}
-			if (collider.CompareTag("Tile") && !flag && !flag2)
+			if (collider.CompareTag("Tile") && !isBridge && !isStep)
 			{
 				return collider;
 			}
@@ -95,8 +95,8 @@ public partial class LevelManager : MonoBehaviour
 			// null.
 			if (!(playOnlyGameObjects[i] == null))
 			{
-				PhotonView component = playOnlyGameObjects[i].GetComponent<PhotonView>();
-				if (component != null && PhotonNetwork.isMasterClient)
+				PhotonView photonView = playOnlyGameObjects[i].GetComponent<PhotonView>();
+				if (photonView != null && PhotonNetwork.isMasterClient)
 				{
 					PhotonNetwork.Destroy(playOnlyGameObjects[i]);
 				}
@@ -285,11 +285,11 @@ public partial class LevelManager : MonoBehaviour
 		{
 			if (oldTile != null && oldTile._marker != null && oldTile._marker.markerType == MarkerType.NPC)
 			{
-				NPCMarker component = oldTile._marker.GetComponent<NPCMarker>();
-				if (component != null)
+				NPCMarker npcMarker = oldTile._marker.GetComponent<NPCMarker>();
+				if (npcMarker != null)
 				{
-					UIEventActionPicker.inst.EnableLines(oldTile._marker.transform, component.onFinishedDialog);
-					EventReceiver.DisplayConnections(component.onFinishedDialog);
+					UIEventActionPicker.inst.EnableLines(oldTile._marker.transform, npcMarker.onFinishedDialog);
+					EventReceiver.DisplayConnections(npcMarker.onFinishedDialog);
 				}
 			}
 			else
