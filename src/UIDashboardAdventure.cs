@@ -154,9 +154,9 @@ public class UIDashboardAdventure : MonoBehaviour
 	/// </summary>
 	public string FormatTime(float time)
 	{
-		int num = Mathf.Clamp(Mathf.FloorToInt(time / 60f), 0, 59);
-		int num2 = Mathf.Clamp(Mathf.FloorToInt(time - (float)(num * 60)), 0, 59);
-		return string.Format("{0:00}:{1:00}", num, num2);
+		int minutes = Mathf.Clamp(Mathf.FloorToInt(time / 60f), 0, 59);
+		int seconds = Mathf.Clamp(Mathf.FloorToInt(time - (float)(minutes * 60)), 0, 59);
+		return string.Format("{0:00}:{1:00}", minutes, seconds);
 	}
 	
 	public void OnClick()
