@@ -32,14 +32,14 @@ public class UICreatorInfoLine : MonoBehaviour
 				// Row 0 starts at y=200. Each later row sits 10 below the previous row's bottom.
 				// For example, a previous row at 200 with height 40 puts this one at 150. The
 				// previous row must already be placed.
-				int num = 0;
-				int num2 = 200;
+				int yOffset = 0;
+				int previousRowY = 200;
 				if (index > 0)
 				{
-					num2 = Mathf.RoundToInt(UICreatorDashboard.inst.adventureDetails.feedbackLine[index - 1]._transform.localPosition.y);
-					num = UICreatorDashboard.inst.adventureDetails.feedbackLine[index - 1].back.height + 10;
+					previousRowY = Mathf.RoundToInt(UICreatorDashboard.inst.adventureDetails.feedbackLine[index - 1]._transform.localPosition.y);
+					yOffset = UICreatorDashboard.inst.adventureDetails.feedbackLine[index - 1].back.height + 10;
 				}
-				this._transform.localPosition = new Vector3(-505f, (float)(num2 - num), 0f);
+				this._transform.localPosition = new Vector3(-505f, (float)(previousRowY - yOffset), 0f);
 				// Reason ids outside 0..2 keep "-".
 				switch (stat.id)
 				{
@@ -56,14 +56,14 @@ public class UICreatorInfoLine : MonoBehaviour
 			}
 			else if (this.type == InfoLineType.Report)
 			{
-				int num3 = 0;
-				int num4 = 200;
+				int yOffset = 0;
+				int previousRowY = 200;
 				if (index > 0)
 				{
-					num4 = Mathf.RoundToInt(UICreatorDashboard.inst.adventureDetails.reportLine[index - 1]._transform.localPosition.y);
-					num3 = UICreatorDashboard.inst.adventureDetails.reportLine[index - 1].back.height + 10;
+					previousRowY = Mathf.RoundToInt(UICreatorDashboard.inst.adventureDetails.reportLine[index - 1]._transform.localPosition.y);
+					yOffset = UICreatorDashboard.inst.adventureDetails.reportLine[index - 1].back.height + 10;
 				}
-				this._transform.localPosition = new Vector3(-505f, (float)(num4 - num3), 0f);
+				this._transform.localPosition = new Vector3(-505f, (float)(previousRowY - yOffset), 0f);
 				switch (stat.id)
 				{
 				case 0:
