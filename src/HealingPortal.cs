@@ -126,41 +126,41 @@ public class HealingPortal : MonoBehaviour
 			// Healing is applied in steps every 0.5 s, not every frame.
 			if (nextHealStep < Time.time)
 			{
-				int num = 0;
+				int healedCount = 0;
 				if (healingPlayers.Count > 0)
 				{
 					// Players who have drifted out are collected first and removed afterwards,
 					// because the dictionary cannot change while it is being enumerated.
-					List<Collider> list = new List<Collider>();
-					foreach (CharController value in healingPlayers.Values)
+					List<Collider> outOfRangeColliders = new List<Collider>();
+					foreach (CharController healingPlayer in healingPlayers.Values)
 					{
 						// A player counts as healing only within 1.5 units, even while still
 						// inside the trigger.
-						if ((UnityEngine.Object)value != (UnityEngine.Object)null && Vector3.Distance(value._transform.position, base.transform.position) < 1.5f)
+						if ((UnityEngine.Object)healingPlayer != (UnityEngine.Object)null && Vector3.Distance(healingPlayer._transform.position, base.transform.position) < 1.5f)
 						{
-							float num2 = value.NeedsHealing(this, availableHP);
-							if (num2 > 0f)
+							float healAmount = healingPlayer.NeedsHealing(this, availableHP);
+							if (healAmount > 0f)
 							{
-								num++;
+								healedCount++;
 								// Example: a pool of 150 and a need of 40 leaves 110; the pool
 								// never goes below 0.
-								availableHP = Mathf.Clamp(availableHP - num2, 0f, 1000f);
-								UICheckpoint.inst.UpdateDetails(value.rpgCharacter.cameraID, availableHP, startHP);
+								availableHP = Mathf.Clamp(availableHP - healAmount, 0f, 1000f);
+								UICheckpoint.inst.UpdateDetails(healingPlayer.rpgCharacter.cameraID, availableHP, startHP);
 							}
 						}
-						else if ((UnityEngine.Object)value != (UnityEngine.Object)null)
+						else if ((UnityEngine.Object)healingPlayer != (UnityEngine.Object)null)
 						{
-							list.Add(value._collider);
+							outOfRangeColliders.Add(healingPlayer._collider);
 						}
 					}
-					if (list.Count > 0)
+					if (outOfRangeColliders.Count > 0)
 					{
-						for (int i = 0; i < list.Count; i++)
+						for (int i = 0; i < outOfRangeColliders.Count; i++)
 						{
-							if (healingPlayers.ContainsKey(list[i]))
+							if (healingPlayers.ContainsKey(outOfRangeColliders[i]))
 							{
-								UICheckpoint.inst.Show(false, healingPlayers[list[i]].rpgCharacter.cameraID, 0f);
-								healingPlayers.Remove(list[i]);
+								UICheckpoint.inst.Show(false, healingPlayers[outOfRangeColliders[i]].rpgCharacter.cameraID, 0f);
+								healingPlayers.Remove(outOfRangeColliders[i]);
 							}
 						}
 					}
@@ -172,7 +172,7 @@ public class HealingPortal : MonoBehaviour
 					}
 				}
 				nextHealStep = Time.time + 0.5f;
-				if (num > 0)
+				if (healedCount > 0)
 				{
 					if (!isHealing)
 					{
@@ -247,17 +247,17 @@ public class HealingPortal : MonoBehaviour
 	{
 		if (trigger.CompareTag("Player") && !healingPlayers.ContainsKey(trigger))
 		{
-			CharController component = trigger.GetComponent<CharController>();
-			if ((UnityEngine.Object)component == (UnityEngine.Object)null)
+			CharController player = trigger.GetComponent<CharController>();
+			if ((UnityEngine.Object)player == (UnityEngine.Object)null)
 			{
 				return;
 			}
 			// Only the owning client runs the checkpoint logic; for a remote player the portal is
 			// just marked as triggered, so lives are not awarded twice.
-			if (component._pview.isMine)
+			if (player._pview.isMine)
 			{
-				UICheckpoint.inst.UpdateDetails(component.rpgCharacter.cameraID, availableHP, startHP);
-				UICheckpoint.inst.Show(true, component.rpgCharacter.cameraID, 2f);
+				UICheckpoint.inst.UpdateDetails(player.rpgCharacter.cameraID, availableHP, startHP);
+				UICheckpoint.inst.Show(true, player.rpgCharacter.cameraID, 2f);
 				if (!hasBeenTriggered)
 				{
 					if (GM.inst.state != GameState.Editor && GM.CanSFX())
@@ -284,7 +284,7 @@ public class HealingPortal : MonoBehaviour
 									{
 										UIPlayerInfo.inst(LevelManager.inst._characters[i].rpgCharacter.cameraID).AddInfo($"RECEIVED {AdventureManager.inst.difficultySettings.diff_checkPointsLives} LIVES!");
 									}
-									component.rpgCharacter.LogStat_CheckpointActivated();
+									player.rpgCharacter.LogStat_CheckpointActivated();
 								}
 							}
 						}
@@ -295,31 +295,31 @@ public class HealingPortal : MonoBehaviour
 						EventReceiver.FireEvents(_ownerMarker.onAwardedLife, _ownerMarker.gameObject, _prop.tile._ID, false);
 						if (AdventureManager.inst.difficultySettings.diff_checkPointsLives > 0)
 						{
-							component.AwardLife(this);
-							if (component.rpgCharacter.isLocal)
+							player.AwardLife(this);
+							if (player.rpgCharacter.isLocal)
 							{
 								if (AdventureManager.inst.difficultySettings.diff_checkPointsLives == 1)
 								{
-									UIPlayerInfo.inst(component.rpgCharacter.cameraID).AddInfo("RECEIVED A LIFE!");
+									UIPlayerInfo.inst(player.rpgCharacter.cameraID).AddInfo("RECEIVED A LIFE!");
 								}
 								else
 								{
-									UIPlayerInfo.inst(component.rpgCharacter.cameraID).AddInfo($"RECEIVED {AdventureManager.inst.difficultySettings.diff_checkPointsLives} LIVES!");
+									UIPlayerInfo.inst(player.rpgCharacter.cameraID).AddInfo($"RECEIVED {AdventureManager.inst.difficultySettings.diff_checkPointsLives} LIVES!");
 								}
-								component.rpgCharacter.LogStat_CheckpointActivated();
+								player.rpgCharacter.LogStat_CheckpointActivated();
 							}
 						}
 						NM.inst._pview.RPC("AwardLife", PhotonTargets.Others, base.transform.position);
 					}
 					hasBeenTriggered = true;
 				}
-				component.JustSetCheckPoint(this);
+				player.JustSetCheckPoint(this);
 				// Players are added only on their owner's client, so healing runs only where the
 				// player is local.
-				healingPlayers.Add(trigger, component);
+				healingPlayers.Add(trigger, player);
 				if (PhotonNetwork.isMasterClient)
 				{
-					AnalyticsManager.inst.AddKey(component.rpgCharacter.index, RPG.Key.Checkpoint, component.currentTile);
+					AnalyticsManager.inst.AddKey(player.rpgCharacter.index, RPG.Key.Checkpoint, player.currentTile);
 				}
 			}
 			else if (!hasBeenTriggered)
