@@ -57,7 +57,7 @@ public class FocusCamera : MonoBehaviour
 		}
 		if (_cachedPlayers.Length > 0)
 		{
-			int num = 0;
+			int playersInRange = 0;
 			for (int i = 0; i < _cachedPlayers.Length; i++)
 			{
 				if ((Object)_cachedPlayers[i] != (Object)null)
@@ -79,7 +79,7 @@ public class FocusCamera : MonoBehaviour
 							}
 							DayNightManager.inst.inDragon = true;
 						}
-						num++;
+						playersInRange++;
 					}
 					else
 					{
@@ -94,7 +94,7 @@ public class FocusCamera : MonoBehaviour
 			}
 			if (renderers != null && renderers.Length > 0)
 			{
-				if (num > 0)
+				if (playersInRange > 0)
 				{
 					if (!isGlowing)
 					{
@@ -115,7 +115,7 @@ public class FocusCamera : MonoBehaviour
 				}
 			}
 			// Update goes idle once nobody is in range, until OnTriggerEnter wakes it again.
-			isAwake = num > 0;
+			isAwake = playersInRange > 0;
 		}
 	}
 
@@ -123,10 +123,10 @@ public class FocusCamera : MonoBehaviour
 	{
 		if (!((Object)_trigger == (Object)null) && trigger.CompareTag("Player"))
 		{
-			CharController component = trigger.GetComponent<CharController>();
-			if ((Object)component != (Object)null && component.rpgCharacter.cameraID >= 0 && component.rpgCharacter.cameraID < _cachedPlayers.Length)
+			CharController player = trigger.GetComponent<CharController>();
+			if ((Object)player != (Object)null && player.rpgCharacter.cameraID >= 0 && player.rpgCharacter.cameraID < _cachedPlayers.Length)
 			{
-				_cachedPlayers[component.rpgCharacter.cameraID] = component;
+				_cachedPlayers[player.rpgCharacter.cameraID] = player;
 				isAwake = true;
 			}
 		}
