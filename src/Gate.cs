@@ -184,16 +184,16 @@ public class Gate : MonoBehaviour
 		}
 		if ((Object)sfx != (Object)null && (Object)GM.theCharacter.controller != (Object)null)
 		{
-			float num = Vector3.Distance(base.transform.position, GM.theCharacter.controller._transform.position);
+			float playerDistance = Vector3.Distance(base.transform.position, GM.theCharacter.controller._transform.position);
 			if (CameraManager.inst.isSplitscreen)
 			{
-				num = Mathf.Min(num, Vector3.Distance(base.transform.position, GM.theCharacters[1].controller._transform.position));
+				playerDistance = Mathf.Min(playerDistance, Vector3.Distance(base.transform.position, GM.theCharacters[1].controller._transform.position));
 			}
 			sfx.clip = ((!state) ? sfx_Close : sfx_Open);
 			sfx.pitch = 1f;
 			// Volume scales with distance: 0.11 per unit, kept between 0.1 and 1, so about 9 units
 			// or more gives the full value.
-			sfx.PlayProximity(Mathf.Clamp(num * 0.11f, 0.1f, 1f), UserManager.master.s.volumeSound);
+			sfx.PlayProximity(Mathf.Clamp(playerDistance * 0.11f, 0.1f, 1f), UserManager.master.s.volumeSound);
 		}
 	}
 }
