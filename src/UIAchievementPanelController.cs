@@ -51,22 +51,22 @@ public class UIAchievementPanelController : MonoBehaviour
 			if (this.slider != null)
 			{
 				// X is negated so both axes share the same sign rule below.
-				float num = (this.axis != UIAchievementPanelController.Axis.X) ? IC.inst.GetAxisY(controllerID, this.stick) : (-IC.inst.GetAxisX(controllerID, this.stick));
+				float stickValue = (this.axis != UIAchievementPanelController.Axis.X) ? IC.inst.GetAxisY(controllerID, this.stick) : (-IC.inst.GetAxisX(controllerID, this.stick));
 				// A dead zone of 0.6 ignores small stick tilts.
-				if (Mathf.Abs(num) > 0.6f)
+				if (Mathf.Abs(stickValue) > 0.6f)
 				{
 					// A stepless slider moves smoothly, and only while its foreground is visible.
 					if (this.slider.numberOfSteps == 0)
 					{
 						if (this.slider.foregroundWidget.color.a > 0f)
 						{
-							this.slider.value = Mathf.Clamp(this.slider.value - num * this.multi, 0f, 1f);
+							this.slider.value = Mathf.Clamp(this.slider.value - stickValue * this.multi, 0f, 1f);
 						}
 					}
 					else if (RealTime.time > this.nextStep)
 					{
-						float num2 = (num >= 0f) ? (-1f / (float)this.slider.numberOfSteps) : (1f / (float)this.slider.numberOfSteps);
-						this.slider.value = Mathf.Clamp(this.slider.value + num2, 0f, 1f);
+						float stepChange = (stickValue >= 0f) ? (-1f / (float)this.slider.numberOfSteps) : (1f / (float)this.slider.numberOfSteps);
+						this.slider.value = Mathf.Clamp(this.slider.value + stepChange, 0f, 1f);
 						// Step mode waits stepInterval seconds between moves, 0.2 s by default,
 						// instead of moving every frame.
 						this.nextStep = RealTime.time + this.stepInterval;
