@@ -18,16 +18,16 @@ public class UIBackSizer : MonoBehaviour
 	private void Start()
 	{
 		// An axis that is not resized keeps the transform's scale value as its pixel size.
-		Vector3 vector = new Vector3(base.transform.localScale.x, base.transform.localScale.y, 1f);
+		Vector3 spriteSize = new Vector3(base.transform.localScale.x, base.transform.localScale.y, 1f);
 		if (this.sizeWidth)
 		{
-			vector.x = UIRootBetter.adjustedScreenDimensions.x * this.multiplyWidth;
+			spriteSize.x = UIRootBetter.adjustedScreenDimensions.x * this.multiplyWidth;
 		}
 		if (this.sizeHeight)
 		{
-			vector.y = UIRootBetter.adjustedScreenDimensions.y * this.multiplyHeight;
+			spriteSize.y = UIRootBetter.adjustedScreenDimensions.y * this.multiplyHeight;
 		}
-		this._sprite.width = Mathf.RoundToInt(vector.x);
-		this._sprite.height = Mathf.RoundToInt(vector.y);
+		this._sprite.width = Mathf.RoundToInt(spriteSize.x);
+		this._sprite.height = Mathf.RoundToInt(spriteSize.y);
 	}
 }
