@@ -949,16 +949,16 @@ public class CameraManager : MonoBehaviour
                 }
 
                 // This temporarily zeroes the pitch to read a flat forward direction, then
-                // restores it. The resulting vector is overwritten or left unused below.
+                // restores it. The zoom below overwrites zoomPosition or leaves it unused.
                 float tempPitch = cameraRotate[0].localEulerAngles.x;
                 cameraRotate[0].localEulerAngles = new Vector3(0, cameraRotate[0].localEulerAngles.y, cameraRotate[0].localEulerAngles.z);
-                Vector3 vector = cameraRotate[0].forward;
+                Vector3 zoomPosition = cameraRotate[0].forward;
                 cameraRotate[0].localEulerAngles = new Vector3(tempPitch, cameraRotate[0].localEulerAngles.y, cameraRotate[0].localEulerAngles.z);
-                vector.y = cameraRotate[0].localEulerAngles.y;
+                zoomPosition.y = cameraRotate[0].localEulerAngles.y;
 
                 if (CheckUICollision() == false && canZoom)
                 {
-                    vector = cameraPosition[0].localPosition;
+                    zoomPosition = cameraPosition[0].localPosition;
 
                     //Scroll zoom control
                     float scroll = 0;
@@ -980,8 +980,8 @@ public class CameraManager : MonoBehaviour
 
                     // Zoom moves the arm's local z within maxZoomLevel to 2 (by default -40 to 2).
                     // The bracket keys stand in for a wheel value of ±0.1 when the wheel is idle.
-                    vector.z = Mathf.Clamp(vector.z + (scroll * Time.deltaTime * 10) * zoomMultiplier * UserManager.master.s.cameraZoomSpeed[0], maxZoomLevel, 2f);
-                    cameraPosition[0].localPosition = vector;
+                    zoomPosition.z = Mathf.Clamp(zoomPosition.z + (scroll * Time.deltaTime * 10) * zoomMultiplier * UserManager.master.s.cameraZoomSpeed[0], maxZoomLevel, 2f);
+                    cameraPosition[0].localPosition = zoomPosition;
                 }
 
                 //Calculate drag translations
