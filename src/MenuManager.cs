@@ -2958,10 +2958,10 @@ public class MenuManager : MonoBehaviour
 	/// </summary>
 	public RuntimeAnimatorController GetControllerForItemType(ItemType it)
 	{
-		int num = (int)it;
+		int typeIndex = (int)it;
 
-		if(overrideControllers.Length > num && overrideControllers[num] != null)
-			return overrideControllers[num];
+		if(overrideControllers.Length > typeIndex && overrideControllers[typeIndex] != null)
+			return overrideControllers[typeIndex];
 
 		return defaultController;
 	}
