@@ -1088,20 +1088,20 @@ public class EnemyController : MonoBehaviour
 						bool checkLOS = (distanceToCharacter < awakenAddition);
 						if(checkLOS)
 						{
-							RaycastHit[] list = Physics.RaycastAll(_collider.bounds.center, (pair.Key._collider.bounds.center-_collider.bounds.center).normalized, distanceToCharacter, lineOfSightMask);
-							bool flag = true;
-							bool noCollision = list.Length == 0;
+							RaycastHit[] sightHits = Physics.RaycastAll(_collider.bounds.center, (pair.Key._collider.bounds.center-_collider.bounds.center).normalized, distanceToCharacter, lineOfSightMask);
+							bool inSight = true;
+							bool noCollision = sightHits.Length == 0;
 							if(isSelected)
 							{
-								Debug.Log("RaycastAll hit " + list.Length);
+								Debug.Log("RaycastAll hit " + sightHits.Length);
 							}
-							if(list.Length > 0)
+							if(sightHits.Length > 0)
 							{
-								for(int k = 0; k < list.Length; k++)
+								for(int k = 0; k < sightHits.Length; k++)
 								{
-									if(flag)
+									if(inSight)
 									{
-										GameObject objectHit = list[k].collider.gameObject;
+										GameObject objectHit = sightHits[k].collider.gameObject;
 										if(isSelected)
 										{
 											Debug.Log("Processing GameObject: " + objectHit.name);
@@ -1122,7 +1122,7 @@ public class EnemyController : MonoBehaviour
 												{
 													if(prop._door == null || !prop._door.open)
 													{
-														flag = false;
+														inSight = false;
 														if(isSelected)
 														{
 															Debug.Log("Cancelling because we found a Prop component, but it was marked as can't see through");
@@ -1130,7 +1130,7 @@ public class EnemyController : MonoBehaviour
 													}
 												}
 											}else{
-												flag = false;
+												inSight = false;
 												if(isSelected)
 												{
 													Debug.Log("Cancelling because we couldn't find a Prop component ");
@@ -1140,7 +1140,7 @@ public class EnemyController : MonoBehaviour
 										{
                                             if (!objectHit.name.Contains(stepCheckString))
 											{
-												flag = false;
+												inSight = false;
 												if(isSelected)
 												{
 													Debug.Log("Cancelling because the object wasn't on the prop layer");
@@ -1156,10 +1156,10 @@ public class EnemyController : MonoBehaviour
 							}
 							if(isSelected)
 							{
-								Debug.Log(string.Format("Sight check complete, inSight: {0} raw: {1}", flag, noCollision));
+								Debug.Log(string.Format("Sight check complete, inSight: {0} raw: {1}", inSight, noCollision));
 							}
 							seeTargetRaw = noCollision;
-							seeTarget = flag;
+							seeTarget = inSight;
 							continue;
 						}
 					}
