@@ -315,14 +315,14 @@ public class LevelTrigger : MonoBehaviour
         {
             return;
         }
-        var item = other.GetComponent<CharController>();
-        bool flag = false;
-        if (intrigger.Contains(item))
+        var character = other.GetComponent<CharController>();
+        bool removed = false;
+        if (intrigger.Contains(character))
         {
-            intrigger.Remove(item);
-            flag = true;
+            intrigger.Remove(character);
+            removed = true;
         }
-        if (!item._pview.isMine)
+        if (!character._pview.isMine)
         {
             return;
         }
