@@ -269,15 +269,15 @@ public class Fire : MonoBehaviour
 	/// </summary>
 	private int CountOfLocalPlayersInRange()
 	{
-		int num = 0;
+		int playersInRange = 0;
 		for (int i = 0; i < GM.theCharacters.Count; i++)
 		{
 			if (GM.theCharacters[i] != null && (Object)GM.theCharacters[i].controller != (Object)null && GM.theCharacters[i].isLocal && Vector3.Distance(position, GM.theCharacters[i].controller._transform.position) < shadowCheckRange)
 			{
-				num++;
+				playersInRange++;
 			}
 		}
-		return num;
+		return playersInRange;
 	}
 
 	public void SwitchTexture(bool state)
