@@ -300,13 +300,11 @@ public class Fire : MonoBehaviour
 		{
 			fireParticles.enabled = state;
 		}
-		Renderer[] array = _renderers;
-		foreach (Renderer renderer in array)
+		foreach (Renderer renderer in _renderers)
 		{
 			renderer.enabled = state;
 		}
-		ParticleSystem[] array2 = fireShuriken;
-		foreach (ParticleSystem particleSystem in array2)
+		foreach (ParticleSystem particleSystem in fireShuriken)
 		{
 			if (state)
 			{
