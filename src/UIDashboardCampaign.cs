@@ -47,26 +47,26 @@ public class UIDashboardCampaign : MonoBehaviour
 				this.campaignBlocked.cachedGameObject.SetActive(false);
 				this.headerBack.color = this.normalColor;
 			}
-			int num = 0;
+			int filledRows = 0;
 			foreach (AdventureStat stat in this.camp.stats)
 			{
 				// Stats past 5 are dropped.
-				if (num < this.adventures.Length)
+				if (filledRows < this.adventures.Length)
 				{
-					this.adventures[num].Populate(num, stat);
-					num++;
+					this.adventures[filledRows].Populate(filledRows, stat);
+					filledRows++;
 				}
 			}
 			// Rows past the last shown stat are cleared.
-			if (num < this.adventures.Length)
+			if (filledRows < this.adventures.Length)
 			{
-				for (int i = num; i < this.adventures.Length; i++)
+				for (int i = filledRows; i < this.adventures.Length; i++)
 				{
-					this.adventures[i].Populate(num, null);
+					this.adventures[i].Populate(filledRows, null);
 				}
 			}
 			// The totals row moves up under the last filled adventure row.
-			this.totals.Position(num);
+			this.totals.Position(filledRows);
 			this.totals.Populate(-1, this.camp.statsTotal);
 			base.gameObject.SetActive(true);
 		}
