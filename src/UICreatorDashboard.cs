@@ -327,8 +327,8 @@ public class UICreatorDashboard : MonoBehaviour
 					// A clone is stacked under the row before it. Offset = 105 + 24 per adventure
 					// of the previous campaign. For example, y=0 with 3 adventures gives -177.
 					// prevCamp is the previous published campaign.
-					float num = this._campaigns[index - 1]._transform.localPosition.y - 105f - (float)(24 * prevCamp.adventures.Count);
-					uiline._transform.localPosition = new Vector3(0f, num, 0f);
+					float rowY = this._campaigns[index - 1]._transform.localPosition.y - 105f - (float)(24 * prevCamp.adventures.Count);
+					uiline._transform.localPosition = new Vector3(0f, rowY, 0f);
 					this._campaigns.Add(uiline);
 					uiline.Populate(camp);
 					if (lastKey != null)
@@ -455,11 +455,11 @@ public class UICreatorDashboard : MonoBehaviour
 		this.panelCampaigns.SetActive(false);
 		this.checkmarkAdventures.SetActive(true);
 		this.checkmarkCampaigns.SetActive(false);
-		UIControllerKeys[] array = this.allButtonKeys;
-		for (int i = 0; i < array.Length; i++)
+		UIControllerKeys[] buttonKeys = this.allButtonKeys;
+		for (int i = 0; i < buttonKeys.Length; i++)
 		{
-			UIControllerKeys uicontrollerKeys = array[i];
-			uicontrollerKeys.selectOnDown = this.adventureRowKey;
+			UIControllerKeys buttonKey = buttonKeys[i];
+			buttonKey.selectOnDown = this.adventureRowKey;
 		}
 	}
 	
@@ -472,11 +472,11 @@ public class UICreatorDashboard : MonoBehaviour
 		this.panelCampaigns.SetActive(true);
 		this.checkmarkAdventures.SetActive(false);
 		this.checkmarkCampaigns.SetActive(true);
-		UIControllerKeys[] array = this.allButtonKeys;
-		for (int i = 0; i < array.Length; i++)
+		UIControllerKeys[] buttonKeys = this.allButtonKeys;
+		for (int i = 0; i < buttonKeys.Length; i++)
 		{
-			UIControllerKeys uicontrollerKeys = array[i];
-			uicontrollerKeys.selectOnDown = this.campaignRowKey;
+			UIControllerKeys buttonKey = buttonKeys[i];
+			buttonKey.selectOnDown = this.campaignRowKey;
 		}
 	}
 }
