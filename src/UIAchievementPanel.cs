@@ -117,13 +117,13 @@ public class UIAchievementPanel : MonoBehaviour
 		for (int j = 0; j < AchievementManager.achievementsSorted.Count; j++)
 		{
 			Achievement achievement = this.currentUser.achievements[AchievementManager.achievementsSorted[j]];
-			GameObject gameObject = NGUITools.AddChild(this.achievementParent.gameObject, this.widgetPrefab.gameObject);
-			UIAchievementWidget component = gameObject.GetComponent<UIAchievementWidget>();
-			if (component != null)
+			GameObject widgetObject = NGUITools.AddChild(this.achievementParent.gameObject, this.widgetPrefab.gameObject);
+			UIAchievementWidget widget = widgetObject.GetComponent<UIAchievementWidget>();
+			if (widget != null)
 			{
-				this.spawnedWidgets.Add(component);
-				NGUITools.SetActive(component.gameObject, true);
-				component.Populate(achievement, GM.theCharacters[this.cachedCID]);
+				this.spawnedWidgets.Add(widget);
+				NGUITools.SetActive(widget.gameObject, true);
+				widget.Populate(achievement, GM.theCharacters[this.cachedCID]);
 			}
 		}
 		this.grid.Reposition();
