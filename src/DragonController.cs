@@ -357,8 +357,8 @@ public class DragonController : MonoBehaviour
 
 	private void Start()
 	{
-		GameObject gameObject = new GameObject("DragonCameraTarget");
-		this.cameraTarget = gameObject.transform;
+		GameObject cameraTargetObject = new GameObject("DragonCameraTarget");
+		this.cameraTarget = cameraTargetObject.transform;
 		this._animator = base.GetComponent<Animator>();
 		this._transform = base.transform;
 		this.tailBaseSizes = new float[this.tailColliders.Length];
@@ -480,10 +480,10 @@ public class DragonController : MonoBehaviour
 		// The animator curve scales the tail radii between 1 and 2 times their base sizes, which
 		// were captured in Start. Scaling from the stored base keeps the effect from compounding
 		// across frames.
-		float t = Mathf.Clamp(this._animator.GetFloat(this.TailColliderSize), 1f, 2f);
+		float tailScale = Mathf.Clamp(this._animator.GetFloat(this.TailColliderSize), 1f, 2f);
 		for (int i = 0; i < this.tailColliders.Length; i++)
 		{
-			this.tailColliders[i].radius = this.tailBaseSizes[i] * t;
+			this.tailColliders[i].radius = this.tailBaseSizes[i] * tailScale;
 		}
 		// Attack states are held off for the first half second after a target is acquired.
 		if (this.thisLifeDuration < 0.5f)
@@ -932,24 +932,24 @@ public class DragonController : MonoBehaviour
 
 	private Vector3 BallisticVelClassic(Vector3 target, float angle, float posYoffset)
 	{
-		Vector3 vector = target - this._transform.position;
-		float y = vector.y;
-		vector.y = 0f;
-		float num = vector.magnitude;
-		float f = angle * Mathf.Deg2Rad;
+		Vector3 aimVector = target - this._transform.position;
+		float heightDiff = aimVector.y;
+		aimVector.y = 0f;
+		float range = aimVector.magnitude;
+		float angleRad = angle * Mathf.Deg2Rad;
 		// Angle is in degrees and is converted to radians above. The aim vector's height is set to
 		// the horizontal range times tan(angle), plus an offset, so the returned velocity carries
 		// the launch angle.
-		vector.y = num * Mathf.Tan(f) + posYoffset;
-		num += y / Mathf.Tan(f);
-		float d = Mathf.Sqrt(num * (Physics.gravity.magnitude * 0.95f) / Mathf.Sin(2f * f));
+		aimVector.y = range * Mathf.Tan(angleRad) + posYoffset;
+		range += heightDiff / Mathf.Tan(angleRad);
+		float launchSpeed = Mathf.Sqrt(range * (Physics.gravity.magnitude * 0.95f) / Mathf.Sin(2f * angleRad));
 		// If the ballistic term is negative, for example when the target is too far below, the
 		// square root is NaN and a scaled direct vector is used instead.
-		if (float.IsNaN(d))
+		if (float.IsNaN(launchSpeed))
 		{
-			return vector * 0.35f;
+			return aimVector * 0.35f;
 		}
-		return d * vector.normalized;
+		return launchSpeed * aimVector.normalized;
 	}
 
 	public void ToggleFire(bool state, bool extendSmoke = false)
@@ -1035,10 +1035,10 @@ public class DragonController : MonoBehaviour
 		}
 		else if (other.gameObject.CompareTag("PlayerWeapon") && !this.dead)
 		{
-			CharController component2 = other.transform.root.GetComponent<CharController>();
-			if (component2 != null)
+			CharController hitCharacter = other.transform.root.GetComponent<CharController>();
+			if (hitCharacter != null)
 			{
-				component2.TriggerDragonDamage(1f);
+				hitCharacter.TriggerDragonDamage(1f);
 			}
 		}
 	}
@@ -1078,22 +1078,22 @@ public class DragonController : MonoBehaviour
 		// minParticleDamageFrequency seconds, and only for the locally owned Photon view.
 		if (this.particleDamageTick < Time.time)
 		{
-			CharController component = other.transform.root.GetComponent<CharController>();
-			if (component != null && component._pview.isMine)
+			CharController hitCharacter = other.transform.root.GetComponent<CharController>();
+			if (hitCharacter != null && hitCharacter._pview.isMine)
 			{
 				// levelBalancedParticleMultiplier starts at -1 and is updated only when
 				// GetParticleDamageMultiplier is called.
-				component.TriggerDragonDamage(0.8f * this.levelBalancedParticleMultiplier);
+				hitCharacter.TriggerDragonDamage(0.8f * this.levelBalancedParticleMultiplier);
 				this.particleDamageTick = Time.time + this.minParticleDamageFrequency;
 			}
 			else
 			{
-				Projectile component2 = other.transform.root.GetComponent<Projectile>();
-				if (component2 != null && component2.characterOwner != null)
+				Projectile hitProjectile = other.transform.root.GetComponent<Projectile>();
+				if (hitProjectile != null && hitProjectile.characterOwner != null)
 				{
-					if (component2.characterOwner._pview.isMine)
+					if (hitProjectile.characterOwner._pview.isMine)
 					{
-						component2.characterOwner.TriggerDragonDamage(0.8f);
+						hitProjectile.characterOwner.TriggerDragonDamage(0.8f);
 						this.particleDamageTick = Time.time + this.minParticleDamageFrequency;
 					}
 				}
@@ -1151,19 +1151,19 @@ public class DragonController : MonoBehaviour
 			this.pointer.LookAt(this.flattenedTargetPos);
 			if ((this.IsIdle() && !this._animator.IsInTransition(0)) || this.forceSlam)
 			{
-				Vector3 vector = this._transform.TransformDirection(Vector3.forward);
-				Vector3 rhs = this.flattenedTargetPos - this._transform.position;
+				Vector3 dragonForward = this._transform.TransformDirection(Vector3.forward);
+				Vector3 toTarget = this.flattenedTargetPos - this._transform.position;
 				// The dot product is against an unnormalised offset, so "in front" here requires
 				// more than 1 unit of forward projection.
-				bool targetInFront = Vector3.Dot(vector, rhs) > 1f;
+				bool targetInFront = Vector3.Dot(dragonForward, toTarget) > 1f;
 				if (this.hasTailSwept)
 				{
 					targetInFront = true;
 					this.hasTailSwept = false;
 				}
-				Vector3 vector2 = this._transform.TransformDirection(Vector3.right);
-				rhs = this.target.position - this._transform.position;
-				float rightDot = Vector3.Dot(vector2, rhs);
+				Vector3 dragonRight = this._transform.TransformDirection(Vector3.right);
+				toTarget = this.target.position - this._transform.position;
+				float rightDot = Vector3.Dot(dragonRight, toTarget);
 				// The turn side flips when the target is behind, because the later pointer flip
 				// turns the dragon's back toward the player.
 				bool turnLeft = (!targetInFront) ? (rightDot > 0f) : (rightDot < 0f);
@@ -1332,15 +1332,15 @@ public class DragonController : MonoBehaviour
 
 	private int InstancesOfAttackInHistory(DragonAttackType type)
 	{
-		int num = 0;
-		foreach (DragonAttackType x in this.attackHistory)
+		int instances = 0;
+		foreach (DragonAttackType pastAttack in this.attackHistory)
 		{
-			if (x == type)
+			if (pastAttack == type)
 			{
-				num++;
+				instances++;
 			}
 		}
-		return num;
+		return instances;
 	}
 
 	private void State_AttackingLong()
@@ -1356,12 +1356,12 @@ public class DragonController : MonoBehaviour
 			this.targetRotation.z = 0f;
 			if (this.IsIdle() && !this._animator.IsInTransition(0))
 			{
-				Vector3 vector = this._transform.TransformDirection(Vector3.right);
-				Vector3 rhs = this.target.position - this._transform.position;
-				float num = Vector3.Dot(vector, rhs);
+				Vector3 dragonRight = this._transform.TransformDirection(Vector3.right);
+				Vector3 toTarget = this.target.position - this._transform.position;
+				float rightDot = Vector3.Dot(dragonRight, toTarget);
 				if (!this.dead)
 				{
-					if (num < 0f)
+					if (rightDot < 0f)
 					{
 						this._animator.CrossFade(this.Turn90_Left, 0.2f);
 					}
