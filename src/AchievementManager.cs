@@ -111,7 +111,7 @@ public static class AchievementManager
 			case "MTRROGUE": return ClassLevel(c, Classes.Rogue, 15);
 			case "NOVICE": return Part(c.level, 10);
 			case "PRACTISED": return Part(c.level, 20);
-			case "PERSISTENT": return Part(c.level, Character.MAX_BACKPACK_SIZE);
+			case "PERSISTENT": return Part(c.level, 30);
 			case "SEASONED": return Part(c.level, 40);
 			case "EXPERIENCED": return Part(c.level, 50);
 			case "LEGENDARY": return Part(c.level, Character.LEVELCAP);
