@@ -1913,9 +1913,6 @@ public class NM : MonoBehaviour
 					}
 				}
 				
-				if(count == 0)
-					count = 1;
-				
 				if(count < 4)
 				{
 					for(; count < 4; count++)
