@@ -116,8 +116,9 @@ public class UISecondaryAttack : MonoBehaviour
 	{
 		attachedController = c;
 
-		// Assumes the character has at least as many abilities as there are items. The null check
-		// comes only after this loop.
+		// Assumes the character has at least as many abilities as there are items. A null character
+		// (detached) leaves the items as they are.
+		if (c != null)
 		for (int i = 0; i < _attackItems.Length; i++)
         {
             _attackItems[i].SetAbility(c.characterAbilities[i]);
