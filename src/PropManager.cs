@@ -373,9 +373,8 @@ public class PropManager : MonoBehaviour
 			{
 				this._props.Remove(p);
 			}
-			// Clears the tile's prop list entirely, not only this prop. Any other prop on the same
-			// tile loses its link from the tile.
-			if (p.tile != null)
+			// Clears the tile's prop only when it is this prop, so another prop keeps its link.
+			if (p.tile != null && p.tile._props == p)
 			{
 				p.tile._props = null;
 			}
