@@ -2647,13 +2647,13 @@ public partial class AdventureManager : MonoBehaviour {
         uTools.Log("PUBLISHING: RESULT: " + (success ? "SUCCESS" : "FAILED"),Color.magenta);
         uTools.Log("PUBLISHING: RESPONSE: " + message,Color.magenta);
 
-        // State and playableFromChange are set and saved before the result is checked.
-        currentAdventure.state = 1;
-        currentAdventure.playableFromChange = true;
-        Save_InternalAdventures(AdventureType.Local);
-
-        // Only a successful upload updates or adds the entry in the campaign list.
+        // Only a successful upload marks the adventure published and updates or adds the entry in
+        // the campaign list.
         if (success) {
+            currentAdventure.state = 1;
+            currentAdventure.playableFromChange = true;
+            Save_InternalAdventures(AdventureType.Local);
+
             // Also add it to our other campaign array though!
             Adventure a = adventuresCampaign.Find(prop => prop.id == currentAdventure.id);
             if (a != null) {
