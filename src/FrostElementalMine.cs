@@ -66,11 +66,12 @@ public class FrostElementalMine : MonoBehaviour
         lifeLeft -= Time.deltaTime;
         if (lifeLeft < 0)
         {
-            Explode();
+            // The RPC goes out before the local Explode, which destroys the networked object.
             if (_pview.isMine && NM.inst.isOnlineGame && !NM.inst.inTransition)
             {
                 _pview.RPC("Explode", PhotonTargets.Others);
             }
+            Explode();
         }
     }
 
