@@ -43,6 +43,7 @@ public class Mutator_Leech : Mutator
                 if (target != null)
                 {
                     DeployEffect(target);
+                    SendNetworkMessage("DeployNetworkEffect", target.name);
                 }
             }
         }
