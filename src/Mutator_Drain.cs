@@ -40,6 +40,7 @@ public class Mutator_Drain : Mutator
                 if (target != null)
                 {
                     DeployEffect (target);
+                    SendNetworkMessage ("DeployNetworkEffect", target.name);
                 }
             }
         }
