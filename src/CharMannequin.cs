@@ -197,9 +197,10 @@ public class CharMannequin : MonoBehaviour {
 
 		Item itemToEquip = cachedChar.GetEquippedItem(EquipmentSlot.Helmet);
 
-		if (itemToEquip != null) {
+		// Cleared at once, so an unequipped helmet's hair shows in this same call.
+		if (visibleHelmet != null) { Destroy(visibleHelmet.gameObject); visibleHelmet = null; }
 
-			if (visibleHelmet != null) Destroy(visibleHelmet.gameObject);
+		if (itemToEquip != null) {
 
 			ItemVisual itemVisual = itemToEquip.CreateWorldItemVisual(headBone.position);
 			Transform vT = itemVisual.transform;
@@ -293,10 +294,10 @@ public class CharMannequin : MonoBehaviour {
 
 		Item itemToEquip = cachedChar.GetEquippedItem(EquipmentSlot.Shoulders);
 		
+		if (visibleLeftShoulder != null) Destroy(visibleLeftShoulder.gameObject);
+		if (visibleRightShoulder != null) Destroy(visibleRightShoulder);
+
 		if (itemToEquip != null) {
-			
-			if (visibleLeftShoulder != null) Destroy(visibleLeftShoulder.gameObject);
-			if (visibleRightShoulder != null) Destroy(visibleRightShoulder);
 
 			ItemVisual itemVisual = itemToEquip.CreateWorldItemVisual(leftShoulderRoot.position);
 			Transform vT = itemVisual.transform;
