@@ -56,9 +56,8 @@ public class UICheckpoint : MonoBehaviour
         NGUITools.SetActive(root[id], state);
         if (state && timer > 0f)
         {
-            // While showTimer is zero the time is only added and no countdown starts; a countdown
-            // starts only when a timer was already pending.
-            if (showTimer == 0f)
+            // A pending countdown is extended; otherwise a new countdown starts.
+            if (showTimer > 0f)
             {
                 showTimer += timer;
             }
