@@ -43,11 +43,11 @@ public class AnalyticsPopup : MonoBehaviour
                 break;
             case RPG.Key.CheckpointHeal:
                 textMesh.color = Color.green;
-                textMesh.text = string.Format("Player{0}\nCheckpoint", player);
+                textMesh.text = string.Format("Player{0}\nHealing", player);
                 break;
             case RPG.Key.Checkpoint:
                 textMesh.color = Color.magenta;
-                textMesh.text = string.Format("Player{0}\nHealing", player);
+                textMesh.text = string.Format("Player{0}\nCheckpoint", player);
                 break;
             default:
                 textMesh.color = Color.grey;

@@ -197,8 +197,9 @@ public class EditorTests
 		Assert.Contains("ANALYTICS Saved 1 playthroughs", seen);
 		Assert.True(File.Exists(Path.Combine(Engine.dataFolder, UserManager.master.identifier + "_Analytics.bytes")));
 		Assert.True(AnalyticsManager.inst.showingLatestAnalyticsInLevel);
-		Assert.Single(Object.FindObjectsOfType<AnalyticsPopup>());
+		AnalyticsPopup marker = Assert.Single(Object.FindObjectsOfType<AnalyticsPopup>());
 		Assert.Equal((int)RPG.Key.Checkpoint, AnalyticsManager.inst.playthrough.bits[0].k);
+		Assert.EndsWith("\nCheckpoint", marker.textMesh.text);
 	}
 
 	// Job 33 over a data folder whose analytics file holds two adventures' playthroughs (a list for each, as the game
