@@ -16,6 +16,15 @@ public class PlayTests
 		Assert.Equal(2, (int)GM.theCharacter.lives);
 	}
 
+	// Job 9's hero stops on the checkpoint at full health: its panel, shown for 2 s, is hidden again while he stands there.
+	[Fact]
+	public void The_checkpoint_panel_hides_after_its_time_while_the_hero_stands_on_it()
+	{
+		Host.Run("09-checkpoint.txt", Host.Data("play-data"));
+		Assert.True(Vector3.Distance(GM.theCharacter.controller.transform.position, Object.FindObjectOfType<HealingPortal>().transform.position) < 1.5f);
+		Assert.False(UICheckpoint.inst.root[0].activeSelf);
+	}
+
 	// Job 10 from the start (start/jobs/10-after.txt): back home, the ratings file holds THE HUT's rating and tag,
 	// the settings file keeps the followed creator and the favourite though the server could not be told.
 	[Fact]
