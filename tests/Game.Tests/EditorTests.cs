@@ -174,6 +174,17 @@ public class EditorTests
 		Assert.Equal(0, AdventureManager.inst.currentAdventure.state);
 	}
 
+	// Job 31 with DEEP CAVE put in a campaign before it is published: the campaign adventure's upload fails, so it stays
+	// unpublished.
+	[Fact]
+	public void A_campaign_adventure_whose_upload_fails_stays_unpublished()
+	{
+		string seen = Host.Printed(() => Host.Run("31-campaign-publish.txt"));
+		Assert.Contains("screen messageLabel: PUBLISHING DEEP CAVE :: FAILED", seen);
+		Assert.NotEmpty(AdventureManager.inst.currentAdventure.campaignID);
+		Assert.Equal(0, AdventureManager.inst.currentAdventure.state);
+	}
+
 	// Job 32: a campaign (a two-letter name refused) takes both saved adventures, a description and EASY, is saved to
 	// the local campaigns; publishing meets the WWW stand-in and fails.
 	[Fact]
